@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Shows the item price followed by " x"; leaves the text unchanged if the shop or item is absent.
+/// </summary>
+public class GetShopValue : MonoBehaviour {
+
+    public Text text;
+    public ShopItem item;
+	// Use this for initialization
+	void Start () {
+        UnityShop shop = FindObjectOfType<UnityShop>();
+        if(shop != null)
+        {
+            var obj = shop.MyShopInventary.HasSomeOne(item);
+            if(obj != null)
+            {
+                text.text = obj.Prize.ToString()+" x";
+            }
+        }
+	}
+	
+}

@@ -1,0 +1,67 @@
+using UnityEngine;
+
+public partial class MovementDetector : MonoBehaviour {
+
+public TrackFollower.TRACK_SIDE Side;
+public TrackFollower.TRACK_SIDE MovementSide;
+
+public Transform Parent;
+public float DistanceFromCenter;
+public float MAX_X;
+
+void Start()
+{
+    lastPosition = transform.position;
+    // MAX_X starts at the start local x and only grows, so on the right DistanceFromCenter never
+    // exceeds 1.
+    MAX_X = Parent.InverseTransformPoint(transform.position).x;
+}
+
+void Update()
+{
+
+    if (Parent != null)
+    {
+        Vector3 forCalculations = Vector3.zero;
+
+        Side = CalculateSide(Parent, this.transform.position, true, ref forCalculations);
+
+        if (forCalculations.x > MAX_X)
+        {
+            MAX_X = forCalculations.x;
+        }
+
+        // For example, MAX_X 4 and x 2 give 0.5; positions on the left give negative values.
+        DistanceFromCenter = forCalculations.x / MAX_X;
+
+        // Uses this frame's displacement as a direction, so only the motion counts, not where the
+        // object is.
+        MovementSide = CalculateSide(Parent, this.transform.position - lastPosition, false, ref forCalculations);
+
+    }
+
+    lastPosition = transform.position;
+
+}
+
+
+public static TrackFollower.TRACK_SIDE CalculateSide(Transform parent, Vector3 forCalculations, bool isPosition, ref Vector3 LocalPosition)
+{
+    LocalPosition = (isPosition) ? parent.transform.InverseTransformPoint(forCalculations) : parent.transform.InverseTransformDirection(forCalculations);
+
+    TrackFollower.TRACK_SIDE side;
+
+    float newSide = LocalPosition.x;
+    // An x of exactly 0 counts as left.
+    if (newSide > 0)
+    {
+        side = TrackFollower.TRACK_SIDE.TRACK_RIGHT;
+    }
+    else
+    {
+        side = TrackFollower.TRACK_SIDE.TRACK_LEFT;
+    }
+
+    return side;
+}
+}

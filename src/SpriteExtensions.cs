@@ -1,0 +1,35 @@
+using UnityEngine;
+
+public static class SpriteExtensions
+{
+    /// <summary>
+    /// A sprite as wide as its texture is returned as the texture itself, not a copy; otherwise its
+    /// rectangle is copied into a new texture.
+    /// </summary>
+    public static Texture2D ConvertToTexture2D(this Sprite sprite)
+    {
+        try
+        {
+            if (sprite.rect.width != sprite.texture.width)
+            {
+                Texture2D newText = new Texture2D((int)sprite.rect.width, (int)sprite.rect.height);
+                Color[] newColors = newText.GetPixels();
+                // The rectangle is rounded up to whole pixels, so the copied block must match the
+                // new texture's size for SetPixels to succeed.
+                Color[] oldColors = sprite.texture.GetPixels((int)Mathf.Ceil(sprite.textureRect.x),
+                                                             (int)Mathf.Ceil(sprite.textureRect.y),
+                                                             (int)Mathf.Ceil(sprite.textureRect.width),
+                                                             (int)Mathf.Ceil(sprite.textureRect.height));
+                newText.SetPixels(oldColors);
+                newText.Apply();
+                return newText;
+            }
+            else
+                return sprite.texture;
+        }
+        catch
+        {
+            return sprite.texture;
+        }
+    }
+}
