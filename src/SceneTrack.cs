@@ -46,7 +46,7 @@ public class SceneTrack : MonoBehaviour {
     /// </summary>
     /// <param name="toRight">Sets whether the curve is to the right or to the left</param>
     /// <returns>True if the piece is a curve, false if otherwise</returns>
-    public bool isCurve(ref bool toRight) {
+    public bool isCurve(out bool toRight) {
         // Only the two right-hand curve types set toRight; it is written even when the piece is
         // not a curve.
         toRight = Type == SceneCreator.PIECES.CURVA_DER || Type == SceneCreator.PIECES.CURVA_LARGA_DER;

@@ -111,7 +111,7 @@ public class Singletons : MonoBehaviour
         }
     }
 
-    public static void LogEvent(string evtCategory, string eventAction, string eventLabel, long value)
+    public static void LogEvent(string evtCategory, string eventAction, string eventLabel, long value = 0)
     {
         if (singletons != null && singletons.Analitycs != null)
         {
