@@ -4,7 +4,15 @@ namespace UnityEngine
     public static class Input { internal static void BeginFrame() { } }
     public static partial class EngineHost { static void ResetInput() { } }
     public static class Application { internal static bool quitRequested; internal static void Reset(string path) { } }
-    public class Mesh : Object { }
+    public class Mesh : Object
+    {
+        public Vector3[] vertices { get; set; }
+        public Vector3[] normals { get; set; }
+        public Vector2[] uv { get; set; }
+        public int[] triangles { get; set; }
+        public void RecalculateBounds() { }
+    }
+    public class ParticleSystem : Component { public bool IsAlive() { return false; } }
     public class MeshFilter : Component { public Mesh sharedMesh; }
     public class Renderer : Component { }
     public class MeshRenderer : Renderer { }
