@@ -8,6 +8,4 @@ namespace UnityEngine
     public class MeshFilter : Component { public Mesh sharedMesh; }
     public class Renderer : Component { }
     public class MeshRenderer : Renderer { }
-    public class Collider : Component { }
-    public class MeshCollider : Collider { }
 }

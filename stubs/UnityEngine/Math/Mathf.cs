@@ -24,6 +24,11 @@ namespace UnityEngine
             return a < b ? a : b;
         }
 
+        public static float Max(float a, float b)
+        {
+            return a > b ? a : b;
+        }
+
         public static float Clamp(float value, float min, float max)
         {
             if (value < min)
