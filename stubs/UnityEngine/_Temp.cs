@@ -1,9 +1,6 @@
 // TEMPORARY: minimal declarations for the core to compile; each helper replaces the ones in its area and deletes them here.
 namespace UnityEngine
 {
-    public static class Input { internal static void BeginFrame() { } }
-    public static partial class EngineHost { static void ResetInput() { } }
-    public static class Application { internal static bool quitRequested; internal static void Reset(string path) { } }
     public class Mesh : Object { }
     public class MeshFilter : Component { public Mesh sharedMesh; }
     public class Renderer : Component { }
