@@ -17,6 +17,7 @@ namespace UnityEngine
             Resources.Reset();
             Time.Reset();
             ResetInput();
+            ResetUI();
             Application.Reset(persistentDataPath);
         }
 

@@ -10,4 +10,9 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
     public class Collider : Component { }
     public class MeshCollider : Collider { }
+    // Rendering types that the UI stand-in refers to (from the ui branch).
+    public class Camera : Behaviour { }
+    public class Material : Object { }
+    public class Texture : Object { }
+    public class Sprite : Object { }
 }

@@ -111,7 +111,7 @@ namespace UnityEngine
         {
             if (go.isAsset || deferred != null) return;
             if (active) WakeTree(go);
-            else DisableTree(go);
+            else DisableTree(go, true);
         }
 
         static void WakeTree(GameObject go)
@@ -121,16 +121,17 @@ namespace UnityEngine
             foreach (var child in go.transform.Children.ToArray()) WakeTree(child.gameObject);
         }
 
-        static void DisableTree(GameObject go)
+        // The object itself may have just been set inactive; its children that were already inactive get nothing.
+        static void DisableTree(GameObject go, bool root)
         {
-            if (!go.activeSelf) return;
+            if (!root && !go.activeSelf) return;
             foreach (var c in new List<Component>(go.RawComponents))
                 if (c is MonoBehaviour mb && !c.destroyed)
                 {
                     if (mb.enabled && mb.awoken) Messages.Send(mb, "OnDisable", null);
                     mb.StopAllCoroutines();
                 }
-            foreach (var child in go.transform.Children.ToArray()) DisableTree(child.gameObject);
+            foreach (var child in go.transform.Children.ToArray()) DisableTree(child.gameObject, false);
         }
 
         internal static void EnabledChanged(Behaviour b, bool value)
