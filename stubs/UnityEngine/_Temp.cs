@@ -13,4 +13,9 @@ namespace UnityEngine
     public class MeshFilter : Component { public Mesh sharedMesh; }
     public class Renderer : Component { }
     public class MeshRenderer : Renderer { }
+    // Rendering types that the UI stand-in refers to (from the ui branch).
+    public class Camera : Behaviour { }
+    public class Material : Object { }
+    public class Texture : Object { }
+    public class Sprite : Object { }
 }
