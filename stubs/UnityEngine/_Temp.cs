@@ -4,10 +4,7 @@ namespace UnityEngine
     public static class Input { internal static void BeginFrame() { } }
     public static partial class EngineHost { static void ResetInput() { } }
     public static class Application { internal static bool quitRequested; internal static void Reset(string path) { } }
-    public class Mesh : Object { }
-    public class MeshFilter : Component { public Mesh sharedMesh; }
-    public class Renderer : Component { }
-    public class MeshRenderer : Renderer { }
+    public static class Screen { public static int width { get { return 1280; } } public static int height { get { return 720; } } }
     public class Collider : Component { }
     public class MeshCollider : Collider { }
 }
