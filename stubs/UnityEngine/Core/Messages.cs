@@ -54,12 +54,5 @@ namespace UnityEngine
             if (Invoke(m, target, arg) is System.Collections.IEnumerator routine && target.gameObject.activeInHierarchy) target.StartCoroutine(routine);
             return true;
         }
-
-        internal static string IteratorMethodName(System.Collections.IEnumerator routine)
-        {
-            // Compiler-made iterators are named "<Method>d__N".
-            var n = routine.GetType().Name;
-            return n.StartsWith("<") && n.IndexOf('>') > 1 ? n.Substring(1, n.IndexOf('>') - 1) : null;
-        }
     }
 }

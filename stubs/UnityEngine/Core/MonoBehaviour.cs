@@ -25,24 +25,9 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName)
+        public Coroutine StartCoroutine(string methodName, object value)
         {
-            return StartCoroutine((IEnumerator)Messages.Call(this, methodName, null));
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.Stop();
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in coroutines.ToArray()) if (co.Routine == routine) co.Stop();
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            foreach (var co in coroutines.ToArray()) if (co.MethodName == methodName) co.Stop();
+            return StartCoroutine((IEnumerator)Messages.Call(this, methodName, value));
         }
 
         public void StopAllCoroutines()
@@ -52,19 +37,10 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            invocations.Add(new PlayerLoop.Invocation(methodName, Time.time + time, -1f));
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            invocations.Add(new PlayerLoop.Invocation(methodName, Time.time + time, repeatRate));
+            invocations.Add(new PlayerLoop.Invocation(methodName, Time.time + time));
         }
 
         public void CancelInvoke() { invocations.Clear(); }
-
-        public void CancelInvoke(string methodName) { invocations.RemoveAll(i => i.Method == methodName); }
-
-        public bool IsInvoking(string methodName) { return invocations.Exists(i => i.Method == methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }
@@ -101,8 +77,6 @@ namespace UnityEngine
     {
         readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal readonly IEnumerator Routine;
-        internal readonly string MethodName;
         internal bool done;
         object waitFor;
         float resumeAt;
@@ -111,8 +85,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            Routine = routine;
-            MethodName = Messages.IteratorMethodName(routine);
             stack.Push(routine);
         }
 

@@ -15,9 +15,8 @@ namespace UnityEngine
         internal sealed class Invocation
         {
             internal readonly string Method;
-            internal float At;
-            internal readonly float Repeat;
-            internal Invocation(string method, float at, float repeat) { Method = method; At = at; Repeat = repeat; }
+            internal readonly float At;
+            internal Invocation(string method, float at) { Method = method; At = at; }
         }
 
         sealed class Scope : IDisposable
@@ -239,7 +238,7 @@ namespace UnityEngine
                         foreach (var inv in mb.invocations.ToArray())
                         {
                             if (inv.At > Time.time || !mb.invocations.Contains(inv)) continue;
-                            if (inv.Repeat > 0f) inv.At += inv.Repeat; else mb.invocations.Remove(inv);
+                            mb.invocations.Remove(inv);
                             Messages.Call(mb, inv.Method, null);
                         }
         }

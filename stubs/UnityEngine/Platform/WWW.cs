@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public partial class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly byte[] data = new byte[0];
 
@@ -34,6 +34,9 @@ namespace UnityEngine
         public string error { get; }
 
         public byte[] bytes { get { return data; } }
+
+        // Nothing is decoded: a blank texture.
+        public Texture2D textureNonReadable { get { return new Texture2D(1, 1); } }
 
         // UTF-8, without a leading byte order mark.
         public string text

@@ -54,6 +54,15 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
 
+        // A pixel of the screen, at distance position.z from the camera.
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            float screenWidth = TargetWidth(), screenHeight = TargetHeight();
+            float vx = (position.x - m_Rect.x * screenWidth) / (m_Rect.width * screenWidth);
+            float vy = (position.y - m_Rect.y * screenHeight) / (m_Rect.height * screenHeight);
+            return ViewportToWorldPoint(new Vector3(vx, vy, position.z));
+        }
+
         // A ray from the near plane through the given pixel of the screen.
         public Ray ScreenPointToRay(Vector3 position)
         {
