@@ -1,0 +1,17 @@
+// Part of the Unity engine stand-in's host-only API: forgets the UNet stand-in's static state (server,
+// client, spawned objects, registered prefabs, netId counter), for a fresh engine.
+using UnityEngine.Networking;
+
+namespace UnityEngine
+{
+    public static partial class EngineHost
+    {
+        internal static void ResetNetworking()
+        {
+            NetworkServer.Reset();
+            ClientScene.Reset();
+            NetworkClient.active = false;
+            NetworkManager.current = null;
+        }
+    }
+}
