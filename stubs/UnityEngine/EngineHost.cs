@@ -18,6 +18,8 @@ namespace UnityEngine
             Time.Reset();
             ResetInput();
             ResetUI();
+            ResetPlugins();
+            ResetNetworking();
             Application.Reset(persistentDataPath);
         }
 

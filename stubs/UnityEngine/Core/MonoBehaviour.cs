@@ -30,6 +30,11 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)Messages.Call(this, methodName, value));
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null) routine.Stop();
+        }
+
         public void StopAllCoroutines()
         {
             foreach (var co in coroutines.ToArray()) co.Stop();
