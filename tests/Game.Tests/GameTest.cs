@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+// Each test starts a fresh engine with its own persistentDataPath and the project's own layers.
+public abstract class GameTest : IDisposable
+{
+    protected readonly string Folder = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        EngineHost.Reset(Folder);
+        // The layers of the project's tag manager. The stand-in keeps layer names in an internal table and has no
+        // host call to add them, so they are added here.
+        var layers = (Dictionary<string, int>)typeof(LayerMask)
+            .GetField("layersByName", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        string[] names = { "CAR", "OBSTACLE", "WAY", "MAP", "RAGDOLL" };
+        for (int i = 0; i < names.Length; i++) layers[names[i]] = 8 + i;
+    }
+
+    public void Dispose()
+    {
+        try { Directory.Delete(Folder, true); } catch (IOException) { }
+    }
+
+    protected static GameObject Obj(string name, Vector3 position, Transform parent = null, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        if (parent != null) go.transform.SetParent(parent, false);
+        go.transform.position = position;
+        return go;
+    }
+
+    // A box collider on its own object, on the given layer, with a Rigidbody moving at the given velocity.
+    protected static BoxCollider Car(Vector3 position, Vector3 velocity, int layer)
+    {
+        var go = Obj("Car", position, null, typeof(BoxCollider), typeof(Rigidbody));
+        go.layer = layer;
+        var body = go.GetComponent<Rigidbody>();
+        body.useGravity = false;
+        body.velocity = velocity;
+        return go.GetComponent<BoxCollider>();
+    }
+
+    protected static string CaptureLog(Action act)
+    {
+        var old = Console.Out;
+        var writer = new StringWriter();
+        Console.SetOut(writer);
+        try { act(); } finally { Console.SetOut(old); }
+        return writer.ToString();
+    }
+}
