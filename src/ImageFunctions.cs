@@ -67,7 +67,7 @@ public class ImageFunctions {
                 img1.SetPixel(bpr, l1, Color.black);
             }
 
-            for (bpr = img1.width - (int)(desiredRatio / 2.0f) - 1; bpr < img1.width; ++bpr)
+            for (bpr = (int)(desiredRatio / 2.0f) + img.width; bpr < img1.width; ++bpr)
             {
                 img1.SetPixel(bpr, l1, Color.black);
             }
@@ -97,7 +97,7 @@ public class ImageFunctions {
                 img1.SetPixel(l1, bpr, Color.black);
             }
 
-            for (bpr = img1.height - (int)(desiredRatio / 2.0f) - 1; bpr < img1.height; ++bpr)
+            for (bpr = (int)(desiredRatio / 2.0f) + img.height; bpr < img1.height; ++bpr)
             {
                 img1.SetPixel(l1, bpr, Color.black);
             }

@@ -69,7 +69,7 @@ public class LoadSaveMeshItem : MonoBehaviour {
 
         } while (time < 1);
 
-        yield return StartCoroutine(MorphingToOriginal(obj, onFinish, slider));
+        yield return StartCoroutine(MorphingToOriginal(obj, null, slider));
 
         if (onFinish != null)
         {

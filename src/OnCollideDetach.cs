@@ -35,8 +35,8 @@ void Awake()
         {
             // The impulse goes from the other object's origin toward the first contact point,
             // scaled by Force.
-            body.AddForceAtPosition(Force * (collision.contacts[0].point - collision.other.transform.position), collision.contacts[0].point, ForceMode.Impulse);
             Dettach();
+            body.AddForceAtPosition(Force * (collision.contacts[0].point - collision.other.transform.position), collision.contacts[0].point, ForceMode.Impulse);
 
             if (OnDettach != null)
             {

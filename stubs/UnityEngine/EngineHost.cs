@@ -21,7 +21,11 @@ namespace UnityEngine
             ResetPlugins();
             ResetNetworking();
             Application.Reset(persistentDataPath);
+            Debug.unityLogger.logEnabled = true;
         }
+
+        // Names a layer, as the project's tag manager does.
+        public static void SetLayer(int layer, string name) { LayerMask.layersByName[name] = layer; }
 
         public static void RegisterScene(string name, Action build) { SceneManager.Builders[name] = build; }
 

@@ -89,7 +89,7 @@ public class CollisionTests : GameTest
         Assert.Equal(1, detachedCount);
     }
 
-    [Fact(Skip = "src slip: OnCollideDetach pushes the board while it is still kinematic, so the impulse is lost")]
+    [Fact]
     public void OnCollideDetachPushesTheBoardAwayFromTheCar()
     {
         var board = Board();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 // Each test starts a fresh engine with its own persistentDataPath and the project's own layers.
@@ -12,12 +11,9 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         EngineHost.Reset(Folder);
-        // The layers of the project's tag manager. The stand-in keeps layer names in an internal table and has no
-        // host call to add them, so they are added here.
-        var layers = (Dictionary<string, int>)typeof(LayerMask)
-            .GetField("layersByName", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        // The layers of the project's tag manager.
         string[] names = { "CAR", "OBSTACLE", "WAY", "MAP", "RAGDOLL" };
-        for (int i = 0; i < names.Length; i++) layers[names[i]] = 8 + i;
+        for (int i = 0; i < names.Length; i++) EngineHost.SetLayer(8 + i, names[i]);
     }
 
     public void Dispose()

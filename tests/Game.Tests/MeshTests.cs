@@ -94,7 +94,7 @@ public class MeshTests : GameTest
         Assert.Equal(Quad, Vertices(item));
     }
 
-    [Fact(Skip = "src slip: DoAppear calls onFinish after MorphingToOriginal has already called it, so it fires twice")]
+    [Fact]
     public void DoAppearReportsTheEndOnce()
     {
         var item = Part();
