@@ -8,8 +8,14 @@ using System;
 public partial class LightData
 {
     public UnityEngine.Rendering.AmbientMode AmbientMode = UnityEngine.Rendering.AmbientMode.Flat;
+    public Color ambient;
+    public Color skyColor;
+    public Color equatorColor;
+    public Color groundColor;
     [Header("* FOR AMBIENT MODE CUSTOM")]
     public Cubemap cubemap = null;
+    public Vector3 EulerRotation;
+    public Color color;
     public float intensity = 2.2f;
 
     public LightData()
