@@ -29,6 +29,7 @@ public class CircuitSelection : UIScreen
     public UnblockNewWorld unblockNewWorld;
 
     GridLayoutGroup layout;
+    Vector3 InitialPosition;
 
     protected override void Awake()
     {

@@ -11,6 +11,8 @@ public class CreditsScr : UIScreen {
     public Transform Reference;
     public bool startScroll = false;
     bool Start;
+    Vector3 startPosition;
+    Vector3 position;
 
     protected override void Awake()
     {
