@@ -15,6 +15,7 @@ public partial class PalettePicker : MonoBehaviour, IPointerClickHandler
 
     public delegate void OnCallback(PalettePicker picker);
     public OnCallback OnChangeColor;
+    public Color color;
 
     private bool ignore = false;
     

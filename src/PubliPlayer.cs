@@ -53,6 +53,8 @@ public partial class PubliPlayer : MonoBehaviour {
 
     public float lastTimeScale = 1;
 
+    Vector3 lastMouse;
+
     /// <summary>
     /// The coroutine runs only until the download starts, so ShowVideo(false) hides the camera and
     /// video objects until LoadServerData succeeds.

@@ -35,6 +35,9 @@ namespace UnityEngine
 
         public void SetTexture(string name, Texture value) { textures = textures.SetItem(name, value); }
 
+        // null until set.
+        public Texture GetTexture(string name) { return textures.TryGetValue(name, out var t) ? t : null; }
+
         public void SetFloat(string name, float value) { floats = floats.SetItem(name, value); }
 
         // 0 until set.
