@@ -29,7 +29,8 @@ public class GameInfo
     {
         MODE_NORMAL,
         MODE_TIME_TRIAL,
-        MODE_KILL_TO_SNOWMAN
+        MODE_KILL_TO_SNOWMAN,
+        SOLO
     }
     public List<Player> players;
     public GAMEMODE GameMode;

@@ -44,7 +44,7 @@ public class RandomPowerUpMgr : MonoBehaviour
     void Start()
     {
         // Outside solo mode the component disables itself before any triggers are created.
-        if(GameSetup.Singleton.data.GameInfo.GameMode != GAMEMODE.SOLO)
+        if(GameSetup.Singleton.data.GameInfo.GameMode != GameInfo.GAMEMODE.SOLO)
         {
             this.enabled = false;
             return;

@@ -317,9 +317,8 @@ public class SceneTrack : MonoBehaviour {
 
         // after setting the link, an invoke is used to show the piece
         if (ignoreDelay) {
-            // Here this piece's renderers are shown, not the linked one's; with the delay, the
-            // linked piece is shown after 0.2 s.
-            ActivateVisibility();
+            // Shows the linked piece at once; with the delay, it is shown after 0.2 s.
+            track.ActivateVisibility();
         } else {
             track.Invoke("ActivateVisibility", 0.2f);
         }
