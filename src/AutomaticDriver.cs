@@ -120,6 +120,14 @@ public class AutomaticDriver : CarController
     private float lastTurnAnimator;
     private float lastTurn;
     private bool UsingTurbo;
+    /// <summary>
+    /// The turbo state that NetworkPlayer sends from the owner and sets on the other peers.
+    /// </summary>
+    public bool useTurbo
+    {
+        get { return UsingTurbo; }
+        set { UsingTurbo = value; }
+    }
     public bool isOnTrack = false;
     public bool turboParticlesOn;
     public bool retargeting = false;//If the driver is retargeting, is true, is false otherwise
@@ -514,7 +522,7 @@ public class AutomaticDriver : CarController
 
     protected void UpdateInput()
     {
-        if (Class == Player.PLAYER_CLASS.PLAYER_OR_AI && Application.isEditor)
+        if ((Class == Player.PLAYER_CLASS.HUMAN || Class == Player.PLAYER_CLASS.LOCAL) && Application.isEditor)
         {
             if ((Input.GetAxis("Fire2") != 0 && lastFire2 == 0f) || Input.GetKeyUp(KeyCode.RightArrow)
                 || Input.GetKeyUp(KeyCode.LeftArrow))
@@ -588,7 +596,7 @@ public class AutomaticDriver : CarController
     {
         if(follower.end==false)
         {
-            if (Class == Player.PLAYER_CLASS.PLAYER_OR_AI)
+            if (Class == Player.PLAYER_CLASS.HUMAN || Class == Player.PLAYER_CLASS.LOCAL)
             {
                 if (Input.GetAxis("Fire1") != 0f && UsingTurbo == false)
                 {
@@ -891,7 +899,7 @@ public class AutomaticDriver : CarController
 
     public void ActivateMissileCamera(Transform target)
     {
-        if(IsHuman && Class == Player.PLAYER_CLASS.PLAYER_OR_AI)
+        if(IsHuman && (Class == Player.PLAYER_CLASS.HUMAN || Class == Player.PLAYER_CLASS.LOCAL))
         { 
             MissileCamera.fovWithEditor = 20f;
             MissileCamera.fovWithTarget = 20f;

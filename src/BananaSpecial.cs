@@ -9,6 +9,8 @@ public partial class Banana : Gadget
     public bool activated;
     public bool SteppedOn;
     private bool InFloor;
+    private Vector3 floorNormal;
+    private Vector3 floorPoint;
     public AudioClip slideSound;
 
     private void PlaySlide()

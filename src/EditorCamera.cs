@@ -18,6 +18,7 @@ public partial class EditorCamera : MonoBehaviour {
     public UserControl control;
 
     public Transform lastTarget;
+    public Vector3 offset;
 
     public bool CanChangeOfTarget;
     public float lookAtValue = 2f;

@@ -114,6 +114,7 @@ public partial class GadgetMgr : MonoBehaviour
     }
 
     private Rigidbody rigidbodyOther;
+    private Vector3 point;
 
     private void ApplyForce()
     {
@@ -359,7 +360,7 @@ public partial class GadgetMgr : MonoBehaviour
     {
         if (UsingGadget)
             PlayArmSound();
-        if (driver.Class == AutomaticDriver.DRIVER_TYPE.PLAYER)
+        if (driver.Class == Player.PLAYER_CLASS.HUMAN || driver.Class == Player.PLAYER_CLASS.LOCAL)
             UserGadgets();
     }
 

@@ -9,7 +9,7 @@ public class Player
     /// </summary>
     public enum PLAYER_CLASS
     {
-        HUMAN, IA, NET
+        HUMAN, IA, NET, NONE, PLAYER_1, PLAYER_2, LOCAL, ONLINE, IA_ONLINE
     }
     public PLAYER_CLASS PlayerClass = PLAYER_CLASS.IA;
 

@@ -490,7 +490,7 @@ public class IADriver : MonoBehaviour
 		if(errorFactor > 0.2f && Automatic.speed > 40)
 		
 		{
-			Automatic.brake = errorFactor;
+			Automatic.brakeInput = errorFactor;
 			return true;
 		}
 

@@ -8,6 +8,7 @@ public TrackFollower.TRACK_SIDE MovementSide;
 public Transform Parent;
 public float DistanceFromCenter;
 public float MAX_X;
+private Vector3 lastPosition;
 
 void Start()
 {

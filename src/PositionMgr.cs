@@ -167,7 +167,7 @@ public class PositionMgr : MonoBehaviour
                     Backs[i].gameObject.SetActive(true);
                     Backs[i].transform.SetParent(TargetTransforms[i]);
                     Backs[i].color = Driver.marker.currentMaterial.color ;
-                    if(Driver.IsHuman&&Driver.Class==AutomaticDriver.Classes.TMA_PLAYER)
+                    if(Driver.IsHuman&&(Driver.Class==Player.PLAYER_CLASS.HUMAN||Driver.Class==Player.PLAYER_CLASS.LOCAL))
                     {
                         // Halving the car colour gives a darker frame for the local player; alpha
                         // is reset to 1 so the frame stays opaque.
@@ -344,7 +344,7 @@ public class PositionMgr : MonoBehaviour
         if (perception.CarsDictionary.ContainsKey(follower.transform))
         {
             AutomaticDriver automaticDriver = perception.CarsDictionary[follower.transform];
-            if (automaticDriver.Class == AutomaticDriver.Classes.TMA_PLAYER)
+            if (automaticDriver.Class == Player.PLAYER_CLASS.HUMAN || automaticDriver.Class == Player.PLAYER_CLASS.LOCAL)
             {
                 LapData lapData = Lapdata[follower];
                 if (follower.isLooped() && GameSetup.Singleton.data.GameInfo.GameMode

@@ -130,8 +130,8 @@ public class UserControl : MonoBehaviour
     {
         if (driver != null)
         {
-            // Only PLAYER1 gets gadget and held-turbo handling.
-            if (driver.Class == AutomaticDriver.CLASS.PLAYER1)
+            // Only the local player's car gets gadget and held-turbo handling.
+            if (driver.Class == Player.PLAYER_CLASS.HUMAN || driver.Class == Player.PLAYER_CLASS.LOCAL)
             {
                 if (driver.gadgetMgr != null)
                 {
