@@ -201,7 +201,7 @@ public class AutomaticDriver : CarController
         if (netPlayer != null)
             if (netPlayer.isLocalPlayer)
             {
-                netPlayer.CallCmdArriveToMeta(true);
+                netPlayer.CmdArriveToMeta(true);
             }
     }
 
@@ -257,7 +257,7 @@ public class AutomaticDriver : CarController
         if (netPlayer != null)
             if (netPlayer.isLocalPlayer)
             {
-                netPlayer.CallCmdOnShake();
+                netPlayer.CmdOnShake();
             }
     }
     private void Follower_OnNewLap(TrackFollower follower)
@@ -292,7 +292,7 @@ public class AutomaticDriver : CarController
             if (angle < 90f) return;
             ragdoll.ActivateRagdoll(true);
             if (netPlayer != null)
-                netPlayer.CallCmdActivateRagdoll(true);
+                netPlayer.CmdActivateRagdoll(true);
         }
     }
 
@@ -1050,7 +1050,7 @@ public class AutomaticDriver : CarController
             if (netPlayer != null)
                 if (netPlayer.isLocalPlayer)
                 {
-                    netPlayer.CallCmdResetChasis();
+                    netPlayer.CmdResetChasis();
                 }
         }
         body.velocity = Vector3.zero;

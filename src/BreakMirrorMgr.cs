@@ -22,6 +22,7 @@ public partial class BreakMirrorMgr : MonoBehaviour {
     // This next parameter is initialized to 2.0 per Apple's recommendation.
     private float shakeDetectionThreshold = 2.0f;
     private float lowPassFilterFactor = 0.1f;
+    private Vector3 lowPassValue;
 
     public float lastDamage;
 

@@ -196,14 +196,14 @@ public class MultiplayerSC : UIScreen
     {
         if(this.ServerPlayer != null)
         {
-            this.ServerPlayer.CallCmdSendGameData(GameSetup.Singleton.data.GameInfo.SelectedWorld, GameSetup.Singleton.data.GameInfo.SelectedCircuit);
+            this.ServerPlayer.CmdSendGameData(GameSetup.Singleton.data.GameInfo.SelectedWorld, GameSetup.Singleton.data.GameInfo.SelectedCircuit);
         }
     }
     void SendInfoToClients()
     {
         if (this.ServerPlayer != null)
         {
-           this.ServerPlayer.CallCmdSendUsers(JsonUtility.ToJson(GetListOfPlayers()));
+           this.ServerPlayer.CmdSendUsers(JsonUtility.ToJson(GetListOfPlayers()));
         }
     }
 
@@ -268,7 +268,7 @@ public class MultiplayerSC : UIScreen
     {
         if ( ServerPlayer != null)
         {
-            this.ServerPlayer.CallCmdRemovePlayer(key);
+            this.ServerPlayer.CmdRemovePlayer(key);
         }
     }
     /// <summary>
@@ -445,7 +445,7 @@ public class MultiplayerSC : UIScreen
         {
             foreach(string key in NotReceivedInfo)
             {
-                ServerPlayer.CallCmdSendMeYourInfo(key);
+                ServerPlayer.CmdSendMeYourInfo(key);
             }
         }
         GetServerPlayer();
@@ -510,7 +510,7 @@ public class MultiplayerSC : UIScreen
         
         if (ServerPlayer)
         {
-            ServerPlayer.CallCmdStartGame(JsonUtility.ToJson(GameSetup.Singleton.data.GameInfo), JsonUtility.ToJson(GetListOfPlayers()));
+            ServerPlayer.CmdStartGame(JsonUtility.ToJson(GameSetup.Singleton.data.GameInfo), JsonUtility.ToJson(GetListOfPlayers()));
         }
     }
 

@@ -35,6 +35,9 @@ public class MyNetworkManager : NetworkManager
     {
         public Player Player;
         public int index;
+
+        public override void Serialize(NetworkWriter writer) { Unity.GeneratedNetworkCode._WritePlayer_None(writer, Player); writer.WritePackedUInt32((uint)index); }
+        public override void Deserialize(NetworkReader reader) { Player = Unity.GeneratedNetworkCode._ReadPlayer_None(reader); index = (int)reader.ReadPackedUInt32(); }
     }
 
     public class SpawnInfo
@@ -382,7 +385,7 @@ public class MyNetworkManager : NetworkManager
         {
             dictConnections[netId] = conn;
         }
-        player.GetComponent<NetworkInLobbyPlayer>().CallCmdSendConnection(MultiplayerSC.GetIdFromNetworkConnection(conn));
+        player.GetComponent<NetworkInLobbyPlayer>().CmdSendConnection(MultiplayerSC.GetIdFromNetworkConnection(conn));
     }
 
     public GameObject SearchPrefab(string name)
@@ -491,7 +494,7 @@ public class MyNetworkManager : NetworkManager
         for (int i = 0; i < spawnInfo.Count; i++)
         {
             NetworkPlayer pl = spawnInfo[i].IdentityCar.gameObject.GetComponentInChildren<NetworkPlayer>();
-            pl.CallCmdSpawnPlayer(JsonUtility.ToJson(spawnInfo[i].sms), spawnInfo[i].IdentityCar.netId, spawnInfo[i].IdentityModel.netId);
+            pl.CmdSpawnPlayer(JsonUtility.ToJson(spawnInfo[i].sms), spawnInfo[i].IdentityCar.netId, spawnInfo[i].IdentityModel.netId);
         }
     }
     IEnumerator Wait(SMS sms, NetworkIdentity IdentityCar, NetworkIdentity IdentityModel)
@@ -500,7 +503,7 @@ public class MyNetworkManager : NetworkManager
         // four-second delay.
         yield return new WaitForSeconds(4.0f);
         NetworkPlayer pl = IdentityCar.gameObject.GetComponentInChildren<NetworkPlayer>();
-        pl.CallCmdSpawnPlayer( JsonUtility.ToJson(sms), IdentityCar.netId , IdentityModel.netId);
+        pl.CmdSpawnPlayer( JsonUtility.ToJson(sms), IdentityCar.netId , IdentityModel.netId);
 
     }
 

@@ -43,6 +43,12 @@ public partial class MyNetworkTransform : NetworkBehaviour
     //Choose whether the server drives this object
     public bool ControlledByServer;
 
+    //Last received packet (and its history for useHistoricalLerping) and last sent values
+    Vector3 syncPos, syncSpeed, lastPosition, lastSpeed;
+    Quaternion syncRotation, lastRotation;
+    List<Vector3> syncPosList, syncSpeedList;
+    List<Quaternion> syncRotList;
+
     //Custom regulatory constructor
     public MyNetworkTransform()
     {

@@ -175,7 +175,7 @@ public class RandomPowerUpMgr : MonoBehaviour
 
                 if (driver != null)
                 {
-                    NetworkPlayer.LocalPlayer.CallCmdStartRandomPowerUp(driver.GetComponent<NetworkIdentity>().netId);
+                    NetworkPlayer.LocalPlayer.CmdStartRandomPowerUp(driver.GetComponent<NetworkIdentity>().netId);
 
                 }
                 else

@@ -126,7 +126,7 @@ public class SaveCircuit
         {
             yield return null;
         }
-        NetworkPlayer.LocalPlayer.CallCmdSetAmbient(ambientId);
+        NetworkPlayer.LocalPlayer.CmdSetAmbient(ambientId);
     }
     /// <summary>
     /// Places up to numberPieces - 1 random pieces, then closes with the META piece unless the
