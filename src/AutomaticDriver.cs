@@ -209,7 +209,7 @@ public class AutomaticDriver : CarController
         if (netPlayer != null)
             if (netPlayer.isLocalPlayer)
             {
-                netPlayer.CallCmdArriveToMeta(true);
+                netPlayer.CmdArriveToMeta(true);
             }
     }
 
@@ -265,7 +265,7 @@ public class AutomaticDriver : CarController
         if (netPlayer != null)
             if (netPlayer.isLocalPlayer)
             {
-                netPlayer.CallCmdOnShake();
+                netPlayer.CmdOnShake();
             }
     }
     private void Follower_OnNewLap(TrackFollower follower)
@@ -300,7 +300,7 @@ public class AutomaticDriver : CarController
             if (angle < 90f) return;
             ragdoll.ActivateRagdoll(true);
             if (netPlayer != null)
-                netPlayer.CallCmdActivateRagdoll(true);
+                netPlayer.CmdActivateRagdoll(true);
         }
     }
 
@@ -1058,7 +1058,7 @@ public class AutomaticDriver : CarController
             if (netPlayer != null)
                 if (netPlayer.isLocalPlayer)
                 {
-                    netPlayer.CallCmdResetChasis();
+                    netPlayer.CmdResetChasis();
                 }
         }
         body.velocity = Vector3.zero;
