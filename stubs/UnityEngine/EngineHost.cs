@@ -50,6 +50,13 @@ namespace UnityEngine
 
         public static void Frame() { PlayerLoop.Frame(); }
 
+        // Ends the run as the player does on quitting: every object is destroyed, with its OnDisable and OnDestroy.
+        public static void Shutdown()
+        {
+            foreach (var go in PlayerLoop.SceneObjects())
+                if (go.transform.parent == null) PlayerLoop.DestroyNow(go);
+        }
+
         public static void RunFrames(int frames)
         {
             for (int i = 0; i < frames && !Application.quitRequested; i++) PlayerLoop.Frame();

@@ -1,0 +1,46 @@
+// The host part: the game content that the inspector holds in Unity (worlds and circuits, cars, drivers, the shop
+// catalogue), kept small.
+using System.Collections.Generic;
+
+public static class Content
+{
+    public static List<WorldData> Worlds()
+    {
+        var world = new WorldData { Name = "Forest", Description = "ForestDescription", IconPath = "UI/Worlds/Forest", IsBlockable = true };
+        world.levels.Add(new CircuitsData
+        {
+            Name = "Circuit01",
+            CircuitPath = GameDatabase.StreammingAssetsID + "Circuit01.circuit",
+            IconPath = "UI/Circuits/Circuit01",
+            Reward = new RewardData { Type = RewardData.TYPE.COINS, ExtraValue = "50" },
+            GameMode = GameInfo.GAMEMODE.MODE_NORMAL,
+        });
+        var user = new WorldData { Name = "User Circuits", Description = "UserCircuitsDescription", IconPath = "UI/Worlds/User", IsLastWorld = true };
+        return new List<WorldData> { world, user };
+    }
+
+    public static List<CarData> Cars()
+    {
+        return new List<CarData>
+        {
+            new CarData { Name = "CocheCaracol", MenuPrefabPath = "Prefabs/Menu/CocheCaracol", PrefabPath = "Prefabs/Cars/CocheCaracol", MapPath = "Textures/CocheCaracolMap" },
+        };
+    }
+
+    public static List<PlayerData> Drivers()
+    {
+        var drivers = new List<PlayerData>();
+        foreach (var name in new[] { "Pato", "Gato", "Perro", "Oso" })
+            drivers.Add(new PlayerData { Name = name, MenuPrefabPath = "Prefabs/Menu/" + name, PrefabPath = "Prefabs/Drivers/" + name, sprite = name });
+        return drivers;
+    }
+
+    public static Shop Catalogue()
+    {
+        var shop = new Shop();
+        shop.Items.Add(new ShopItem { Name = "elmetra15", Type = "COINS", Prize = 0.99f, Description = "Coins15Description", Number = 15, Unique = false });
+        shop.Items.Add(new ShopItem { Name = "Repair", Type = "REPAIR", Prize = 10, Description = "RepairDescription", Number = 1 });
+        shop.Items.Add(new ShopItem { Name = "onShowVideo", Type = "APPLICATION_SETTING", Prize = 0, Description = "", Number = 5 });
+        return shop;
+    }
+}

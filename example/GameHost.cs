@@ -1,0 +1,26 @@
+// The host part: what Unity's player does before the first frame: the project's settings (layers, build scenes),
+// the scenes and prefabs the game loads, and the first scene.
+using UnityEngine;
+
+public static class GameHost
+{
+    // The layers of the project's tag manager.
+    static readonly string[] Layers = { "CAR", "OBSTACLE", "WAY", "MAP", "RAGDOLL", "ELEMENT", "DINAMIC", "WHEEL", "UI2" };
+
+    public static void Setup(string persistentDataPath)
+    {
+        EngineHost.Reset(persistentDataPath);
+        for (int i = 0; i < Layers.Length; i++) EngineHost.SetLayer(8 + i, Layers[i]);
+        Scenes.Register();
+        ScreenPrefabs.Register();
+    }
+
+    // Opens the first scene, as the player does at launch.
+    public static void Launch() { EngineHost.LoadScene(Scenes.First); }
+
+    public static bool MainMenuShown()
+    {
+        var menu = Object.FindObjectOfType<MainMenu>();
+        return menu != null && menu.IsShown();
+    }
+}
