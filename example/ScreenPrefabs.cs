@@ -7,6 +7,9 @@ public static class ScreenPrefabs
 {
     public static void Register()
     {
+        WorldScreens.Register();
+        GarageScreens.Register();
+        OptionScreens.Register();
         Screen<MainMenu>("MainMenu", (go, menu) =>
         {
             menu.StartOption = Build.Button("QuickRace", go.transform, menu, "OnPressQuickMatch").gameObject;
@@ -22,7 +25,7 @@ public static class ScreenPrefabs
         });
     }
 
-    static void Screen<T>(string key, Action<GameObject, T> build) where T : UIScreen
+    public static void Screen<T>(string key, Action<GameObject, T> build) where T : UIScreen
     {
         EngineHost.RegisterPrefab("Screens/" + key, () =>
         {
