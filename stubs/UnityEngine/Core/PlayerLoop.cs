@@ -37,6 +37,12 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            // The old engine's objects are gone, as in a new process: they compare equal to null (no messages are sent).
+            foreach (var go in objects)
+            {
+                foreach (var c in go.RawComponents) c.destroyed = true;
+                go.destroyed = true;
+            }
             objects.Clear();
             toDestroy.Clear();
             deferred = null;
