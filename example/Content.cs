@@ -6,14 +6,23 @@ public static class Content
 {
     public static List<WorldData> Worlds()
     {
-        var world = new WorldData { Name = "Forest", Description = "ForestDescription", IconPath = "UI/Worlds/Forest", IsBlockable = true };
+        var world = new WorldData { Name = "Forest", Description = "ForestDescription", IconPath = "UI/Worlds/Forest", IsBlockable = true, pWorld = "" };
         world.levels.Add(new CircuitsData
         {
             Name = "Circuit01",
             CircuitPath = GameDatabase.StreammingAssetsID + "Circuit01.circuit",
             IconPath = "UI/Circuits/Circuit01",
-            Reward = new RewardData { Type = RewardData.TYPE.COINS, ExtraValue = "50" },
+            Reward = new RewardData { Type = RewardData.TYPE.COINS, ExtraValue = "50", PrefabPath = "Prefabs/Rewards/Coins" },
             GameMode = GameInfo.GAMEMODE.MODE_NORMAL,
+        });
+        // Opens with 3 stars in the world; its track is Circuit01's.
+        world.levels.Add(new CircuitsData
+        {
+            Name = "Circuit02",
+            CircuitPath = GameDatabase.StreammingAssetsID + "Circuit01.circuit",
+            StarsToUnblock = 3,
+            Reward = new RewardData { Type = RewardData.TYPE.COINS, ExtraValue = "100", PrefabPath = "Prefabs/Rewards/Coins" },
+            GameMode = GameInfo.GAMEMODE.MODE_TIME_TRIAL,
         });
         var user = new WorldData { Name = "User Circuits", Description = "UserCircuitsDescription", IconPath = "UI/Worlds/User", IsLastWorld = true };
         return new List<WorldData> { world, user };
