@@ -6,7 +6,7 @@ public static class Content
 {
     public static List<WorldData> Worlds()
     {
-        var world = new WorldData { Name = "Forest", Description = "ForestDescription", IconPath = "UI/Worlds/Forest", IsBlockable = true, pWorld = "" };
+        var world = new WorldData { Name = "Forest", Description = "Race among the trees.", IconPath = "UI/Worlds/Forest", IsBlockable = true, pWorld = "" };
         world.levels.Add(new CircuitsData
         {
             Name = "Circuit01",
@@ -24,7 +24,7 @@ public static class Content
             Reward = new RewardData { Type = RewardData.TYPE.COINS, ExtraValue = "100", PrefabPath = "Prefabs/Rewards/Coins" },
             GameMode = GameInfo.GAMEMODE.MODE_TIME_TRIAL,
         });
-        var user = new WorldData { Name = "User Circuits", Description = "UserCircuitsDescription", IconPath = "UI/Worlds/User", IsLastWorld = true };
+        var user = new WorldData { Name = "User Circuits", Description = "Play to your own created circuits!", IconPath = "UI/Worlds/User", IsLastWorld = true };
         return new List<WorldData> { world, user };
     }
 

@@ -33,7 +33,12 @@ public static class Scenes
         singletons.Analitycs = Build.Add<GoogleAnalyticsV3>("Analytics", root.transform);
 
         var setup = Build.Add<GameSetup>("GameSetup", root.transform);
-        setup.data = new Data { GameInfo = new GameInfo { players = new List<Player>() }, Settings = new SettingsData() };
+        // The race grid: four places, as the inspector holds them.
+        var grid = new List<Player> { new Player(), new Player(), new Player(), new Player() };
+        var settings = new SettingsData();
+        settings.userData.PlayerData = new PlayerInfo();
+        settings.userData.Tournament = new Tournament();
+        setup.data = new Data { GameInfo = new GameInfo { players = grid }, Settings = settings };
         setup.MasterGroup = Resources.Load<AudioMixer>("Sounds/Master").FindMatchingGroups("Master")[0];
 
         var database = Build.Add<GameDatabase>("GameDatabase", root.transform);

@@ -11,11 +11,6 @@ public class WorldScreensTests : GameTest
         GameHost.Setup(Folder);
         GameHost.Launch();
         Assert.True(EngineHost.RunUntil(() => GameHost.MainMenuShown() && Object.FindObjectOfType<LoadingScreen>().hasExited, 600));
-        // Inspector values the first scene's GameSetup does not hold yet (see the report): the race grid, four
-        // players, and the user's driver and car.
-        var data = GameSetup.Singleton.data;
-        for (int i = 0; i < 4; i++) data.GameInfo.players.Add(new Player());
-        if (data.Settings.userData.PlayerData == null) data.Settings.userData.PlayerData = new PlayerInfo();
     }
 
     static void Press(string button) { GameObject.Find(button).GetComponent<Button>().onClick.Invoke(); }
