@@ -16,7 +16,9 @@ public static class Content
             GameMode = GameInfo.GAMEMODE.MODE_NORMAL,
         });
         var user = new WorldData { Name = "User Circuits", Description = "UserCircuitsDescription", IconPath = "UI/Worlds/User", IsLastWorld = true };
-        return new List<WorldData> { world, user };
+        // The lobby screens look up "Random Circuits" by name (its circuits are chosen at race time, so it lists none).
+        var random = new WorldData { Name = "Random Circuits", Description = "RandomCircuitsDescription", IconPath = "UI/Worlds/Random" };
+        return new List<WorldData> { world, user, random };
     }
 
     public static List<CarData> Cars()

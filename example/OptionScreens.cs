@@ -1,7 +1,144 @@
-// The host part: screen prefabs (see ScreenPrefabs).
+// The host part: the option screen prefabs (see ScreenPrefabs): Settings, Credits and the multiplayer lobby
+// screens (Multiplayer_Selection, Multiplayer_Server, Multiplayer_Client), with the children and inspector
+// values their scripts look up.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+
 public static class OptionScreens
 {
     public static void Register()
     {
+        ScreenPrefabs.Screen<Settings>("Settings", (go, settings) =>
+        {
+            var t = go.transform;
+            settings.MasterGroup = Resources.Load<AudioMixer>("Sounds/Master").FindMatchingGroups("Master")[0];
+            // The volumes go straight to the mixer, in decibels.
+            settings.MasterVolume = Slider("MasterVolume", t, settings, "SetMasterVolume", -80f, 0f, false);
+            settings.FXVolume = Slider("FXVolume", t, settings, "SetFXVolume", -80f, 0f, false);
+            settings.MusicVolume = Slider("MusicVolume", t, settings, "SetMusicVolume", -80f, 0f, false);
+            // The project's quality levels, 0 to 5; the label child is re-localized ("QUALITY").
+            settings.Quality = Slider("Quality", t, settings, "SetGameQuality", 0f, 5f, true);
+            Build.Text("Label", settings.Quality.transform);
+            var language = Build.Obj("LanguageDropdown", t, typeof(RectTransform), typeof(Image)).AddComponent<Dropdown>();
+            Build.Text("Language", language.transform);
+            EngineHost.AddPersistentListener(language.onValueChanged, settings, "SetLanguage");
+            settings.Language = language;
+            settings.languageText = Build.Text("LanguageName", t);
+            settings.BatterySave = Toggle("BatterySave", t, settings, "OnBatterySave");
+            Slider("StereoscopicDistance", t, settings, "SetStereoscopicDistance", 0f, 1f, false);
+            Slider("Resolution", t, settings, "SetGameResolution", 0.5f, 1f, false);
+            Slider("ShadersQuality", t, settings, "SetShaderQuality", 0f, 2f, true);
+            Build.Button("GlassesMode", t, settings, "SetGlassesMode");
+            Toggle("Advertisement", t, settings, "ActivateAdvertisment");
+            settings.StartOption = Build.Button("Back", t, settings, "GoBack").gameObject;
+        });
+
+        ScreenPrefabs.Screen<CreditsScr>("Credits", (go, credits) =>
+        {
+            // The list (Root) is held at the Reference point until the scroll starts.
+            credits.Reference = Build.Obj("Reference", go.transform, typeof(RectTransform)).transform;
+            credits.Reference.localPosition = new Vector3(0f, -300f, 0f);
+            credits.Root = Build.Obj("Root", go.transform).AddComponent<RectTransform>();
+            Build.Button("StartScroll", go.transform, credits, "StartScroll");
+            credits.StartOption = Build.Button("Exit", go.transform, credits, "PressExit").gameObject;
+        });
+
+        ScreenPrefabs.Screen<MultiplayerSelection>("Multiplayer_Selection", (go, selection) =>
+        {
+            // On: host a lobby; off: join one.
+            selection.Side = Toggle("Side", go.transform, null, null);
+            selection.Side.isOn = true;
+            selection.StartOption = Build.Button("StartMatch", go.transform, selection, "OnPressStartMatch").gameObject;
+            Build.Button("Back", go.transform, selection, "OnPressBack");
+        });
+
+        ScreenPrefabs.Screen<MultiplayerSC>("Multiplayer_Server", (go, lobby) =>
+        {
+            var t = go.transform;
+            lobby.SelectedWorld = Build.Text("SelectedWorld", t);
+            lobby.SelectedCircuit = Build.Text("SelectedCircuit", Build.Obj("Circuit", t, typeof(RectTransform)).transform);
+            lobby.QuickRaceOrTournament = Toggle("QuickRaceOrTournament", t, null, null);
+            lobby.QuickRaceOrTournament.isOn = true;
+            lobby.ScrollParent = Build.Obj("Players", t, typeof(RectTransform)).transform;
+            lobby.ToInstantiate = PlayerItem();
+            // The server: the network manager with its lobby player prefab, and the LAN discovery that broadcasts
+            // once the host starts.
+            var server = Build.Obj("Server", t);
+            Network(server);
+            server.AddComponent<OverriddenNetworkDiscovery>().server = true;
+            lobby.server = server;
+            lobby.StartButton = Build.Button("StartGame", t, lobby, "OnPressStartGame");
+            lobby.RedLight = new List<GameObject> { Build.Image("RedLight", lobby.StartButton.transform).gameObject };
+            Build.Button("Config", t, lobby, "OnPressConfig");
+            lobby.StartOption = Build.Button("Back", t, lobby, "OnPressBack").gameObject;
+        });
+
+        ScreenPrefabs.Screen<MultiplayerClient>("Multiplayer_Client", (go, lobby) =>
+        {
+            var t = go.transform;
+            lobby.SelectedWorld = Build.Text("SelectedWorld", t);
+            lobby.SelectedCircuit = Build.Text("SelectedCircuit", t);
+            lobby.ScrollParent = Build.Obj("Players", t, typeof(RectTransform)).transform;
+            lobby.ToInstantiate = PlayerItem();
+            lobby.RedButton = new List<GameObject> { Build.Image("RedLight", t).gameObject };
+            // The client: the network manager, and on the screen itself the discovery that listens for hosts.
+            lobby.net = Network(Build.Obj("Client", t));
+            var discovery = go.AddComponent<OverriddenNetworkDiscovery>();
+            discovery.server = false;
+            discovery.RedLight = new List<GameObject>(lobby.RedButton);
+            lobby.StartOption = Build.Button("Back", t, lobby, "OnPressBack").gameObject;
+        });
+    }
+
+    // The network manager of a lobby screen: its first player prefab is the lobby player; its child text shows the ping.
+    static MyNetworkManager Network(GameObject go)
+    {
+        var net = go.AddComponent<MyNetworkManager>();
+        net.playerCharacterPrefabs = new List<GameObject> { LobbyPlayer() };
+        Build.Text("Ping", go.transform);
+        return net;
+    }
+
+    // The lobby player prefab (an asset): the networked object through which the host and the clients talk.
+    static GameObject LobbyPlayer()
+    {
+        var player = new GameObject("LobbyPlayer");
+        player.AddComponent<NetworkIdentity>().localPlayerAuthority = true;
+        player.AddComponent<NetworkInLobbyPlayer>();
+        return player;
+    }
+
+    // One row of the lobby's player list (an asset).
+    static GameObject PlayerItem()
+    {
+        var row = new GameObject("PlayerItem");
+        row.AddComponent<RectTransform>();
+        var item = row.AddComponent<ScrollPlayerItem>();
+        item.PlayerID = Build.Text("PlayerID", row.transform);
+        item.Ip = Build.Text("Ip", row.transform);
+        item.PlayerName = Build.Text("PlayerName", row.transform);
+        item.CarName = Build.Text("CarName", row.transform);
+        item.image = Build.Image("Driver", row.transform);
+        return row;
+    }
+
+    static Slider Slider(string name, Transform parent, Object target, string method, float min, float max, bool whole)
+    {
+        var slider = Build.Obj(name, parent, typeof(RectTransform)).AddComponent<Slider>();
+        slider.minValue = min;
+        slider.maxValue = max;
+        slider.wholeNumbers = whole;
+        EngineHost.AddPersistentListener(slider.onValueChanged, target, method);
+        return slider;
+    }
+
+    static Toggle Toggle(string name, Transform parent, Object target, string method)
+    {
+        var toggle = Build.Obj(name, parent, typeof(RectTransform), typeof(Image)).AddComponent<Toggle>();
+        if (target != null) EngineHost.AddPersistentListener(toggle.onValueChanged, target, method);
+        return toggle;
     }
 }

@@ -192,8 +192,11 @@ public class Settings : UIScreen
             if (t.name == "Language")
                 t.text = LocalizationMgr.GetLocalizatedKey("Language");
         }
-        // Clearing and re-adding the options keeps the list at exactly five entries in the order
-        // OnLoaded and SetLanguage rely on.
+        // The list is built once, with exactly five entries in the order OnLoaded and SetLanguage
+        // rely on: clearing it again on each language change would drop the chosen index to 0
+        // without a value-changed event, so choosing Español afterwards would do nothing.
+        if (Language.options.Count == 5)
+            return;
         Language.ClearOptions();
         List<string> languages = new List<string>();
         languages.Add("Español");
