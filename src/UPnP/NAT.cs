@@ -31,6 +31,10 @@ namespace UPnP {
             return mono.StartCoroutine(DiscoverCoroutine(mono));
         }
         static float _timeout = 0.5f;
+        /// <summary>
+        /// Where the search is sent: the broadcast address unless a setting points it elsewhere.
+        /// </summary>
+        public static IPAddress SearchAddress = IPAddress.Broadcast;
 
         protected static IEnumerator DiscoverCoroutine(MonoBehaviour mono) {
             Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
@@ -46,9 +50,9 @@ namespace UPnP {
             s.ReceiveTimeout = (int)(_timeout*100f);
 
             byte[] data = Encoding.ASCII.GetBytes(req);
-            // The search goes to the broadcast address on port 1900, not to the multicast group
-            // named in HOST.
-            IPEndPoint ipe = new IPEndPoint(IPAddress.Broadcast, 1900);
+            // The search goes to SearchAddress on port 1900, not to the multicast group named in
+            // HOST.
+            IPEndPoint ipe = new IPEndPoint(SearchAddress, 1900);
             byte[] buffer = new byte[0x1000];
 
             float time = 0f;
