@@ -8,7 +8,7 @@ using UnityEngine;
 [System.Serializable]
 public class UserData
 {
-    public PlayerInfo PlayerData;
+    public PlayerInfo PlayerData = new PlayerInfo();
     public Tournament Tournament;
     /// <summary>
     /// Holds car names; GameSetup keeps entries unique and always adds CocheCaracol.

@@ -1,0 +1,180 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The garage screens, from the main menu: the car and driver editor (paint, repairs) and the shop (items for
+// coins; the coins window with the packs for real money and the rewarded video).
+public class GarageScreensTests : GameTest
+{
+    void Launch()
+    {
+        GameHost.Setup(Folder);
+        GameHost.Launch();
+        Assert.True(EngineHost.RunUntil(GameHost.MainMenuShown, 600));
+    }
+
+    void Relaunch()
+    {
+        EngineHost.Shutdown();
+        Launch();
+    }
+
+    static void Press(string name) { GameObject.Find(name).GetComponent<Button>().onClick.Invoke(); }
+
+    static float Coins { get { return UserInventory.Singleton.InventoryData.VirtualMoney; } }
+
+    static T Open<T>(string menuButton) where T : UIScreen
+    {
+        Press(menuButton);
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<T>() != null && Object.FindObjectOfType<T>().IsShown(), 600));
+        return Object.FindObjectOfType<T>();
+    }
+
+    // The editor is shown with its car and driver loaded and grown to size.
+    static EditPlayer OpenEditor()
+    {
+        var editor = Open<EditPlayer>("EditPlayer");
+        Assert.True(EngineHost.RunUntil(() => editor.lastLoadedPlayer != null && editor.lastLoadedPlayer.transform.localScale == Vector3.one, 600));
+        return editor;
+    }
+
+    static void BackToMenu()
+    {
+        Press("Back");
+        Assert.True(EngineHost.RunUntil(GameHost.MainMenuShown, 600));
+    }
+
+    [Fact]
+    public void TheEditorChangesTheDriverAndPaintsTheChassisAndBothAreKeptForTheNextRun()
+    {
+        Launch();
+        var editor = OpenEditor();
+        Assert.Equal("Pato(Clone)", editor.lastLoadedPlayer.name);
+
+        // With one car only the driver can be changed.
+        Assert.False(editor.EditCarButton.interactable);
+        Press("Next");
+        Assert.True(EngineHost.RunUntil(() => editor.lastLoadedPlayer != null && editor.lastLoadedPlayer.name == "Gato(Clone)", 600));
+        Assert.Same(editor.lastLoadedCar.transform.Find("Dummy Conductor"), editor.lastLoadedPlayer.transform.parent);
+
+        // The part dropdown is on the chassis: taking the red out of the palette paints the chassis cyan; the
+        // paint map marks the skin's first pixel as chassis and leaves the second unpainted.
+        EngineHost.RunFrames(30);
+        GameObject.Find("R").GetComponent<Slider>().value = 0f;
+        var cyan = new Color(0f, 1f, 1f);
+        var chasis = editor.lastLoadedCar.transform.Find("Chasis").GetComponent<Renderer>();
+        var skin = (Texture2D)chasis.material.mainTexture;
+        Assert.Same(editor.lastPaintedTexture, skin);
+        Assert.Equal(cyan, skin.GetPixel(0, 0));
+        Assert.Equal(Color.white, skin.GetPixel(1, 0));
+
+        BackToMenu();
+        Relaunch();
+        var player = GameSetup.Singleton.data.Settings.userData.PlayerData;
+        Assert.Equal(1, player.PlayerID);
+        Assert.Equal(cyan, player.paintData.Chasis);
+        Assert.Equal(Color.white, player.paintData.Capo);
+
+        editor = OpenEditor();
+        Assert.Equal("Gato(Clone)", editor.lastLoadedPlayer.name);
+        Assert.Equal(cyan, ((Texture2D)editor.lastLoadedCar.transform.Find("Chasis").GetComponent<Renderer>().material.mainTexture).GetPixel(0, 0));
+    }
+
+    [Fact]
+    public void ADentedBonnetIsRepairedForItsPriceAndOnlyWithEnoughCoins()
+    {
+        Launch();
+        var editor = OpenEditor();
+        // A race left the bonnet half broken and dented, and saved the car.
+        var capo = editor.loadSave.deformables.Single(d => d.name == "Capo");
+        Vector3[] original = capo.filter.mesh.vertices;
+        capo.Damage = 0.5f;
+        capo.filter.mesh.vertices = original.Select(v => v + Vector3.up).ToArray();
+        editor.loadSave.SaveCar();
+        BackToMenu();
+
+        editor = OpenEditor();
+        var bar = editor.CapoSliderEx.material;
+        Assert.Equal(0.5f, bar.GetFloat("_Range"));
+        Assert.True(editor.CapoRepairButton.interactable);
+        Assert.False(editor.ChassisRepairButton.interactable);
+        var mesh = editor.lastLoadedCar.transform.Find("Capo").GetComponent<MeshFilter>().mesh;
+        Assert.Equal(original[1] + Vector3.up, mesh.vertices[1]);
+
+        // The bonnet costs 50: with 30 coins nothing is charged or repaired.
+        UserInventory.Singleton.InventoryData.VirtualMoney = 30;
+        Press("CapoRepair");
+        EngineHost.RunFrames(90);
+        Assert.Equal(30, Coins);
+        Assert.Equal(0.5f, bar.GetFloat("_Range"));
+
+        UserInventory.Singleton.InventoryData.VirtualMoney = 100;
+        Press("CapoRepair");
+        Assert.Equal(50, Coins);
+        Assert.True(EngineHost.RunUntil(() => bar.GetFloat("_Range") == 0f, 600));
+        EngineHost.RunFrames(10);
+        Assert.Equal(original, mesh.vertices);
+        string saved = File.ReadAllText(editor.loadSave.GetPath() + "Damage.json");
+        Assert.Equal(0f, JsonUtility.FromJson<CarDamage>(saved).GetElementDamage("capo").damage);
+
+        Relaunch();
+        Assert.Equal(50, Coins);
+    }
+
+    [Fact]
+    public void TheShopSellsTwoRepairsForTheirCoinsOnlyWithEnoughCoinsAndKeepsThemForTheNextRun()
+    {
+        Launch();
+        var shop = Open<NewShopScr>("Shop");
+        Assert.True(EngineHost.RunUntil(() => shop.ItemName.text == "Repair" && shop.ItemPrize.text == "10X", 600));
+        var repair = new ShopItem { Name = "Repair" };
+
+        Press("More");
+        UserInventory.Singleton.InventoryData.VirtualMoney = 15;
+        Press("Buy");
+        Assert.Equal(15, Coins);
+        Assert.Null(UserInventory.Singleton.InventoryData.shop.HasSomeOne(repair));
+
+        UserInventory.Singleton.InventoryData.VirtualMoney = 100;
+        Press("Buy");
+        Assert.Equal(80, Coins);
+        Assert.Equal(2, UserInventory.Singleton.InventoryData.shop.HasSomeOne(repair).Number);
+        Assert.True(EngineHost.RunUntil(() => shop.ItemAvaible.text == "2", 600));
+
+        Relaunch();
+        Assert.Equal(80, Coins);
+        Assert.Equal(2, UserInventory.Singleton.InventoryData.shop.HasSomeOne(repair).Number);
+    }
+
+    [Fact]
+    public void ACoinPackGivesItsCoinsOnlyWhenTheStorePaid()
+    {
+        Launch();
+        Open<NewShopScr>("Shop");
+        Assert.Equal("15", GameObject.Find("Coins15").GetComponent<Text>().text);
+
+        Press("Buy15");
+        Assert.Equal(100, Coins);
+
+        EngineHost.PayNextPurchase();
+        Press("Buy15");
+        Assert.Equal(115, Coins);
+        Relaunch();
+        Assert.Equal(115, Coins);
+    }
+
+    [Fact]
+    public void TheRewardedVideoGivesTheCataloguesCoinsOnlyWhenAnAdIsReady()
+    {
+        Launch();
+        Open<NewShopScr>("Shop");
+        Press("RewardedVideo");
+        Assert.Equal(100, Coins);
+
+        EngineHost.MakeAdsReady(true);
+        Press("RewardedVideo");
+        Assert.Equal(105, Coins);
+    }
+}
