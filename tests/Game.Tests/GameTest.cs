@@ -11,6 +11,9 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         EngineHost.Reset(Folder);
+        // A new run of the game starts with its static state at the defaults.
+        GameSetup.MultiplayerMode = false;
+        GameSetup.GameMode = GameSetup.GAME_MODE.NONE;
         // The layers of the project's tag manager.
         string[] names = { "CAR", "OBSTACLE", "WAY", "MAP", "RAGDOLL" };
         for (int i = 0; i < names.Length; i++) EngineHost.SetLayer(8 + i, names[i]);
