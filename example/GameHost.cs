@@ -13,6 +13,7 @@ public static class GameHost
         for (int i = 0; i < Layers.Length; i++) EngineHost.SetLayer(8 + i, Layers[i]);
         Scenes.Register();
         ScreenPrefabs.Register();
+        RaceScene.Register();
     }
 
     // Opens the first scene, as the player does at launch.

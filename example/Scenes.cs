@@ -33,7 +33,7 @@ public static class Scenes
         singletons.Analitycs = Build.Add<GoogleAnalyticsV3>("Analytics", root.transform);
 
         var setup = Build.Add<GameSetup>("GameSetup", root.transform);
-        setup.data = new Data { GameInfo = new GameInfo { players = new List<Player>() }, Settings = new SettingsData() };
+        setup.data = new Data { GameInfo = new GameInfo { players = Content.Racers() }, Settings = new SettingsData { userData = { PlayerData = new PlayerInfo() } } };
         setup.MasterGroup = Resources.Load<AudioMixer>("Sounds/Master").FindMatchingGroups("Master")[0];
 
         var database = Build.Add<GameDatabase>("GameDatabase", root.transform);

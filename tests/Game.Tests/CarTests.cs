@@ -4,7 +4,8 @@ using Xunit;
 // The car's own driving (CarController on its Rigidbody, four WheelControllers) and its damage (Deformable parts).
 public class CarTests : GameTest
 {
-    // A manual car (Horizontal steers, Vertical gives gas or brake) resting on a road box whose top is y = 0.
+    // The host's race car driven by hand (Horizontal steers, Vertical gives gas or brake), on a road box whose top is
+    // y = 0.
     static CarController ManualCar(bool ground = true)
     {
         if (ground)
@@ -15,13 +16,12 @@ public class CarTests : GameTest
         }
         return EngineHost.Build(() =>
         {
-            var go = Obj("Car", new Vector3(0f, 0.35f, 0f), null, typeof(Rigidbody));
-            var car = go.AddComponent<CarController>();
+            var car = RaceScene.Car().GetComponent<AutomaticDriver>();
+            car.transform.position = new Vector3(0f, 0.35f, 0f);
+            car.controlType = AutomaticDriver.CONTROL_TYPE.NORMAL_CAR;
+            car.GetComponentInChildren<IADriver>().enabled = false;
             car.maxspeed = 60f;
             car.maxspeedOnTurbo = 90f;
-            foreach (var x in new[] { -0.8f, 0.8f })
-                foreach (var z in new[] { -1.25f, 1.25f })
-                    Obj("Wheel", new Vector3(x, 0.35f, z), go.transform, typeof(WheelController));
             return car;
         });
     }

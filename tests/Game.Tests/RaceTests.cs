@@ -10,57 +10,21 @@ using PIECES = SceneCreator.PIECES;
 // catalogue of piece prefabs, filled from a circuit file; then a car races round it.
 public class RaceTests : GameTest
 {
-    const float R = 10f; // radius of the right-hand curves
+    const float R = RaceScene.CurveRadius;
 
     SceneCreator creator;
     readonly List<string> loaded = new List<string>();
 
-    // A piece: a road box on WAY, its "Collider" on MAP, Prev/Next joints and three waypoints on each rail.
-    static GameObject PieceObject(PIECES type)
-    {
-        bool curve = type == PIECES.CURVA_DER;
-        float length = type == PIECES.RECTA_LARGA ? 20f : type == PIECES.RECTA_CORTA ? 10f : 5f;
-        var root = new GameObject(type.ToString(), typeof(SceneTrack), typeof(NetworkPiece));
-        var road = Obj("Road", Vector3.zero, root.transform, typeof(MeshRenderer), typeof(BoxCollider));
-        road.layer = LayerMask.NameToLayer("WAY");
-        var box = road.GetComponent<BoxCollider>();
-        box.center = curve ? new Vector3(R / 2f, -0.5f, R / 2f) : new Vector3(0f, -0.5f, length / 2f);
-        box.size = curve ? new Vector3(R + 6f, 1f, R + 6f) : new Vector3(6f, 1f, length);
-        Obj("Collider", Vector3.zero, root.transform, typeof(BoxCollider)).layer = LayerMask.NameToLayer("MAP");
-        Obj("Prev", Vector3.zero, root.transform);
-        var next = Obj("Next", curve ? new Vector3(R, 0f, R) : new Vector3(0f, 0f, length), root.transform);
-        if (curve) next.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
-        for (int rail = 1; rail <= 2; rail++)
-            for (int i = 1; i <= 3; i++)
-            {
-                float side = rail == 1 ? -1f : 1f, f = i / 3f, a = f * (float)System.Math.PI / 2f;
-                var p = curve ? new Vector3(R - (R - side) * (float)System.Math.Cos(a), 0f, (R - side) * (float)System.Math.Sin(a)) : new Vector3(side, 0f, f * length);
-                Obj("C" + rail + "_" + i, p, root.transform);
-            }
-        return root;
-    }
-
-    // GameSetup (numLaps 2; editor mode keeps SceneCreator from setting up a race), an ambient and the creator.
+    // GameSetup (numLaps 2; editor mode keeps SceneCreator from setting up a race), the host's ambient and circuit.
     void BuildCircuitScene(bool editor = true)
     {
+        RaceScene.Register();
         EngineHost.Build(() =>
         {
             var setup = new GameObject("Singletons").AddComponent<GameSetup>();
             setup.data = new Data { Settings = new SettingsData(), GameInfo = new GameInfo { players = new List<Player>(), numLaps = 2, EditorMode = editor } };
-            var ambient = new GameObject("Ambient").AddComponent<AmbientMgr>();
-            ambient.ambients.Add(new Ambient { lightData = new LightData(), skyParameters = new SkyBoxParameters(), MusicNames = { "A", "B" } });
-            ambient.currentIndex = 0;
-            var go = new GameObject("Circuit");
-            creator = go.AddComponent<SceneCreator>();
-            foreach (var type in new[] { PIECES.META, PIECES.RECTA_CORTA, PIECES.RECTA_LARGA, PIECES.CURVA_DER })
-            {
-                var prefab = EngineHost.RegisterPrefab("Pieces/" + type, () => PieceObject(type));
-                creator.EditorTracks.Add(new TrackItem { PieceType = type, Track = prefab.GetComponent<SceneTrack>() });
-            }
-            var start = PieceObject(PIECES.SALIDA);
-            start.transform.SetParent(go.transform, false);
-            creator.Scene.Add(start.GetComponent<SceneTrack>());
-            return creator;
+            RaceScene.Ambient(null);
+            return creator = RaceScene.Circuit(null);
         });
         EngineHost.RunFrames(1);
     }
@@ -155,58 +119,25 @@ public class RaceTests : GameTest
         Assert.Same(creator.Scene[0], follower.currentSceneTrack);
     }
 
-    // The parts of a car that AutomaticDriver looks up, with the follower on the car itself (PositionMgr keys by it).
+    // The host's race car, its computer driver off (as UserControl leaves the player's): the car drives on its own.
     static AutomaticDriver RaceCar(Vector3 position, Player.PLAYER_CLASS cls)
     {
-        var go = Obj("Car", position, null, typeof(Rigidbody));
-        go.layer = LayerMask.NameToLayer("CAR");
-        var car = go.AddComponent<AutomaticDriver>();
-        car.follower = go.AddComponent<TrackFollower>();
-        car.body = go.GetComponent<Rigidbody>();
+        var go = RaceScene.Car();
+        go.transform.position = position;
+        go.GetComponentInChildren<IADriver>().enabled = false;
+        var car = go.GetComponent<AutomaticDriver>();
         car.Class = cls;
         car.IsHuman = cls != Player.PLAYER_CLASS.IA;
-        car.maxspeed = 50f;
-        car.pid = new NEWPID();
-        car.TurnErrorCurve = new AnimationCurve(new Keyframe(0f, 0f, 20f, 20f), new Keyframe(0.05f, 1f, 20f, 0f));
-        car.COM = Obj("COM", position, go.transform).transform;
-        car.ParentTurboParticles = Obj("Turbo", position, go.transform).transform;
-        car.TurboAudioSource = car.ParentTurboParticles.gameObject.AddComponent<AudioSource>();
-        car.HandAnimator = Obj("Hand", position, go.transform, typeof(Animator)).GetComponent<Animator>();
-        Obj("Driver", position, go.transform, typeof(Animator));
-        Obj("PhysicNode", position, go.transform, typeof(BoxCollider)).layer = go.layer;
-        Obj("Mirror", position, go.transform, typeof(BreakMirrorMgr));
-        Obj("Marker", position, go.transform, typeof(Marker)).GetComponent<Marker>().currentMaterial = new Material(Shader.Find("Standard")) { color = Color.red };
-        var damage = Obj("Damage", position, go.transform).AddComponent<ChasisDamageMgr>();
-        damage.chasis = Obj("Chasis", position, damage.transform, typeof(BoxCollider), typeof(Deformable)).GetComponent<Deformable>();
-        damage.chasis.Detachable = false;
-        damage.capot = Obj("Capot", position, damage.transform, typeof(Deformable)).GetComponent<Deformable>();
-        damage.cristal = damage.parachoques = damage.capot;
-        damage.tuboEscape = Obj("Tubo", position, damage.transform, typeof(Deformable)).GetComponent<Deformable>();
-        foreach (var x in new[] { -0.8f, 0.8f })
-            foreach (var z in new[] { -1.25f, 1.25f })
-                Obj("Wheel", position + new Vector3(x, 0f, z), go.transform, typeof(WheelCollider), typeof(WheelController)).layer = go.layer;
         return car;
     }
 
-    // What SceneCreator.StartRace does once the circuit is in and the scene shown, with a HUD for one car.
+    // What SceneCreator.StartRace does once the circuit is in and the scene shown, with the host's HUD for one car.
     PositionMgr StartRace(AutomaticDriver local)
     {
         var hud = EngineHost.Build(() =>
         {
             new GameObject("Perception", typeof(Perception));
-            var mgr = new GameObject("Position").AddComponent<PositionMgr>();
-            var root = mgr.transform;
-            mgr.NumLaps = Obj("Laps", Vector3.zero, root, typeof(Text)).GetComponent<Text>();
-            mgr.BestLap = Obj("Best", Vector3.zero, root, typeof(Text)).GetComponent<Text>();
-            mgr.CurrentLap = Obj("Current", Vector3.zero, root, typeof(Text)).GetComponent<Text>();
-            mgr.Numbers.Add(Obj("N", Vector3.zero, root, typeof(Text)).GetComponent<Text>());
-            mgr.ExtraNumbers.Add(Obj("E", Vector3.zero, root, typeof(Text)).GetComponent<Text>());
-            mgr.Images.Add(Obj("I", Vector3.zero, root, typeof(Image)).GetComponent<Image>());
-            mgr.Marcos.Add(Obj("M", Vector3.zero, root, typeof(Image)).GetComponent<Image>());
-            mgr.Backs.Add(Obj("B", Vector3.zero, root, typeof(Image)).GetComponent<Image>());
-            mgr.TargetTransforms.Add(Obj("T", Vector3.zero, root).transform);
-            mgr.Stars.Add(new StarsTransforms { star1 = Obj("S1", Vector3.zero, root).transform, star2 = Obj("S2", Vector3.zero, root).transform, star3 = Obj("S3", Vector3.zero, root).transform });
-            return mgr;
+            return RaceScene.PositionHud(null, 1);
         });
         EngineHost.RunFrames(1);
         Object.FindObjectOfType<Perception>().Init();

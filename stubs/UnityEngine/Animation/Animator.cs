@@ -11,6 +11,9 @@ namespace UnityEngine
     {
         [SerializeField] RuntimeAnimatorController controller;
 
+        // The inspector's Update Mode: UnscaledTime keeps animating while Time.timeScale is 0 (a pause menu).
+        public AnimatorUpdateMode updateMode;
+
         // Runtime state, for the controller it was made from.
         Controller bound;
         readonly Dictionary<int, float> values = new Dictionary<int, float>();
@@ -124,7 +127,7 @@ namespace UnityEngine
         // Advances the animator by deltaTime now, whether or not it is enabled.
         public void Update(float deltaTime) { Advance(deltaTime); }
 
-        internal override void EngineUpdate() { Advance(Time.deltaTime); }
+        internal override void EngineUpdate() { Advance(updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime); }
 
         // ---- the state machine ----
 
@@ -256,4 +259,6 @@ namespace UnityEngine
             return true;
         }
     }
+
+    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
 }

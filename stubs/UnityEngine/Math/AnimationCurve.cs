@@ -34,7 +34,8 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        private Keyframe[] m_Keys;
+        // Serialized, as Unity keeps a curve's keys in its scene and prefab files (an instantiated copy keeps them).
+        [SerializeField] private Keyframe[] m_Keys;
 
         public AnimationCurve()
         {
