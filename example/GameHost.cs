@@ -15,6 +15,7 @@ public static class GameHost
         UPnP.NAT.SearchAddress = System.Net.IPAddress.Loopback;
         Scenes.Register();
         ScreenPrefabs.Register();
+        RaceScene.Register();
     }
 
     // Opens the first scene, as the player does at launch.
