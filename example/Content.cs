@@ -54,6 +54,4 @@ public static class Content
         shop.Items.Add(new ShopItem { Name = "onShowVideo", Type = "APPLICATION_SETTING", Prize = 0, Description = "", Number = 5 });
         return shop;
     }
-
-    // The race grid that GameSetup's inspector holds: one entry per racer, filled by GameDatabase before each race.
 }
