@@ -80,20 +80,13 @@ public class CollisionTests : GameTest
     }
 
     [Fact]
-    public void OnCollideDetachBreaksOffAtOnceOnAFastHit()
+    public void OnCollideDetachBreaksOffAtOnceOnAFastHitAndPushesTheBoardAwayFromTheCar()
     {
         var board = Board();
         // 10 m/s relative: 100 > 40 squared.
         EngineHost.StayTouching(board.GetComponent<BoxCollider>(), Car(new Vector3(0f, 1f, 2f), new Vector3(0f, 0f, -10f), CarLayer));
         Assert.Null(board.transform.parent);
         Assert.Equal(1, detachedCount);
-    }
-
-    [Fact]
-    public void OnCollideDetachPushesTheBoardAwayFromTheCar()
-    {
-        var board = Board();
-        EngineHost.StayTouching(board.GetComponent<BoxCollider>(), Car(new Vector3(0f, 1f, 2f), new Vector3(0f, 0f, -10f), CarLayer));
         EngineHost.RunFrames(2);
         // Impulse 500 × (contact (0,1,1.5) − car (0,1,2)) on a 1 kg body.
         Assert.Equal(-250f, board.GetComponent<Rigidbody>().velocity.z, 1);

@@ -8,10 +8,12 @@ using Xunit;
 // coins; the coins window with the packs for real money and the rewarded video).
 public class GarageScreensTests : GameTest
 {
-    void Launch()
+    // The game content can be changed as the inspector would hold it, before the first frame.
+    void Launch(System.Action<Shop> catalogue = null)
     {
         GameHost.Setup(Folder);
         GameHost.Launch();
+        catalogue?.Invoke(Object.FindObjectOfType<UnityShop>().MyShopInventary);
         Assert.True(EngineHost.RunUntil(GameHost.MainMenuShown, 600));
     }
 
@@ -24,6 +26,10 @@ public class GarageScreensTests : GameTest
     static void Press(string name) { GameObject.Find(name).GetComponent<Button>().onClick.Invoke(); }
 
     static float Coins { get { return UserInventory.Singleton.InventoryData.VirtualMoney; } }
+
+    static readonly ShopItem Repair = new ShopItem { Name = "Repair" };
+
+    static ShopItem Owned(ShopItem item) { return UserInventory.Singleton.InventoryData.shop.HasSomeOne(item); }
 
     static T Open<T>(string menuButton) where T : UIScreen
     {
@@ -124,28 +130,75 @@ public class GarageScreensTests : GameTest
     }
 
     [Fact]
-    public void TheShopSellsTwoRepairsForTheirCoinsOnlyWithEnoughCoinsAndKeepsThemForTheNextRun()
+    public void TheShopSellsRepairsForTheirCoinsOnlyWithEnoughCoinsAndKeepsThemForTheNextRun()
     {
         Launch();
         var shop = Open<NewShopScr>("Shop");
         Assert.True(EngineHost.RunUntil(() => shop.ItemName.text == "Repair" && shop.ItemPrize.text == "10X", 600));
-        var repair = new ShopItem { Name = "Repair" };
+        var panel = Object.FindObjectOfType<MoneyUpdate>();
 
+        // Two cost 20: with 15 coins nothing is bought and the coins panel shakes.
         Press("More");
         UserInventory.Singleton.InventoryData.VirtualMoney = 15;
         Press("Buy");
+        Assert.True(EngineHost.RunUntil(() => panel.anim.GetCurrentAnimatorStateInfo(0).IsName("Vibrate"), 10));
         Assert.Equal(15, Coins);
-        Assert.Null(UserInventory.Singleton.InventoryData.shop.HasSomeOne(repair));
+        Assert.Null(Owned(Repair));
 
         UserInventory.Singleton.InventoryData.VirtualMoney = 100;
         Press("Buy");
         Assert.Equal(80, Coins);
-        Assert.Equal(2, UserInventory.Singleton.InventoryData.shop.HasSomeOne(repair).Number);
+        Assert.Equal(2, Owned(Repair).Number);
         Assert.True(EngineHost.RunUntil(() => shop.ItemAvaible.text == "2", 600));
+        Assert.Equal("80", panel.coins.text);
+        // Another purchase adds to the ones owned.
+        Press("Buy");
+        Assert.Equal(60, Coins);
+        Assert.Equal(4, Owned(Repair).Number);
 
         Relaunch();
-        Assert.Equal(80, Coins);
-        Assert.Equal(2, UserInventory.Singleton.InventoryData.shop.HasSomeOne(repair).Number);
+        Assert.Equal(60, Coins);
+        Assert.Equal(4, Owned(Repair).Number);
+    }
+
+    [Fact]
+    public void AUniqueItemIsOwnedOnlyOncePaidAndThenCannotBeBoughtAgain()
+    {
+        Launch(shop => shop.Items.Find(i => i.Name == "Repair").Unique = true);
+        var shop = Open<NewShopScr>("Shop");
+        Assert.True(shop.BuyButton.interactable);
+
+        Press("Buy");
+        Assert.Null(Owned(Repair));
+
+        EngineHost.PayNextPurchase();
+        Press("Buy");
+        Assert.Equal(1, Owned(Repair).Number);
+        Assert.False(shop.BuyButton.interactable);
+        Assert.Equal(100, Coins);
+    }
+
+    [Fact]
+    public void ResettingTheStoryForgetsTheStarsAndGivesTheStartingInventoryBack()
+    {
+        Launch();
+        // Stars and a best lap as races leave them (the stars' reward brings the coins to 150).
+        GameDatabase.Singleton.CircuitsDictionary["Circuit01"].SetStarsInLevel(3);
+        PlayerPrefs.SetFloat("Circuit02_BestLap", 41f);
+        PlayerPrefs.SetInt("Other_Stars", 2);
+        Open<NewShopScr>("Shop");
+        Press("Buy");
+        Assert.Equal(140, Coins);
+
+        Press("ResetStory");
+        Assert.Equal(0, GameDatabase.Singleton.WorldsDictionary["Forest"].GetStarsInWorld());
+        Assert.False(PlayerPrefs.HasKey("Circuit02_BestLap"));
+        Assert.Equal(2, PlayerPrefs.GetInt("Other_Stars"));
+        Assert.Equal(100, Coins);
+        Assert.Null(Owned(Repair));
+        Relaunch();
+        Assert.Equal(100, Coins);
+        Assert.Null(Owned(Repair));
     }
 
     [Fact]
@@ -154,17 +207,25 @@ public class GarageScreensTests : GameTest
         Launch();
         Open<NewShopScr>("Shop");
         Assert.Equal("15", GameObject.Find("Coins15").GetComponent<Text>().text);
+        var purchaser = Object.FindObjectOfType<Purchaser>();
 
         Press("Buy15");
         Assert.Equal(100, Coins);
+        Assert.Null(purchaser.OnPurchase);
 
         EngineHost.PayNextPurchase();
         Press("Buy15");
         Assert.Equal(115, Coins);
-        Relaunch();
-        Assert.Equal(115, Coins);
-    }
+        Assert.Null(purchaser.OnPurchase);
 
+        // A pack the store does not sell fails at once, without taking the next payment.
+        EngineHost.PayNextPurchase();
+        Object.FindObjectOfType<BuyCoins>().OnPressBuy(30);
+        Press("Buy50");
+        Assert.Equal(165, Coins);
+        Relaunch();
+        Assert.Equal(165, Coins);
+    }
     [Fact]
     public void TheRewardedVideoGivesTheCataloguesCoinsOnlyWhenAnAdIsReady()
     {

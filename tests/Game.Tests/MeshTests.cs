@@ -61,24 +61,6 @@ public class MeshTests : GameTest
     }
 
     [Fact]
-    public void MorphingToOriginalRepairsTheMeshInAboutASecond()
-    {
-        var item = Part();
-        var bar = Bar();
-        var calls = new List<object>();
-        item.StartCoroutine(item.MorphingToOriginal("capo", o => calls.Add(o), bar));
-
-        EngineHost.RunFrames(10);
-        Assert.InRange(Vertices(item)[3].z, 0.01f, 0.45f);
-        EngineHost.RunFrames(40);
-        Assert.Empty(calls);
-        Assert.True(EngineHost.RunUntil(() => calls.Count > 0, 40));
-        Assert.Equal(Quad, Vertices(item));
-        Assert.Equal(0f, bar.material.GetFloat("_Range"));
-        Assert.Equal(new object[] { "capo" }, calls);
-    }
-
-    [Fact]
     public void DoAppearGrowsAHiddenPartThenRepairsIt()
     {
         var item = Part();
@@ -92,15 +74,8 @@ public class MeshTests : GameTest
         Assert.True(EngineHost.RunUntil(() => calls.Count > 0, 100));
         Assert.Equal(Vector3.one, item.transform.localScale);
         Assert.Equal(Quad, Vertices(item));
-    }
-
-    [Fact]
-    public void DoAppearReportsTheEndOnce()
-    {
-        var item = Part();
-        var calls = new List<object>();
-        item.StartCoroutine(item.DoAppear("capo", o => calls.Add(o), Bar()));
-        EngineHost.RunFrames(120);
-        Assert.Single(calls);
+        Assert.Equal(0f, bar.material.GetFloat("_Range"));
+        EngineHost.RunFrames(30);
+        Assert.Equal(new object[] { "capo" }, calls);
     }
 }

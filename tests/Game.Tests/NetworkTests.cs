@@ -112,4 +112,24 @@ public class NetworkTests : GameTest
 
         Assert.Equal(new[] { "enter RIGHT Car", "stay Car", "exit Car" }, seen);
     }
+
+    [Fact]
+    public void TheLobbyPlayerListCrossesTheNetworkAsJsonInOrder()
+    {
+        var sent = new ListOfFullPlayerData();
+        for (int i = 0; i < 2; i++)
+        {
+            var info = new PlayerInfo { PlayerID = i, CarID = 3 - i };
+            info.paintData.Chasis = new Color(0.5f, i, 0f);
+            sent.list.Add(new FullPlayerData { id = "conn" + i, playerID = (i + 1).ToString(), ip = "10.0.0." + i, data = info });
+        }
+
+        var got = JsonUtility.FromJson<ListOfFullPlayerData>(JsonUtility.ToJson(sent));
+
+        Assert.Equal(new[] { "conn0", "conn1" }, got.list.ConvertAll(p => p.id));
+        Assert.Equal("2", got.list[1].playerID);
+        Assert.Equal("10.0.0.1", got.list[1].ip);
+        Assert.Equal(2, got.list[1].data.CarID);
+        Assert.Equal(new Color(0.5f, 1f, 0f), got.list[1].data.paintData.Chasis);
+    }
 }

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Networking;
@@ -81,6 +82,34 @@ public class OptionScreensTests : GameTest
     }
 
     [Fact]
+    public void ALanguageFileSavedAsJsonLoadsBackIntoTheLocalization()
+    {
+        var lang = new LanguageBase { LanguageStr = "Italian" };
+        lang.AddKey("Play", "Gioca");
+        lang.AddKey("Tip1", "Frena\\nin curva");
+        lang.AddKey("Play", "Giocare");
+        // The Resources folder beside the program, where the game's language files live.
+        string file = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Localization", "Italian.json");
+        Assert.False(File.Exists(file));
+        try
+        {
+            LanguageBase.SaveToFile(file, lang);
+            Launch(Folder);
+            var mgr = LocalizationMgr.Singleton;
+            mgr.SetLanguage(SystemLanguage.Italian);
+            Assert.Equal("Giocare", mgr.GetLocalizatedKey("Play"));
+            Assert.Equal("Frena" + System.Environment.NewLine + "in curva", mgr.GetLocalizatedKey("Tip1"));
+            Assert.Equal(new[] { "Play", "Tip1" }, mgr.stringDictionary.Keys);
+
+            // A language with no file leaves nothing of the last one.
+            mgr.SetLanguage(SystemLanguage.French);
+            Assert.Empty(mgr.stringDictionary);
+            Assert.Equal("Not exist in Localization", mgr.GetLocalizatedKey("Play"));
+        }
+        finally { File.Delete(file); }
+    }
+
+    [Fact]
     public void CreditsHoldTheListAtItsStartUntilExitGoesBackToTheMainMenu()
     {
         Launch(Folder);
@@ -114,6 +143,15 @@ public class OptionScreensTests : GameTest
         // Alone in the lobby: the race cannot start.
         Assert.False(lobby.StartButton.interactable);
         Assert.True(lobby.RedLight[0].activeSelf);
+
+        // The host picks the league's world: the world list leads back to the same lobby.
+        lobby.QuickRaceOrTournament.isOn = false;
+        var worlds = Open<WorldSelection>(lobby, "Config");
+        worlds.ScrollParent.Find("Forest").GetComponentInChildren<Button>().onClick.Invoke();
+        Assert.True(EngineHost.RunUntil(() => lobby.IsShown() && Object.FindObjectOfType<WorldSelection>() == null, 300));
+        Assert.Equal("Forest", GameSetup.Singleton.data.GameInfo.SelectedWorld);
+        Assert.Equal(GameSetup.GAME_MODE.TOURNAMENT_MODE, GameSetup.GameMode);
+        Assert.Same(host, lobby.ConnectedPlayers["localServer_0_-1"]);
 
         var listener = new GameObject("LAN").AddComponent<Listener>();
         listener.StartAsClient();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -5,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// The "Editor" scene as the game reaches it from the main menu: a quick race with the computer drivers, the pause
+// The "Editor" scene as the player reaches it from the main menu: a quick race through the world and circuit lists, the pause
 // screen in the race, and the circuit editor saving a circuit to the user's own world.
 public class RaceSceneTests : GameTest
 {
@@ -13,14 +14,27 @@ public class RaceSceneTests : GameTest
     {
         GameHost.Setup(Folder);
         GameHost.Launch();
-        Assert.True(EngineHost.RunUntil(GameHost.MainMenuShown, 600));
+        Assert.True(EngineHost.RunUntil(() => GameHost.MainMenuShown() && Object.FindObjectOfType<LoadingScreen>().hasExited, 600));
     }
 
-    // The loading screen waits for a key; the scene starts once it is pressed.
+    static void Press(string button) { GameObject.Find(button).GetComponent<Button>().onClick.Invoke(); }
+
+    // The button of a world or circuit entry, which is named after it.
+    static void Pick(string entry) { GameObject.Find(entry).GetComponentInChildren<Button>().onClick.Invoke(); }
+
+    static void Shown<T>() where T : UIScreen
+    {
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<T>() is T s && s.IsShown(), 300), typeof(T).Name + " is not shown");
+    }
+
+    // The loading screen waits for a key, the scene with it; the scene starts once the key is pressed.
     static void PressAKeyWhenAsked()
     {
         var loading = Object.FindObjectOfType<LoadingScreen>();
         Assert.True(EngineHost.RunUntil(() => loading.anim.GetCurrentAnimatorStateInfo(0).IsName("WaitingToUser"), 600));
+        EngineHost.RunFrames(2);
+        Assert.False(Object.FindObjectOfType<BaseScene>().activated);
+        Assert.Equal(BaseScene.GAMECONTEXT.GC_LOADING, BaseScene.game_context);
         EngineHost.SetKey(KeyCode.X, true);
         EngineHost.RunFrames(2);
         EngineHost.SetKey(KeyCode.X, false);
@@ -28,16 +42,24 @@ public class RaceSceneTests : GameTest
         Assert.Equal(BaseScene.GAMECONTEXT.GC_GAME, BaseScene.game_context);
     }
 
-    // What the main menu's Quick race and CircuitSelection's circuit button do (their screens are built elsewhere):
-    // the quick race mode, the world and circuit chosen, then GameDatabase.GenerateRace.
-    static PositionMgr StartQuickRace(string circuit = "Circuit01")
+    // As the player goes to a race from the main menu: Quick race, the world, the circuit, the loading screen's key.
+    static PositionMgr StartQuickRace()
     {
-        Object.FindObjectOfType<MainMenu>().OnPressQuickMatch();
-        var info = GameSetup.Singleton.data.GameInfo;
-        info.SelectedWorld = GameDatabase.Singleton.CircuitsDictionary[circuit].mWorld;
-        info.SelectedCircuit = circuit;
-        info.GameMode = GameDatabase.Singleton.CircuitsDictionary[circuit].GameMode;
-        GameDatabase.GenerateRace();
+        ToCircuitsOf("Forest");
+        Pick("Circuit01");
+        return Race();
+    }
+
+    static void ToCircuitsOf(string world)
+    {
+        Press("QuickRace");
+        Shown<WorldSelection>();
+        Pick(world);
+        Shown<CircuitSelection>();
+    }
+
+    static PositionMgr Race()
+    {
         PressAKeyWhenAsked();
         var hud = Object.FindObjectOfType<PositionMgr>();
         Assert.True(EngineHost.RunUntil(() => hud.RaceStarted, 120));
@@ -63,8 +85,27 @@ public class RaceSceneTests : GameTest
     public void AQuickRaceSeatsTheGridDrivesItToTheFinishAndGoesBackToTheMenu()
     {
         Launch();
+        var info = GameSetup.Singleton.data.GameInfo;
+        var paint = GameSetup.Singleton.data.Settings.userData.PlayerData.paintData;
+        paint.Chasis = Color.red;
+        paint.Ruedas = new Color(0f, 0f, 1f);
         var hud = StartQuickRace();
+        Assert.Equal(("Forest", "Circuit01", GameInfo.GAMEMODE.MODE_NORMAL), (info.SelectedWorld, info.SelectedCircuit, info.GameMode));
+        Assert.Equal(0, PlayerPrefs.GetInt("QUICK_RACEForest_Index", -1));
 
+        // The circuit file: each piece joined to the end of the one before, numbered for the network, the loop closed.
+        var scene = Object.FindObjectOfType<SceneCreator>().Scene;
+        Assert.Equal(8, scene.Count);
+        for (int i = 1; i < scene.Count; i++)
+        {
+            Assert.Equal(0f, (scene[i].PrevNode.position - scene[i - 1].NextNode.position).magnitude, 3);
+            Assert.Equal(i, scene[i].netPiece.NetworkIndex);
+        }
+        Assert.Same(scene[0], scene[7].GetNextTrack());
+
+        // One human in the grid with the user's paint, three computer drivers with random paint, each on its own driver.
+        Assert.Equal(JsonUtility.ToJson(paint), JsonUtility.ToJson(Assert.Single(info.players, p => p.PlayerClass == Player.PLAYER_CLASS.HUMAN).paintData));
+        Assert.All(info.players.FindAll(p => p.PlayerClass == Player.PLAYER_CLASS.IA), p => Assert.True(p.paintData.Chasis != p.paintData.Ruedas && p.paintData.Cristal.a == 1f));
         var cars = Object.FindObjectsOfType<AutomaticDriver>();
         Assert.Equal(4, cars.Length);
         var human = Assert.Single(cars, c => c.Class == Player.PLAYER_CLASS.HUMAN);
@@ -74,9 +115,9 @@ public class RaceSceneTests : GameTest
         Assert.False(human.IA.enabled);
         Assert.All(cars, c => Assert.True(c.activated && c.ragdoll != null && c.ragdoll.transform.parent == c.Chair));
         Assert.Equal(4, cars.Select(c => c.ragdoll.name).Distinct().Count());
-        Assert.Equal(8, Object.FindObjectOfType<SceneCreator>().Scene.Count);
 
-        // The game steers and accelerates the player's car too; the player changes lane and holds the turbo.
+        // The game steers and accelerates the player's car too; the player changes lane and holds the turbo, which
+        // lifts the top speed while held.
         EngineHost.RunFrames(120);
         Assert.True(human.speed > 30f);
         var side = human.follower.currentSide;
@@ -85,16 +126,27 @@ public class RaceSceneTests : GameTest
         Hold(control.TurboControl, true);
         EngineHost.RunFrames(5);
         Assert.True(human.useTurbo);
+        Assert.True(EngineHost.RunUntil(() => human.speed > human.maxspeed + 5f, 300));
         Hold(control.TurboControl, false);
         EngineHost.RunFrames(2);
         Assert.False(human.useTurbo);
+        Assert.Equal(0f, human.turboBoost);
 
-        var finished = new System.Collections.Generic.List<TrackFollower>();
+        var finished = new List<TrackFollower>();
+        var records = new List<float>();
+        var lapsText = new List<string>();
         hud.OnFinishCar += (m, f) => finished.Add(f);
+        hud.OnNewRecord += (m, f) => records.Add(m.GetBestLapTime(f));
+        human.follower.OnNewLap += f => lapsText.Add(hud.NumLaps.text);
         Assert.True(EngineHost.RunUntil(() => finished.Contains(human.follower), 60 * 60));
         Assert.Equal(3, human.follower.Lap);
+        Assert.Equal(0, human.WheelsOut);
         Assert.False(hud.RaceStarted);
         Assert.Equal(finished.Count, hud.GetMyPosition());
+        Assert.NotEmpty(records);
+        Assert.All(records, r => Assert.InRange(r, 3f, 30f));
+        Assert.Contains(">1<", lapsText[0]);
+        Assert.StartsWith("<color=#ffdd00ff>3<", hud.NumLaps.text);
         Assert.Matches(@"^00:00:\d\d$", hud.BestLap.text);
         EngineHost.RunFrames(60);
         Assert.True(human.speed < 1f);
@@ -120,6 +172,9 @@ public class RaceSceneTests : GameTest
         var at = car.transform.position;
         EngineHost.RunFrames(30);
         Assert.Equal(at, car.transform.position);
+        // The speed bar, still drawn, shows the speed over the top speed with turbo.
+        Assert.True(car.speed > 0f);
+        Assert.Equal(car.speed / car.maxspeedOnTurbo, Object.FindObjectOfType<SpeedController>().Bar.fillAmount, 4);
 
         pause.GoBackToGame();
         Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<SettingsInGame>() == null, 120));
@@ -152,7 +207,17 @@ public class RaceSceneTests : GameTest
         Launch();
         var world = GameDatabase.Singleton.WorldsDictionary["User Circuits"];
         Assert.Equal("Mine", Assert.Single(world.levels).Name);
-        StartQuickRace("Mine");
+        // The user's world opens with five stars in the forest.
+        GameDatabase.Singleton.CircuitsDictionary["Circuit01"].SetStarsInLevel(3);
+        GameDatabase.Singleton.CircuitsDictionary["Circuit02"].SetStarsInLevel(2);
+        ToCircuitsOf("User Circuits");
+        // The list cannot offer a user circuit (CircuitItem.SetReward throws a FormatException on the empty coin reward
+        // that it holds), so the circuit is chosen as its button would choose it.
+        var info = GameSetup.Singleton.data.GameInfo;
+        info.SelectedCircuit = "Mine";
+        info.GameMode = GameInfo.GAMEMODE.MODE_NORMAL;
+        GameDatabase.GenerateRace();
+        Race();
         var scene = Object.FindObjectOfType<SceneCreator>().Scene;
         Assert.Equal(new[] { "SALIDA" }.Concat(pieces), scene.Select(t => t.Type.ToString()));
         Assert.True(Object.FindObjectOfType<SceneCreator>().IsLooped);

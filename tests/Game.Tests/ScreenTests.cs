@@ -12,121 +12,31 @@ public class ScreenTests : GameTest
         return Obj(name, Vector3.zero, parent, typeof(T)).GetComponent<T>();
     }
 
-    static Button WorldButton(Transform scroll, string world)
+    static void Launch(string folder)
     {
-        return scroll.Find(world).GetComponentInChildren<Button>();
-    }
-
-    [Fact]
-    public void WorldSelectionKeepsAWorldLockedUntilThePreviousHasTheStarsAndRoutesByGameMode()
-    {
-        Menu.Core();
-        EngineHost.Build(() =>
-        {
-            var db = new GameObject("Database").AddComponent<GameDatabase>();
-            var snow = new WorldData { Name = "Snow", pWorld = "", IsBlockable = true, StarsToUnblockNextLevel = 2 };
-            snow.levels.Add(new CircuitsData { Name = "Snow1" });
-            var desert = new WorldData { Name = "Desert" };
-            desert.levels.Add(new CircuitsData { Name = "Desert1" });
-            db.WorldData.AddRange(new[] { snow, desert });
-            return db;
-        });
-        PlayerPrefs.SetInt("Snow1_Stars", 1);
-        var item = EngineHost.RegisterPrefab("Items/World", () =>
-        {
-            var root = new GameObject("Item");
-            Child<Button>("Main", root.transform);
-            var ci = root.AddComponent<CircuitItem>();
-            ci.Title = Child<Text>("Title", root.transform);
-            ci.Description = Child<Text>("Description", root.transform);
-            ci.bin = Child<Button>("Bin", root.transform);
-            ci.PhotoImage = Child<Image>("Photo", root.transform);
-            ci.Lock = new GameObject("Lock");
-            ci.Lock.transform.SetParent(root.transform);
-            ci.NeedStars = Child<Text>("Need", ci.Lock.transform);
-            return root;
-        });
-        var mgr = Menu.Screens("CircuitSelection", "TournamentScreen", "Multiplayer_Server");
-        var scroll = EngineHost.Build(() =>
-        {
-            var go = new GameObject("Worlds", typeof(Animator));
-            var ws = go.AddComponent<WorldSelection>();
-            ws.ToInstantiate = item.transform;
-            ws.ScrollParent = new GameObject("Scroll").transform;
-            ws.ScreenMgr = mgr;
-            return ws.ScrollParent;
-        });
-        EngineHost.RunFrames(1);
-        var desertItem = scroll.Find("Desert").GetComponent<CircuitItem>();
-        Assert.True(desertItem.IsBlocked && desertItem.Lock.activeSelf);
-        Assert.Equal("2", desertItem.NeedStars.text);
-        Assert.False(scroll.Find("Snow").GetComponent<CircuitItem>().Lock.activeSelf);
-
-        GameSetup.MultiplayerMode = false;
-        GameSetup.GameMode = GameSetup.GAME_MODE.QUICK_RACE;
-        WorldButton(scroll, "Desert").onClick.Invoke();
-        Assert.Null(Menu.Loaded(mgr));
-        Assert.Null(GameSetup.Singleton.data.GameInfo.SelectedWorld);
-        WorldButton(scroll, "Snow").onClick.Invoke();
-        Assert.Equal("Screens/CircuitSelection", Menu.Loaded(mgr));
-        Assert.Equal("Snow", GameSetup.Singleton.data.GameInfo.SelectedWorld);
-
-        // The lock is looked at again on the click.
-        PlayerPrefs.SetInt("Snow1_Stars", 2);
-        GameSetup.GameMode = GameSetup.GAME_MODE.TOURNAMENT_MODE;
-        WorldButton(scroll, "Desert").onClick.Invoke();
-        Assert.Equal("Screens/TournamentScreen", Menu.Loaded(mgr));
-        Assert.Equal("Desert", GameSetup.Singleton.data.GameInfo.SelectedWorld);
-
-        GameSetup.MultiplayerMode = true;
-        WorldButton(scroll, "Snow").onClick.Invoke();
-        Assert.Equal("Screens/Multiplayer_Server", Menu.Loaded(mgr));
-        GameSetup.MultiplayerMode = false;
-        GameSetup.GameMode = GameSetup.GAME_MODE.NONE;
-    }
-
-    [Fact]
-    public void SettingsInGameButtonOpensThePauseScreen()
-    {
-        Menu.Core();
-        GameSetup.MultiplayerMode = false;
-        var mgr = Menu.Screens("SettingsInGame");
-        var pause = EngineHost.Build(() =>
-        {
-            var b = new GameObject("Pause", typeof(Button)).AddComponent<SettingsInGameButton>();
-            b.ScreenMgr = mgr;
-            return b.GetComponent<Button>();
-        });
-        pause.onClick.Invoke();
-        Assert.Equal("Screens/SettingsInGame", Menu.Loaded(mgr));
+        GameHost.Setup(folder);
+        GameHost.Launch();
+        Assert.True(EngineHost.RunUntil(GameHost.MainMenuShown, 600));
     }
 
     [Fact]
     public void MusicPlayListPlaysTheSongsInOrderAndLetsOtherMusicBe()
     {
-        var scene = Menu.Core();
-        var fade = EngineHost.Build(() =>
-        {
-            var go = new GameObject("Music", typeof(AudioSource), typeof(AudioSource));
-            var f = go.AddComponent<AudioCrossFade>();
-            f.Player1 = go.GetComponents<AudioSource>()[0];
-            f.Player2 = go.GetComponents<AudioSource>()[1];
-            f.loop = false;
-            var list = go.AddComponent<MusicPlayList>();
-            list.crossFade = f;
-            list.Songs.AddRange(new[] { "Music/A", "Music/B", "Music/C" });
-            return f;
-        });
-        EngineHost.RunFrames(1);
+        Launch(Folder);
+        var fade = Object.FindObjectOfType<MusicPlayList>().crossFade;
+        // Not looping, so that each song ends (a clip here holds no sound) and the next one starts.
+        fade.loop = false;
+        // The menu started the list.
+        Assert.Equal("Menu1", fade.GetCurrentAudio().name);
         var heard = new List<string>();
-        scene.PlayNext();
-        for (int i = 0; i < 8 && heard.Count < 5; i++)
+        Object.FindObjectOfType<BaseScene>().PlayNext();
+        for (int i = 0; i < 8 && heard.Count < 4; i++)
         {
             var name = fade.GetCurrentAudio().name;
             if (heard.Count == 0 || heard[heard.Count - 1] != name) heard.Add(name);
             EngineHost.RunFrames(1);
         }
-        Assert.Equal(new[] { "A", "B", "C", "A", "B" }, heard);
+        Assert.Equal(new[] { "Menu2", "Menu1", "Menu2", "Menu1" }, heard);
 
         fade.PlayMusic(fade, Resources.Load<AudioClip>("Music/Race"));
         EngineHost.RunFrames(5);
@@ -183,21 +93,6 @@ public class ScreenTests : GameTest
     }
 
     [Fact]
-    public void SpeedControllerFillsTheBarWithTheSpeedOverTheTurboTopSpeed()
-    {
-        var car = new GameObject("Car");
-        car.SetActive(false);
-        var driver = car.AddComponent<AutomaticDriver>();
-        driver.maxspeedOnTurbo = 120f;
-        driver.speed = 90f;
-        var meter = new GameObject("Speed", typeof(Image)).AddComponent<SpeedController>();
-        meter.Bar = meter.GetComponent<Image>();
-        meter.driver = driver;
-        EngineHost.RunFrames(1);
-        Assert.Equal(0.75f, meter.Bar.fillAmount, 3);
-    }
-
-    [Fact]
     public void TriggerCallbacksTellWhatEnteredTheTrigger()
     {
         var pickup = Obj("PowerUp", Vector3.zero, null, typeof(SphereCollider), typeof(TriggerCallbacks));
@@ -238,31 +133,11 @@ public class ScreenTests : GameTest
     }
 
     [Fact]
-    public void AIsGetRandomPaintAndTheUserSlotCopiesTheUsersPaint()
-    {
-        Menu.Core();
-        var info = GameSetup.Singleton.data.GameInfo;
-        for (int i = 0; i < 4; i++) info.players.Add(new Player());
-        var mine = new CarPaintData { Chasis = Color.red, Cristal = new Color(0f, 0f, 1f), Parachoques = Color.green, Capo = Color.black, TuboDeEscape = new Color(0.5f, 0.5f, 0.5f), Ruedas = new Color(1f, 0.92f, 0.016f) };
-        GameSetup.Singleton.data.Settings.userData.PlayerData = new PlayerInfo { paintData = mine };
-        new GameObject("Database").AddComponent<GameDatabase>();
-        Random.InitState(4);
-
-        GameDatabase.SetRandomPlayersData();
-
-        var human = info.players.FindAll(p => p.PlayerClass == Player.PLAYER_CLASS.HUMAN);
-        Assert.Single(human);
-        Assert.Equal(JsonUtility.ToJson(mine), JsonUtility.ToJson(human[0].paintData));
-        var ai = info.players.Find(p => p.PlayerClass == Player.PLAYER_CLASS.IA).paintData;
-        Assert.NotEqual(ai.Chasis, ai.Ruedas);
-        Assert.Equal(1f, ai.Cristal.a);
-    }
-
-    [Fact]
     public void EyeMagicGlassesSwitchTheStereoscopicRenderingOnAndOff()
     {
-        Menu.Core();
+        Launch(Folder);
         Camera ui = null;
+        // The race HUD's stereo rendering, which no scene of the host holds.
         EngineHost.Build(() =>
         {
             ui = new GameObject("UICamera", typeof(Camera)).GetComponent<Camera>();

@@ -51,7 +51,7 @@ public class UtilityTests : GameTest
     }
 
     [Fact]
-    public void ImageFunctionsPadsBothSidesToAMultipleOf16WithBlack()
+    public void ImageFunctionsPadsBothSidesToAMultipleOf16WithBlackKeepingEveryColumn()
     {
         var f = new ImageFunctions();
         f.setImage(Filled(101, 3, Color.red));
@@ -65,14 +65,10 @@ public class UtilityTests : GameTest
         Assert.Equal(new string('B', 5) + new string('R', 101) + new string('B', 6), Columns(padded, 7));
         for (int y = 0; y < 16; y++)
             Assert.Equal(y >= 6 && y < 9 ? 'R' : 'B', Columns(padded, y)[50]);
-    }
 
-    [Fact]
-    public void ImageFunctionsKeepsTheLastColumnWhenThePaddingIsEven()
-    {
-        var f = new ImageFunctions();
+        // An even padding keeps the last column: 100 needs 6 on each side.
         f.setImage(Filled(100, 1, Color.red));
-        var padded = new Texture2D(112, 1);
+        padded = new Texture2D(112, 1);
         f.padWidth(padded);
         Assert.Equal(new string('B', 6) + new string('R', 100) + new string('B', 6), Columns(padded, 0));
     }

@@ -29,27 +29,6 @@ public class WorldScreensTests : GameTest
     static GameInfo Info { get { return GameSetup.Singleton.data.GameInfo; } }
 
     [Fact]
-    public void QuickRacePicksAWorldAndACircuitAndAsksForTheRace()
-    {
-        Launch();
-        Press("QuickRace");
-        Shown<WorldSelection>();
-        Assert.Equal("Forest", Entry("Forest").Title.text);
-        Pick("Forest");
-        Shown<CircuitSelection>();
-        Assert.Equal("CIRCUIT 1", Entry("Circuit01").Title.text);
-        Assert.Equal("50 Gadires", Entry("Circuit01").Reward.text);
-
-        Pick("Circuit01");
-        Assert.Equal("Forest", Info.SelectedWorld);
-        Assert.Equal("Circuit01", Info.SelectedCircuit);
-        Assert.Equal(GameInfo.GAMEMODE.MODE_NORMAL, Info.GameMode);
-        Assert.Equal(1, Info.players.Count(p => p.PlayerClass == Player.PLAYER_CLASS.HUMAN));
-        Assert.Equal("Editor", Object.FindObjectOfType<LoadingScreen>().sceneName);
-        Assert.Equal(0, PlayerPrefs.GetInt("QUICK_RACEForest_Index", -1));
-    }
-
-    [Fact]
     public void StoryModeShowsTheLeagueOfTheWorldAndRacesItsNextDay()
     {
         Launch();
@@ -82,6 +61,7 @@ public class WorldScreensTests : GameTest
         Launch();
         Press("QuickRace");
         Shown<WorldSelection>();
+        Assert.Equal("Forest", Entry("Forest").Title.text);
         Assert.True(Entry("User Circuits").Lock.activeSelf);
         Assert.Equal("5", Entry("User Circuits").NeedStars.text);
         Assert.False(Entry("Forest").Lock.activeSelf);
@@ -92,6 +72,8 @@ public class WorldScreensTests : GameTest
 
         Pick("Forest");
         Shown<CircuitSelection>();
+        Assert.Equal("CIRCUIT 1", Entry("Circuit01").Title.text);
+        Assert.Equal("50 Gadires", Entry("Circuit01").Reward.text);
         Assert.True(Entry("Circuit02").Lock.activeSelf);
         Assert.Equal("3", Entry("Circuit02").NeedStars.text);
         Assert.False(Entry("Circuit02").Description.gameObject.activeSelf);
@@ -118,23 +100,25 @@ public class WorldScreensTests : GameTest
     public void TheStarsThatOpenTheNextWorldAnnounceItOnceAndLeadBackToTheWorlds()
     {
         Launch();
-        GameDatabase.Singleton.CircuitsDictionary["Circuit01"].SetStarsInLevel(3);
-        GameDatabase.Singleton.CircuitsDictionary["Circuit02"].SetStarsInLevel(2);
         Press("QuickRace");
         Shown<WorldSelection>();
+        Assert.True(Entry("User Circuits").Lock.activeSelf);
+        // The lock is looked at again on the click: the entry listed locked opens once the stars are there.
+        GameDatabase.Singleton.CircuitsDictionary["Circuit01"].SetStarsInLevel(3);
+        GameDatabase.Singleton.CircuitsDictionary["Circuit02"].SetStarsInLevel(2);
+        Pick("User Circuits");
+        Shown<CircuitSelection>();
+        Assert.Equal("User Circuits", Info.SelectedWorld);
+        Press("Back");
+        Shown<WorldSelection>();
         Assert.False(Entry("User Circuits").Lock.activeSelf);
+
         Pick("Forest");
         Shown<CircuitSelection>();
         var popup = Object.FindObjectOfType<UnblockNewWorld>();
         Assert.True(EngineHost.RunUntil(() => popup.IsInUse, 60));
         Assert.Equal("A new world is open!", popup.text.text);
-
         popup.OnStartSelectedButton.GetComponent<Button>().onClick.Invoke();
-        Shown<WorldSelection>();
-        Pick("User Circuits");
-        Shown<CircuitSelection>();
-        Assert.Equal("User Circuits", Info.SelectedWorld);
-        Press("Back");
         Shown<WorldSelection>();
         Pick("Forest");
         Shown<CircuitSelection>();
@@ -146,6 +130,7 @@ public class WorldScreensTests : GameTest
     public void BackButtonsLeadToThePreviousScreenAndTheLeagueBackToTheMenu()
     {
         Launch();
+        int open = UIScreen.CurrentWindowNumberInUse;
         Press("StoryMode");
         Shown<WorldSelection>();
         Pick("Forest");
@@ -164,5 +149,8 @@ public class WorldScreensTests : GameTest
         Shown<WorldSelection>();
         Press("Back");
         Shown<MainMenu>();
+        // Each screen gone counts itself out of the screens in use.
+        EngineHost.RunFrames(30);
+        Assert.Equal(open, UIScreen.CurrentWindowNumberInUse);
     }
 }
