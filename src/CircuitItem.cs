@@ -37,10 +37,15 @@ public class CircuitItem : MonoBehaviour
 
     /// <summary>
     /// Coins show the amount and the coin name; a car shows its localized name, as the reward
-    /// popup does.
+    /// popup does. A user's circuit has no reward.
     /// </summary>
     public void SetReward(RewardData reward)
     {
+        if (string.IsNullOrEmpty(reward.ExtraValue))
+        {
+            Reward.text = string.Empty;
+            return;
+        }
         switch (reward.Type)
         {
             case RewardData.TYPE.COINS:

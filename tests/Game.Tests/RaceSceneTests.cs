@@ -211,12 +211,7 @@ public class RaceSceneTests : GameTest
         GameDatabase.Singleton.CircuitsDictionary["Circuit01"].SetStarsInLevel(3);
         GameDatabase.Singleton.CircuitsDictionary["Circuit02"].SetStarsInLevel(2);
         ToCircuitsOf("User Circuits");
-        // The list cannot offer a user circuit (CircuitItem.SetReward throws a FormatException on the empty coin reward
-        // that it holds), so the circuit is chosen as its button would choose it.
-        var info = GameSetup.Singleton.data.GameInfo;
-        info.SelectedCircuit = "Mine";
-        info.GameMode = GameInfo.GAMEMODE.MODE_NORMAL;
-        GameDatabase.GenerateRace();
+        Pick("Mine");
         Race();
         var scene = Object.FindObjectOfType<SceneCreator>().Scene;
         Assert.Equal(new[] { "SALIDA" }.Concat(pieces), scene.Select(t => t.Type.ToString()));
