@@ -2,21 +2,40 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
 
-// Each test starts a fresh engine with its own persistentDataPath and the project's own layers.
+// Each test starts a fresh engine with its own persistentDataPath and the project's settings, as the host sets them.
 public abstract class GameTest : IDisposable
 {
     protected readonly string Folder = Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N"));
 
     protected GameTest()
     {
-        EngineHost.Reset(Folder);
+        GameHost.Setup(Folder);
         // A new run of the game starts with its static state at the defaults.
         GameSetup.MultiplayerMode = false;
         GameSetup.GameMode = GameSetup.GAME_MODE.NONE;
-        // The layers of the project's tag manager.
-        string[] names = { "CAR", "OBSTACLE", "WAY", "MAP", "RAGDOLL" };
-        for (int i = 0; i < names.Length; i++) EngineHost.SetLayer(8 + i, names[i]);
+    }
+
+    // Starts the game as the player does (a new run on the same data) and runs it until the main menu is shown.
+    protected void Launch()
+    {
+        GameHost.Setup(Folder);
+        GameHost.Launch();
+        Assert.True(EngineHost.RunUntil(() => GameHost.MainMenuShown() && Object.FindObjectOfType<LoadingScreen>().hasExited, 600));
+    }
+
+    protected static void Press(string button) { GameObject.Find(button).GetComponent<Button>().onClick.Invoke(); }
+
+    // The button of a world or circuit entry, which is named after it.
+    protected static void Pick(string entry) { GameObject.Find(entry).GetComponentInChildren<Button>().onClick.Invoke(); }
+
+    protected static T Shown<T>() where T : UIScreen
+    {
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<T>() is T s && s.IsShown(), 300), typeof(T).Name + " is not shown");
+        return Object.FindObjectOfType<T>();
     }
 
     public void Dispose()

@@ -23,7 +23,6 @@ public class GarageScreensTests : GameTest
         Launch();
     }
 
-    static void Press(string name) { GameObject.Find(name).GetComponent<Button>().onClick.Invoke(); }
 
     static float Coins { get { return UserInventory.Singleton.InventoryData.VirtualMoney; } }
 

@@ -8,13 +8,6 @@ using Xunit;
 // The option screens, played from the main menu: Settings, Credits and the multiplayer lobby.
 public class OptionScreensTests : GameTest
 {
-    static void Launch(string folder)
-    {
-        GameHost.Setup(folder);
-        GameHost.Launch();
-        Assert.True(EngineHost.RunUntil(GameHost.MainMenuShown, 600));
-    }
-
     static void Press(Component screen, string button)
     {
         screen.transform.Find(button).GetComponent<Button>().onClick.Invoke();
@@ -35,7 +28,7 @@ public class OptionScreensTests : GameTest
     [Fact]
     public void ChoosingALanguageInSettingsRelabelsTheScreenAndTheNextStartKeepsIt()
     {
-        Launch(Folder);
+        Launch();
         var settings = Open<Settings>(Menu, "Settings");
         Assert.Equal("Language", Label(settings, "LanguageDropdown/Language").text);
         Assert.Equal("English", settings.languageText.text);
@@ -48,7 +41,7 @@ public class OptionScreensTests : GameTest
         Open<MainMenu>(settings, "Back");
         EngineHost.Shutdown();
 
-        Launch(Folder);
+        Launch();
         Assert.Equal(SystemLanguage.Spanish, GameSetup.Singleton.data.Settings.language);
         settings = Open<Settings>(Menu, "Settings");
         Assert.Equal(0, settings.Language.value);
@@ -59,7 +52,7 @@ public class OptionScreensTests : GameTest
     [Fact]
     public void VolumesQualityAndBatterySaveAreAppliedOnBackAndFoundOnTheNextStart()
     {
-        Launch(Folder);
+        Launch();
         var settings = Open<Settings>(Menu, "Settings");
         settings.MusicVolume.value = -20f;
         settings.FXVolume.value = -30f;
@@ -71,7 +64,7 @@ public class OptionScreensTests : GameTest
         Assert.Equal(30, Application.targetFrameRate);
         EngineHost.Shutdown();
 
-        Launch(Folder);
+        Launch();
         var saved = GameSetup.Singleton.data.Settings;
         Assert.Equal((-20f, -30f, 2, true), (saved.MusicVolume, saved.FXVolume, saved.GameQuality, saved.BatterySave));
         Assert.Equal(30, Application.targetFrameRate);
@@ -94,7 +87,7 @@ public class OptionScreensTests : GameTest
         try
         {
             LanguageBase.SaveToFile(file, lang);
-            Launch(Folder);
+            Launch();
             var mgr = LocalizationMgr.Singleton;
             mgr.SetLanguage(SystemLanguage.Italian);
             Assert.Equal("Giocare", mgr.GetLocalizatedKey("Play"));
@@ -112,7 +105,7 @@ public class OptionScreensTests : GameTest
     [Fact]
     public void CreditsHoldTheListAtItsStartUntilExitGoesBackToTheMainMenu()
     {
-        Launch(Folder);
+        Launch();
         var credits = Open<CreditsScr>(Menu, "Credits");
         EngineHost.RunFrames(2);
         Assert.Equal(credits.Reference.position, credits.Root.position);
@@ -131,7 +124,7 @@ public class OptionScreensTests : GameTest
     [Fact]
     public void HostingALobbyListsTheHostAndBroadcastsUntilBack()
     {
-        Launch(Folder);
+        Launch();
         var selection = Open<MultiplayerSelection>(Menu, "Multiplayer");
         Assert.True(selection.Side.isOn);
         var lobby = Open<MultiplayerSC>(selection, "StartMatch");
@@ -176,7 +169,7 @@ public class OptionScreensTests : GameTest
     [Fact]
     public void JoiningWithNoHostAroundKeepsSearchingAndBackRemembersTheSide()
     {
-        Launch(Folder);
+        Launch();
         var selection = Open<MultiplayerSelection>(Menu, "Multiplayer");
         selection.Side.isOn = false;
         var lobby = Open<MultiplayerClient>(selection, "StartMatch");

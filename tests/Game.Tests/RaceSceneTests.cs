@@ -10,23 +10,6 @@ using Xunit;
 // screen in the race, and the circuit editor saving a circuit to the user's own world.
 public class RaceSceneTests : GameTest
 {
-    void Launch()
-    {
-        GameHost.Setup(Folder);
-        GameHost.Launch();
-        Assert.True(EngineHost.RunUntil(() => GameHost.MainMenuShown() && Object.FindObjectOfType<LoadingScreen>().hasExited, 600));
-    }
-
-    static void Press(string button) { GameObject.Find(button).GetComponent<Button>().onClick.Invoke(); }
-
-    // The button of a world or circuit entry, which is named after it.
-    static void Pick(string entry) { GameObject.Find(entry).GetComponentInChildren<Button>().onClick.Invoke(); }
-
-    static void Shown<T>() where T : UIScreen
-    {
-        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<T>() is T s && s.IsShown(), 300), typeof(T).Name + " is not shown");
-    }
-
     // The loading screen waits for a key, the scene with it; the scene starts once the key is pressed.
     static void PressAKeyWhenAsked()
     {

@@ -7,13 +7,6 @@ using Xunit;
 // The main menu scene's root (BaseScene and its mail) and the animator callbacks that its windows wait on.
 public class SceneTests : GameTest
 {
-    void Launch()
-    {
-        GameHost.Setup(Folder);
-        GameHost.Launch();
-        Assert.True(EngineHost.RunUntil(GameHost.MainMenuShown, 600));
-    }
-
     // The messages the scene mail delivers, as their type.
     static List<ENUMSMS_TYPE> Listen()
     {

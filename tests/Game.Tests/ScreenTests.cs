@@ -12,17 +12,10 @@ public class ScreenTests : GameTest
         return Obj(name, Vector3.zero, parent, typeof(T)).GetComponent<T>();
     }
 
-    static void Launch(string folder)
-    {
-        GameHost.Setup(folder);
-        GameHost.Launch();
-        Assert.True(EngineHost.RunUntil(GameHost.MainMenuShown, 600));
-    }
-
     [Fact]
     public void MusicPlayListPlaysTheSongsInOrderAndLetsOtherMusicBe()
     {
-        Launch(Folder);
+        Launch();
         var fade = Object.FindObjectOfType<MusicPlayList>().crossFade;
         // Not looping, so that each song ends (a clip here holds no sound) and the next one starts.
         fade.loop = false;
@@ -135,7 +128,7 @@ public class ScreenTests : GameTest
     [Fact]
     public void EyeMagicGlassesSwitchTheStereoscopicRenderingOnAndOff()
     {
-        Launch(Folder);
+        Launch();
         Camera ui = null;
         // The race HUD's stereo rendering, which no scene of the host holds.
         EngineHost.Build(() =>

@@ -6,24 +6,6 @@ using Xunit;
 // The world list, the circuit list and the league standings, as the player goes through them from the main menu.
 public class WorldScreensTests : GameTest
 {
-    void Launch()
-    {
-        GameHost.Setup(Folder);
-        GameHost.Launch();
-        Assert.True(EngineHost.RunUntil(() => GameHost.MainMenuShown() && Object.FindObjectOfType<LoadingScreen>().hasExited, 600));
-    }
-
-    static void Press(string button) { GameObject.Find(button).GetComponent<Button>().onClick.Invoke(); }
-
-    // The button of a world or circuit entry, which is named after it.
-    static void Pick(string entry) { GameObject.Find(entry).GetComponentInChildren<Button>().onClick.Invoke(); }
-
-    static T Shown<T>() where T : UIScreen
-    {
-        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<T>() is T s && s.IsShown(), 300), typeof(T).Name + " is not shown");
-        return Object.FindObjectOfType<T>();
-    }
-
     static CircuitItem Entry(string name) { return GameObject.Find(name).GetComponent<CircuitItem>(); }
 
     static GameInfo Info { get { return GameSetup.Singleton.data.GameInfo; } }
