@@ -97,23 +97,10 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (var c in components) if (!c.destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             foreach (var c in components) if (!c.destroyed && c is T t) list.Add(t);
-            return list.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) list.Add(c);
             return list.ToArray();
         }
 
@@ -123,12 +110,6 @@ namespace UnityEngine
         {
             var all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default(T);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            foreach (var c in Collect(type, false)) return c;
-            return null;
         }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -159,13 +140,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            var list = new List<T>();
-            for (var t = transform; t != null; t = t.parent) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
-
         public static GameObject Find(string name)
         {
             if (name.Contains("/"))
@@ -181,21 +155,6 @@ namespace UnityEngine
             }
             foreach (var go in PlayerLoop.SceneObjects()) if (go.activeInHierarchy && go.name == name) return go;
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (var go in PlayerLoop.SceneObjects()) if (go.activeInHierarchy && go.tag == tag) return go;
-            return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in PlayerLoop.SceneObjects()) if (go.activeInHierarchy && go.tag == tag) list.Add(go);
-            return list.ToArray();
         }
 
         public static GameObject CreatePrimitive(PrimitiveType type)

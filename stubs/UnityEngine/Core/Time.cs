@@ -6,19 +6,16 @@ namespace UnityEngine
         internal const float FrameLength = 1f / 60f;
         static bool inFixedStep;
         static float frameDelta;
-        static float levelLoadTime;
 
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         public static float fixedTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta; } }
         public static float unscaledDeltaTime { get { return FrameLength; } }
-        public static float smoothDeltaTime { get { return frameDelta; } }
 
         internal static void BeginFrame()
         {
@@ -30,11 +27,10 @@ namespace UnityEngine
 
         internal static void BeginFixedStep() { inFixedStep = true; fixedTime += fixedDeltaTime; }
         internal static void EndFixedStep() { inFixedStep = false; }
-        internal static void LevelLoaded() { levelLoadTime = time; }
 
         internal static void Reset()
         {
-            time = unscaledTime = fixedTime = frameDelta = levelLoadTime = 0f;
+            time = unscaledTime = fixedTime = frameDelta = 0f;
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;

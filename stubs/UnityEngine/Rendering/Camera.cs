@@ -21,7 +21,7 @@ namespace UnityEngine
             get
             {
                 foreach (var camera in FindObjectsOfType<Camera>())
-                    if (camera.enabled && camera.CompareTag("MainCamera")) return camera;
+                    if (camera.enabled && camera.gameObject.CompareTag("MainCamera")) return camera;
                 return null;
             }
         }

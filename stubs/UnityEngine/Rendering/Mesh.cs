@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public Vector3[] vertices { get { return Copy(m_Vertices); } set { m_Vertices = Copy(value); } }
 
-        public int vertexCount { get { return m_Vertices.Length; } }
 
         public Vector3[] normals { get { return Copy(m_Normals); } set { m_Normals = Copy(value); } }
 

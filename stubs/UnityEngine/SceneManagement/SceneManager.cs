@@ -15,8 +15,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return SceneManager.NameOf(handle); } }
 
-        public bool isLoaded { get { return handle != 0 && SceneManager.NameOf(handle) != null; } }
-
         public GameObject[] GetRootGameObjects()
         {
             var list = new List<GameObject>();
@@ -111,7 +109,6 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single) activeHandle = newHandle;
             using (PlayerLoop.Defer()) build();
             if (mode == LoadSceneMode.Additive) PlayerLoop.CurrentSceneHandle = previous;
-            Time.LevelLoaded();
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI.Dropdown (Unity UI): the options and the chosen one, whose change invokes
-// onValueChanged and shows the option's text in the caption. The drop-down list itself is not built.
+// onValueChanged. The drop-down list itself is not built.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -23,18 +23,15 @@ namespace UnityEngine.UI
         [Serializable]
         public class DropdownEvent : UnityEvent<int> { }
 
-        [SerializeField] Text m_CaptionText;
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
-
-        public List<OptionData> options { get { return m_Options; } set { m_Options = value; RefreshShownValue(); } }
+        public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
 
         public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
-        // Kept within the options; a change shows the new option and invokes onValueChanged.
+        // Kept within the options; a change invokes onValueChanged.
         public int value
         {
             get { return m_Value; }
@@ -43,21 +40,13 @@ namespace UnityEngine.UI
                 int v = m_Options.Count == 0 ? 0 : Mathf.Clamp(value, 0, m_Options.Count - 1);
                 if (m_Value == v) return;
                 m_Value = v;
-                RefreshShownValue();
                 m_OnValueChanged.Invoke(v);
             }
-        }
-
-        public void RefreshShownValue()
-        {
-            if (m_CaptionText == null) return;
-            m_CaptionText.text = m_Options.Count > 0 && m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value].text ?? "" : "";
         }
 
         public void AddOptions(List<string> options)
         {
             foreach (var s in options) m_Options.Add(new OptionData(s));
-            RefreshShownValue();
         }
 
         // Empties the list and goes back to the first index without invoking onValueChanged.
@@ -65,7 +54,6 @@ namespace UnityEngine.UI
         {
             m_Options.Clear();
             m_Value = 0;
-            RefreshShownValue();
         }
     }
 }

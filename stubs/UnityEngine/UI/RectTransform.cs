@@ -1,34 +1,21 @@
-// Stand-in for UnityEngine.RectTransform (Unity engine): a Transform with anchors, pivot and size; its rect
-// follows from the parent's rect and the anchors, and its world corners from the transform.
+// Stand-in for UnityEngine.RectTransform (Unity engine): a Transform with a pivot and a size; its rect follows
+// from them, and its world corners from the transform.
 using System;
 
 namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        [SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        [SerializeField] Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         [SerializeField] Vector2 m_SizeDelta = new Vector2(100f, 100f);
         [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 
-        // The size is sizeDelta plus the part of the parent's size between the anchors.
+        // The anchors are together (the host sets none), so the size is sizeDelta.
         public Rect rect
         {
-            get
-            {
-                var size = m_SizeDelta;
-                if (parent is RectTransform p)
-                {
-                    var ps = p.rect.size;
-                    size = new Vector2(size.x + ps.x * (m_AnchorMax.x - m_AnchorMin.x), size.y + ps.y * (m_AnchorMax.y - m_AnchorMin.y));
-                }
-                return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
-            }
+            get { return new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y); }
         }
 
         // Bottom left, top left, top right, bottom right, in world space.
