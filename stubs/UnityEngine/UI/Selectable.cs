@@ -1,21 +1,17 @@
-// Stand-in for UnityEngine.UI.Selectable (Unity UI): whether it is interactable, selecting it through the
-// current event system, and whether it holds the selection.
+// Stand-in for UnityEngine.UI.Selectable (Unity UI): whether it is interactable, and selecting it through the
+// current event system.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
-    public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, ISelectHandler
     {
         [SerializeField] bool m_Interactable = true;
-
-        bool hasSelection;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
         public virtual bool IsInteractable() { return m_Interactable; }
-
-        internal bool HasSelection { get { return hasSelection; } }
 
         public virtual void Select()
         {
@@ -24,8 +20,6 @@ namespace UnityEngine.UI
             system.SetSelectedGameObject(gameObject);
         }
 
-        public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
-
-        public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
+        public virtual void OnSelect(BaseEventData eventData) { }
     }
 }
