@@ -7,36 +7,25 @@ public static class Controllers
     const float Clip = 0.25f;
 
     // UIScreen: bool Show; states Hidden, Showing, Shown, Hidding.
-    public static RuntimeAnimatorController Screen()
-    {
-        var c = EngineHost.Controller("Screen");
-        EngineHost.AddParameter(c, "Show", AnimatorControllerParameterType.Bool);
-        EngineHost.AddState(c, "Hidden", Clip);
-        EngineHost.AddState(c, "Showing", Clip);
-        EngineHost.AddState(c, "Shown", Clip);
-        EngineHost.AddState(c, "Hidding", Clip);
-        EngineHost.AddBehaviour(c, new BehaviourCallbacks());
-        EngineHost.AddTransition(c, "Hidden", "Showing", false, ("Show", If.If, 0f));
-        EngineHost.AddTransition(c, "Showing", "Shown", true);
-        EngineHost.AddTransition(c, "Shown", "Hidding", false, ("Show", If.IfNot, 0f));
-        EngineHost.AddTransition(c, "Hidding", "Hidden", true);
-        return c;
-    }
+    public static RuntimeAnimatorController Screen() { return Cycle("Screen", "Show", "Hidden", "Showing", "Shown", "Hidding"); }
 
     // SystemWindow: bool Enter; states OnHidden, OnEnter, OnIddle, OnExit.
-    public static RuntimeAnimatorController Window()
+    public static RuntimeAnimatorController Window() { return Cycle("Window", "Enter", "OnHidden", "OnEnter", "OnIddle", "OnExit"); }
+
+    // Hidden until the flag is set, then in and shown; out again once it is cleared. BehaviourCallbacks hears each state.
+    public static RuntimeAnimatorController Cycle(string name, string flag, string hidden, string entering, string shown, string leaving)
     {
-        var c = EngineHost.Controller("Window");
-        EngineHost.AddParameter(c, "Enter", AnimatorControllerParameterType.Bool);
-        EngineHost.AddState(c, "OnHidden", Clip);
-        EngineHost.AddState(c, "OnEnter", Clip);
-        EngineHost.AddState(c, "OnIddle", Clip);
-        EngineHost.AddState(c, "OnExit", Clip);
+        var c = EngineHost.Controller(name);
+        EngineHost.AddParameter(c, flag, AnimatorControllerParameterType.Bool);
+        EngineHost.AddState(c, hidden, Clip);
+        EngineHost.AddState(c, entering, Clip);
+        EngineHost.AddState(c, shown, Clip);
+        EngineHost.AddState(c, leaving, Clip);
         EngineHost.AddBehaviour(c, new BehaviourCallbacks());
-        EngineHost.AddTransition(c, "OnHidden", "OnEnter", false, ("Enter", If.If, 0f));
-        EngineHost.AddTransition(c, "OnEnter", "OnIddle", true);
-        EngineHost.AddTransition(c, "OnIddle", "OnExit", false, ("Enter", If.IfNot, 0f));
-        EngineHost.AddTransition(c, "OnExit", "OnHidden", true);
+        EngineHost.AddTransition(c, hidden, entering, false, (flag, If.If, 0f));
+        EngineHost.AddTransition(c, entering, shown, true);
+        EngineHost.AddTransition(c, shown, leaving, false, (flag, If.IfNot, 0f));
+        EngineHost.AddTransition(c, leaving, hidden, true);
         return c;
     }
 

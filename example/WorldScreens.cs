@@ -2,7 +2,6 @@
 // the rating windows it opens) and the league standings (with the win/lose popup and the rewards window).
 using UnityEngine;
 using UnityEngine.UI;
-using If = UnityEngine.EngineHost.AnimatorConditionMode;
 
 public static class WorldScreens
 {
@@ -146,16 +145,5 @@ public static class WorldScreens
     }
 
     // WinLoseWindow: bool show; the SystemWindow states OnHidden, OnEnter, OnIddle, OnExit.
-    static RuntimeAnimatorController WinLose()
-    {
-        var c = EngineHost.Controller("WinLose");
-        EngineHost.AddParameter(c, "show", AnimatorControllerParameterType.Bool);
-        foreach (var state in new[] { "OnHidden", "OnEnter", "OnIddle", "OnExit" }) EngineHost.AddState(c, state, 0.25f);
-        EngineHost.AddBehaviour(c, new BehaviourCallbacks());
-        EngineHost.AddTransition(c, "OnHidden", "OnEnter", false, ("show", If.If, 0f));
-        EngineHost.AddTransition(c, "OnEnter", "OnIddle", true);
-        EngineHost.AddTransition(c, "OnIddle", "OnExit", false, ("show", If.IfNot, 0f));
-        EngineHost.AddTransition(c, "OnExit", "OnHidden", true);
-        return c;
-    }
+    static RuntimeAnimatorController WinLose() { return Controllers.Cycle("WinLose", "show", "OnHidden", "OnEnter", "OnIddle", "OnExit"); }
 }
