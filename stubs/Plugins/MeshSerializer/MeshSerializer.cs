@@ -21,23 +21,8 @@ public static class MeshSerializer
                 writer.Write(Version);
                 writer.Write(mesh.name ?? "");
 
-                Vector3[] vertices = mesh.vertices ?? new Vector3[0];
-                writer.Write(vertices.Length);
-                foreach (Vector3 v in vertices)
-                {
-                    writer.Write(v.x);
-                    writer.Write(v.y);
-                    writer.Write(v.z);
-                }
-
-                Vector3[] normals = mesh.normals ?? new Vector3[0];
-                writer.Write(normals.Length);
-                foreach (Vector3 n in normals)
-                {
-                    writer.Write(n.x);
-                    writer.Write(n.y);
-                    writer.Write(n.z);
-                }
+                Write(writer, mesh.vertices);
+                Write(writer, mesh.normals);
 
                 Vector2[] uv = mesh.uv ?? new Vector2[0];
                 writer.Write(uv.Length);
@@ -69,13 +54,8 @@ public static class MeshSerializer
             var mesh = new Mesh();
             mesh.name = reader.ReadString();
 
-            var vertices = new Vector3[reader.ReadInt32()];
-            for (int i = 0; i < vertices.Length; i++)
-                vertices[i] = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
-
-            var normals = new Vector3[reader.ReadInt32()];
-            for (int i = 0; i < normals.Length; i++)
-                normals[i] = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+            Vector3[] vertices = ReadVector3s(reader);
+            Vector3[] normals = ReadVector3s(reader);
 
             var uv = new Vector2[reader.ReadInt32()];
             for (int i = 0; i < uv.Length; i++)
@@ -95,5 +75,25 @@ public static class MeshSerializer
             mesh.RecalculateBounds();
             return mesh;
         }
+    }
+
+    static void Write(BinaryWriter writer, Vector3[] values)
+    {
+        values = values ?? new Vector3[0];
+        writer.Write(values.Length);
+        foreach (Vector3 v in values)
+        {
+            writer.Write(v.x);
+            writer.Write(v.y);
+            writer.Write(v.z);
+        }
+    }
+
+    static Vector3[] ReadVector3s(BinaryReader reader)
+    {
+        var values = new Vector3[reader.ReadInt32()];
+        for (int i = 0; i < values.Length; i++)
+            values[i] = new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
+        return values;
     }
 }
