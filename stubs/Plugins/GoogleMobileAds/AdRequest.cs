@@ -1,29 +1,16 @@
 // Stand-in for Google Mobile Ads for Unity (GoogleMobileAds.Api.AdRequest and its Builder): the request an ad
-// is loaded with; it carries the test device ids.
-using System.Collections.Generic;
-
+// is loaded with. With no ad network, the test device ids it is given go nowhere.
 namespace GoogleMobileAds.Api
 {
     public class AdRequest
     {
-        internal readonly List<string> TestDevices;
-
-        AdRequest(Builder builder)
-        {
-            TestDevices = new List<string>(builder.testDevices);
-        }
+        AdRequest() { }
 
         public class Builder
         {
-            internal readonly List<string> testDevices = new List<string>();
+            public Builder AddTestDevice(string deviceId) { return this; }
 
-            public Builder AddTestDevice(string deviceId)
-            {
-                testDevices.Add(deviceId);
-                return this;
-            }
-
-            public AdRequest Build() { return new AdRequest(this); }
+            public AdRequest Build() { return new AdRequest(); }
         }
     }
 }

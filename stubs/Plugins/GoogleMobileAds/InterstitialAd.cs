@@ -9,11 +9,10 @@ namespace GoogleMobileAds.Api
 {
     public class InterstitialAd
     {
-        readonly string adUnitId;
         bool loaded;
         bool destroyed;
 
-        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+        public InterstitialAd(string adUnitId) { }
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;

@@ -1,8 +1,5 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): the listener a game implements (IStoreListener), what it is
-// given (IStoreController, IExtensionProvider, IAppleExtensions, PurchaseEventArgs) and the reasons and results
-// it deals in.
-using System;
-
+// given (IStoreController, IExtensionProvider, PurchaseEventArgs) and the reasons and results it deals in.
 namespace UnityEngine.Purchasing
 {
     public interface IStoreListener
@@ -21,21 +18,9 @@ namespace UnityEngine.Purchasing
         ProductCollection products { get; }
 
         void InitiatePurchase(Product product);
-
-        void InitiatePurchase(string productId);
     }
 
-    public interface IStoreExtension { }
-
-    public interface IExtensionProvider
-    {
-        T GetExtension<T>() where T : IStoreExtension;
-    }
-
-    public interface IAppleExtensions : IStoreExtension
-    {
-        void RestoreTransactions(Action<bool> callback);
-    }
+    public interface IExtensionProvider { }
 
     public class PurchaseEventArgs
     {

@@ -14,7 +14,7 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    sealed class StoreController : IStoreController, IExtensionProvider, IAppleExtensions
+    sealed class StoreController : IStoreController, IExtensionProvider
     {
         readonly IStoreListener listener;
 
@@ -25,8 +25,6 @@ namespace UnityEngine.Purchasing
         }
 
         public ProductCollection products { get; private set; }
-
-        public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId)); }
 
         public void InitiatePurchase(Product product)
         {
@@ -43,14 +41,6 @@ namespace UnityEngine.Purchasing
             {
                 listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
             }
-        }
-
-        public T GetExtension<T>() where T : IStoreExtension { return (T)(IStoreExtension)this; }
-
-        // Nothing was ever bought, so there is nothing to restore.
-        public void RestoreTransactions(System.Action<bool> callback)
-        {
-            if (callback != null) callback(true);
         }
     }
 }

@@ -90,8 +90,6 @@ namespace UnityEngine.Events
 
         protected void AddCall(Delegate call) { runtimeCalls.Add(call); }
 
-        protected void RemoveCall(Delegate call) { runtimeCalls.Remove(call); }
-
         public void RemoveAllListeners() { runtimeCalls.Clear(); }
 
         // Persistent listeners first, then the runtime ones, each over the list as it was when Invoke began.
@@ -109,8 +107,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { AddCall(call); }
 
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
-
         public void Invoke() { InvokeAll(null, d => ((UnityAction)d)()); }
     }
 
@@ -120,8 +116,6 @@ namespace UnityEngine.Events
         internal override Type ArgumentType { get { return typeof(T0); } }
 
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 
         public void Invoke(T0 arg0) { InvokeAll(arg0, d => ((UnityAction<T0>)d)(arg0)); }
     }
