@@ -217,7 +217,7 @@ public class UnityAdsTest : MonoBehaviour
 
     static void ADMOBInterstitialBasedVideo_OnAdFailedToLoad(object sender, AdFailedToLoadEventArgs e)
     {
-        Singletons.LogEvent("ADS_DMOB", "Interstitial", "Loaded");
+        Singletons.LogEvent("ADS_DMOB", "Interstitial", "Failed by Reason:" + e.Message);
         print("InterstitialBasedVideo_OnAdFailedToLoad event received");
         DestroyInterstitial();
 
