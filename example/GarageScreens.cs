@@ -1,7 +1,7 @@
 // The host part: the garage screens' prefabs (see ScreenPrefabs): "EditPlayer" (the car and driver editor with
-// paint and repairs) and "Shop" (items for coins, with the coins window: packs for real money and the rewarded
-// video), and the assets the editor loads: the cars' and drivers' menu prefabs, each car's paint map and the
-// driver-and-car animator controllers.
+// paint and repairs) and "Shop" (items for coins), the coins window that the coins panel opens (packs for real
+// money and the rewarded video), and the assets the editor loads: the cars' and drivers' menu prefabs, each car's
+// paint map and the driver-and-car animator controllers.
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -91,8 +91,6 @@ public static class GarageScreens
         shop.BuyButton = Build.Button("Buy", t, shop, "OnPressBuy");
         Build.Button("Back", t, shop, "OnPressBack");
         Build.Button("ResetStory", t, shop, "ResetStory");
-
-        BuildBuyCoins(t);
     }
 
     // One item of the shop's list: the catalogue item it sells (ShopElement takes the catalogue's entry of that
@@ -107,9 +105,9 @@ public static class GarageScreens
         return element;
     }
 
-    // The coins window: the coin packs for real money ("elmetra" + coins; the coins of a pack are its label,
+    // The coins window, beside the coins panel in the main menu scene: the coin packs for real money ("elmetra" + coins; the coins of a pack are its label,
     // from the catalogue) and the rewarded video (its coins, from the catalogue's "onShowVideo").
-    static void BuildBuyCoins(Transform parent)
+    public static BuyCoins BuildBuyCoins(Transform parent)
     {
         var go = Build.Obj("BuyCoins", parent, typeof(RectTransform));
         Build.Animator(go, Controllers.Window());
@@ -128,8 +126,9 @@ public static class GarageScreens
             var buy = Build.Button("Buy" + coins, go.transform);
             EngineHost.AddPersistentListener(buy.onClick, window, "OnPressBuy", coins);
         }
-        Build.Button("RewardedVideo", go.transform, window, "OnShowRewardedVideo");
+        Build.Button("VideoForCoins", go.transform, window, "OnShowRewardedVideo").gameObject.AddComponent<InactivateButton>();
         window.OnStartSelectedButton = Build.Button("Close", go.transform, window, "OnPressClose").gameObject;
+        return window;
     }
 
     static Text PackLabel(string name, Transform parent, string item, string coins)

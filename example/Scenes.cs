@@ -49,7 +49,7 @@ public static class Scenes
         Build.Add<LocalizationMgr>("LocalizationMgr", root.transform).stringDictionary = new StringDictionary();
         BuildLoadingScreen(root.transform);
         BuildQuitGame(root.transform);
-        Build.Add<UnityAdsTest>("Ads", root.transform);
+        Build.Add<UnityAdsTest>("Ads", root.transform).FenvilinAds = Adverts.InHouse();
         Build.Add<UserInventory>("UserInventory", root.transform).InventoryData = new InventoryData { VirtualMoney = 100 };
         Build.Add<UnityShop>("UnityShop", root.transform).MyShopInventary = Content.Catalogue();
         Build.Add<Purchaser>("Purchaser", root.transform);
@@ -102,7 +102,10 @@ public static class Scenes
 
         var money = Build.Obj("Coins", root.transform);
         Build.Animator(money, Controllers.Panel());
-        money.AddComponent<MoneyUpdate>().coins = Build.Text("Count", money.transform);
+        var coins = money.AddComponent<MoneyUpdate>();
+        coins.coins = Build.Text("Count", money.transform);
+        coins.buyCoins = GarageScreens.BuildBuyCoins(root.transform);
+        Build.Button("AddCoins", money.transform, coins, "OnPressBuyCoins");
 
         var stars = Build.Obj("Stars", root.transform);
         Build.Animator(stars, Controllers.Panel());

@@ -20,7 +20,7 @@ public static class ScreenPrefabs
             Build.Button("Shop", go.transform, menu, "OnPressShop");
             Build.Button("Settings", go.transform, menu, "OnPressSetup");
             Build.Button("Credits", go.transform, menu, "OnPressCredits");
-            Build.Button("RewardedVideo", go.transform, menu, "OnShowRewardedVideo");
+            Build.Button("RewardedVideo", go.transform, menu, "OnShowRewardedVideo").gameObject.AddComponent<InactivateButton>();
             Build.Button("Exit", go.transform, menu, "OnPressExit");
         });
     }

@@ -4,13 +4,14 @@ using UnityEngine.UI;
 /// <summary>
 /// Menu panel with the user's coins; other scripts reach it through the static Singleton. While
 /// shown it keeps the count up to date and shakes on a VIBRATE_COINS message (coins won, or too
-/// few coins for a purchase).
+/// few coins for a purchase). Its button opens the window that sells coins.
 /// </summary>
 public class MoneyUpdate : MonoBehaviour
 {
     public static MoneyUpdate Singleton;
     public Text coins;
     public Animator anim;
+    public BuyCoins buyCoins;
 
     bool shown;
     MessageBox mail;
@@ -43,6 +44,11 @@ public class MoneyUpdate : MonoBehaviour
             mail = FindObjectOfType<BaseScene>().Mail;
             mail.Register(transform, ReceiverCallBack);
         }
+    }
+
+    public void OnPressBuyCoins()
+    {
+        buyCoins.animator.SetBool("Enter", true);
     }
 
     private void Update()

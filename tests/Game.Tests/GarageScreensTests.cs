@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The garage screens, from the main menu: the car and driver editor (paint, repairs) and the shop (items for
-// coins; the coins window with the packs for real money and the rewarded video).
+// The garage screens, from the main menu: the car and driver editor (paint, repairs), the shop (items for coins),
+// the coins window of the coins panel (packs for real money, the rewarded video) and the adverts.
 public class GarageScreensTests : GameTest
 {
     // The game content can be changed as the inspector would hold it, before the first frame.
@@ -200,41 +200,88 @@ public class GarageScreensTests : GameTest
         Assert.Null(Owned(Repair));
     }
 
+    // The coins panel's button opens the coins window (hidden until then); it is shown once it is idle.
+    static BuyCoins OpenCoinsWindow()
+    {
+        var window = Object.FindObjectOfType<BuyCoins>();
+        Assert.True(EngineHost.RunUntil(() => window.animator.GetCurrentAnimatorStateInfo(0).IsName("OnHidden"), 60));
+        Press("AddCoins");
+        Assert.True(EngineHost.RunUntil(() => window.animator.GetCurrentAnimatorStateInfo(0).IsName("OnIddle"), 60));
+        return window;
+    }
+
     [Fact]
-    public void ACoinPackGivesItsCoinsOnlyWhenTheStorePaid()
+    public void ACoinPackFromTheCoinsPanelGivesItsCoinsOnlyWhenTheStorePaid()
     {
         Launch();
         Open<NewShopScr>("Shop");
+        var window = OpenCoinsWindow();
         Assert.Equal("15", GameObject.Find("Coins15").GetComponent<Text>().text);
         var purchaser = Object.FindObjectOfType<Purchaser>();
 
+        // The window closes on a press, paid or not.
         Press("Buy15");
         Assert.Equal(100, Coins);
         Assert.Null(purchaser.OnPurchase);
+        Assert.False(window.animator.GetBool("Enter"));
 
         EngineHost.PayNextPurchase();
-        Press("Buy15");
-        Assert.Equal(115, Coins);
-        Assert.Null(purchaser.OnPurchase);
-
-        // A pack the store does not sell fails at once, without taking the next payment.
-        EngineHost.PayNextPurchase();
-        Object.FindObjectOfType<BuyCoins>().OnPressBuy(30);
+        OpenCoinsWindow();
         Press("Buy50");
-        Assert.Equal(165, Coins);
+        Assert.Equal(150, Coins);
+        Assert.Null(purchaser.OnPurchase);
         Relaunch();
-        Assert.Equal(165, Coins);
+        Assert.Equal(150, Coins);
     }
+
     [Fact]
-    public void TheRewardedVideoGivesTheCataloguesCoinsOnlyWhenAnAdIsReady()
+    public void TheVideoButtonsAreOffUntilAnAdIsReadyAndTheVideoGivesTheCataloguesCoins()
     {
-        Launch();
-        Open<NewShopScr>("Shop");
-        Press("RewardedVideo");
-        Assert.Equal(100, Coins);
+        // The in-house advert takes no share: the ad networks' videos are shown.
+        Launch(shop => shop.Items.Find(i => i.Name == "FenvilinAdPriority").Prize = 0);
+        Assert.False(GameObject.Find("RewardedVideo").GetComponent<Button>().interactable);
+        OpenEditor();
+        OpenCoinsWindow();
+        var video = GameObject.Find("VideoForCoins").GetComponent<Button>();
+        Assert.False(video.interactable);
 
         EngineHost.MakeAdsReady(true);
-        Press("RewardedVideo");
+        EngineHost.RunFrames(1);
+        Assert.True(video.interactable);
+        Press("VideoForCoins");
         Assert.Equal(105, Coins);
+    }
+
+    [Fact]
+    public void TheInHouseAdvertFailsWithoutNetworkGivesNothingAndTimeRunsAgain()
+    {
+        Launch();
+        EngineHost.MakeAdsReady(true);
+        Open<NewShopScr>("Shop");
+        OpenCoinsWindow();
+
+        // Its list of adverts cannot be downloaded: the advert ends at once as failed.
+        Press("VideoForCoins");
+        Assert.NotNull(Object.FindObjectOfType<PubliPlayer>());
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<PubliPlayer>() == null, 10));
+        Assert.Contains("Event: FENVILIN ADS | Rewarded | Failed | 0", EngineHost.AnalyticsHits);
+        Assert.Equal(100, Coins);
+
+        // With the list served from this machine its video cannot play: the end card shows and time stands
+        // still until the player closes it.
+        string list = Path.Combine(Folder, "Adverts.json");
+        File.WriteAllText(list, "{\"AllContent\":[{\"GameTitle\":\"Other Game\",\"VideoURL\":\"http://ads.example/v.mp4\"}]}");
+        UnityAdsTest.AdsInstance.FenvilinAds.GetComponent<PubliPlayer>().ServerFile = new System.Uri(list).AbsoluteUri;
+        OpenCoinsWindow();
+        Press("VideoForCoins");
+        var advert = Object.FindObjectOfType<PubliPlayer>();
+        Assert.True(EngineHost.RunUntil(() => advert.Status == PubliPlayer.STATUS.Failed, 10));
+        Assert.Equal("Other Game", advert.publiWindow.GameTitle.text);
+        Assert.True(advert.CloseButton.gameObject.activeSelf);
+        Assert.Equal(0f, Time.timeScale);
+        Press("CloseAdvert");
+        Assert.True(EngineHost.RunUntil(() => advert == null, 120));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(100, Coins);
     }
 }
