@@ -65,6 +65,10 @@ public static class GarageScreens
         foreach (var key in PaintParts) picker.dropdown.options.Add(new Dropdown.OptionData(key));
 
         var palette = Build.Image("Palette", t).gameObject.AddComponent<PalettePicker>();
+        palette.image = palette.GetComponent<Image>();
+        // The palette's picture: one colour.
+        palette.sprite = Resources.Load<Sprite>("UI/Palette");
+        palette.sprite.texture.SetPixel(0, 0, Color.green);
         palette.MySelectedColor = Build.Image("SelectedColor", palette.transform);
         palette.R = Build.Add<Slider>("R", palette.transform);
         palette.G = Build.Add<Slider>("G", palette.transform);

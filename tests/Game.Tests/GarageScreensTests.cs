@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -283,5 +284,17 @@ public class GarageScreensTests : GameTest
         Assert.True(EngineHost.RunUntil(() => advert == null, 120));
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(100, Coins);
+    }
+
+    [Fact]
+    public void PickingOnThePalettePaintsThePartItsColour()
+    {
+        Launch();
+        var editor = OpenEditor();
+        EngineHost.RunFrames(30);
+        var click = new PointerEventData(EventSystem.current) { pressEventCamera = Camera.main };
+        ExecuteEvents.Execute(GameObject.Find("Palette"), click, ExecuteEvents.pointerClickHandler);
+        var skin = (Texture2D)editor.lastLoadedCar.transform.Find("Chasis").GetComponent<Renderer>().material.mainTexture;
+        Assert.Equal(Color.green, skin.GetPixel(0, 0));
     }
 }

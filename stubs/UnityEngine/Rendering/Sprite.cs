@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Sprite (Unity engine): its texture and rectangles as plain state. A placeholder
-// sprite (from Resources) has no texture and an empty rectangle.
+// sprite (from Resources) is one pixel: its texture is a blank texture of its rectangle, the whole of it.
 namespace UnityEngine
 {
     public class Sprite : Object
@@ -8,7 +8,11 @@ namespace UnityEngine
         Rect m_Rect;
         Rect m_TextureRect;
 
-        Sprite() { }
+        Sprite()
+        {
+            m_Rect = m_TextureRect = new Rect(0f, 0f, 1f, 1f);
+            m_Texture = new Texture2D(1, 1);
+        }
 
         public Texture2D texture { get { return m_Texture; } }
 
