@@ -1,6 +1,6 @@
 // The host part: the game's own adverts: the in-house advert prefab that UnityAdsTest shows (PubliPlayer: the video
 // with its countdown, sound and close buttons, and the end card, PubliWindow, with the advertised game's download
-// link).
+// link), and the cross-marketing offer of the main menu scene.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -36,5 +36,12 @@ public static class Adverts
             player.publiWindow = window;
             return go;
         });
+    }
+
+    // The offer of another game of the maker, in the main menu.
+    public static void CrossMarketing(Transform parent)
+    {
+        var offer = Build.Button("CrossMarketing", parent);
+        EngineHost.AddPersistentListener(offer.onClick, offer.gameObject.AddComponent<CrossMarketing>(), "OnCrossMarketing");
     }
 }

@@ -106,6 +106,7 @@ public static class Scenes
         coins.coins = Build.Text("Count", money.transform);
         coins.buyCoins = GarageScreens.BuildBuyCoins(root.transform);
         Build.Button("AddCoins", money.transform, coins, "OnPressBuyCoins");
+        Adverts.CrossMarketing(root.transform);
 
         var stars = Build.Obj("Stars", root.transform);
         Build.Animator(stars, Controllers.Panel());

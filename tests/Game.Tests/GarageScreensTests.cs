@@ -297,4 +297,13 @@ public class GarageScreensTests : GameTest
         var skin = (Texture2D)editor.lastLoadedCar.transform.Find("Chasis").GetComponent<Renderer>().material.mainTexture;
         Assert.Equal(Color.green, skin.GetPixel(0, 0));
     }
+
+    [Fact]
+    public void TheCrossMarketingOfferOpensItsStorePageAndRecordsTheHit()
+    {
+        Launch();
+        string log = CaptureLog(() => Press("CrossMarketing"));
+        Assert.Contains("Application.OpenURL: market://details?id=com.FenvilinGames.SoccerParadox", log);
+        Assert.Contains("Event: MainMenu | CrossMarketing | Android | 1", EngineHost.AnalyticsHits);
+    }
 }
