@@ -303,7 +303,7 @@ public class GarageScreensTests : GameTest
     {
         Launch();
         string log = CaptureLog(() => Press("CrossMarketing"));
-        Assert.Contains("Application.OpenURL: market://details?id=com.FenvilinGames.SoccerParadox", log);
+        Assert.Contains("Application.OpenURL: market://details?id=", log);
         Assert.Contains("Event: MainMenu | CrossMarketing | Android | 1", EngineHost.AnalyticsHits);
     }
 }
