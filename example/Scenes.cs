@@ -53,6 +53,11 @@ public static class Scenes
         Build.Add<UserInventory>("UserInventory", root.transform).InventoryData = new InventoryData { VirtualMoney = 100 };
         Build.Add<UnityShop>("UnityShop", root.transform).MyShopInventary = Content.Catalogue();
         Build.Add<Purchaser>("Purchaser", root.transform);
+        // The input map the menus read, Escape and the back-quote key, and the Facebook SDK's start.
+        Build.Add<MyInputScript>("Input", root.transform);
+        Build.Add<EscapeMgr>("EscapeMgr", root.transform);
+        Build.Add<BackQuoteListener>("BackQuoteListener", root.transform);
+        Build.Add<FacebookAPI>("Facebook", root.transform);
     }
 
     static void BuildLoadingScreen(Transform parent)
@@ -73,7 +78,8 @@ public static class Scenes
     static void BuildQuitGame(Transform parent)
     {
         var go = Build.Obj("QuitGame", parent);
-        Build.Animator(go, Controllers.Window());
+        // Unscaled: the dialog stops time before it animates in.
+        Build.Animator(go, Controllers.Window()).updateMode = AnimatorUpdateMode.UnscaledTime;
         var quit = go.AddComponent<QuitGame>();
         quit.loading = parent.GetComponentInChildren<LoadingScreen>();
         quit.MyOwnSystem = Build.Obj("EventSystem", go.transform, typeof(EventSystem), typeof(StandaloneInputModule)).GetComponent<EventSystem>();
@@ -97,7 +103,7 @@ public static class Scenes
         foreach (var key in ScreenKeys) screens.Screens.Add(key, "Screens/" + key);
 
         var fade = Build.Obj("Fade", camera.transform, typeof(MeshRenderer));
-        fade.GetComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Transparent")) { color = Color.black };
+        fade.GetComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Transparent")) { color = new Color(0f, 0f, 0f, 0f) };
         fade.AddComponent<FadeMgr>().renderer = fade.GetComponent<MeshRenderer>();
 
         var money = Build.Obj("Coins", root.transform);

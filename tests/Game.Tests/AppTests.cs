@@ -3,14 +3,31 @@ using Xunit;
 
 public class AppTests : GameTest
 {
-    [Fact]
-    public void BackQuoteListenerQuitsOnTheBackQuoteKeyOnly()
-    {
-        new GameObject("Debug").AddComponent<BackQuoteListener>();
-        EngineHost.SetKey(KeyCode.Escape, true);
-        EngineHost.RunFrames(2);
-        Assert.False(EngineHost.HasQuit);
+    static bool Asking() { return QuitGame.Singleton.animator.GetCurrentAnimatorStateInfo(0).IsName("OnIddle"); }
 
+    [Fact]
+    public void ExitAndEscapeAskBeforeQuittingNoGoesBackAndYesQuits()
+    {
+        Launch();
+        Press("Exit");
+        Assert.True(EngineHost.RunUntil(Asking, 60));
+        Assert.Equal(0f, Time.timeScale);
+        Press("No");
+        Assert.True(EngineHost.RunUntil(() => !QuitGame.Singleton.gameObject.activeSelf, 60));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(GameHost.MainMenuShown());
+
+        EngineHost.SetKey(KeyCode.Escape, true);
+        Assert.True(EngineHost.RunUntil(Asking, 60));
+        Assert.False(EngineHost.HasQuit);
+        Press("Yes");
+        Assert.True(EngineHost.HasQuit);
+    }
+
+    [Fact]
+    public void TheBackQuoteKeyQuits()
+    {
+        Launch();
         EngineHost.SetKey(KeyCode.BackQuote, true);
         EngineHost.RunFrames(1);
         Assert.True(EngineHost.HasQuit);

@@ -13,6 +13,8 @@ public class StartTests : GameTest
         Assert.True(EngineHost.RunUntil(GameHost.MainMenuShown, 600));
         Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.True(Object.FindObjectOfType<BaseScene>().activated);
+        // No fade covers it.
+        Assert.False(Object.FindObjectOfType<FadeMgr>().renderer.enabled);
         Assert.Equal("Loading", LocalizationMgr.Singleton.GetLocalizatedKey("Loading"));
     }
 }
