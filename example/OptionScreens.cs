@@ -33,6 +33,13 @@ public static class OptionScreens
             Slider("ShadersQuality", t, settings, "SetShaderQuality", 0f, 2f, true);
             Build.Button("GlassesMode", t, settings, "SetGlassesMode");
             Toggle("Advertisement", t, settings, "ActivateAdvertisment");
+            // The controls: each remap button hands its label to the handler, which shows the new binding there.
+            var input = go.AddComponent<MyInputScript>();
+            foreach (var action in new[] { "XAxis", "YAxis", "Shoot", "Pass", "PowerUp", "LPower", "RPower", "Settings" })
+            {
+                var remap = Build.Button("Remap" + action, t);
+                EngineHost.AddPersistentListener(remap.onClick, input, "OnPress" + action, Build.Text("Binding", remap.transform).transform);
+            }
             settings.StartOption = Build.Button("Back", t, settings, "GoBack").gameObject;
         });
 

@@ -106,6 +106,15 @@ public static class Scenes
         fade.GetComponent<MeshRenderer>().material = new Material(Shader.Find("Unlit/Transparent")) { color = new Color(0f, 0f, 0f, 0f) };
         fade.AddComponent<FadeMgr>().renderer = fade.GetComponent<MeshRenderer>();
 
+        // The eye-magic glasses view of the interface camera, switched by the glasses mode.
+        var stereo = Build.Obj("Stereo", root.transform);
+        var vision = stereo.AddComponent<FalseStereoscopicVision>();
+        vision.UICamera = Build.Add<Camera>("UICamera", root.transform);
+        vision.RenderTextures = new List<RenderTexture>();
+        vision.Materials = new List<Material>();
+        vision.RenderPlanes = new List<GameObject>();
+        stereo.AddComponent<FalseStereiscopicVisionWatcher>().falseStereoscopic = vision;
+
         var money = Build.Obj("Coins", root.transform);
         Build.Animator(money, Controllers.Panel());
         money.AddComponent<MoneyUpdate>().coins = Build.Text("Count", money.transform);

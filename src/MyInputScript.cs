@@ -274,6 +274,8 @@ public class MyInputScript : MonoBehaviour {
     }
     void UpdateInput()
     {
+        // The system is null in Start while a screen switch has the event system off.
+        if (system == null) system = EventSystem.current;
         StandaloneInputModule standalone = system.GetComponent<StandaloneInputModule>();
         // "Empty" is never written by the scan, but the guard keeps the module's own axis names in
         // case it appears.

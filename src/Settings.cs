@@ -263,6 +263,8 @@ public class Settings : UIScreen
 
     public void SetGlassesMode()
     {
+        setup.data.Settings.glassesMode = setup.data.Settings.glassesMode == StereoscopicVision.STEREOSCOPIC_TYPE.eye_magic ? StereoscopicVision.STEREOSCOPIC_TYPE.none : StereoscopicVision.STEREOSCOPIC_TYPE.eye_magic;
+        setup.Save();
     }
     public void SetStereoscopicDistance(float value)
     {
@@ -286,5 +288,7 @@ public class Settings : UIScreen
     }
     public void ActivateAdvertisment(bool yes)
     {
+        setup.data.Settings.advertismentActivate = yes;
+        setup.Save();
     }
 }

@@ -357,9 +357,13 @@ public class SettingsInGame : UIScreen
 
     public void SetGlassesMode(int value)
     {
+        setup.data.Settings.glassesMode = (StereoscopicVision.STEREOSCOPIC_TYPE)value;
+        setup.Save();
     }
     public void SetStereoscopicDistance(float value)
     {
+        setup.data.Settings.StereoscopicDistance = (float)value;
+        setup.Save();
     }
     /// <summary>
     /// Stored only; the level is applied when leaving through BackToGame or BackToMenu.
@@ -386,5 +390,7 @@ public class SettingsInGame : UIScreen
 
     public void ActivateAdvertisment(bool yes)
     {
+        setup.data.Settings.advertismentActivate = yes;
+        setup.Save();
     }
 }

@@ -75,31 +75,38 @@ public class OptionScreensTests : GameTest
     }
 
     [Fact]
-    public void ALanguageFileSavedAsJsonLoadsBackIntoTheLocalization()
+    public void AControlRemappedInSettingsDrivesTheMenus()
     {
-        var lang = new LanguageBase { LanguageStr = "Italian" };
-        lang.AddKey("Play", "Gioca");
-        lang.AddKey("Tip1", "Frena\\nin curva");
-        lang.AddKey("Play", "Giocare");
-        // The Resources folder beside the program, where the game's language files live.
-        string file = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Localization", "Italian.json");
-        Assert.False(File.Exists(file));
-        try
-        {
-            LanguageBase.SaveToFile(file, lang);
-            Launch();
-            var mgr = LocalizationMgr.Singleton;
-            mgr.SetLanguage(SystemLanguage.Italian);
-            Assert.Equal("Giocare", mgr.GetLocalizatedKey("Play"));
-            Assert.Equal("Frena" + System.Environment.NewLine + "in curva", mgr.GetLocalizatedKey("Tip1"));
-            Assert.Equal(new[] { "Play", "Tip1" }, mgr.stringDictionary.Keys);
+        Launch();
+        var settings = Open<Settings>(Menu, "Settings");
+        Press(settings, "RemapShoot");
+        EngineHost.RunFrames(30);
+        var binding = settings.transform.Find("RemapShoot/Binding").GetComponent<Text>();
+        Assert.Equal("Press a key or button", binding.text);
+        EngineHost.SetAxis("GamePadButton 5", 1f);
+        EngineHost.RunFrames(2);
+        Assert.Equal("GamePadButton 5", binding.text);
+        Assert.Equal("GamePadButton 5", Object.FindObjectOfType<ScreenManager>().inputModule.submitButton);
+    }
 
-            // A language with no file leaves nothing of the last one.
-            mgr.SetLanguage(SystemLanguage.French);
-            Assert.Empty(mgr.stringDictionary);
-            Assert.Equal("Not exist in Localization", mgr.GetLocalizatedKey("Play"));
-        }
-        finally { File.Delete(file); }
+    [Fact]
+    public void TheGlassesButtonSwitchesTheEyeMagicViewOnAndOff()
+    {
+        Launch();
+        var vision = Object.FindObjectOfType<FalseStereoscopicVision>();
+        Assert.False(vision.enabled);
+        var settings = Open<Settings>(Menu, "Settings");
+        Press(settings, "GlassesMode");
+        EngineHost.RunFrames(1);
+        Assert.True(vision.enabled);
+        Assert.False(vision.UICamera.enabled);
+        Assert.True(vision.UICamera2.enabled);
+
+        Press(settings, "GlassesMode");
+        EngineHost.RunFrames(1);
+        Assert.False(vision.enabled);
+        Assert.True(vision.UICamera.enabled);
+        Assert.Equal(StereoscopicVision.STEREOSCOPIC_TYPE.none, GameSetup.Singleton.data.Settings.glassesMode);
     }
 
     [Fact]

@@ -125,34 +125,6 @@ public class ScreenTests : GameTest
         Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), painted.GetPixel(5, 0));
     }
 
-    [Fact]
-    public void EyeMagicGlassesSwitchTheStereoscopicRenderingOnAndOff()
-    {
-        Launch();
-        Camera ui = null;
-        // The race HUD's stereo rendering, which no scene of the host holds.
-        EngineHost.Build(() =>
-        {
-            ui = new GameObject("UICamera", typeof(Camera)).GetComponent<Camera>();
-            var fsv = new GameObject("Stereo").AddComponent<FalseStereoscopicVision>();
-            fsv.UICamera = ui;
-            fsv.RenderTextures = new List<RenderTexture>();
-            fsv.Materials = new List<Material>();
-            fsv.RenderPlanes = new List<GameObject>();
-            return new GameObject("Watcher").AddComponent<FalseStereiscopicVisionWatcher>().falseStereoscopic = fsv;
-        });
-        EngineHost.RunFrames(2);
-        Assert.True(ui.enabled);
-
-        GameSetup.Singleton.data.Settings.glassesMode = StereoscopicVision.STEREOSCOPIC_TYPE.eye_magic;
-        EngineHost.RunFrames(1);
-        Assert.False(ui.enabled);
-
-        GameSetup.Singleton.data.Settings.glassesMode = StereoscopicVision.STEREOSCOPIC_TYPE.none;
-        EngineHost.RunFrames(1);
-        Assert.True(ui.enabled);
-    }
-
     sealed class Answer : IResult
     {
         public string Error { get; set; }
