@@ -224,6 +224,9 @@ public class SettingsInGame : UIScreen
             if (t.name == "Language")
                 t.text = LocalizationMgr.GetLocalizatedKey("LANGUAJE");
         }
+        // Built once, as in Settings: clearing it on each language change would drop the choice to 0.
+        if (Language.options.Count == 5)
+            return;
         Language.ClearOptions();
         List<string> languages = new List<string>();
         languages.Add("Español");

@@ -152,6 +152,11 @@ public class RaceSceneTests : GameTest
 
         var pause = Pause();
         Assert.Equal(0f, Time.timeScale);
+        // The language list shows the game's language and applies a choice.
+        Assert.Equal("English", pause.Language.options[pause.Language.value].text);
+        pause.Language.value = 0;
+        Assert.Equal(SystemLanguage.Spanish, GameSetup.Singleton.data.Settings.language);
+        Assert.Equal("Cargando", LocalizationMgr.Singleton.GetLocalizatedKey("Loading"));
         var at = car.transform.position;
         EngineHost.RunFrames(30);
         Assert.Equal(at, car.transform.position);
