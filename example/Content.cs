@@ -6,7 +6,7 @@ public static class Content
 {
     public static List<WorldData> Worlds()
     {
-        var world = new WorldData { Name = "Forest", Description = "Race among the trees.", IconPath = "UI/Worlds/Forest", IsBlockable = true, pWorld = "" };
+        var world = new WorldData { Name = "Forest", Description = "ForestDescription", IconPath = "UI/Worlds/Forest", IsBlockable = true, pWorld = "" };
         world.levels.Add(new CircuitsData
         {
             Name = "Circuit01",
@@ -24,9 +24,9 @@ public static class Content
             Reward = new RewardData { Type = RewardData.TYPE.COINS, ExtraValue = "100", PrefabPath = "Prefabs/Rewards/Coins" },
             GameMode = GameInfo.GAMEMODE.MODE_TIME_TRIAL,
         });
-        var user = new WorldData { Name = "User Circuits", Description = "Play to your own created circuits!", IconPath = "UI/Worlds/User", IsLastWorld = true };
+        var user = new WorldData { Name = "User Circuits", Description = "UserCircuitsDescription", IconPath = "UI/Worlds/User", IsLastWorld = true };
         // The lobby screens look up "Random Circuits" by name (its circuits are chosen at race time, so it lists none).
-        var random = new WorldData { Name = "Random Circuits", Description = "A new circuit for every race.", IconPath = "UI/Worlds/Random" };
+        var random = new WorldData { Name = "Random Circuits", Description = "RandomCircuitsDescription", IconPath = "UI/Worlds/Random" };
         return new List<WorldData> { world, user, random };
     }
 

@@ -69,7 +69,7 @@ public class WorldSelection : UIScreen
             this.Items.Add(button, world);
 
             si.Title.text = LocalizationMgr.Singleton.GetLocalizatedKey(world.Name);
-            si.Description.text = world.Description;
+            si.Description.text = LocalizationMgr.Singleton.GetLocalizatedKey(world.Description);
             si.bin.gameObject.SetActive(false);
 
             bool locked = IsLocked(world);
