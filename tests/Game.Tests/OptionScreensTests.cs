@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Networking;
@@ -72,6 +71,32 @@ public class OptionScreensTests : GameTest
         Assert.Equal(-20f, music);
         settings = Open<Settings>(Menu, "Settings");
         Assert.Equal((-20f, 2f, true), (settings.MusicVolume.value, settings.Quality.value, settings.BatterySave.isOn));
+    }
+
+    static void NoTextMissing()
+    {
+        Assert.DoesNotContain(Object.FindObjectsOfType<Text>(), t => t.text == "Not exist in Localization");
+    }
+
+    [Fact]
+    public void EveryOfferedLanguageRelabelsTheMenusAndTheWorldList()
+    {
+        Launch();
+        var language = new[] { "Idioma", "Sprache", "Lingua", "Language", "Langue" };
+        var forest = new[] { "Corre entre los árboles.", "Rase zwischen den Bäumen.", "Corri tra gli alberi.", "Race among the trees.", "Fais la course entre les arbres." };
+        for (int i = 0; i < 5; i++)
+        {
+            var settings = Open<Settings>(Menu, "Settings");
+            settings.Language.value = i;
+            Assert.Equal(language[i], Label(settings, "LanguageDropdown/Language").text);
+            NoTextMissing();
+            Open<MainMenu>(settings, "Back");
+            NoTextMissing();
+            var worlds = Open<WorldSelection>(Menu, "StoryMode");
+            Assert.Equal(forest[i], worlds.ScrollParent.Find("Forest").GetComponent<CircuitItem>().Description.text);
+            NoTextMissing();
+            Open<MainMenu>(worlds, "Back");
+        }
     }
 
     [Fact]
