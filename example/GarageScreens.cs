@@ -43,7 +43,7 @@ public static class GarageScreens
         {
             bars[i] = Build.Image(Parts[i] + "Damage", t);
             prices[i] = Build.Text(Parts[i] + "Price", t);
-            repairs[i] = Build.Button(Parts[i] + "Repair", t);
+            repairs[i] = Build.Button(Parts[i] + "Repair", t, null, null, "Repair");
             EngineHost.AddPersistentListener(repairs[i].onClick, screen, "OnFixItem", Parts[i].ToLower());
         }
         screen.ChasisSliderEx = bars[0]; screen.CapoSliderEx = bars[1]; screen.ParachoquesSliderEx = bars[2];
@@ -53,11 +53,11 @@ public static class GarageScreens
         screen.ChassisRepairButton = repairs[0]; screen.CapoRepairButton = repairs[1]; screen.ParachoquesRepairButton = repairs[2];
         screen.EscapeRepairButton = repairs[3]; screen.CristalRepairButton = repairs[4];
 
-        screen.EditPlayerButton = Build.Button("EditPlayer", t, screen, "OnPressEditPlayer");
-        screen.EditCarButton = Build.Button("EditCar", t, screen, "OnPressEditCar");
-        screen.StartOption = Build.Button("Next", t, screen, "OnPressNext").gameObject;
-        Build.Button("Prev", t, screen, "OnPressPrev");
-        Build.Button("Back", t, screen, "OnPressBack");
+        screen.EditPlayerButton = Build.Button("EditPlayer", t, screen, "OnPressEditPlayer", "Driver");
+        screen.EditCarButton = Build.Button("EditCar", t, screen, "OnPressEditCar", "Car");
+        screen.StartOption = Build.Button("Next", t, screen, "OnPressNext", "Next").gameObject;
+        Build.Button("Prev", t, screen, "OnPressPrev", "Prev");
+        Build.Button("Back", t, screen, "OnPressBack", "Back");
 
         // The paint: the part dropdown (CarPicker) and the palette with its R, G, B sliders (PalettePicker).
         var picker = Build.Add<CarPicker>("CarPicker", t);
@@ -86,11 +86,11 @@ public static class GarageScreens
         shop.ItemAvaible = Build.Text("ItemAvaible", t);
         shop.ItemPhoto = Build.Image("ItemPhoto", t);
         shop.Quantity = Build.Text("Quantity", t);
-        shop.NonUniqueButtons.Add(Build.Button("More", t, shop, "OnPressMore"));
-        shop.NonUniqueButtons.Add(Build.Button("Less", t, shop, "OnPressLess"));
-        shop.BuyButton = Build.Button("Buy", t, shop, "OnPressBuy");
-        Build.Button("Back", t, shop, "OnPressBack");
-        Build.Button("ResetStory", t, shop, "ResetStory");
+        shop.NonUniqueButtons.Add(Build.Button("More", t, shop, "OnPressMore", "More"));
+        shop.NonUniqueButtons.Add(Build.Button("Less", t, shop, "OnPressLess", "Less"));
+        shop.BuyButton = Build.Button("Buy", t, shop, "OnPressBuy", "Buy");
+        Build.Button("Back", t, shop, "OnPressBack", "Back");
+        Build.Button("ResetStory", t, shop, "ResetStory", "ResetStory");
 
         BuildBuyCoins(t);
     }
@@ -125,11 +125,11 @@ public static class GarageScreens
 
         foreach (var coins in new[] { 15, 25, 50 })
         {
-            var buy = Build.Button("Buy" + coins, go.transform);
+            var buy = Build.Button("Buy" + coins, go.transform, null, null, "Buy");
             EngineHost.AddPersistentListener(buy.onClick, window, "OnPressBuy", coins);
         }
-        Build.Button("RewardedVideo", go.transform, window, "OnShowRewardedVideo");
-        window.OnStartSelectedButton = Build.Button("Close", go.transform, window, "OnPressClose").gameObject;
+        Build.Button("RewardedVideo", go.transform, window, "OnShowRewardedVideo", "FreeCoins");
+        window.OnStartSelectedButton = Build.Button("Close", go.transform, window, "OnPressClose", "Close").gameObject;
     }
 
     static Text PackLabel(string name, Transform parent, string item, string coins)

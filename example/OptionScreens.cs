@@ -16,9 +16,9 @@ public static class OptionScreens
             var t = go.transform;
             settings.MasterGroup = Resources.Load<AudioMixer>("Sounds/Master").FindMatchingGroups("Master")[0];
             // The volumes go straight to the mixer, in decibels.
-            settings.MasterVolume = Slider("MasterVolume", t, settings, "SetMasterVolume", -80f, 0f, false);
-            settings.FXVolume = Slider("FXVolume", t, settings, "SetFXVolume", -80f, 0f, false);
-            settings.MusicVolume = Slider("MusicVolume", t, settings, "SetMusicVolume", -80f, 0f, false);
+            settings.MasterVolume = Build.Label(Slider("MasterVolume", t, settings, "SetMasterVolume", -80f, 0f, false), "MasterVolume");
+            settings.FXVolume = Build.Label(Slider("FXVolume", t, settings, "SetFXVolume", -80f, 0f, false), "FXVolume");
+            settings.MusicVolume = Build.Label(Slider("MusicVolume", t, settings, "SetMusicVolume", -80f, 0f, false), "MusicVolume");
             // The project's quality levels, 0 to 5; the label child is re-localized ("QUALITY").
             settings.Quality = Slider("Quality", t, settings, "SetGameQuality", 0f, 5f, true);
             Build.Text("Label", settings.Quality.transform);
@@ -27,20 +27,20 @@ public static class OptionScreens
             EngineHost.AddPersistentListener(language.onValueChanged, settings, "SetLanguage");
             settings.Language = language;
             settings.languageText = Build.Text("LanguageName", t);
-            settings.BatterySave = Toggle("BatterySave", t, settings, "OnBatterySave");
-            Slider("StereoscopicDistance", t, settings, "SetStereoscopicDistance", 0f, 1f, false);
-            Slider("Resolution", t, settings, "SetGameResolution", 0.5f, 1f, false);
-            Slider("ShadersQuality", t, settings, "SetShaderQuality", 0f, 2f, true);
-            Build.Button("GlassesMode", t, settings, "SetGlassesMode");
-            Toggle("Advertisement", t, settings, "ActivateAdvertisment");
+            settings.BatterySave = Build.Label(Toggle("BatterySave", t, settings, "OnBatterySave"), "BatterySave");
+            Build.Label(Slider("StereoscopicDistance", t, settings, "SetStereoscopicDistance", 0f, 1f, false), "StereoscopicDistance");
+            Build.Label(Slider("Resolution", t, settings, "SetGameResolution", 0.5f, 1f, false), "Resolution");
+            Build.Label(Slider("ShadersQuality", t, settings, "SetShaderQuality", 0f, 2f, true), "ShadersQuality");
+            Build.Button("GlassesMode", t, settings, "SetGlassesMode", "GlassesMode");
+            Build.Label(Toggle("Advertisement", t, settings, "ActivateAdvertisment"), "Advertisement");
             // The controls: each remap button hands its label to the handler, which shows the new binding there.
             var input = go.AddComponent<MyInputScript>();
             foreach (var action in new[] { "XAxis", "YAxis", "Shoot", "Pass", "PowerUp", "LPower", "RPower", "Settings" })
             {
-                var remap = Build.Button("Remap" + action, t);
+                var remap = Build.Button("Remap" + action, t, null, null, "Control" + action);
                 EngineHost.AddPersistentListener(remap.onClick, input, "OnPress" + action, Build.Text("Binding", remap.transform).transform);
             }
-            settings.StartOption = Build.Button("Back", t, settings, "GoBack").gameObject;
+            settings.StartOption = Build.Button("Back", t, settings, "GoBack", "Back").gameObject;
         });
 
         ScreenPrefabs.Screen<CreditsScr>("Credits", (go, credits) =>
@@ -50,16 +50,16 @@ public static class OptionScreens
             credits.Reference.localPosition = new Vector3(0f, -300f, 0f);
             credits.Root = Build.Obj("Root", go.transform).AddComponent<RectTransform>();
             Build.Button("StartScroll", go.transform, credits, "StartScroll");
-            credits.StartOption = Build.Button("Exit", go.transform, credits, "PressExit").gameObject;
+            credits.StartOption = Build.Button("Exit", go.transform, credits, "PressExit", "Back").gameObject;
         });
 
         ScreenPrefabs.Screen<MultiplayerSelection>("Multiplayer_Selection", (go, selection) =>
         {
             // On: host a lobby; off: join one.
-            selection.Side = Toggle("Side", go.transform, null, null);
+            selection.Side = Build.Label(Toggle("Side", go.transform, null, null), "Host");
             selection.Side.isOn = true;
-            selection.StartOption = Build.Button("StartMatch", go.transform, selection, "OnPressStartMatch").gameObject;
-            Build.Button("Back", go.transform, selection, "OnPressBack");
+            selection.StartOption = Build.Button("StartMatch", go.transform, selection, "OnPressStartMatch", "Start").gameObject;
+            Build.Button("Back", go.transform, selection, "OnPressBack", "Back");
         });
 
         ScreenPrefabs.Screen<MultiplayerSC>("Multiplayer_Server", (go, lobby) =>
@@ -67,7 +67,7 @@ public static class OptionScreens
             var t = go.transform;
             lobby.SelectedWorld = Build.Text("SelectedWorld", t);
             lobby.SelectedCircuit = Build.Text("SelectedCircuit", Build.Obj("Circuit", t, typeof(RectTransform)).transform);
-            lobby.QuickRaceOrTournament = Toggle("QuickRaceOrTournament", t, null, null);
+            lobby.QuickRaceOrTournament = Build.Label(Toggle("QuickRaceOrTournament", t, null, null), "QuickRace");
             lobby.QuickRaceOrTournament.isOn = true;
             lobby.ScrollParent = Build.Obj("Players", t, typeof(RectTransform)).transform;
             lobby.ToInstantiate = PlayerItem();
@@ -77,10 +77,10 @@ public static class OptionScreens
             Network(server);
             server.AddComponent<OverriddenNetworkDiscovery>().server = true;
             lobby.server = server;
-            lobby.StartButton = Build.Button("StartGame", t, lobby, "OnPressStartGame");
+            lobby.StartButton = Build.Button("StartGame", t, lobby, "OnPressStartGame", "Start");
             lobby.RedLight = new List<GameObject> { Build.Image("RedLight", lobby.StartButton.transform).gameObject };
-            Build.Button("Config", t, lobby, "OnPressConfig");
-            lobby.StartOption = Build.Button("Back", t, lobby, "OnPressBack").gameObject;
+            Build.Button("Config", t, lobby, "OnPressConfig", "ChooseWorld");
+            lobby.StartOption = Build.Button("Back", t, lobby, "OnPressBack", "Back").gameObject;
         });
 
         ScreenPrefabs.Screen<MultiplayerClient>("Multiplayer_Client", (go, lobby) =>
@@ -96,7 +96,7 @@ public static class OptionScreens
             var discovery = go.AddComponent<OverriddenNetworkDiscovery>();
             discovery.server = false;
             discovery.RedLight = new List<GameObject>(lobby.RedButton);
-            lobby.StartOption = Build.Button("Back", t, lobby, "OnPressBack").gameObject;
+            lobby.StartOption = Build.Button("Back", t, lobby, "OnPressBack", "Back").gameObject;
         });
     }
 

@@ -213,17 +213,18 @@ public static class RaceScene
         var t = go.transform;
         go.GetComponent<Animator>().updateMode = AnimatorUpdateMode.UnscaledTime;
         screen.MasterGroup = Resources.Load<AudioMixer>("Sounds/Master").FindMatchingGroups("Master")[0];
-        screen.BackToGameButton = Build.Button("BackToGame", t, screen, "GoBackToGame").gameObject;
+        screen.BackToGameButton = Build.Button("BackToGame", t, screen, "GoBackToGame", "Resume").gameObject;
         screen.StartOption = screen.BackToGameButton;
-        screen.ResetGameButton = Build.Button("Restart", t, screen, "ResetGame");
-        Build.Button("BackToMenu", t, screen, "GoBackToMenu");
-        screen.MasterVolume = Slider("MasterVolume", t, screen, "SetMasterVolume", -80f, 0f);
-        screen.FXVolume = Slider("FXVolume", t, screen, "SetFXVolume", -80f, 0f);
-        screen.MusicVolume = Slider("MusicVolume", t, screen, "SetMusicVolume", -80f, 0f);
-        screen.Quality = Slider("Quality", t, screen, "SetGameQuality", 0f, 5f);
-        Slider("Resolution", t, screen, "SetGameResolution", 0.5f, 1f);
-        Slider("Shaders", t, screen, "SetShaderQuality", 0f, 2f);
+        screen.ResetGameButton = Build.Button("Restart", t, screen, "ResetGame", "Restart");
+        Build.Button("BackToMenu", t, screen, "GoBackToMenu", "MainMenu");
+        screen.MasterVolume = Build.Label(Slider("MasterVolume", t, screen, "SetMasterVolume", -80f, 0f), "MasterVolume");
+        screen.FXVolume = Build.Label(Slider("FXVolume", t, screen, "SetFXVolume", -80f, 0f), "FXVolume");
+        screen.MusicVolume = Build.Label(Slider("MusicVolume", t, screen, "SetMusicVolume", -80f, 0f), "MusicVolume");
+        screen.Quality = Build.Label(Slider("Quality", t, screen, "SetGameQuality", 0f, 5f), "QUALITY");
+        Build.Label(Slider("Resolution", t, screen, "SetGameResolution", 0.5f, 1f), "Resolution");
+        Build.Label(Slider("Shaders", t, screen, "SetShaderQuality", 0f, 2f), "ShadersQuality");
         screen.Language = Build.Add<Dropdown>("Language", t);
+        Build.Text("Language", screen.Language.transform);
         EngineHost.AddPersistentListener(screen.Language.onValueChanged, screen, "SetLanguage");
         screen.languageText = Build.Text("LanguageName", t);
     }

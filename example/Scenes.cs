@@ -83,8 +83,9 @@ public static class Scenes
         var quit = go.AddComponent<QuitGame>();
         quit.loading = parent.GetComponentInChildren<LoadingScreen>();
         quit.MyOwnSystem = Build.Obj("EventSystem", go.transform, typeof(EventSystem), typeof(StandaloneInputModule)).GetComponent<EventSystem>();
-        quit.OnStartSelectedButton = Build.Button("No", go.transform, quit, "OnPressNo").gameObject;
-        Build.Button("Yes", go.transform, quit, "OnPressYes");
+        Build.Label(Build.Text("Question", go.transform), "QuitQuestion");
+        quit.OnStartSelectedButton = Build.Button("No", go.transform, quit, "OnPressNo", "No").gameObject;
+        Build.Button("Yes", go.transform, quit, "OnPressYes", "Yes");
     }
 
     // The main menu scene: its root (BaseScene with the MessageBox), the screen manager and the panels around it.

@@ -12,16 +12,16 @@ public static class ScreenPrefabs
         OptionScreens.Register();
         Screen<MainMenu>("MainMenu", (go, menu) =>
         {
-            menu.StartOption = Build.Button("QuickRace", go.transform, menu, "OnPressQuickMatch").gameObject;
-            Build.Button("StoryMode", go.transform, menu, "OnPressStoryMode");
-            Build.Button("Multiplayer", go.transform, menu, "OnPressMultiplayerMatch");
-            Build.Button("TrackEditor", go.transform, menu, "OnPressTrackEditor");
-            Build.Button("EditPlayer", go.transform, menu, "OnPressEditPlayer");
-            Build.Button("Shop", go.transform, menu, "OnPressShop");
-            Build.Button("Settings", go.transform, menu, "OnPressSetup");
-            Build.Button("Credits", go.transform, menu, "OnPressCredits");
-            Build.Button("RewardedVideo", go.transform, menu, "OnShowRewardedVideo");
-            Build.Button("Exit", go.transform, menu, "OnPressExit");
+            menu.StartOption = Build.Button("QuickRace", go.transform, menu, "OnPressQuickMatch", "QuickRace").gameObject;
+            Build.Button("StoryMode", go.transform, menu, "OnPressStoryMode", "StoryMode");
+            Build.Button("Multiplayer", go.transform, menu, "OnPressMultiplayerMatch", "Multiplayer");
+            Build.Button("TrackEditor", go.transform, menu, "OnPressTrackEditor", "TrackEditor");
+            Build.Button("EditPlayer", go.transform, menu, "OnPressEditPlayer", "Garage");
+            Build.Button("Shop", go.transform, menu, "OnPressShop", "Shop");
+            Build.Button("Settings", go.transform, menu, "OnPressSetup", "Settings");
+            Build.Button("Credits", go.transform, menu, "OnPressCredits", "Credits");
+            Build.Button("RewardedVideo", go.transform, menu, "OnShowRewardedVideo", "FreeCoins");
+            Build.Button("Exit", go.transform, menu, "OnPressExit", "Exit");
         });
     }
 

@@ -24,7 +24,7 @@ public static class WorldScreens
         {
             screen.ToInstantiate = item.transform;
             screen.ScrollParent = Rect("Content", go.transform).transform;
-            screen.StartOption = Build.Button("Back", go.transform, screen, "OnPressBack").gameObject;
+            screen.StartOption = Build.Button("Back", go.transform, screen, "OnPressBack", "Back").gameObject;
         });
 
         ScreenPrefabs.Screen<CircuitSelection>("CircuitSelection", (go, screen) =>
@@ -37,22 +37,22 @@ public static class WorldScreens
             content.AddComponent<GridLayoutGroup>();
             scroll.content = (RectTransform)content.transform;
             screen.ScrollParent = content.transform;
-            screen.StartOption = Build.Button("Back", go.transform, screen, "OnPressBack").gameObject;
-            Build.Button("EditPlayer", go.transform, screen, "OnPressEdit");
+            screen.StartOption = Build.Button("Back", go.transform, screen, "OnPressBack", "Back").gameObject;
+            Build.Button("EditPlayer", go.transform, screen, "OnPressEdit", "Garage");
 
             var unblock = screen.unblockNewWorld = Window("UnblockNewWorld", go.transform).AddComponent<UnblockNewWorld>();
             unblock.text = Build.Text("Text", unblock.transform);
-            unblock.OnStartSelectedButton = Build.Button("OK", unblock.transform, unblock, "OnPressOK").gameObject;
+            unblock.OnStartSelectedButton = Build.Button("OK", unblock.transform, unblock, "OnPressOK", "OK").gameObject;
 
             var like = Window("DoYouLikeThisGame", go.transform).AddComponent<DoYouLikeThisGame>();
-            like.OnStartSelectedButton = Build.Button("Yes", like.transform, like, "OnPressYes").gameObject;
-            Build.Button("No", like.transform, like, "OnPressNo");
+            like.OnStartSelectedButton = Build.Button("Yes", like.transform, like, "OnPressYes", "Yes").gameObject;
+            Build.Button("No", like.transform, like, "OnPressNo", "No");
 
             var rate = Window("PleaseRateUs", go.transform);
             Build.Add<RateUs>("RateUs", rate.transform);
             var please = rate.AddComponent<PleaseRateUs>();
-            please.OnStartSelectedButton = Build.Button("Yes", rate.transform, please, "OnPressYes").gameObject;
-            Build.Button("No", rate.transform, please, "OnPressNo");
+            please.OnStartSelectedButton = Build.Button("Yes", rate.transform, please, "OnPressYes", "Yes").gameObject;
+            Build.Button("No", rate.transform, please, "OnPressNo", "No");
         });
 
         ScreenPrefabs.Screen<TournamentScreen>("TournamentScreen", (go, screen) =>
@@ -67,10 +67,10 @@ public static class WorldScreens
             EngineHost.AddState(day, "Day", 0.25f);
             screen.DayAnimator = Build.Animator(screen.Day.gameObject, day);
 
-            screen.NextMatchButton = Build.Button("NextMatch", go.transform, screen, "OnPressNextMatch");
+            screen.NextMatchButton = Build.Button("NextMatch", go.transform, screen, "OnPressNextMatch", "NextMatch");
             screen.StartOption = screen.NextMatchButton.gameObject;
-            screen.BackButton = Build.Button("Back", go.transform, screen, "OnPressQuit").gameObject;
-            Build.Button("EditPlayer", go.transform, screen, "OnPressEdit");
+            screen.BackButton = Build.Button("Back", go.transform, screen, "OnPressQuit", "Back").gameObject;
+            Build.Button("EditPlayer", go.transform, screen, "OnPressEdit", "Garage");
 
             // The league's end: the popup that says the user lost, closed with its OK button.
             var sms = Rect("WinLose", go.transform);
@@ -80,7 +80,7 @@ public static class WorldScreens
             winLose.ExplainText = Build.Text("Explain", sms.transform);
             winLose.winGO = new System.Collections.Generic.List<GameObject> { Rect("Win", sms.transform) };
             winLose.loseGO = new System.Collections.Generic.List<GameObject> { Rect("Lose", sms.transform) };
-            winLose.OnStartSelectedButton = Build.Button("OK", sms.transform, screen, "HideWinLose").gameObject;
+            winLose.OnStartSelectedButton = Build.Button("OK", sms.transform, screen, "HideWinLose", "OK").gameObject;
             screen.SMSGO = sms;
 
             // ... or the reward the user won.

@@ -82,15 +82,15 @@ public class OptionScreensTests : GameTest
     public void EveryOfferedLanguageRelabelsTheMenusAndTheWorldList()
     {
         Launch();
-        var language = new[] { "Idioma", "Sprache", "Lingua", "Language", "Langue" };
+        var quickRace = new[] { "Carrera rápida", "Schnelles Rennen", "Gara veloce", "Quick race", "Course rapide" };
         var forest = new[] { "Corre entre los árboles.", "Rase zwischen den Bäumen.", "Corri tra gli alberi.", "Race among the trees.", "Fais la course entre les arbres." };
         for (int i = 0; i < 5; i++)
         {
             var settings = Open<Settings>(Menu, "Settings");
             settings.Language.value = i;
-            Assert.Equal(language[i], Label(settings, "LanguageDropdown/Language").text);
             NoTextMissing();
             Open<MainMenu>(settings, "Back");
+            Assert.Equal(quickRace[i], Menu.transform.Find("QuickRace/Label").GetComponent<Text>().text);
             NoTextMissing();
             var worlds = Open<WorldSelection>(Menu, "StoryMode");
             Assert.Equal(forest[i], worlds.ScrollParent.Find("Forest").GetComponent<CircuitItem>().Description.text);

@@ -156,7 +156,7 @@ public class RaceSceneTests : GameTest
         Assert.Equal("English", pause.Language.options[pause.Language.value].text);
         pause.Language.value = 0;
         Assert.Equal(SystemLanguage.Spanish, GameSetup.Singleton.data.Settings.language);
-        Assert.Equal("Cargando", LocalizationMgr.Singleton.GetLocalizatedKey("Loading"));
+        Assert.Equal("Continuar", pause.transform.Find("BackToGame/Label").GetComponent<Text>().text);
         var at = car.transform.position;
         EngineHost.RunFrames(30);
         Assert.Equal(at, car.transform.position);
