@@ -224,6 +224,9 @@ public class SettingsInGame : UIScreen
             if (t.name == "Language")
                 t.text = LocalizationMgr.GetLocalizatedKey("LANGUAJE");
         }
+        // Built once, as in Settings: clearing it on each language change would drop the choice to 0.
+        if (Language.options.Count == 5)
+            return;
         Language.ClearOptions();
         List<string> languages = new List<string>();
         languages.Add("Español");
@@ -357,9 +360,13 @@ public class SettingsInGame : UIScreen
 
     public void SetGlassesMode(int value)
     {
+        setup.data.Settings.glassesMode = (StereoscopicVision.STEREOSCOPIC_TYPE)value;
+        setup.Save();
     }
     public void SetStereoscopicDistance(float value)
     {
+        setup.data.Settings.StereoscopicDistance = (float)value;
+        setup.Save();
     }
     /// <summary>
     /// Stored only; the level is applied when leaving through BackToGame or BackToMenu.
@@ -386,5 +393,7 @@ public class SettingsInGame : UIScreen
 
     public void ActivateAdvertisment(bool yes)
     {
+        setup.data.Settings.advertismentActivate = yes;
+        setup.Save();
     }
 }

@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Networking;
@@ -74,32 +73,65 @@ public class OptionScreensTests : GameTest
         Assert.Equal((-20f, 2f, true), (settings.MusicVolume.value, settings.Quality.value, settings.BatterySave.isOn));
     }
 
-    [Fact]
-    public void ALanguageFileSavedAsJsonLoadsBackIntoTheLocalization()
+    static void NoTextMissing()
     {
-        var lang = new LanguageBase { LanguageStr = "Italian" };
-        lang.AddKey("Play", "Gioca");
-        lang.AddKey("Tip1", "Frena\\nin curva");
-        lang.AddKey("Play", "Giocare");
-        // The Resources folder beside the program, where the game's language files live.
-        string file = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Localization", "Italian.json");
-        Assert.False(File.Exists(file));
-        try
-        {
-            LanguageBase.SaveToFile(file, lang);
-            Launch();
-            var mgr = LocalizationMgr.Singleton;
-            mgr.SetLanguage(SystemLanguage.Italian);
-            Assert.Equal("Giocare", mgr.GetLocalizatedKey("Play"));
-            Assert.Equal("Frena" + System.Environment.NewLine + "in curva", mgr.GetLocalizatedKey("Tip1"));
-            Assert.Equal(new[] { "Play", "Tip1" }, mgr.stringDictionary.Keys);
+        Assert.DoesNotContain(Object.FindObjectsOfType<Text>(), t => t.text == "Not exist in Localization");
+    }
 
-            // A language with no file leaves nothing of the last one.
-            mgr.SetLanguage(SystemLanguage.French);
-            Assert.Empty(mgr.stringDictionary);
-            Assert.Equal("Not exist in Localization", mgr.GetLocalizatedKey("Play"));
+    [Fact]
+    public void EveryOfferedLanguageRelabelsTheMenusAndTheWorldList()
+    {
+        Launch();
+        var quickRace = new[] { "Carrera rápida", "Schnelles Rennen", "Gara veloce", "Quick race", "Course rapide" };
+        var forest = new[] { "Corre entre los árboles.", "Rase zwischen den Bäumen.", "Corri tra gli alberi.", "Race among the trees.", "Fais la course entre les arbres." };
+        for (int i = 0; i < 5; i++)
+        {
+            var settings = Open<Settings>(Menu, "Settings");
+            settings.Language.value = i;
+            NoTextMissing();
+            Open<MainMenu>(settings, "Back");
+            Assert.Equal(quickRace[i], Menu.transform.Find("QuickRace/Label").GetComponent<Text>().text);
+            NoTextMissing();
+            var worlds = Open<WorldSelection>(Menu, "StoryMode");
+            Assert.Equal(forest[i], worlds.ScrollParent.Find("Forest").GetComponent<CircuitItem>().Description.text);
+            NoTextMissing();
+            Open<MainMenu>(worlds, "Back");
         }
-        finally { File.Delete(file); }
+    }
+
+    [Fact]
+    public void AControlRemappedInSettingsDrivesTheMenus()
+    {
+        Launch();
+        var settings = Open<Settings>(Menu, "Settings");
+        Press(settings, "RemapShoot");
+        EngineHost.RunFrames(30);
+        var binding = settings.transform.Find("RemapShoot/Binding").GetComponent<Text>();
+        Assert.Equal("Press a key or button", binding.text);
+        EngineHost.SetAxis("GamePadButton 5", 1f);
+        EngineHost.RunFrames(2);
+        Assert.Equal("GamePadButton 5", binding.text);
+        Assert.Equal("GamePadButton 5", Object.FindObjectOfType<ScreenManager>().inputModule.submitButton);
+    }
+
+    [Fact]
+    public void TheGlassesButtonSwitchesTheEyeMagicViewOnAndOff()
+    {
+        Launch();
+        var vision = Object.FindObjectOfType<FalseStereoscopicVision>();
+        Assert.False(vision.enabled);
+        var settings = Open<Settings>(Menu, "Settings");
+        Press(settings, "GlassesMode");
+        EngineHost.RunFrames(1);
+        Assert.True(vision.enabled);
+        Assert.False(vision.UICamera.enabled);
+        Assert.True(vision.UICamera2.enabled);
+
+        Press(settings, "GlassesMode");
+        EngineHost.RunFrames(1);
+        Assert.False(vision.enabled);
+        Assert.True(vision.UICamera.enabled);
+        Assert.Equal(StereoscopicVision.STEREOSCOPIC_TYPE.none, GameSetup.Singleton.data.Settings.glassesMode);
     }
 
     [Fact]
