@@ -197,8 +197,9 @@ public class TrackFollower : MonoBehaviour
     }
 
     /// <summary>
-    /// Moves the target to the next waypoint. When laps count, entering the first piece again on a
-    /// looped circuit completes a lap; on an open circuit, entering the META piece does.
+    /// Moves the target to the next waypoint. When laps count, leaving the last piece (META) for the
+    /// first on a looped circuit completes a lap; on an open circuit, entering the META piece does.
+    /// A car that has ended its last lap stays on META, where the driver's stall check spares it.
     /// </summary>
     private bool StepForward(bool countLaps)
     {
@@ -208,11 +209,18 @@ public class TrackFollower : MonoBehaviour
             return true;
         }
         SceneTrack next = NextPiece(currentSceneTrack);
-        if (next == null)
+        if (next == null || end)
             return false;
         bool wrapped = Creator.Scene.IndexOf(next) <= Creator.Scene.IndexOf(currentSceneTrack);
+        bool lap = countLaps && (Creator.IsLooped ? wrapped : next.Type == SceneCreator.PIECES.META);
+        if (lap && Creator.IsLooped)
+        {
+            CompleteLap();
+            if (end)
+                return false;
+        }
         EnterPiece(next, 0);
-        if (countLaps && (Creator.IsLooped ? wrapped : next.Type == SceneCreator.PIECES.META))
+        if (lap && !Creator.IsLooped)
         {
             CompleteLap();
         }

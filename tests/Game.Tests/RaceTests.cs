@@ -81,12 +81,19 @@ public class RaceTests : GameTest
             if (step == 21) Assert.Contains("C2_", follower.CurrentWaypoint.name);
         }
 
+        // The car ends on the finish piece and stays there as it rolls on past the line (the driver's stall check
+        // spares that piece only).
+        for (int step = 0; step < 5; step++)
+        {
+            car.transform.position += follower.CurrentDirection;
+            EngineHost.RunFrames(1);
+        }
         Assert.True(follower.end);
         Assert.Equal(2, follower.Lap);
         Assert.Equal(2, laps);
         Assert.Equal(1, ends);
-        Assert.Equal(17, pieces);
-        Assert.Same(creator.Scene[0], follower.currentSceneTrack);
+        Assert.Equal(16, pieces);
+        Assert.Equal(SceneCreator.PIECES.META, follower.currentSceneTrack.Type);
     }
 
     // The host's race car, its computer driver off (as UserControl leaves the player's): the car drives on its own.
