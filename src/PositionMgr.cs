@@ -417,13 +417,14 @@ public class PositionMgr : MonoBehaviour
             return false;
         }
         bool canleTheRace = false;
-        for (int i = 0; i < followers.Count; i++)
+        // Every car of the race (Lapdata's keys), the arrived ones too: followers loses them.
+        foreach (TrackFollower follower in Lapdata.Keys)
         {
-            if (followers[i] != null && followers[i].transform != null)
+            if (follower != null && follower.transform != null)
             {
                 // Indexes the dictionary without ContainsKey, so every follower's transform must
                 // be registered in perception.
-                AutomaticDriver otherDriver = perception.CarsDictionary[followers[i].transform];
+                AutomaticDriver otherDriver = perception.CarsDictionary[follower.transform];
                 if (otherDriver != null && otherDriver.IsHuman && otherDriver.activated)
                 {
                     canleTheRace = true;
