@@ -8,4 +8,23 @@ public class RewardData {
 	public TYPE Type;
 	public string ExtraValue;
 	public string PrefabPath;
+
+	/// <summary>
+	/// Gives the reward to the user: the coins, or the car unblocked.
+	/// </summary>
+	public void Give()
+	{
+		switch (Type)
+		{
+			case TYPE.COINS:
+				UserInventory.Singleton.InventoryData.VirtualMoney += int.Parse(ExtraValue);
+				break;
+
+			case TYPE.CAR:
+				GameSetup.UnblockCar(ExtraValue);
+				break;
+		}
+
+		UserInventory.Singleton.Save();
+	}
 }

@@ -43,6 +43,8 @@ public class Tournament {
     public string World=string.Empty;
     public List<CircuitDay> days = new List<CircuitDay>();
     public List <PlayerClassificationData> classification = new List<PlayerClassificationData>();
+    // The racers, in classification ID order; saved with the standings, as GameInfo.players is not.
+    public List<Player> players = new List<Player>();
     public int currentDay;
     public bool shownWinner;
 
@@ -109,6 +111,7 @@ public class Tournament {
         PlayerClassificationData classificationdata;
 
         List<Player> dataPlayers = GameSetup.Singleton.data.GameInfo.players;
+        players = dataPlayers;
         int playernum = 0;
         foreach (Player data in dataPlayers)
         {

@@ -58,6 +58,8 @@ public class TournamentScreen : UIScreen
             GameSetup.Singleton.data.Settings.userData.Tournament.World = GameSetup.Singleton.data.GameInfo.SelectedWorld;
             GameSetup.Singleton.data.Settings.userData.Tournament.StartTournament();
         }
+        // A league continued after a new start races its own racers.
+        GameSetup.Singleton.data.GameInfo.players = MyTournament.players;
 
         PrepareMenu();
         SMSGO.transform.parent = NextMatchButton.transform.parent;
@@ -104,6 +106,7 @@ public class TournamentScreen : UIScreen
             rewardData.Type = GameDatabase.Singleton.WorldData[0].levels[0].Reward.Type;
             rewardData.ExtraValue = (int.Parse(GameDatabase.Singleton.WorldData[0].levels[0].Reward.ExtraValue) * 2).ToString();
             Rewards.Singleton.LoadReward(rewardData);
+            rewardData.Give();
             Rewards.Singleton.Show(true);
             Rewards.Singleton.OnShownEvent += Singleton_OnShownEvent;
         }

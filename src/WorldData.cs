@@ -68,18 +68,7 @@ public class CircuitsData
 
             if (stars == 3)
             {
-                switch (Reward.Type)
-                {
-                    case RewardData.TYPE.COINS:
-                        UserInventory.Singleton.InventoryData.VirtualMoney += int.Parse(Reward.ExtraValue);
-                        break;
-
-                    case RewardData.TYPE.CAR:
-                        GameSetup.UnblockCar(Reward.ExtraValue);
-                        break;
-                }
-
-                UserInventory.Singleton.Save();
+                Reward.Give();
 
                 return true;
             }
