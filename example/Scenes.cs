@@ -113,5 +113,6 @@ public static class Scenes
         crossFade.Player1 = Build.Add<AudioSource>("Player1", music.transform);
         crossFade.Player2 = Build.Add<AudioSource>("Player2", music.transform);
         music.AddComponent<MusicPlayList>().Songs = new List<string> { "Music/Menu1", "Music/Menu2" };
+        WorldScreens.RatingWindows(root.transform);
     }
 }

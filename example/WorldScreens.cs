@@ -1,5 +1,6 @@
-// The host part: screen prefabs (see ScreenPrefabs): the world list, the circuit list (with the new-world popup and
-// the rating windows it opens) and the league standings (with the win/lose popup and the rewards window).
+// The host part: screen prefabs (see ScreenPrefabs): the world list, the circuit list (with the new-world popup) and
+// the league standings (with the win/lose popup and the rewards window); the rating windows that the new-world popup
+// opens (in the main menu scene, as they outlive the screen) and the rewards window of the race scene.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -43,16 +44,6 @@ public static class WorldScreens
             var unblock = screen.unblockNewWorld = Window("UnblockNewWorld", go.transform).AddComponent<UnblockNewWorld>();
             unblock.text = Build.Text("Text", unblock.transform);
             unblock.OnStartSelectedButton = Build.Button("OK", unblock.transform, unblock, "OnPressOK").gameObject;
-
-            var like = Window("DoYouLikeThisGame", go.transform).AddComponent<DoYouLikeThisGame>();
-            like.OnStartSelectedButton = Build.Button("Yes", like.transform, like, "OnPressYes").gameObject;
-            Build.Button("No", like.transform, like, "OnPressNo");
-
-            var rate = Window("PleaseRateUs", go.transform);
-            Build.Add<RateUs>("RateUs", rate.transform);
-            var please = rate.AddComponent<PleaseRateUs>();
-            please.OnStartSelectedButton = Build.Button("Yes", rate.transform, please, "OnPressYes").gameObject;
-            Build.Button("No", rate.transform, please, "OnPressNo");
         });
 
         ScreenPrefabs.Screen<TournamentScreen>("TournamentScreen", (go, screen) =>
@@ -84,14 +75,35 @@ public static class WorldScreens
             screen.SMSGO = sms;
 
             // ... or the reward the user won.
-            var rewards = Window("Rewards", go.transform).AddComponent<Rewards>();
-            rewards.Cortinilla = Build.Add<AudioSource>("Cortinilla", rewards.transform);
-            rewards.Music = Build.Add<AudioSource>("Music", rewards.transform);
-            rewards.RewardText = Build.Text("RewardText", rewards.transform);
-            rewards.Parent = Build.Obj("Reward", rewards.transform).transform;
-            var message = Build.Obj("Message", rewards.transform);
-            rewards.RewardSMS = Build.Animator(message, Controllers.Panel());
+            RewardsWindow(go.transform);
         });
+    }
+
+    // The window that shows a reward won (in the league standings and in the race).
+    public static Rewards RewardsWindow(Transform parent)
+    {
+        var rewards = Window("Rewards", parent).AddComponent<Rewards>();
+        rewards.Cortinilla = Build.Add<AudioSource>("Cortinilla", rewards.transform);
+        rewards.Music = Build.Add<AudioSource>("Music", rewards.transform);
+        rewards.RewardText = Build.Text("RewardText", rewards.transform);
+        rewards.Parent = Build.Obj("Reward", rewards.transform).transform;
+        var message = Build.Obj("Message", rewards.transform);
+        rewards.RewardSMS = Build.Animator(message, Controllers.Panel());
+        return rewards;
+    }
+
+    // "Do you like this game?" and the rating prompt its Yes opens.
+    public static void RatingWindows(Transform parent)
+    {
+        var like = Window("DoYouLikeThisGame", parent).AddComponent<DoYouLikeThisGame>();
+        like.OnStartSelectedButton = Build.Button("Yes", like.transform, like, "OnPressYes").gameObject;
+        Build.Button("No", like.transform, like, "OnPressNo");
+
+        var rate = Window("PleaseRateUs", parent);
+        Build.Add<RateUs>("RateUs", rate.transform);
+        var please = rate.AddComponent<PleaseRateUs>();
+        please.OnStartSelectedButton = Build.Button("Yes", rate.transform, please, "OnPressYes").gameObject;
+        Build.Button("No", rate.transform, please, "OnPressNo");
     }
 
     // One entry of the world and circuit lists: its own button first (the screens take the first Button in it),
