@@ -23,6 +23,10 @@ public static class Content
             StarsToUnblock = 3,
             Reward = new RewardData { Type = RewardData.TYPE.COINS, ExtraValue = "100", PrefabPath = "Prefabs/Rewards/Coins" },
             GameMode = GameInfo.GAMEMODE.MODE_TIME_TRIAL,
+            // The lap times (in seconds) under which the time trial lights three, two and one stars.
+            GameModeExtraParam1 = "5",
+            GameModeExtraParam2 = "20",
+            GameModeExtraParam3 = "30",
         });
         var user = new WorldData { Name = "User Circuits", Description = "Play to your own created circuits!", IconPath = "UI/Worlds/User", IsLastWorld = true };
         // The lobby screens look up "Random Circuits" by name (its circuits are chosen at race time, so it lists none).

@@ -53,6 +53,7 @@ public static class RaceScene
         control.Speed = Build.Text("Speed", ui.transform);
         control.speedController = Build.Add<SpeedController>("SpeedBar", ui.transform);
         control.speedController.Bar = Build.Image("Bar", control.speedController.transform);
+        WorldScreens.RewardsWindow(ui.transform);
 
         var camera = Build.Obj("Main Camera", null, typeof(Camera), typeof(AudioListener), typeof(EditorCamera));
         camera.tag = "MainCamera";

@@ -277,6 +277,8 @@ public class CircuitSelection : UIScreen
         GameSetup.Singleton.data.GameInfo.GameMode = GameDatabase.Singleton.CircuitsDictionary[GameSetup.Singleton.data.GameInfo.SelectedCircuit].GameMode;
         if (!GameSetup.MultiplayerMode)
         {
+            // NextScreen brings the player back to this list after the race.
+            PlayerPrefs.SetString("NextScreen", "CircuitSelection");
             GameDatabase.GenerateRace();        
         }
         else

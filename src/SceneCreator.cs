@@ -8,7 +8,8 @@ using UnityEngine.Networking;
 /// <summary>
 /// Builds the circuit of the "Editor" scene piece by piece from the catalogue and, outside the
 /// editor, sets up the race: loads the selected circuit, puts the racers on the start points and
-/// starts them once the scene is shown.
+/// starts them once the scene is shown; at the player's finish and the race's end it keeps the
+/// results and goes back to the menu.
 /// </summary>
 public class SceneCreator : MonoBehaviour
 {
@@ -65,6 +66,12 @@ public class SceneCreator : MonoBehaviour
     public Material CarPaintingMaterial;
 
     bool circuitLoaded;
+
+    /// <summary>
+    /// Each racer's follower and its index in GameInfo.players (its classification ID in a league).
+    /// </summary>
+    Dictionary<TrackFollower, int> racers = new Dictionary<TrackFollower, int>();
+    PositionMgr positionMgr;
 
     void Awake()
     {
@@ -187,8 +194,10 @@ public class SceneCreator : MonoBehaviour
     void StartRace()
     {
         FindObjectOfType<Perception>().Init();
-        PositionMgr positionMgr = FindObjectOfType<PositionMgr>();
+        positionMgr = FindObjectOfType<PositionMgr>();
         positionMgr.Init();
+        positionMgr.OnFinishCar += OnFinishCar;
+        positionMgr.OnRaceFinish += OnRaceFinish;
 
         foreach (SceneTrack track in Scene)
         {
@@ -199,6 +208,93 @@ public class SceneCreator : MonoBehaviour
             driver.activated = true;
         }
         positionMgr.RaceStarted = true;
+    }
+
+    void OnDestroy()
+    {
+        if (positionMgr != null)
+        {
+            positionMgr.OnFinishCar -= OnFinishCar;
+            positionMgr.OnRaceFinish -= OnRaceFinish;
+        }
+    }
+
+    /// <summary>
+    /// The player's finish: keeps the best lap, gives the circuit's stars (by place, or those the
+    /// HUD lit on the player's row in the modes with goals) and shows its reward when the stars
+    /// earn it.
+    /// </summary>
+    void OnFinishCar(PositionMgr position, TrackFollower follower)
+    {
+        if (follower != position.driver.follower)
+        {
+            return;
+        }
+        GameInfo info = GameSetup.Singleton.data.GameInfo;
+        CircuitsData circuit = GameDatabase.Singleton.CircuitsDictionary[info.SelectedCircuit];
+        float bestLap = position.GetBestLapTime(follower);
+        if (bestLap < circuit.GetBestLap())
+        {
+            circuit.SetBestLap(bestLap);
+        }
+
+        int place = position.GetMyPosition();
+        int stars = place <= 3 ? 4 - place : 0;
+        if (info.GameMode == GameInfo.GAMEMODE.MODE_TIME_TRIAL || info.GameMode == GameInfo.GAMEMODE.MODE_KILL_TO_SNOWMAN)
+        {
+            StarsTransforms row = position.Stars[place - 1];
+            stars = (row.star1.gameObject.activeSelf ? 1 : 0) + (row.star2.gameObject.activeSelf ? 1 : 0) + (row.star3.gameObject.activeSelf ? 1 : 0);
+        }
+        if (circuit.SetStarsInLevel(stars))
+        {
+            Rewards.Singleton.LoadReward(circuit.Reward);
+            Rewards.Singleton.Show(true);
+            Rewards.Singleton.OnShownEvent += OnRewardShown;
+        }
+    }
+
+    void OnRewardShown(SystemWindow window)
+    {
+        window.OnShownEvent -= OnRewardShown;
+        Rewards.Singleton.ShowReward();
+        Invoke("EndAfterReward", 5f);
+    }
+
+    /// <summary>
+    /// The reward stops every car, so the race ends once the reward has been seen, unless the last
+    /// cars have crossed the line meanwhile (PositionMgr disables itself at the end).
+    /// </summary>
+    void EndAfterReward()
+    {
+        if (positionMgr.enabled)
+        {
+            positionMgr.ForceEnd();
+        }
+    }
+
+    /// <summary>
+    /// The race's end: in a league each racer gets points by arrival order (as many as there are
+    /// racers for the first, one fewer for each place after) and the day advances. Then back to
+    /// the main menu, which opens the screen NextScreen names (the circuit list or the league).
+    /// A LAN race's end is left to the lobby.
+    /// </summary>
+    void OnRaceFinish(PositionMgr position)
+    {
+        if (GameSetup.MultiplayerMode)
+        {
+            return;
+        }
+        if (GameSetup.GameMode == GameSetup.GAME_MODE.TOURNAMENT_MODE)
+        {
+            Tournament tournament = GameSetup.Singleton.data.Settings.userData.Tournament;
+            for (int i = 0; i < position.arrivedCars.Count; i++)
+            {
+                tournament.SetPointsToPlayer(racers[position.arrivedCars[i]], racers.Count - i);
+            }
+            tournament.AdvanceDay();
+            GameSetup.Singleton.Save();
+        }
+        FindObjectOfType<LoadingScreen>().Load("MainMenu", false);
     }
 
     /// <summary>
@@ -312,6 +408,7 @@ public class SceneCreator : MonoBehaviour
         }
 
         AutomaticDriver driver = car.GetComponent<AutomaticDriver>();
+        creator.racers[driver.follower] = index;
         driver.Class = player.PlayerClass;
         driver.IsHuman = player.PlayerClass != Player.PLAYER_CLASS.IA && player.PlayerClass != Player.PLAYER_CLASS.IA_ONLINE;
         foreach (Sprite sprite in Resources.LoadAll<Sprite>("UI/Nueva/Race"))

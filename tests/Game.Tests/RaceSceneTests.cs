@@ -6,8 +6,9 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// The "Editor" scene as the player reaches it from the main menu: a quick race through the world and circuit lists, the pause
-// screen in the race, and the circuit editor saving a circuit to the user's own world.
+// The "Editor" scene as the player reaches it from the main menu: a quick race through the world and circuit lists to its
+// end (stars, reward, best lap, back to the circuits and on to the next world), the pause screen in the race, and the
+// circuit editor saving a circuit to the user's own world.
 public class RaceSceneTests : GameTest
 {
     // The loading screen waits for a key, the scene with it; the scene starts once the key is pressed.
@@ -41,7 +42,7 @@ public class RaceSceneTests : GameTest
         Shown<CircuitSelection>();
     }
 
-    static PositionMgr Race()
+    internal static PositionMgr Race()
     {
         PressAKeyWhenAsked();
         var hud = Object.FindObjectOfType<PositionMgr>();
@@ -49,12 +50,16 @@ public class RaceSceneTests : GameTest
         return hud;
     }
 
-    static void Hold(Button button, bool down)
+    internal static void Hold(Button button, bool down)
     {
         var data = new PointerEventData(EventSystem.current);
         if (down) ExecuteEvents.Execute(button.gameObject, data, ExecuteEvents.pointerDownHandler);
         else ExecuteEvents.Execute(button.gameObject, data, ExecuteEvents.pointerUpHandler);
     }
+
+    static float Coins { get { return UserInventory.Singleton.InventoryData.VirtualMoney; } }
+
+    static CircuitItem Entry(string name) { return GameObject.Find(name).GetComponent<CircuitItem>(); }
 
     static SettingsInGame Pause()
     {
@@ -65,7 +70,7 @@ public class RaceSceneTests : GameTest
     }
 
     [Fact]
-    public void AQuickRaceSeatsTheGridDrivesItToTheFinishAndGoesBackToTheMenu()
+    public void AQuickRaceSeatsTheGridDrivesItToTheFinishAndItsEndGivesTheStarsAndGoesBackToTheCircuits()
     {
         Launch();
         var info = GameSetup.Singleton.data.GameInfo;
@@ -115,12 +120,17 @@ public class RaceSceneTests : GameTest
         Assert.False(human.useTurbo);
         Assert.Equal(0f, human.turboBoost);
 
+        // The player holds the turbo again, to the finish.
+        Hold(control.TurboControl, true);
         var finished = new List<TrackFollower>();
         var records = new List<float>();
         var lapsText = new List<string>();
+        bool ended = false;
         hud.OnFinishCar += (m, f) => finished.Add(f);
         hud.OnNewRecord += (m, f) => records.Add(m.GetBestLapTime(f));
+        hud.OnRaceFinish += m => ended = true;
         human.follower.OnNewLap += f => lapsText.Add(hud.NumLaps.text);
+        float coins = Coins;
         Assert.True(EngineHost.RunUntil(() => finished.Contains(human.follower), 60 * 60));
         Assert.Equal(3, human.follower.Lap);
         Assert.Equal(0, human.WheelsOut);
@@ -131,15 +141,66 @@ public class RaceSceneTests : GameTest
         Assert.Contains(">1<", lapsText[0]);
         Assert.StartsWith("<color=#ffdd00ff>3<", hud.NumLaps.text);
         Assert.Matches(@"^00:00:\d\d$", hud.BestLap.text);
-        EngineHost.RunFrames(60);
-        Assert.True(human.speed < 1f);
 
-        // Nothing in the game reacts to the player's finish (no result window, reward or stars): the way out is the
-        // pause screen's main menu button.
-        Pause().GoBackToMenu();
-        Assert.True(EngineHost.RunUntil(GameHost.MainMenuShown, 900));
-        Assert.Equal(1f, Time.timeScale);
-        Assert.Equal(0, GameDatabase.Singleton.CircuitsDictionary["Circuit01"].GetStarsInLevel());
+        // The win gives the circuit's three stars and its reward, shown in the race; the best lap is kept.
+        var circuit = GameDatabase.Singleton.CircuitsDictionary["Circuit01"];
+        Assert.Equal(1, hud.GetMyPosition());
+        Assert.Equal(3, circuit.GetStarsInLevel());
+        Assert.Equal(coins + 50, Coins);
+        Assert.Equal("50 Gadires", Rewards.Singleton.RewardText.text);
+        Assert.True(EngineHost.RunUntil(() => Rewards.Singleton.IsInUse, 60));
+        float best = hud.GetBestLapTime(human.follower);
+        Assert.Equal(best, circuit.GetBestLap());
+
+        // The reward stops the cars; the race ends when it has been seen, every car placed, and the game goes back
+        // to the circuit list, where the stars have opened the second circuit.
+        Assert.True(EngineHost.RunUntil(() => ended, 60 * 10));
+        Assert.Equal(4, hud.arrivedCars.Count);
+        Assert.Same(human.follower, hud.arrivedCars[0]);
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<CircuitSelection>() is CircuitSelection s && s.IsShown() && Object.FindObjectOfType<LoadingScreen>().hasExited, 900));
+        Assert.Equal("3", StarsUpdate.Singleton.stars.text);
+        Assert.Equal(3, Entry("Circuit01").Stars.Count(star => star.activeSelf));
+        Assert.Equal(CircuitsData.GetFormatedTime(best), Entry("Circuit01").BestTime.text);
+        Assert.False(Entry("Circuit02").Lock.activeSelf);
+        Assert.Equal("Time trial", Entry("Circuit02").Description.text);
+
+        // The second circuit's time trial: the stars the HUD lit for the first lap's time (two) are the circuit's;
+        // no reward. The player is not last, and the race ends with every car placed in arrival order.
+        Pick("Circuit02");
+        Assert.Equal(("Circuit02", GameInfo.GAMEMODE.MODE_TIME_TRIAL), (info.SelectedCircuit, info.GameMode));
+        hud = Race();
+        human = hud.driver;
+        Hold(Object.FindObjectOfType<UserControl>().TurboControl, true);
+        finished.Clear();
+        ended = false;
+        hud.OnFinishCar += (m, f) => finished.Add(f);
+        hud.OnRaceFinish += m => ended = true;
+        Assert.True(EngineHost.RunUntil(() => ended, 60 * 60));
+        Assert.Equal(4, finished.Count);
+        Assert.NotSame(human.follower, finished[3]);
+        Assert.Equal(finished, hud.arrivedCars);
+        var row = hud.Stars[finished.IndexOf(human.follower)];
+        Assert.Equal((true, true, false), (row.star1.gameObject.activeSelf, row.star2.gameObject.activeSelf, row.star3.gameObject.activeSelf));
+        Assert.Equal(2, GameDatabase.Singleton.CircuitsDictionary["Circuit02"].GetStarsInLevel());
+        Assert.Equal(coins + 50, Coins);
+
+        // Five stars in the forest: back at the circuit list the new world is announced; its OK goes to the world
+        // list, and asks whether the player likes the game, whose Yes opens the rating prompt.
+        Shown<CircuitSelection>();
+        var popup = Object.FindObjectOfType<UnblockNewWorld>();
+        Assert.True(EngineHost.RunUntil(() => popup.IsInUse, 900));
+        Assert.Equal("A new world is open!", popup.text.text);
+        popup.OnStartSelectedButton.GetComponent<Button>().onClick.Invoke();
+        Shown<WorldSelection>();
+        Assert.False(Entry("User Circuits").Lock.activeSelf);
+        Assert.True(EngineHost.RunUntil(() => DoYouLikeThisGame.Singleton.IsInUse, 120));
+        DoYouLikeThisGame.Singleton.OnStartSelectedButton.GetComponent<Button>().onClick.Invoke();
+        Assert.True(EngineHost.RunUntil(() => PleaseRateUs.Singleton.IsInUse, 120));
+        // The new world is announced once.
+        Pick("Forest");
+        Shown<CircuitSelection>();
+        EngineHost.RunFrames(30);
+        Assert.False(Object.FindObjectOfType<UnblockNewWorld>().IsInUse);
     }
 
     [Fact]

@@ -10,8 +10,33 @@ public class WorldScreensTests : GameTest
 
     static GameInfo Info { get { return GameSetup.Singleton.data.GameInfo; } }
 
+    static float Coins { get { return UserInventory.Singleton.InventoryData.VirtualMoney; } }
+
+    // Races the league's day from its standings, the player holding the turbo, until the race has ended (the coins
+    // then) and the standings are shown again.
+    static TournamentScreen RaceTheDay(out float coins)
+    {
+        var league = GameSetup.Singleton.data.Settings.userData.Tournament;
+        Press("NextMatch");
+        Assert.Equal(league.days[league.currentDay].CircuitName, Info.SelectedCircuit);
+        Assert.Equal("TournamentScreen", PlayerPrefs.GetString("NextScreen"));
+        var hud = RaceSceneTests.Race();
+        Assert.Equal(Player.PLAYER_CLASS.HUMAN, hud.driver.Class);
+        RaceSceneTests.Hold(Object.FindObjectOfType<UserControl>().TurboControl, true);
+        Assert.True(EngineHost.RunUntil(() => hud == null, 60 * 70));
+        coins = Coins;
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<TournamentScreen>() is TournamentScreen s && s.IsShown(), 900));
+        return Object.FindObjectOfType<TournamentScreen>();
+    }
+
+    // Each row of the standings: the driver, the points, and whether it is the user's.
+    static string[] Standings(TournamentScreen screen)
+    {
+        return screen.Items.Select(row => row.PlayerName.text + " " + row.Points.text + (row.Mano.gameObject.activeSelf ? " user" : "")).ToArray();
+    }
+
     [Fact]
-    public void StoryModeShowsTheLeagueOfTheWorldAndRacesItsNextDay()
+    public void StoryModeShowsTheLeagueOfTheWorldAndRacesItDayByDayToItsReward()
     {
         Launch();
         Press("StoryMode");
@@ -31,10 +56,30 @@ public class WorldScreensTests : GameTest
         Assert.Equal("Pato", user.PlayerName.text);
         Assert.Equal(Color.red, user.Mark.color);
 
-        Press("NextMatch");
-        Assert.Equal(league.days[0].CircuitName, Info.SelectedCircuit);
-        Assert.Equal("Editor", Object.FindObjectOfType<LoadingScreen>().sceneName);
-        Assert.Equal("TournamentScreen", PlayerPrefs.GetString("NextScreen"));
+        // The first day's circuit is raced; the user wins it, and the points go by arrival order: four for the first,
+        // one fewer for each place after.
+        screen = RaceTheDay(out _);
+        Assert.Equal("Day  2 of 2", screen.Day.text);
+        Assert.Equal("Pato 4 user", Standings(screen)[0]);
+        Assert.Equal(new[] { "3", "2", "1" }, screen.Items.Skip(1).Select(row => row.Points.text));
+
+        // The league is kept across a new start, with its own racers.
+        var standings = Standings(screen);
+        EngineHost.Shutdown();
+        Launch();
+        Press("StoryMode");
+        Shown<WorldSelection>();
+        Pick("Forest");
+        screen = Shown<TournamentScreen>();
+        Assert.Equal("Day  2 of 2", screen.Day.text);
+        Assert.Equal(standings, Standings(screen));
+
+        // The last day won ends the league with the user first: the reward window shows the league's reward, given.
+        screen = RaceTheDay(out float coins);
+        Assert.Equal("Pato 8 user", Standings(screen)[0]);
+        Assert.True(EngineHost.RunUntil(() => Rewards.Singleton.IsInUse, 120));
+        Assert.Equal("100 Gadires", Rewards.Singleton.RewardText.text);
+        Assert.Equal(coins + 100, Coins);
     }
 
     [Fact]
@@ -62,50 +107,6 @@ public class WorldScreensTests : GameTest
         Pick("Circuit02");
         Assert.Equal("", Info.SelectedCircuit);
         Assert.NotEqual("Editor", Object.FindObjectOfType<LoadingScreen>().sceneName);
-
-        // Three stars in the first circuit, as a race's end gives them, open the second.
-        GameDatabase.Singleton.CircuitsDictionary["Circuit01"].SetStarsInLevel(3);
-        Press("Back");
-        Shown<WorldSelection>();
-        Pick("Forest");
-        Shown<CircuitSelection>();
-        Assert.Equal("3", StarsUpdate.Singleton.stars.text);
-        Assert.Equal(3, Entry("Circuit01").Stars.Count(star => star.activeSelf));
-        Assert.False(Entry("Circuit02").Lock.activeSelf);
-        Assert.Equal("Time trial", Entry("Circuit02").Description.text);
-        Pick("Circuit02");
-        Assert.Equal("Circuit02", Info.SelectedCircuit);
-        Assert.Equal(GameInfo.GAMEMODE.MODE_TIME_TRIAL, Info.GameMode);
-    }
-
-    [Fact]
-    public void TheStarsThatOpenTheNextWorldAnnounceItOnceAndLeadBackToTheWorlds()
-    {
-        Launch();
-        Press("QuickRace");
-        Shown<WorldSelection>();
-        Assert.True(Entry("User Circuits").Lock.activeSelf);
-        // The lock is looked at again on the click: the entry listed locked opens once the stars are there.
-        GameDatabase.Singleton.CircuitsDictionary["Circuit01"].SetStarsInLevel(3);
-        GameDatabase.Singleton.CircuitsDictionary["Circuit02"].SetStarsInLevel(2);
-        Pick("User Circuits");
-        Shown<CircuitSelection>();
-        Assert.Equal("User Circuits", Info.SelectedWorld);
-        Press("Back");
-        Shown<WorldSelection>();
-        Assert.False(Entry("User Circuits").Lock.activeSelf);
-
-        Pick("Forest");
-        Shown<CircuitSelection>();
-        var popup = Object.FindObjectOfType<UnblockNewWorld>();
-        Assert.True(EngineHost.RunUntil(() => popup.IsInUse, 60));
-        Assert.Equal("A new world is open!", popup.text.text);
-        popup.OnStartSelectedButton.GetComponent<Button>().onClick.Invoke();
-        Shown<WorldSelection>();
-        Pick("Forest");
-        Shown<CircuitSelection>();
-        EngineHost.RunFrames(30);
-        Assert.False(Object.FindObjectOfType<UnblockNewWorld>().IsInUse);
     }
 
     [Fact]
