@@ -253,6 +253,7 @@ namespace UnityEngine
         {
             Input.BeginFrame();
             Time.BeginFrame();
+            Networking.NetworkManager.Pump();
             RunStarts();
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f && Time.timeScale > 0f)
             {

@@ -1,6 +1,7 @@
 // Stand-in for UNet's script attributes (UnityEngine.Networking): [Command], [ClientRpc], [SyncVar],
-// [ClientCallback] and [NetworkSettings]. They only mark code: with no weaver, a Command or ClientRpc method
-// runs where it is called, a SyncVar is a plain field and the send settings are not used.
+// [ClientCallback] and [NetworkSettings]. They mark code: the weaver (stubs/Weaver) makes each Command and ClientRpc
+// method send itself from the wrong side (see NetworkBehaviour); a SyncVar is a plain field and the send settings
+// are not used.
 using System;
 
 namespace UnityEngine.Networking

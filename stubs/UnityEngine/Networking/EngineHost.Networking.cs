@@ -1,5 +1,5 @@
 // Part of the Unity engine stand-in's host-only API: forgets the UNet stand-in's static state (server,
-// client, spawned objects, registered prefabs, netId counter), for a fresh engine.
+// client, spawned objects, registered prefabs, netId counter) and closes its sockets, for a fresh engine.
 using UnityEngine.Networking;
 
 namespace UnityEngine
@@ -9,6 +9,7 @@ namespace UnityEngine
         internal static void ResetNetworking()
         {
             NetworkServer.Reset();
+            Link.CloseAll();
             ClientScene.Reset();
             NetworkClient.active = false;
             NetworkManager.current = null;

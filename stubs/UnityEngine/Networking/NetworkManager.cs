@@ -1,8 +1,10 @@
 // Stand-in for UnityEngine.Networking.NetworkManager (UNet): starts and stops the host or a client and raises
-// the callbacks a subclass overrides. StartHost, in order: OnStartHost; the server listens (isNetworkActive);
-// OnServerConnect with the server side of the host's own client ("localClient", 0, -1); OnStartClient; then,
-// on a later frame, OnClientConnect with the client side ("localServer", 0, -1). StartClient raises
-// OnStartClient and, with no transport in this stand-in yet, the client stays unconnected.
+// the callbacks a subclass overrides. StartHost, in order: OnStartHost; the server listens on networkPort
+// (isNetworkActive); OnServerConnect with the server side of the host's own client ("localClient", 0, -1);
+// OnStartClient; then, on a later frame, OnClientConnect with the client side ("localServer", 0, -1). StartClient
+// raises OnStartClient and dials networkAddress on networkPort; once connected the client gets OnClientConnect and
+// the server OnServerConnect (a remote client's address is its IP), and when either end goes the other gets
+// OnServerDisconnect or OnClientDisconnect. The network is pumped once a frame, before the scripts' updates.
 using System.Collections;
 
 namespace UnityEngine.Networking
@@ -30,7 +32,7 @@ namespace UnityEngine.Networking
             }
             current = this;
             OnStartHost();
-            NetworkServer.Listen();
+            if (!NetworkServer.Listen(networkPort)) return null;
             isNetworkActive = true;
             OnServerConnect(NetworkServer.AddLocalConnection());
 
@@ -58,7 +60,7 @@ namespace UnityEngine.Networking
                 return client;
             }
             current = this;
-            client = new NetworkClient(networkAddress, null);
+            client = new NetworkClient(networkAddress, networkPort);
             NetworkClient.active = true;
             isNetworkActive = true;
             OnStartClient(client);
@@ -90,12 +92,24 @@ namespace UnityEngine.Networking
             }
             if (client != null)
             {
+                bool remote = client.link != null;
+                client.link?.Close();
                 client = null;
                 NetworkClient.active = false;
-                ClientScene.Shutdown();
+                ClientScene.Shutdown(remote);
             }
             isNetworkActive = false;
             if (!NetworkServer.active && current == this) current = null;
+        }
+
+        // The player loop's network step: the running server takes in clients and their messages, then the client
+        // handles the server's.
+        internal static void Pump()
+        {
+            var manager = current;
+            if (manager == null) return;
+            if (NetworkServer.active) NetworkServer.Pump(manager);
+            manager.client?.Pump(manager);
         }
 
         // ---- server callbacks ----

@@ -38,10 +38,14 @@ namespace UnityEngine
 
         public static T FromJson<T>(string json)
         {
-            object result;
-            try { result = JsonConvert.DeserializeObject(json, typeof(T), settings); }
-            catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
+            object result = FromJson(json, typeof(T));
             return result == null ? default(T) : (T)result;
+        }
+
+        internal static object FromJson(string json, Type type)
+        {
+            try { return JsonConvert.DeserializeObject(json, type, settings); }
+            catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
         }
 
         // Creates an object the way the serializer does: through its parameterless constructor, or without any
