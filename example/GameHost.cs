@@ -11,8 +11,9 @@ public static class GameHost
     {
         EngineHost.Reset(persistentDataPath);
         for (int i = 0; i < Layers.Length; i++) EngineHost.SetLayer(8 + i, Layers[i]);
-        // The gateway search of the LAN lobby goes to this machine only.
+        // The gateway search and the broadcasts of the LAN lobby go to this machine only.
         UPnP.NAT.SearchAddress = System.Net.IPAddress.Loopback;
+        NetworkDiscoveryMine.BroadcastAddress = System.Net.IPAddress.Loopback;
         Scenes.Register();
         ScreenPrefabs.Register();
         RaceScene.Register();

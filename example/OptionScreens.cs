@@ -93,11 +93,13 @@ public static class OptionScreens
         });
     }
 
-    // The network manager of a lobby screen: its first player prefab is the lobby player; its child text shows the ping.
+    // The network manager of a lobby screen: its first player prefab is the lobby player, then come the race's networked
+    // cars and drivers; its child text shows the ping.
     static MyNetworkManager Network(GameObject go)
     {
         var net = go.AddComponent<MyNetworkManager>();
         net.playerCharacterPrefabs = new List<GameObject> { LobbyPlayer() };
+        net.playerCharacterPrefabs.AddRange(NetworkPrefabs.All());
         Build.Text("Ping", go.transform);
         return net;
     }

@@ -129,14 +129,19 @@ public class SceneCreator : MonoBehaviour
     }
 
     /// <summary>
-    /// Each peer asks for the racers it owns: its human, and on the host also the computer ones.
-    /// The host loads the circuit and tells the clients which one to load.
+    /// Each peer asks for the racers it owns once its player has passed the loading screen: its
+    /// human, and on the host also the computer ones. The host loads the circuit and tells the
+    /// clients which one to load.
     /// </summary>
     IEnumerator PrepareMultiplayerRace()
     {
         GameInfo info = GameSetup.Singleton.data.GameInfo;
         MyNetworkManager network = FindObjectOfType<MyNetworkManager>();
         network.CreateOnLobbyPlayer = false;
+        while (!SceneShown())
+        {
+            yield return null;
+        }
 
         for (int i = 0; i < info.players.Count; i++)
         {
@@ -156,9 +161,15 @@ public class SceneCreator : MonoBehaviour
         }
         FindObjectOfType<UserControl>().AssignDriver(NetworkPlayer.LocalPlayer.driver);
 
+        // The clients are told once every racer is here: each client is ready by then (it asked for
+        // its racer), so the message reaches it.
         if (NetworkServer.active)
         {
             OnLoadCircuit(info.SelectedCircuit);
+            while (FindObjectsOfType<NetworkPlayer>().Length < info.players.Count)
+            {
+                yield return null;
+            }
             NetworkPlayer.LocalPlayer.CmdOnLoadCircuit(info.SelectedCircuit);
         }
 

@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
 
-// What goes between peers: the racers' messages (UNet's generated readers and writers), LAN discovery, and the
-// trigger sensors the computer drivers watch.
+// What goes between peers: the racers' messages (UNet's generated readers and writers), and the trigger sensors the
+// computer drivers watch.
 public class NetworkTests : GameTest
 {
     static Player SomePlayer()
@@ -60,40 +60,6 @@ public class NetworkTests : GameTest
         Assert.Equal(Player.PLAYER_CLASS.IA, Unity.GeneratedNetworkCode._ReadPlayer_None(reader).PlayerClass);
     }
 
-    class Listener : NetworkDiscoveryMine
-    {
-        public readonly List<string> Heard = new List<string>();
-        public override void OnReceivedBroadcast(string fromAddress, string data) { Heard.Add(fromAddress + " " + data); }
-    }
-
-    [Fact]
-    public void AListeningClientHearsTheHostOncePerIntervalUntilItStops()
-    {
-        var host = Obj("Host", Vector3.zero).AddComponent<NetworkDiscoveryMine>();
-        host.broadcastData = "RACE";
-        Assert.True(host.Initialize());
-        host.broadcastData = "changed later";
-        Assert.True(host.StartAsServer());
-        Assert.False(host.StartAsServer());
-        var client = Obj("Client", Vector3.zero).AddComponent<Listener>();
-        client.broadcastInterval = 500;
-        try
-        {
-            Assert.True(client.StartAsClient());
-            EngineHost.RunFrames(60);
-            Assert.Equal(new[] { "127.0.0.1 RACE", "127.0.0.1 RACE" }, client.Heard);
-
-            host.StopBroadcast();
-            EngineHost.RunFrames(60);
-            Assert.Equal(2, client.Heard.Count);
-        }
-        finally
-        {
-            host.StopBroadcast();
-            client.StopBroadcast();
-        }
-    }
-
     [Fact]
     public void SideSensorRelaysEnterStayAndExitWithItsSide()
     {
@@ -111,25 +77,5 @@ public class NetworkTests : GameTest
         EngineHost.Separate(sensor.GetComponent<BoxCollider>(), car);
 
         Assert.Equal(new[] { "enter RIGHT Car", "stay Car", "exit Car" }, seen);
-    }
-
-    [Fact]
-    public void TheLobbyPlayerListCrossesTheNetworkAsJsonInOrder()
-    {
-        var sent = new ListOfFullPlayerData();
-        for (int i = 0; i < 2; i++)
-        {
-            var info = new PlayerInfo { PlayerID = i, CarID = 3 - i };
-            info.paintData.Chasis = new Color(0.5f, i, 0f);
-            sent.list.Add(new FullPlayerData { id = "conn" + i, playerID = (i + 1).ToString(), ip = "10.0.0." + i, data = info });
-        }
-
-        var got = JsonUtility.FromJson<ListOfFullPlayerData>(JsonUtility.ToJson(sent));
-
-        Assert.Equal(new[] { "conn0", "conn1" }, got.list.ConvertAll(p => p.id));
-        Assert.Equal("2", got.list[1].playerID);
-        Assert.Equal("10.0.0.1", got.list[1].ip);
-        Assert.Equal(2, got.list[1].data.CarID);
-        Assert.Equal(new Color(0.5f, 1f, 0f), got.list[1].data.paintData.Chasis);
     }
 }

@@ -158,6 +158,7 @@ public class OptionScreensTests : GameTest
         listener.Heard = null;
         EngineHost.RunFrames(120);
         Assert.Null(listener.Heard);
+        listener.StopBroadcast();
         Assert.Equal(1, PlayerPrefs.GetInt("MultiplayerSelection Side"));
 
         // Hosting again starts a fresh lobby.
