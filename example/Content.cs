@@ -25,8 +25,14 @@ public static class Content
             GameMode = GameInfo.GAMEMODE.MODE_TIME_TRIAL,
         });
         var user = new WorldData { Name = "User Circuits", Description = "Play to your own created circuits!", IconPath = "UI/Worlds/User", IsLastWorld = true };
-        // The lobby screens look up "Random Circuits" by name (its circuits are chosen at race time, so it lists none).
+        // The lobby screens look up "Random Circuits" by name; its one level is generated when the race runs.
         var random = new WorldData { Name = "Random Circuits", Description = "A new circuit for every race.", IconPath = "UI/Worlds/Random" };
+        random.levels.Add(new CircuitsData
+        {
+            Name = "RandomCircuit",
+            Reward = new RewardData { Type = RewardData.TYPE.COINS, ExtraValue = "20", PrefabPath = "Prefabs/Rewards/Coins" },
+            GameMode = GameInfo.GAMEMODE.MODE_NORMAL,
+        });
         return new List<WorldData> { world, user, random };
     }
 

@@ -12,7 +12,7 @@ public static class RaceScene
     public const float CurveRadius = 10f;
     // The grid: one start point per entry of GameInfo.players, on the two rails of the start piece.
     static readonly Vector3[] Grid = { new Vector3(-1f, 0.35f, 1f), new Vector3(1f, 0.35f, 1f), new Vector3(-1f, 0.35f, 3f), new Vector3(1f, 0.35f, 3f) };
-    static readonly PIECES[] Catalogue = { PIECES.META, PIECES.RECTA_CORTA, PIECES.RECTA_LARGA, PIECES.CURVA_DER };
+    static readonly PIECES[] Catalogue = { PIECES.META, PIECES.RECTA_CORTA, PIECES.RECTA_LARGA, PIECES.CURVA_DER, PIECES.CURVA_IZQ, PIECES.RECTA_ELEVACION, PIECES.RECTA_BAJADA };
 
     public static void Register()
     {
@@ -110,6 +110,7 @@ public static class RaceScene
             creator.StartPoints.Add(t);
         }
         creator.CarPaintingMaterial = new Material(Shader.Find("Custom/CarPainting"));
+        EditorUI.Add(creator);
         return creator;
     }
 
@@ -118,8 +119,8 @@ public static class RaceScene
     public static GameObject Piece(PIECES type)
     {
         const float R = CurveRadius;
-        bool curve = type == PIECES.CURVA_DER;
-        float length = type == PIECES.RECTA_LARGA ? 20f : type == PIECES.RECTA_CORTA ? 10f : 5f;
+        bool curve = type == PIECES.CURVA_DER || type == PIECES.CURVA_IZQ;
+        float length = type == PIECES.RECTA_LARGA ? 20f : type == PIECES.RECTA_CORTA || Rise(type) != 0f ? 10f : 5f;
         var root = new GameObject(type.ToString(), typeof(SceneTrack), typeof(NetworkPiece));
         var track = root.GetComponent<SceneTrack>();
         track.Type = type;
@@ -142,7 +143,49 @@ public static class RaceScene
                 Build.Obj("C" + rail + "_" + i, root.transform).transform.localPosition = curve
                     ? new Vector3(R - (R - side) * (float)System.Math.Cos(a), 0f, (R - side) * (float)System.Math.Sin(a)) : new Vector3(side, 0f, f * length);
             }
+        Reshape(root, type, length);
         return root;
+    }
+
+    public const float RampRise = 2f;
+    const int RampSteps = 10;
+
+    static float Rise(PIECES type) { return type == PIECES.RECTA_ELEVACION ? RampRise : type == PIECES.RECTA_BAJADA ? -RampRise : 0f; }
+
+    // The left curve is the right one mirrored, its rail 1 kept on the left. A ramp lifts what lies along it, and its
+    // road is steps low enough for the wheels, since rays meet a box's bounds.
+    static void Reshape(GameObject root, PIECES type, float length)
+    {
+        var track = root.GetComponent<SceneTrack>();
+        if (type == PIECES.CURVA_IZQ)
+        {
+            foreach (var t in root.GetComponentsInChildren<Transform>())
+            {
+                t.localPosition = new Vector3(-t.localPosition.x, t.localPosition.y, t.localPosition.z);
+                var q = t.localRotation;
+                t.localRotation = new Quaternion(q.x, -q.y, -q.z, q.w);
+                t.name = t.name.StartsWith("C1_") ? "C2_" + t.name.Substring(3) : t.name.StartsWith("C2_") ? "C1_" + t.name.Substring(3) : t.name;
+            }
+            foreach (var box in root.GetComponentsInChildren<BoxCollider>())
+                box.center = new Vector3(-box.center.x, box.center.y, box.center.z);
+            var left = track.IASpeedOnLeftRail;
+            track.IASpeedOnLeftRail = track.IASpeedOnRightRail;
+            track.IASpeedOnRightRail = left;
+        }
+        float rise = Rise(type);
+        if (rise == 0f) return;
+        for (int i = 0; i < root.transform.childCount; i++)
+        {
+            var t = root.transform.GetChild(i);
+            t.localPosition += new Vector3(0f, rise * t.localPosition.z / length, 0f);
+        }
+        var road = root.transform.Find("Road").gameObject;
+        for (int i = 0; i < RampSteps; i++)
+        {
+            var step = i == 0 ? road.GetComponent<BoxCollider>() : road.AddComponent<BoxCollider>();
+            step.center = new Vector3(0f, rise * (i + 0.5f) / RampSteps - 0.5f, (i + 0.5f) * length / RampSteps);
+            step.size = new Vector3(6f, 1f, length / RampSteps);
+        }
     }
 
     static AnimationCurve Flat(float value) { return new AnimationCurve(new Keyframe(0f, value), new Keyframe(1f, value)); }

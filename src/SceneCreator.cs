@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Networking;
+using UnityEngine.UI;
 
 /// <summary>
 /// Builds the circuit of the "Editor" scene piece by piece from the catalogue and, outside the
@@ -64,6 +65,16 @@ public class SceneCreator : MonoBehaviour
     /// </summary>
     public Material CarPaintingMaterial;
 
+    /// <summary>
+    /// The editor's buttons and name field, shown only in editor mode.
+    /// </summary>
+    public GameObject EditorPanel;
+    public InputField CircuitName;
+    /// <summary>
+    /// Pieces asked of SaveCircuit.CreateRandomCircuit for a race without a circuit file.
+    /// </summary>
+    public int RandomCircuitPieces = 12;
+
     bool circuitLoaded;
 
     void Awake()
@@ -76,6 +87,7 @@ public class SceneCreator : MonoBehaviour
         AmbMgr = FindObjectOfType<AmbientMgr>();
 
         GameInfo info = GameSetup.Singleton.data.GameInfo;
+        EditorPanel.SetActive(info.EditorMode);
         // Single player racers are created at once, so the scripts that collect the cars in their
         // Awake can find them. In multiplayer they come through the network manager (Start).
         if (!info.EditorMode && !GameSetup.MultiplayerMode)
@@ -207,6 +219,12 @@ public class SceneCreator : MonoBehaviour
     /// </summary>
     public void OnLoadCircuit(string name)
     {
+        // The "Random Circuits" world and a league day with no circuit race a generated one.
+        if (name == null || GameSetup.Singleton.data.GameInfo.SelectedWorld == "Random Circuits")
+        {
+            StartCoroutine(SaveCircuit.CreateRandomCircuit(RandomCircuitPieces, this, OnCircuitLoaded));
+            return;
+        }
         string path = GameDatabase.Singleton.CircuitsDictionary[name].CircuitPath;
         bool persistent = !path.Contains(GameDatabase.StreammingAssetsID);
         StartCoroutine(SaveCircuit.LoadFile(this, GameDatabase.GetFileName(path), OnCircuitLoaded, persistent));
@@ -263,6 +281,30 @@ public class SceneCreator : MonoBehaviour
         {
             RemoveLastPiece();
         }
+    }
+
+    /// <summary>
+    /// The editor's piece buttons: adds the piece after the last one.
+    /// </summary>
+    public void AddPiece(string pieceType)
+    {
+        CreatePiece(pieceType, false, Scene.Count);
+    }
+
+    /// <summary>
+    /// The editor's Save button: a closed circuit goes to a file in persistentDataPath under the
+    /// typed name and joins the "User Circuits" world.
+    /// </summary>
+    public void SaveUserCircuit()
+    {
+        if (!IsLooped)
+        {
+            return;
+        }
+
+        string path = Path.Combine(Application.persistentDataPath, CircuitName.text + ".circuit");
+        SaveCircuit.SaveToFile(path, Scene, AmbMgr.currentIndex);
+        GameDatabase.Singleton.AddUserCircuit(new CircuitsData { Name = CircuitName.text, CircuitPath = path, mWorld = "User Circuits", Reward = new RewardData() });
     }
 
     void UpdateLooped()

@@ -167,37 +167,88 @@ public class RaceSceneTests : GameTest
     }
 
     [Fact]
-    public void TheEditorBuildsACircuitThatIsSavedToTheUserCircuitsAndRaced()
+    public void TheEditorsButtonsBuildACircuitThatIsSavedToTheUserCircuitsAndRaced()
     {
         Launch();
-        Object.FindObjectOfType<MainMenu>().OnPressTrackEditor();
+        Press("TrackEditor");
         PressAKeyWhenAsked();
         var creator = Object.FindObjectOfType<SceneCreator>();
         Assert.Empty(Object.FindObjectsOfType<AutomaticDriver>());
 
-        // No editor UI in the game calls CreatePiece: the pieces are added as it would add them.
+        // A piece's button adds it after the last one; the last comes off, and the whole circuit but the start.
+        Press("Add RECTA_LARGA");
+        Press("Add CURVA_IZQ");
+        Assert.Equal(new[] { "SALIDA", "RECTA_LARGA", "CURVA_IZQ" }, creator.Scene.Select(t => t.Type.ToString()));
+        Assert.Equal(0f, (creator.Scene[2].PrevNode.position - creator.Scene[1].NextNode.position).magnitude, 3);
+        Press("RemoveLast");
+        Assert.Same(creator.Scene[1], creator.CurrentTrack);
+        Press("Clear");
+        Assert.Single(creator.Scene);
+
+        // An open circuit is not saved; a closed one is, under its typed name.
+        var name = Object.FindObjectOfType<InputField>();
+        name.text = "Open";
+        Press("Add RECTA_CORTA");
+        Press("Save");
+        Press("Clear");
         var pieces = new[] { "CURVA_DER", "CURVA_DER", "RECTA_CORTA", "CURVA_DER", "CURVA_DER", "META" };
-        for (int i = 0; i < pieces.Length; i++) creator.CreatePiece(pieces[i], false, i + 1);
+        foreach (var piece in pieces) Press("Add " + piece);
         Assert.True(creator.IsLooped);
-        string file = Path.Combine(Application.persistentDataPath, "Mine.circuit");
-        SaveCircuit.SaveToFile(file, creator.Scene, creator.AmbMgr.currentIndex);
-        GameDatabase.Singleton.AddUserCircuit(new CircuitsData { Name = "Mine", CircuitPath = file });
-        GameSetup.Singleton.data.GameInfo.EditorMode = false;
+        name.text = "Mine";
+        Press("Save");
+        Assert.Equal(new[] { "Mine.circuit" }, Directory.GetFiles(Application.persistentDataPath, "*.circuit").Select(Path.GetFileName));
+
+        // Listed and raced in the same run, and the panel is the editor's only.
         Pause().GoBackToMenu();
         Assert.True(EngineHost.RunUntil(GameHost.MainMenuShown, 900));
-        EngineHost.Shutdown();
-
-        Launch();
-        var world = GameDatabase.Singleton.WorldsDictionary["User Circuits"];
-        Assert.Equal("Mine", Assert.Single(world.levels).Name);
         // The user's world opens with five stars in the forest.
         GameDatabase.Singleton.CircuitsDictionary["Circuit01"].SetStarsInLevel(3);
         GameDatabase.Singleton.CircuitsDictionary["Circuit02"].SetStarsInLevel(2);
         ToCircuitsOf("User Circuits");
+        Assert.Equal("Mine", GameObject.Find("Mine").GetComponent<CircuitItem>().Title.text);
         Pick("Mine");
         Race();
+        creator = Object.FindObjectOfType<SceneCreator>();
+        Assert.Equal(new[] { "SALIDA" }.Concat(pieces), creator.Scene.Select(t => t.Type.ToString()));
+        Assert.True(creator.IsLooped);
+        Assert.Null(GameObject.Find("EditorPanel"));
+
+        EngineHost.Shutdown();
+        Launch();
+        Assert.Equal("Mine", Assert.Single(GameDatabase.Singleton.WorldsDictionary["User Circuits"].levels).Name);
+    }
+
+    // The "Random Circuits" world's quick race and a league day there each race a circuit built at random from the
+    // catalogue, closed by the finish piece unless it loops.
+    [Fact]
+    public void QuickRacesAndLeagueDaysInRandomCircuitsRaceAGeneratedCircuit()
+    {
+        Launch();
+        ToCircuitsOf("Random Circuits");
+        Pick("RandomCircuit");
+        Race();
+        AssertGenerated();
+
+        Pause().GoBackToMenu();
+        Assert.True(EngineHost.RunUntil(GameHost.MainMenuShown, 900));
+        Press("StoryMode");
+        Shown<WorldSelection>();
+        Pick("Random Circuits");
+        Shown<TournamentScreen>();
+        Press("NextMatch");
+        Assert.Null(GameSetup.Singleton.data.GameInfo.SelectedCircuit);
+        Race();
+        AssertGenerated();
+    }
+
+    static void AssertGenerated()
+    {
         var scene = Object.FindObjectOfType<SceneCreator>().Scene;
-        Assert.Equal(new[] { "SALIDA" }.Concat(pieces), scene.Select(t => t.Type.ToString()));
-        Assert.True(Object.FindObjectOfType<SceneCreator>().IsLooped);
+        Assert.True(scene.Count > 3);
+        Assert.True(Object.FindObjectOfType<SceneCreator>().IsLooped || scene[scene.Count - 1].Type == SceneCreator.PIECES.META);
+        for (int i = 1; i < scene.Count; i++)
+            Assert.Equal(0f, (scene[i].PrevNode.position - scene[i - 1].NextNode.position).magnitude, 3);
+        var human = Object.FindObjectOfType<UserControl>().driver;
+        Assert.True(EngineHost.RunUntil(() => human.follower.end, 60 * 90));
     }
 }
