@@ -11,6 +11,10 @@ public static class GameHost
     {
         EngineHost.Reset(persistentDataPath);
         for (int i = 0; i < Layers.Length; i++) EngineHost.SetLayer(8 + i, Layers[i]);
+        // The layer collision matrix: cars pass through the pieces' volumes (MAP, the circuit editor's) and through the
+        // drivers (RAGDOLL: a driver thrown out starts inside the car).
+        EngineHost.IgnoreLayerCollision("CAR", "MAP");
+        EngineHost.IgnoreLayerCollision("CAR", "RAGDOLL");
         // The gateway search of the LAN lobby goes to this machine only.
         UPnP.NAT.SearchAddress = System.Net.IPAddress.Loopback;
         Scenes.Register();

@@ -171,12 +171,15 @@ public static class RaceScene
         car.TurboAudioSource = car.ParentTurboParticles.gameObject.AddComponent<AudioSource>();
         car.HandAnimator = Build.Obj("Hand", go.transform, typeof(Animator)).GetComponent<Animator>();
         Build.Obj("Listener", go.transform, typeof(AudioListener));
-        Build.Obj("PhysicNode", go.transform, typeof(BoxCollider)).layer = go.layer;
+        // The body's box (and the chassis's) stands clear of the road, on the wheels.
+        Body(Build.Obj("PhysicNode", go.transform, typeof(BoxCollider)));
         Build.Add<Marker>("Marker", go.transform).currentMaterial = new Material(Shader.Find("Standard")) { color = Color.red };
         var damage = Build.Add<ChasisDamageMgr>("Damage", go.transform);
-        damage.chasis = Build.Obj("Chasis", damage.transform, typeof(BoxCollider)).AddComponent<Deformable>();
+        damage.chasis = Body(Build.Obj("Chasis", damage.transform, typeof(BoxCollider))).AddComponent<Deformable>();
         damage.chasis.Detachable = false;
-        damage.chasis.gameObject.layer = go.layer;
+        // Racers brushing past each other leave no dent; a crash at full speed takes a third of the chassis.
+        damage.chasis.MinImpactSpeed = 10f;
+        damage.chasis.SpeedToDestroy = 150f;
         damage.capot = Build.Add<Deformable>("Capot", damage.transform);
         damage.cristal = Build.Add<Deformable>("Cristal", damage.transform);
         damage.parachoques = Build.Add<Deformable>("Parachoques", damage.transform);
@@ -194,6 +197,15 @@ public static class RaceScene
         ia.EASY_LEVEL = new IAMODE();
         ia.NORMAL_LEVEL = new IAMODE();
         ia.HARD_LEVEL = new IAMODE();
+        return go;
+    }
+
+    static GameObject Body(GameObject go)
+    {
+        go.layer = LayerMask.NameToLayer("CAR");
+        var box = go.GetComponent<BoxCollider>();
+        box.center = new Vector3(0f, 0.35f, 0f);
+        box.size = new Vector3(1.4f, 0.5f, 2.6f);
         return go;
     }
 

@@ -1,6 +1,6 @@
 // Part of the Unity engine stand-in: the host-only API. The host program (example/) and the tests drive the
-// engine through it: register scene builders and prefabs, load the first scene, run frames, set input and make
-// colliders touch. Nothing in the game's scripts calls it.
+// engine through it: register scene builders and prefabs, load the first scene, run frames, set input and the
+// layer collision matrix. Nothing in the game's scripts calls it.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
@@ -13,6 +13,7 @@ namespace UnityEngine
         public static void Reset(string persistentDataPath)
         {
             PlayerLoop.Reset();
+            Contacts.Reset();
             SceneManager.Reset();
             Resources.Reset();
             Time.Reset();

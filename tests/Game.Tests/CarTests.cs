@@ -99,11 +99,13 @@ public class CarTests : GameTest
         return part;
     }
 
+    // A car coming from the front; after a step, its near face is 0.1 behind the bumper's front.
     void Hit(Deformable part, float speed)
     {
-        var other = Car(new Vector3(0f, 0f, 1f), new Vector3(0f, 0f, -speed), LayerMask.NameToLayer("CAR"));
-        EngineHost.Touch(part.GetComponent<BoxCollider>(), other);
+        var other = Car(new Vector3(0f, 0f, 0.9f + speed * Time.fixedDeltaTime), new Vector3(0f, 0f, -speed), LayerMask.NameToLayer("CAR"));
+        EngineHost.RunFrames(2);
         Object.Destroy(other.gameObject);
+        EngineHost.RunFrames(1);
     }
 
     [Fact]
@@ -117,8 +119,8 @@ public class CarTests : GameTest
         Hit(part, 20f);
         Assert.Equal(0.5f, part.Damage, 3);
         var v = part.filter.mesh.vertices;
-        // Pushed in by MaxDent × strength at the contact point; the far vertices stay out of the radius.
-        Assert.Equal(0.5f - 0.125f, v[1].z, 3);
+        // Pushed in by MaxDent × strength, less with the distance to the contact point; the far vertices stay out of the radius.
+        Assert.Equal(0.5f - 0.125f * 0.8f, v[1].z, 3);
         Assert.Equal(0.5f, v[0].z);
         Assert.Equal(0, destroyed);
 

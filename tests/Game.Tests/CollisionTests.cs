@@ -11,15 +11,14 @@ public class CollisionTests : GameTest
     {
         var wall = Obj("Wall", Vector3.zero, null, typeof(BoxCollider), typeof(ColliderCallbacks));
         var relay = wall.GetComponent<ColliderCallbacks>();
-        var car = Car(new Vector3(0f, 0f, 2f), Vector3.zero, CarLayer);
         var seen = new List<string>();
         relay.OnCollisionEnterEvt += (m, c) => seen.Add("enter " + c.collider.name);
         relay.OnCollisionStayEvt += (m, c) => seen.Add("stay " + c.collider.name);
         relay.OnCollisionExitEvt += (m, c) => seen.Add("exit " + c.collider.name);
 
-        EngineHost.Touch(wall.GetComponent<BoxCollider>(), car);
-        EngineHost.StayTouching(wall.GetComponent<BoxCollider>(), car);
-        EngineHost.Separate(wall.GetComponent<BoxCollider>(), car);
+        // A car going through the wall at a unit a step: in it on two steps, out on the third.
+        Car(new Vector3(0f, 0f, 2.2f), new Vector3(0f, 0f, -50f), CarLayer);
+        EngineHost.RunFrames(5);
 
         Assert.Equal(new[] { "enter Car", "stay Car", "exit Car" }, seen);
     }
@@ -33,7 +32,7 @@ public class CollisionTests : GameTest
         EngineHost.RunFrames(1);
         Assert.Equal(1f, piece.transform.position.y, 3);
 
-        EngineHost.Touch(piece.GetComponent<BoxCollider>(), Car(new Vector3(0f, 1f, 2f), Vector3.zero, CarLayer));
+        Car(new Vector3(0f, 1f, 0.5f), Vector3.zero, CarLayer);
         EngineHost.RunFrames(30);
 
         Assert.Null(piece.transform.parent);
@@ -64,13 +63,12 @@ public class CollisionTests : GameTest
     public void OnCollideDetachBreaksOffAfterEnoughContactTime()
     {
         var board = Board();
-        var car = Car(new Vector3(0f, 1f, 2f), Vector3.zero, CarLayer);
-        EngineHost.Touch(board.GetComponent<BoxCollider>(), car);
+        Car(new Vector3(0f, 1f, 0.5f), Vector3.zero, CarLayer);
 
-        // Slow contact adds up 1/60 s a frame; 0.55 s is 33 frames.
-        for (int i = 0; i < 30; i++) { EngineHost.RunFrames(1); EngineHost.StayTouching(board.GetComponent<BoxCollider>(), car); }
+        // Slow contact adds up 0.02 s a physics step after the first (five steps in six frames); 0.55 s is 28 steps.
+        EngineHost.RunFrames(31);
         Assert.NotNull(board.transform.parent);
-        for (int i = 0; i < 5; i++) { EngineHost.RunFrames(1); EngineHost.StayTouching(board.GetComponent<BoxCollider>(), car); }
+        EngineHost.RunFrames(5);
 
         Assert.Null(board.transform.parent);
         Assert.Equal(1, detachedCount);
@@ -83,12 +81,15 @@ public class CollisionTests : GameTest
     public void OnCollideDetachBreaksOffAtOnceOnAFastHitAndPushesTheBoardAwayFromTheCar()
     {
         var board = Board();
-        // 10 m/s relative: 100 > 40 squared.
-        EngineHost.StayTouching(board.GetComponent<BoxCollider>(), Car(new Vector3(0f, 1f, 2f), new Vector3(0f, 0f, -10f), CarLayer));
+        // 10 m/s relative: 100 > 40 squared. The car meets the board on one step and breaks it off on the next.
+        Car(new Vector3(0f, 1f, 1.1f), new Vector3(0f, 0f, -10f), CarLayer);
+        EngineHost.RunFrames(1);
+        Assert.NotNull(board.transform.parent);
+        EngineHost.RunFrames(1);
         Assert.Null(board.transform.parent);
         Assert.Equal(1, detachedCount);
-        EngineHost.RunFrames(2);
-        // Impulse 500 × (contact (0,1,1.5) − car (0,1,2)) on a 1 kg body.
+        EngineHost.RunFrames(1);
+        // Impulse 500 × (contact, the car's near face − the car's centre, half a unit behind) on a 1 kg body.
         Assert.Equal(-250f, board.GetComponent<Rigidbody>().velocity.z, 1);
     }
 
@@ -104,11 +105,15 @@ public class CollisionTests : GameTest
         EngineHost.RunFrames(1);
         var source = post.GetComponent<AudioSource>();
         Assert.Equal("Crash", source.clip.name);
+        // The clip has no length here: whether it plays is seen at the hit.
+        var playing = new List<bool>();
+        post.GetComponent<ColliderCallbacks>().OnCollisionEnterEvt += (m, c) => playing.Add(source.isPlaying);
 
-        EngineHost.Touch(post.GetComponent<BoxCollider>(), Car(new Vector3(0f, 0f, 2f), Vector3.zero, 0));
-        Assert.False(source.isPlaying);
-        EngineHost.Touch(post.GetComponent<BoxCollider>(), Car(new Vector3(0f, 0f, -2f), Vector3.zero, CarLayer));
-        Assert.True(source.isPlaying);
+        Car(new Vector3(0f, 0f, 0.5f), Vector3.zero, 0);
+        EngineHost.RunFrames(2);
+        Car(new Vector3(0f, 0f, -0.5f), Vector3.zero, CarLayer);
+        EngineHost.RunFrames(2);
+        Assert.Equal(new[] { false, true }, playing);
     }
 
     [Fact]
@@ -116,12 +121,12 @@ public class CollisionTests : GameTest
     {
         var snowMan = Obj("SnowMan", new Vector3(0f, 1f, 0f), null, typeof(BoxCollider), typeof(Rigidbody), typeof(SnowMan));
         EngineHost.RunFrames(10);
-        EngineHost.Touch(snowMan.GetComponent<BoxCollider>(), Car(new Vector3(0f, 1f, 2f), Vector3.zero, 0));
+        Car(new Vector3(0f, 1f, 0.5f), Vector3.zero, 0);
         EngineHost.RunFrames(10);
         Assert.Equal(1f, snowMan.transform.position.y, 3);
         Assert.Equal(RigidbodyConstraints.FreezeAll, snowMan.GetComponent<Rigidbody>().constraints);
 
-        EngineHost.Touch(snowMan.GetComponent<BoxCollider>(), Car(new Vector3(0f, 1f, -2f), Vector3.zero, CarLayer));
+        Car(new Vector3(0f, 1f, -0.5f), Vector3.zero, CarLayer);
         EngineHost.RunFrames(10);
         Assert.Equal(RigidbodyConstraints.None, snowMan.GetComponent<Rigidbody>().constraints);
         Assert.True(snowMan.transform.position.y < 1f);
@@ -155,7 +160,8 @@ public class CollisionTests : GameTest
         var hit = parts[mgr.Selected];
         for (int i = 0; i < 3; i++) Assert.Equal(parts[i] == hit, parts[i].activeSelf);
 
-        EngineHost.Touch(hit.GetComponent<BoxCollider>(), Car(hit.transform.position + new Vector3(0f, 0f, 2f), Vector3.zero, CarLayer));
+        Car(hit.transform.position + new Vector3(0f, 0f, 0.5f), Vector3.zero, CarLayer);
+        EngineHost.RunFrames(1);
         Assert.Null(walls.transform.parent);
         foreach (var part in parts) Assert.Equal(part != hit, part.GetComponent<Rigidbody>().isKinematic);
     }
@@ -163,19 +169,21 @@ public class CollisionTests : GameTest
     [Fact]
     public void ParticlesMgrSparksOnCarsButNotOnTheTrack()
     {
-        var car = Obj("Car", Vector3.zero, null, typeof(BoxCollider), typeof(ColliderCallbacks));
+        var car = Obj("Car", Vector3.zero, null, typeof(BoxCollider), typeof(Rigidbody), typeof(ColliderCallbacks));
+        car.GetComponent<Rigidbody>().useGravity = false;
         var sparks = Obj("Sparks", Vector3.zero, car.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         var mgr = car.AddComponent<ParticlesMgr>();
         mgr.callbacks = car.GetComponent<ColliderCallbacks>();
         mgr.ps = sparks;
         EngineHost.RunFrames(1);
 
-        var road = Obj("Road", new Vector3(0f, -1f, 0f), null, typeof(BoxCollider));
+        var road = Obj("Road", new Vector3(0f, -0.9f, 0f), null, typeof(BoxCollider));
         road.layer = LayerMask.NameToLayer("WAY");
-        EngineHost.Touch(car.GetComponent<BoxCollider>(), road.GetComponent<BoxCollider>());
+        EngineHost.RunFrames(1);
         Assert.False(sparks.isPlaying);
 
-        EngineHost.Touch(car.GetComponent<BoxCollider>(), Car(new Vector3(0f, 0f, 2f), Vector3.zero, CarLayer));
+        Car(new Vector3(0f, 0f, 0.5f), Vector3.zero, CarLayer);
+        EngineHost.RunFrames(1);
         Assert.True(sparks.isPlaying);
     }
 

@@ -104,11 +104,9 @@ public class NetworkTests : GameTest
         sensor.OnEnter += (s, c) => seen.Add("enter " + s.mySide + " " + c.name);
         sensor.OnStay += (s, c) => seen.Add("stay " + c.name);
         sensor.OnExit += (s, c) => seen.Add("exit " + c.name);
-        var car = Car(new Vector3(1f, 0f, 0f), Vector3.zero, LayerMask.NameToLayer("CAR"));
-
-        EngineHost.Touch(sensor.GetComponent<BoxCollider>(), car);
-        EngineHost.StayTouching(sensor.GetComponent<BoxCollider>(), car);
-        EngineHost.Separate(sensor.GetComponent<BoxCollider>(), car);
+        // A car going through the sensor at a unit a step: in it on two steps, out on the third.
+        Car(new Vector3(2.2f, 0f, 0f), new Vector3(-50f, 0f, 0f), LayerMask.NameToLayer("CAR"));
+        EngineHost.RunFrames(5);
 
         Assert.Equal(new[] { "enter RIGHT Car", "stay Car", "exit Car" }, seen);
     }

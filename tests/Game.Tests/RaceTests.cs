@@ -109,10 +109,16 @@ public class RaceTests : GameTest
         var damage = car.damageMgr;
         int wrecks = 0;
         damage.OnDestroyChasis += d => wrecks++;
-        var chasis = damage.chasis.GetComponent<BoxCollider>();
-        var other = Car(new Vector3(0f, 0f, 2f), new Vector3(0f, 0f, -45f), LayerMask.NameToLayer("CAR"));
+        // A car running into the chassis from the front, fast enough to destroy it in one hit.
+        void Crash()
+        {
+            var other = Car(car.transform.position + new Vector3(0f, 0.35f, 0.3f + 160f * Time.fixedDeltaTime), new Vector3(0f, 0f, -160f), LayerMask.NameToLayer("CAR"));
+            EngineHost.RunFrames(2);
+            Object.Destroy(other.gameObject);
+        }
 
-        EngineHost.Touch(chasis, other);
+        Crash();
+        Assert.Equal(1, wrecks);
         damage.DestroyChasis();
         Assert.Equal(1, wrecks);
         Assert.Equal(1f, damage.chasis.Damage);
@@ -120,7 +126,7 @@ public class RaceTests : GameTest
 
         damage.ResetChasis();
         Assert.Equal(0f, damage.chasis.Damage);
-        EngineHost.Touch(chasis, other);
+        Crash();
         Assert.Equal(2, wrecks);
     }
 

@@ -92,7 +92,8 @@ public class ScreenTests : GameTest
         pickup.GetComponent<SphereCollider>().isTrigger = true;
         var seen = new List<string>();
         pickup.GetComponent<TriggerCallbacks>().OnEnterEvt += (m, other) => seen.Add(m.name + " " + other.name);
-        EngineHost.Touch(pickup.GetComponent<SphereCollider>(), Car(Vector3.zero, Vector3.zero, 0));
+        Car(Vector3.zero, Vector3.zero, 0);
+        EngineHost.RunFrames(2);
         Assert.Equal(new[] { "PowerUp Car" }, seen);
     }
 

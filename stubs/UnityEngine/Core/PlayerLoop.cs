@@ -259,6 +259,7 @@ namespace UnityEngine
                 Time.BeginFixedStep();
                 foreach (var c in EngineComponents()) c.EngineFixedUpdate();
                 Send(Running(true), "FixedUpdate");
+                Contacts.Step();
                 RunCoroutines(Phase.FixedUpdate);
                 Time.EndFixedStep();
             }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Collider (Unity engine physics): the shape's switch, trigger flag and world bounds.
-// Shapes are only boxes for ray tests and contact points; nothing collides on its own.
+// Shapes are only boxes for ray tests and contacts (Contacts); nothing stops a body going through them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,6 +11,8 @@ namespace UnityEngine
 
         // The colliders that Physics.IgnoreCollision paired with this one.
         internal readonly HashSet<Collider> ignored = new HashSet<Collider>();
+
+        public Collider() { Contacts.all.Add(this); }
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
