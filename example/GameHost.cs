@@ -15,6 +15,10 @@ public static class GameHost
         // drivers (RAGDOLL: a driver thrown out starts inside the car).
         EngineHost.IgnoreLayerCollision("CAR", "MAP");
         EngineHost.IgnoreLayerCollision("CAR", "RAGDOLL");
+        // The pieces' volumes meet only each other, and the roads of two pieces do not meet.
+        foreach (var layer in Layers) if (layer != "MAP") EngineHost.IgnoreLayerCollision("MAP", layer);
+        EngineHost.IgnoreLayerCollision("MAP", "Default");
+        EngineHost.IgnoreLayerCollision("WAY", "WAY");
         // The gateway search of the LAN lobby goes to this machine only.
         UPnP.NAT.SearchAddress = System.Net.IPAddress.Loopback;
         Scenes.Register();

@@ -103,6 +103,8 @@ public static class RaceScene
         var start = Piece(PIECES.SALIDA);
         start.transform.SetParent(creator.transform, false);
         creator.Scene.Add(start.GetComponent<SceneTrack>());
+        // The start piece is never linked, so its volume is on from the start: no piece is laid over it.
+        start.GetComponent<SceneTrack>().enabledCollision = true;
         foreach (var point in Grid)
         {
             var t = Build.Obj("StartPoint", creator.transform).transform;
@@ -152,11 +154,19 @@ public static class RaceScene
 
     static float Rise(PIECES type) { return type == PIECES.RECTA_ELEVACION ? RampRise : type == PIECES.RECTA_BAJADA ? -RampRise : 0f; }
 
-    // The left curve is the right one mirrored, its rail 1 kept on the left. A ramp lifts what lies along it, and its
-    // road is steps low enough for the wheels, since rays meet a box's bounds.
+    // The piece's body (its road's hits name the piece) and its volume on MAP, which meets the volumes of the other
+    // pieces only: the ground of its road, kept half a metre off each joint and side. The left curve is the right one
+    // mirrored, its rail 1 kept on the left. A ramp lifts what lies along it, and its road is steps low enough for the
+    // wheels, since rays meet a box's bounds.
     static void Reshape(GameObject root, PIECES type, float length)
     {
+        const float R = CurveRadius;
         var track = root.GetComponent<SceneTrack>();
+        root.AddComponent<Rigidbody>().useGravity = false;
+        var volume = root.transform.Find("Collider").GetComponent<BoxCollider>();
+        bool curve = type == PIECES.CURVA_DER || type == PIECES.CURVA_IZQ;
+        volume.center = curve ? new Vector3((R - 3f) / 2f, -0.5f, (R + 3f) / 2f) : new Vector3(0f, -0.5f, length / 2f);
+        volume.size = (curve ? new Vector3(R + 3f, 1f, R + 3f) : new Vector3(6f, 1f, length)) - new Vector3(1f, 0f, 1f);
         if (type == PIECES.CURVA_IZQ)
         {
             foreach (var t in root.GetComponentsInChildren<Transform>())
@@ -179,6 +189,8 @@ public static class RaceScene
             var t = root.transform.GetChild(i);
             t.localPosition += new Vector3(0f, rise * t.localPosition.z / length, 0f);
         }
+        volume.center += new Vector3(0f, rise / 2f, 0f);
+        volume.size += new Vector3(0f, Mathf.Abs(rise), 0f);
         var road = root.transform.Find("Road").gameObject;
         for (int i = 0; i < RampSteps; i++)
         {

@@ -175,13 +175,16 @@ public class RaceSceneTests : GameTest
         var creator = Object.FindObjectOfType<SceneCreator>();
         Assert.Empty(Object.FindObjectsOfType<AutomaticDriver>());
 
-        // A piece's button adds it after the last one; the last comes off, and the whole circuit but the start.
+        // A piece's button adds it after the last one, and one laid over another comes off again (the fourth left
+        // curve crosses the straight); the last comes off, and the whole circuit but the start.
         Press("Add RECTA_LARGA");
-        Press("Add CURVA_IZQ");
-        Assert.Equal(new[] { "SALIDA", "RECTA_LARGA", "CURVA_IZQ" }, creator.Scene.Select(t => t.Type.ToString()));
+        for (int i = 0; i < 4; i++) Press("Add CURVA_IZQ");
+        EngineHost.RunFrames(3);
+        Assert.Equal(new[] { "SALIDA", "RECTA_LARGA", "CURVA_IZQ", "CURVA_IZQ", "CURVA_IZQ" }, creator.Scene.Select(t => t.Type.ToString()));
         Assert.Equal(0f, (creator.Scene[2].PrevNode.position - creator.Scene[1].NextNode.position).magnitude, 3);
+        Assert.Equal(0f, (new Vector3(-10f, 0f, 15f) - creator.CurrentTrack.NextNode.position).magnitude, 3);
         Press("RemoveLast");
-        Assert.Same(creator.Scene[1], creator.CurrentTrack);
+        Assert.Same(creator.Scene[3], creator.CurrentTrack);
         Press("Clear");
         Assert.Single(creator.Scene);
 
@@ -241,6 +244,8 @@ public class RaceSceneTests : GameTest
         AssertGenerated();
     }
 
+    // Each piece joined to the one before and none laid over another (their volumes apart); the player's car reaches
+    // the finish.
     static void AssertGenerated()
     {
         var scene = Object.FindObjectOfType<SceneCreator>().Scene;
@@ -248,6 +253,12 @@ public class RaceSceneTests : GameTest
         Assert.True(Object.FindObjectOfType<SceneCreator>().IsLooped || scene[scene.Count - 1].Type == SceneCreator.PIECES.META);
         for (int i = 1; i < scene.Count; i++)
             Assert.Equal(0f, (scene[i].PrevNode.position - scene[i - 1].NextNode.position).magnitude, 3);
+        for (int i = 0; i < scene.Count; i++)
+            for (int j = i + 1; j < scene.Count; j++)
+            {
+                Bounds a = scene[i].collider.bounds, b = scene[j].collider.bounds;
+                Assert.False(a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y && a.min.z <= b.max.z && b.min.z <= a.max.z, i + " " + j);
+            }
         var human = Object.FindObjectOfType<UserControl>().driver;
         Assert.True(EngineHost.RunUntil(() => human.follower.end, 60 * 90));
     }
