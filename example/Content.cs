@@ -29,8 +29,14 @@ public static class Content
             GameModeExtraParam3 = "30",
         });
         var user = new WorldData { Name = "User Circuits", Description = "UserCircuitsDescription", IconPath = "UI/Worlds/User", IsLastWorld = true };
-        // The lobby screens look up "Random Circuits" by name (its circuits are chosen at race time, so it lists none).
+        // The lobby screens look up "Random Circuits" by name; its one level is generated when the race runs.
         var random = new WorldData { Name = "Random Circuits", Description = "RandomCircuitsDescription", IconPath = "UI/Worlds/Random" };
+        random.levels.Add(new CircuitsData
+        {
+            Name = "RandomCircuit",
+            Reward = new RewardData { Type = RewardData.TYPE.COINS, ExtraValue = "20", PrefabPath = "Prefabs/Rewards/Coins" },
+            GameMode = GameInfo.GAMEMODE.MODE_NORMAL,
+        });
         return new List<WorldData> { world, user, random };
     }
 

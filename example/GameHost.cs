@@ -11,6 +11,14 @@ public static class GameHost
     {
         EngineHost.Reset(persistentDataPath);
         for (int i = 0; i < Layers.Length; i++) EngineHost.SetLayer(8 + i, Layers[i]);
+        // The layer collision matrix: cars pass through the pieces' volumes (MAP, the circuit editor's) and through the
+        // drivers (RAGDOLL: a driver thrown out starts inside the car).
+        EngineHost.IgnoreLayerCollision("CAR", "MAP");
+        EngineHost.IgnoreLayerCollision("CAR", "RAGDOLL");
+        // The pieces' volumes meet only each other, and the roads of two pieces do not meet.
+        foreach (var layer in Layers) if (layer != "MAP") EngineHost.IgnoreLayerCollision("MAP", layer);
+        EngineHost.IgnoreLayerCollision("MAP", "Default");
+        EngineHost.IgnoreLayerCollision("WAY", "WAY");
         // The gateway search and the broadcasts of the LAN lobby go to this machine only.
         UPnP.NAT.SearchAddress = System.Net.IPAddress.Loopback;
         NetworkDiscoveryMine.BroadcastAddress = System.Net.IPAddress.Loopback;
