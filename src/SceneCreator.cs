@@ -249,11 +249,12 @@ public class SceneCreator : MonoBehaviour
     /// </summary>
     void OnFinishCar(PositionMgr position, TrackFollower follower)
     {
-        if (follower != position.driver.follower)
+        GameInfo info = GameSetup.Singleton.data.GameInfo;
+        // A league day of "Random Circuits" races a generated circuit, which keeps no results.
+        if (follower != position.driver.follower || info.SelectedCircuit == null)
         {
             return;
         }
-        GameInfo info = GameSetup.Singleton.data.GameInfo;
         CircuitsData circuit = GameDatabase.Singleton.CircuitsDictionary[info.SelectedCircuit];
         float bestLap = position.GetBestLapTime(follower);
         if (bestLap < circuit.GetBestLap())

@@ -308,6 +308,10 @@ public class RaceSceneTests : GameTest
         Assert.Null(GameSetup.Singleton.data.GameInfo.SelectedCircuit);
         Race();
         AssertGenerated();
+        // The day is counted when the race ends, back in the league.
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<TournamentScreen>() != null, 60 * 90));
+        Shown<TournamentScreen>();
+        Assert.Equal(1, GameSetup.Singleton.data.Settings.userData.Tournament.currentDay);
     }
 
     // Each piece joined to the one before and none laid over another (their volumes apart); the player's car reaches
