@@ -10,10 +10,14 @@ public class RewardData {
 	public string PrefabPath;
 
 	/// <summary>
-	/// Gives the reward to the user: the coins, or the car unblocked.
+	/// Gives the reward to the user: the coins, or the car unblocked. A user's circuit has no reward.
 	/// </summary>
 	public void Give()
 	{
+		if (string.IsNullOrEmpty(ExtraValue))
+		{
+			return;
+		}
 		switch (Type)
 		{
 			case TYPE.COINS:

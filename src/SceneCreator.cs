@@ -269,7 +269,7 @@ public class SceneCreator : MonoBehaviour
             StarsTransforms row = position.Stars[place - 1];
             stars = (row.star1.gameObject.activeSelf ? 1 : 0) + (row.star2.gameObject.activeSelf ? 1 : 0) + (row.star3.gameObject.activeSelf ? 1 : 0);
         }
-        if (circuit.SetStarsInLevel(stars))
+        if (circuit.SetStarsInLevel(stars) && !string.IsNullOrEmpty(circuit.Reward.ExtraValue))
         {
             Rewards.Singleton.LoadReward(circuit.Reward);
             Rewards.Singleton.Show(true);

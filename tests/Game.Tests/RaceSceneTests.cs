@@ -282,6 +282,13 @@ public class RaceSceneTests : GameTest
         Assert.True(creator.IsLooped);
         Assert.Null(GameObject.Find("EditorPanel"));
 
+        // Won with the turbo held: the user's circuit keeps its stars; it has no reward to give.
+        float coins = Coins;
+        Hold(Object.FindObjectOfType<UserControl>().TurboControl, true);
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<CircuitSelection>() is CircuitSelection s && s.IsShown(), 60 * 90));
+        Assert.Equal(3, GameDatabase.Singleton.CircuitsDictionary["Mine"].GetStarsInLevel());
+        Assert.Equal(coins, Coins);
+
         EngineHost.Shutdown();
         Launch();
         Assert.Equal("Mine", Assert.Single(GameDatabase.Singleton.WorldsDictionary["User Circuits"].levels).Name);
