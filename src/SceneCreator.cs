@@ -299,16 +299,16 @@ public class SceneCreator : MonoBehaviour
     /// <summary>
     /// The race's end: in a league each racer gets points by arrival order (as many as there are
     /// racers for the first, one fewer for each place after) and the day advances. Then back to
-    /// the main menu, which opens the screen NextScreen names (the circuit list or the league).
-    /// A LAN race's end is left to the lobby.
+    /// the main menu, which opens the screen NextScreen names (the circuit list or the league; in
+    /// a LAN race each copy's lobby, as the pause screen's way back names it).
     /// </summary>
     void OnRaceFinish(PositionMgr position)
     {
         if (GameSetup.MultiplayerMode)
         {
-            return;
+            PlayerPrefs.SetString("NextScreen", NetworkServer.active ? "Multiplayer_Server" : "Multiplayer_Client");
         }
-        if (GameSetup.GameMode == GameSetup.GAME_MODE.TOURNAMENT_MODE)
+        else if (GameSetup.GameMode == GameSetup.GAME_MODE.TOURNAMENT_MODE)
         {
             Tournament tournament = GameSetup.Singleton.data.Settings.userData.Tournament;
             for (int i = 0; i < position.arrivedCars.Count; i++)

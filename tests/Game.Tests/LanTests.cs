@@ -25,7 +25,7 @@ public class LanTests : GameTest
             string dotnet = Environment.ProcessPath;
             if (Path.GetFileNameWithoutExtension(dotnet) != "dotnet") dotnet = "dotnet";
             var start = new ProcessStartInfo(dotnet) { RedirectStandardOutput = true, RedirectStandardInput = true, UseShellExecute = false };
-            foreach (var arg in new[] { "exec", Path.Combine(AppContext.BaseDirectory, "LanPeer.dll"), mode, folder, "120" }) start.ArgumentList.Add(arg);
+            foreach (var arg in new[] { "exec", Path.Combine(AppContext.BaseDirectory, "LanPeer.dll"), mode, folder, "240" }) start.ArgumentList.Add(arg);
             process = Process.Start(start);
             process.OutputDataReceived += (s, e) =>
             {
@@ -130,6 +130,16 @@ public class LanTests : GameTest
         Assert.True(LanPeer.RunFor(() => peer.Car(mine.netId)[6] == "True", 10), peer.Log());
         var seenNow = peer.Car(mine.netId);
         Assert.NotEqual((seenAt[3], seenAt[4]), (seenNow[3], seenNow[4]));
+
+        // The race runs to its end, which takes both copies back to their lobby: the other copy finds the host again,
+        // both lists show both players, the lobbies stay, and the host can start again.
+        Assert.True(LanPeer.RunFor(() => (lobby = Object.FindObjectOfType<MultiplayerSC>()) != null && lobby.IsShown() && BothListed(lobby) && peer.Said("back in the lobby") != null, 150), peer.Log());
+        LanPeer.RunFor(() => false, 2);
+        Assert.True(lobby.IsShown());
+        Assert.Equal(new[] { "127.0.0.1_1_0", "localServer_0_-1" }, lobby.ConnectedPlayers.Keys.OrderBy(key => key));
+        Assert.Equal(lobby.ConnectedPlayers.Values.OrderBy(row => row.PlayerID.text), lobby.ScrollParent.GetComponentsInChildren<ScrollPlayerItem>().OrderBy(row => row.PlayerID.text));
+        Assert.Equal("back in the lobby 1,127.0.0.1,Pato,CocheCaracol 2,127.0.0.1,Pato,CocheCaracol", peer.Said("back"));
+        Assert.True(lobby.StartButton.interactable);
     }
 
     [Fact]

@@ -1,8 +1,9 @@
 // A test helper: a second copy of the game for the LAN tests, run as its own process with its own data folder
 // (`LanPeer race|leave <data folder> <seconds>`). It plays as a player does: Multiplayer, the side toggle off (join),
 // Start; it waits until its lobby lists the host and itself, then either goes Back (leave) or waits for the host to
-// start, presses a key at the loading screen (after the host's player, told on standard input) and races, holding the turbo for a while. It says what it sees on
-// lines that begin with "PEER ", and stops by itself after the given seconds. The tests' host uses the same moves.
+// start, presses a key at the loading screen (after the host's player, told on standard input) and races to the end,
+// holding the turbo for a while, and waits in its lobby again. It says what it sees on lines that begin with "PEER ",
+// and stops by itself after the given seconds. The tests' host uses the same moves.
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -30,10 +31,8 @@ public static class LanPeer
         if (selection == null) return Fail("multiplayer screen");
         selection.Side.isOn = false;
         Press(selection, "StartMatch");
-        var lobby = Shown<MultiplayerClient>();
-        if (lobby == null || !RunFor(() => lobby.ConnectedPlayers.Count == 2 && lobby.ConnectedPlayers.Values.All(p => p.PlayerName.text != "" && p.PlayerID.text != ""), end))
-            return Fail("lobby");
-        Say("lobby " + string.Join(" ", lobby.ConnectedPlayers.Values.Select(p => p.PlayerID.text + "," + p.Ip.text + "," + p.PlayerName.text + "," + p.CarName.text).OrderBy(s => s)));
+        var lobby = Lobby("lobby");
+        if (lobby == null) return Fail("lobby");
         if (args[0] == "leave")
         {
             Press(lobby, "Back");
@@ -50,8 +49,9 @@ public static class LanPeer
         if (!RunFor(() => hud.RaceStarted, end)) return Fail("race start");
         Say("racing");
         var control = Object.FindObjectOfType<UserControl>();
-        for (int frame = 0; clock.Elapsed.TotalSeconds < end; frame++)
+        for (int frame = 0; Object.FindObjectOfType<MultiplayerClient>() == null; frame++)
         {
+            if (clock.Elapsed.TotalSeconds > end) return Fail("race");
             if (frame == 120)
             {
                 Hold(control.TurboControl, true);
@@ -61,7 +61,21 @@ public static class LanPeer
             if (frame % 20 == 0) Say(Cars());
             Step();
         }
+
+        // The race's end brings it back to its lobby, which finds the host and lists both again.
+        if (Lobby("back in the lobby") == null) return Fail("lobby after the race");
+        RunFor(() => false, end);
         return 0;
+    }
+
+    // Its lobby once it lists the host and itself with their driver and car; says so.
+    static MultiplayerClient Lobby(string say)
+    {
+        var lobby = Shown<MultiplayerClient>();
+        if (lobby == null || !RunFor(() => lobby.ConnectedPlayers.Count == 2 && lobby.ConnectedPlayers.Values.All(p => p.PlayerName.text != "" && p.PlayerID.text != ""), end))
+            return null;
+        Say(say + " " + string.Join(" ", lobby.ConnectedPlayers.Values.Select(p => p.PlayerID.text + "," + p.Ip.text + "," + p.PlayerName.text + "," + p.CarName.text).OrderBy(s => s)));
+        return lobby;
     }
 
     static int Fail(string stage)

@@ -120,6 +120,8 @@ namespace UnityEngine
         {
             if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized) return false;
             if (typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
+            // No generic collection but List<T> is serialized: a copy keeps the dictionary its own initializer made.
+            if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() != typeof(List<>)) return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
 

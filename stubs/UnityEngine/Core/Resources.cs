@@ -41,7 +41,8 @@ namespace UnityEngine
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object
         {
-            return new ResourceRequest { asset = Load<T>(path), isDone = true, progress = 1f };
+            // Done on the next frame, as Unity's load finishes in a later step of the player loop, never within the call.
+            return new ResourceRequest { asset = Load<T>(path), progress = 1f, doneFrame = Time.frameCount + 1 };
         }
 
         public static T[] LoadAll<T>(string path) where T : Object

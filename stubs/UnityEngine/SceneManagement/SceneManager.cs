@@ -117,7 +117,11 @@ namespace UnityEngine
 {
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get; internal set; }
+        bool done;
+        // The frame from which it is done by itself (a resource request: the next one).
+        internal int doneFrame = int.MaxValue;
+
+        public bool isDone { get { return done || Time.frameCount >= doneFrame; } internal set { done = value; } }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
