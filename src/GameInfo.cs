@@ -29,8 +29,7 @@ public class GameInfo
     {
         MODE_NORMAL,
         MODE_TIME_TRIAL,
-        MODE_KILL_TO_SNOWMAN,
-        SOLO
+        MODE_KILL_TO_SNOWMAN
     }
     public List<Player> players;
     public GAMEMODE GameMode;

@@ -5,7 +5,7 @@ using DarkTonic.MasterAudio;
 using UnityEngine.Networking;
 
 /// <summary>
-/// Solo-only loop that places power-ups two track pieces ahead of the lead car, then rearms itself.
+/// Plain-race loop (single player and LAN) that places power-ups two track pieces ahead of the lead car, then rearms itself.
 /// </summary>
 public class RandomPowerUpMgr : MonoBehaviour
 {
@@ -43,8 +43,8 @@ public class RandomPowerUpMgr : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        // Outside solo mode the component disables itself before any triggers are created.
-        if(GameSetup.Singleton.data.GameInfo.GameMode != GameInfo.GAMEMODE.SOLO)
+        // Outside the plain race the component disables itself before any triggers are created.
+        if(GameSetup.Singleton.data.GameInfo.GameMode != GameInfo.GAMEMODE.MODE_NORMAL)
         {
             this.enabled = false;
             return;
