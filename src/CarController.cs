@@ -233,7 +233,8 @@ public class CarController : MonoBehaviour
             return;
         if (CanPlaySounds && engineOn)
         {
-            if (!_audioSource.isPlaying)
+            // Not while the game is paused (time stopped): the pause screen has paused the sound.
+            if (!_audioSource.isPlaying && Time.timeScale > 0f)
             {
                 _audioSource.loop = true;
                 _audioSource.Play();

@@ -67,9 +67,9 @@ public class LimpetBomb : Gadget
                 {
                     System.Play();
                     // The particles are detached before this object is destroyed, so the effect
-                    // can keep playing.
+                    // can keep playing, and remove themselves once it is over.
                     System.transform.parent = null;
-                    CFX_AutoDestructShuriken autoDestruct = gameObject.AddComponent<CFX_AutoDestructShuriken>();
+                    CFX_AutoDestructShuriken autoDestruct = System.gameObject.AddComponent<CFX_AutoDestructShuriken>();
                     autoDestruct.OnlyDeactivate = false;
                 }
                 Destroy(gameObject);
