@@ -10,7 +10,7 @@ public static class GarageScreens
 {
     // The car parts that have a damage bar and a repair button: the object name in the car prefab, the name
     // EditPlayer knows it by (the lower-cased object name) and the prefix of its bar and button.
-    static readonly string[] Parts = { "Chasis", "Capo", "Parachoques", "Tubos de escape", "Cristal" };
+    public static readonly string[] Parts = { "Chasis", "Capo", "Parachoques", "Tubos de escape", "Cristal" };
 
     // The dropdown of CarPicker in its order: chassis, bonnet, bumper, exhaust, glass, wheels (localization keys).
     static readonly string[] PaintParts = { "PaintChasis", "PaintCapo", "PaintParachoques", "PaintTuboDeEscape", "PaintCristal", "PaintRuedas" };
@@ -161,7 +161,7 @@ public static class GarageScreens
             foreach (var part in Parts)
             {
                 var piece = Build.Obj(part, go.transform, typeof(MeshFilter), typeof(MeshRenderer));
-                piece.GetComponent<MeshFilter>().sharedMesh = PartMesh(part);
+                piece.GetComponent<MeshFilter>().sharedMesh = RaceParts.PartMesh(part);
                 piece.GetComponent<MeshRenderer>().material = material;
                 piece.AddComponent<LoadSaveMeshItem>().SaveOriginal = true;
                 piece.AddComponent<Deformable>();
@@ -170,14 +170,6 @@ public static class GarageScreens
             go.AddComponent<LoadSaveCar>().CarName = name;
             return go;
         });
-    }
-
-    static Mesh PartMesh(string part)
-    {
-        var mesh = new Mesh { name = part };
-        mesh.vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0) };
-        mesh.triangles = new[] { 0, 1, 2 };
-        return mesh;
     }
 
     // A driver's menu prefab: the animator that EditPlayer gives the driver-and-car controller.

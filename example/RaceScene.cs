@@ -11,7 +11,7 @@ public static class RaceScene
 {
     public const float CurveRadius = 10f;
     // The grid: one start point per entry of GameInfo.players, on the two rails of the start piece.
-    static readonly Vector3[] Grid = { new Vector3(-1f, 0.35f, 1f), new Vector3(1f, 0.35f, 1f), new Vector3(-1f, 0.35f, 3f), new Vector3(1f, 0.35f, 3f) };
+    static readonly Vector3[] Grid = { new Vector3(-1f, 0.35f, 0.5f), new Vector3(1f, 0.35f, 0.5f), new Vector3(-1f, 0.35f, 4f), new Vector3(1f, 0.35f, 4f) };
     static readonly PIECES[] Catalogue = { PIECES.META, PIECES.RECTA_CORTA, PIECES.RECTA_LARGA, PIECES.CURVA_DER };
 
     public static void Register()
@@ -25,6 +25,7 @@ public static class RaceScene
         foreach (var car in Content.Cars()) EngineHost.RegisterPrefab(car.PrefabPath, () => Car(car.Name));
         foreach (var driver in Content.Drivers()) EngineHost.RegisterPrefab(driver.PrefabPath, () => Driver(driver.Name));
         ScreenPrefabs.Screen<SettingsInGame>("SettingsInGame", PauseScreen);
+        RaceParts.Register();
     }
 
     static void BuildScene()
@@ -43,13 +44,14 @@ public static class RaceScene
         Circuit(root.transform);
 
         var ui = Build.Obj("UI", root.transform, typeof(RectTransform), typeof(Canvas));
-        Build.Add<UserUI>("UserUI", ui.transform).RecommendedSpeed = Build.Text("RecommendedSpeed", ui.transform);
+        var userUI = Build.Add<UserUI>("UserUI", ui.transform);
+        userUI.RecommendedSpeed = Build.Text("RecommendedSpeed", ui.transform);
         var control = Build.Add<UserControl>("UserControl", ui.transform);
         control.Positionmgr = hud;
         control.DirectionControl = Build.Button("Direction", ui.transform);
         control.TurboControl = Build.Button("Turbo", ui.transform);
         control.TurboControl.gameObject.AddComponent<ButtonExtension>();
-        control.GadgetControl = Build.Button("Gadget", ui.transform);
+        RaceParts.Scene(root.transform, ui.transform, control, userUI);
         control.Speed = Build.Text("Speed", ui.transform);
         control.speedController = Build.Add<SpeedController>("SpeedBar", ui.transform);
         control.speedController.Bar = Build.Image("Bar", control.speedController.transform);
@@ -68,7 +70,8 @@ public static class RaceScene
     public static AmbientMgr Ambient(Transform parent)
     {
         var ambient = Build.Add<AmbientMgr>("Ambient", parent);
-        ambient.ambients.Add(new Ambient { lightData = new LightData(), skyParameters = new SkyBoxParameters { SkyBoxName = "Day" }, MusicNames = { "Race1", "Race2" } });
+        var light = new LightData { ambient = new Color(0.7f, 0.75f, 0.8f), EulerRotation = new Vector3(50f, -30f, 0f), color = new Color(1f, 0.95f, 0.8f), intensity = 1.2f };
+        ambient.ambients.Add(new Ambient { lightData = light, skyParameters = new SkyBoxParameters { SkyBoxName = "Day" }, MusicNames = { "Race1", "Race2" } });
         ambient.currentIndex = 0;
         return ambient;
     }
@@ -142,6 +145,7 @@ public static class RaceScene
                 Build.Obj("C" + rail + "_" + i, root.transform).transform.localPosition = curve
                     ? new Vector3(R - (R - side) * (float)System.Math.Cos(a), 0f, (R - side) * (float)System.Math.Sin(a)) : new Vector3(side, 0f, f * length);
             }
+        RaceParts.Dress(root, type);
         return root;
     }
 
@@ -171,19 +175,8 @@ public static class RaceScene
         car.TurboAudioSource = car.ParentTurboParticles.gameObject.AddComponent<AudioSource>();
         car.HandAnimator = Build.Obj("Hand", go.transform, typeof(Animator)).GetComponent<Animator>();
         Build.Obj("Listener", go.transform, typeof(AudioListener));
-        // The body's box (and the chassis's) stands clear of the road, on the wheels.
-        Body(Build.Obj("PhysicNode", go.transform, typeof(BoxCollider)));
         Build.Add<Marker>("Marker", go.transform).currentMaterial = new Material(Shader.Find("Standard")) { color = Color.red };
-        var damage = Build.Add<ChasisDamageMgr>("Damage", go.transform);
-        damage.chasis = Body(Build.Obj("Chasis", damage.transform, typeof(BoxCollider))).AddComponent<Deformable>();
-        damage.chasis.Detachable = false;
-        // Racers brushing past each other leave no dent; a crash at full speed takes a third of the chassis.
-        damage.chasis.MinImpactSpeed = 10f;
-        damage.chasis.SpeedToDestroy = 150f;
-        damage.capot = Build.Add<Deformable>("Capot", damage.transform);
-        damage.cristal = Build.Add<Deformable>("Cristal", damage.transform);
-        damage.parachoques = Build.Add<Deformable>("Parachoques", damage.transform);
-        damage.tuboEscape = Build.Add<Deformable>("TuboEscape", damage.transform);
+        var damage = RaceParts.Damage(go);
         Build.Add<BreakMirrorMgr>("Mirror", go.transform).cristal = damage.cristal;
         foreach (var x in new[] { -0.8f, 0.8f })
             foreach (var z in new[] { -1.25f, 1.25f })
@@ -197,15 +190,7 @@ public static class RaceScene
         ia.EASY_LEVEL = new IAMODE();
         ia.NORMAL_LEVEL = new IAMODE();
         ia.HARD_LEVEL = new IAMODE();
-        return go;
-    }
-
-    static GameObject Body(GameObject go)
-    {
-        go.layer = LayerMask.NameToLayer("CAR");
-        var box = go.GetComponent<BoxCollider>();
-        box.center = new Vector3(0f, 0.35f, 0f);
-        box.size = new Vector3(1.4f, 0.5f, 2.6f);
+        RaceParts.Equip(go, car);
         return go;
     }
 

@@ -101,6 +101,9 @@ public class UserControl : MonoBehaviour
         }
         extension = TurboControl.GetComponent<ButtonExtension>();
         speedController.driver = driver;
+        // The HUD's windscreen crack and damage panel show this car.
+        driver.breakMirror.image = userUI.Cristal;
+        FindObjectOfType<DamageUIMgr>().damage = driver.damageMgr;
     }
 
     void UseGadget()

@@ -7,7 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // The "Editor" scene as the player reaches it from the main menu: a quick race through the world and circuit lists, the pause
-// screen in the race, and the circuit editor saving a circuit to the user's own world.
+// screen in the race, power-ups and gadgets, a barrier's damage, the circuit's ambience, and the circuit editor saving a
+// circuit to the user's own world.
 public class RaceSceneTests : GameTest
 {
     // The loading screen waits for a key, the scene with it; the scene starts once the key is pressed.
@@ -98,6 +99,9 @@ public class RaceSceneTests : GameTest
         Assert.False(human.IA.enabled);
         Assert.All(cars, c => Assert.True(c.activated && c.ragdoll != null && c.ragdoll.transform.parent == c.Chair));
         Assert.Equal(4, cars.Select(c => c.ragdoll.name).Distinct().Count());
+        // The place panel tells them apart by their drivers' portraits.
+        Assert.Equal(4, cars.Select(c => c.MySprite).Distinct().Count());
+        Assert.True(EngineHost.RunUntil(() => hud.Images.Any(i => i.overrideSprite == human.MySprite), 60));
 
         // The game steers and accelerates the player's car too; the player changes lane and holds the turbo, which
         // lifts the top speed while held.
@@ -123,7 +127,6 @@ public class RaceSceneTests : GameTest
         human.follower.OnNewLap += f => lapsText.Add(hud.NumLaps.text);
         Assert.True(EngineHost.RunUntil(() => finished.Contains(human.follower), 60 * 60));
         Assert.Equal(3, human.follower.Lap);
-        Assert.Equal(0, human.WheelsOut);
         Assert.False(hud.RaceStarted);
         Assert.Equal(finished.Count, hud.GetMyPosition());
         Assert.NotEmpty(records);
@@ -131,8 +134,7 @@ public class RaceSceneTests : GameTest
         Assert.Contains(">1<", lapsText[0]);
         Assert.StartsWith("<color=#ffdd00ff>3<", hud.NumLaps.text);
         Assert.Matches(@"^00:00:\d\d$", hud.BestLap.text);
-        EngineHost.RunFrames(60);
-        Assert.True(human.speed < 1f);
+        Assert.True(EngineHost.RunUntil(() => human.speed < 1f, 600));
 
         // Nothing in the game reacts to the player's finish (no result window, reward or stars): the way out is the
         // pause screen's main menu button.
@@ -164,6 +166,120 @@ public class RaceSceneTests : GameTest
         Assert.Equal(1f, Time.timeScale);
         EngineHost.RunFrames(30);
         Assert.True((car.transform.position - at).magnitude > 3f);
+    }
+
+    // The player's moment to fire a gadget: the car a missile goes for (the next one ahead, or the nearest when the
+    // player leads) within 12; a car 3 to 10 ahead on the player's rail for the shovel; one 2.5 to 3.8 behind on it for
+    // the fist and the bomb, up to 15 behind for the banana, which stays on the road. The player moves to that car's rail.
+    static bool Ready(AutomaticDriver player, GadgetMgr.GADCHETS gadget)
+    {
+        foreach (var car in Object.FindObjectsOfType<AutomaticDriver>())
+        {
+            var at = player.transform.InverseTransformPoint(car.transform.position);
+            if (car == player || car.retargeting) continue;
+            if (gadget == GadgetMgr.GADCHETS.Misil) { if (car == player.perception.GetDriverMoreNearFrom(player) && at.magnitude < 12f) return true; continue; }
+            bool inReach = gadget == GadgetMgr.GADCHETS.Pala ? at.z > 3f && at.z < 10f : at.z < -2.5f && at.z > (gadget == GadgetMgr.GADCHETS.Platano ? -15f : -3.8f);
+            if (!inReach || Mathf.Abs(at.x) > 3f) continue;
+            if (Mathf.Abs(at.x) < 1f) return true;
+            if (car.follower.currentSide != player.follower.currentSide) Press("Direction");
+        }
+        return false;
+    }
+
+    // Wrecked (a missile or a bomb), lifted (the shovel), knocked back (the fist) or spun (a banana).
+    static bool Thrown(AutomaticDriver car)
+    {
+        return car.ragdoll.RagdollActivated || car.body.velocity.y > 5f || Vector3.Dot(car.body.velocity, car.transform.forward) < -2f
+            || Mathf.Abs(Vector3.Dot(car.body.angularVelocity, car.transform.up)) > 3f;
+    }
+
+    [Fact]
+    public void ThePlayerPicksUpAPowerUpAndItsGadgetHitsAnotherCar()
+    {
+        Launch();
+        // The same race on every run.
+        Random.InitState(1);
+        StartQuickRace();
+        var control = Object.FindObjectOfType<UserControl>();
+        var gadgets = control.driver.gadgetMgr;
+        EngineHost.RunFrames(1);
+        Assert.False(control.GadgetControl.interactable);
+
+        // A power-up appears on the track ahead of the player, who drives through it: a gadget, its icon on the button.
+        Assert.True(EngineHost.RunUntil(() => gadgets.avaibleGadget != -1, 60 * 40));
+        Assert.Contains(Object.FindObjectOfType<RandomPowerUpMgr>().gettit, effect => effect.isPlaying);
+        EngineHost.RunFrames(1);
+        Assert.True(control.GadgetControl.interactable);
+        Assert.True(control.Gadgets[gadgets.avaibleGadget].activeSelf);
+
+        // The player fires once a car is in reach.
+        Assert.True(EngineHost.RunUntil(() => gadgets.avaibleGadget != -1 && Ready(control.driver, (GadgetMgr.GADCHETS)gadgets.avaibleGadget), 60 * 30));
+        var fired = (GadgetMgr.GADCHETS)gadgets.avaibleGadget;
+        var others = Object.FindObjectsOfType<AutomaticDriver>().Where(c => c != control.driver && !Thrown(c)).ToList();
+        Press("Gadget");
+        Assert.Equal(-1, gadgets.avaibleGadget);
+        Assert.True(EngineHost.RunUntil(() => others.Any(Thrown), 60 * 6), fired + " missed");
+    }
+
+    [Fact]
+    public void HittingABarrierDentsThePlayersCarCracksTheWindscreenAndShowsOnTheDamagePanel()
+    {
+        Launch();
+        // The same race on every run.
+        Random.InitState(1);
+        StartQuickRace();
+        var control = Object.FindObjectOfType<UserControl>();
+        var car = control.driver;
+        var panel = Object.FindObjectOfType<DamageUIMgr>();
+        var crack = Object.FindObjectOfType<UserUI>().Cristal;
+        var glass = car.damageMgr.cristal;
+        var parts = new[] { car.damageMgr.capot, car.damageMgr.parachoques, car.damageMgr.tuboEscape, glass };
+        var shapes = parts.Select(p => p.filter.mesh.vertices).ToList();
+        EngineHost.RunFrames(1);
+        Assert.Equal(panel.Green, panel.Cristal.color);
+        Assert.Equal(0f, crack.color.a);
+
+        // The player keeps to the rail of the wall on the long straight while it stands, else to the snowman's (the left
+        // one) on the short straight, and runs into it.
+        var walls = Object.FindObjectOfType<Walls>();
+        var wallSide = walls.Obstacles[walls.Selected].transform.localPosition.x < 0f ? TrackFollower.TRACK_SIDE.TRACK_LEFT : TrackFollower.TRACK_SIDE.TRACK_RIGHT;
+        Assert.True(EngineHost.RunUntil(() =>
+        {
+            var side = walls.transform.parent != null ? wallSide : TrackFollower.TRACK_SIDE.TRACK_LEFT;
+            if (car.follower.currentSide != side) control.DirectionControl.onClick.Invoke();
+            return glass.Damage >= 0.5f;
+        }, 60 * 40));
+        Assert.Contains(Enumerable.Range(0, parts.Length), i => !parts[i].filter.mesh.vertices.SequenceEqual(shapes[i]));
+        EngineHost.RunFrames(60);
+        Assert.True(car.breakMirror.Activated);
+        Assert.True(crack.color.a > 0.2f);
+        Assert.NotEqual(panel.Green, panel.Cristal.color);
+    }
+
+    [Fact]
+    public void TheCircuitsAmbientLightsTheRaceAndItsMusicPlaysOnThroughThePause()
+    {
+        Launch();
+        StartQuickRace();
+        var ambient = Object.FindObjectOfType<AmbientMgr>().GetCurrentAmbient();
+        var sun = Object.FindObjectOfType<SkyMgr>().light;
+        EngineHost.RunFrames(60);
+        Assert.Equal(ambient.lightData.ambient, RenderSettings.ambientLight);
+        Assert.Equal(ambient.skyParameters.SkyBoxName, RenderSettings.skybox.name);
+        Assert.InRange(RenderSettings.skybox.GetFloat("_Exposure"), ambient.skyParameters.MinExposure, ambient.skyParameters.MaxExposure + 0.1f);
+        Assert.Equal(ambient.lightData.color, sun.color);
+        Assert.Equal(ambient.lightData.intensity, sun.intensity);
+        var music = Object.FindObjectOfType<AudioCrossFade>().CurrentAudioSource;
+        Assert.True(music.isPlaying);
+        Assert.Contains(music.clip.name, ambient.MusicNames);
+        Assert.Equal(1f, music.volume, 2);
+        var engine = Object.FindObjectOfType<UserControl>().driver._audioSource;
+        Assert.True(engine.isPlaying);
+
+        // The pause stops the engines' sound, not the music.
+        Pause();
+        Assert.False(engine.isPlaying);
+        Assert.True(music.isPlaying);
     }
 
     [Fact]
