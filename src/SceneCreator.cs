@@ -243,15 +243,21 @@ public class SceneCreator : MonoBehaviour
     }
 
     /// <summary>
-    /// The player's finish: keeps the best lap, gives the circuit's stars (by place, or those the
-    /// HUD lit on the player's row in the modes with goals) and shows its reward when the stars
-    /// earn it.
+    /// The player's finish: keeps the best lap, saves the car's damage, gives the circuit's stars
+    /// (by place, or those the HUD lit on the player's row in the modes with goals) and shows its
+    /// reward when the stars earn it.
     /// </summary>
     void OnFinishCar(PositionMgr position, TrackFollower follower)
     {
+        if (follower != position.driver.follower)
+        {
+            return;
+        }
+        // The garage shows the damage the race left.
+        position.driver.GetComponentInChildren<LoadSaveCar>().SaveCar();
         GameInfo info = GameSetup.Singleton.data.GameInfo;
         // A league day of "Random Circuits" races a generated circuit, which keeps no results.
-        if (follower != position.driver.follower || info.SelectedCircuit == null)
+        if (info.SelectedCircuit == null)
         {
             return;
         }

@@ -89,47 +89,6 @@ public class GarageScreensTests : GameTest
     }
 
     [Fact]
-    public void ADentedBonnetIsRepairedForItsPriceAndOnlyWithEnoughCoins()
-    {
-        Launch();
-        var editor = OpenEditor();
-        // A race left the bonnet half broken and dented, and saved the car.
-        var capo = editor.loadSave.deformables.Single(d => d.name == "Capo");
-        Vector3[] original = capo.filter.mesh.vertices;
-        capo.Damage = 0.5f;
-        capo.filter.mesh.vertices = original.Select(v => v + Vector3.up).ToArray();
-        editor.loadSave.SaveCar();
-        BackToMenu();
-
-        editor = OpenEditor();
-        var bar = editor.CapoSliderEx.material;
-        Assert.Equal(0.5f, bar.GetFloat("_Range"));
-        Assert.True(editor.CapoRepairButton.interactable);
-        Assert.False(editor.ChassisRepairButton.interactable);
-        var mesh = editor.lastLoadedCar.transform.Find("Capo").GetComponent<MeshFilter>().mesh;
-        Assert.Equal(original[1] + Vector3.up, mesh.vertices[1]);
-
-        // The bonnet costs 50: with 30 coins nothing is charged or repaired.
-        UserInventory.Singleton.InventoryData.VirtualMoney = 30;
-        Press("CapoRepair");
-        EngineHost.RunFrames(90);
-        Assert.Equal(30, Coins);
-        Assert.Equal(0.5f, bar.GetFloat("_Range"));
-
-        UserInventory.Singleton.InventoryData.VirtualMoney = 100;
-        Press("CapoRepair");
-        Assert.Equal(50, Coins);
-        Assert.True(EngineHost.RunUntil(() => bar.GetFloat("_Range") == 0f, 600));
-        EngineHost.RunFrames(10);
-        Assert.Equal(original, mesh.vertices);
-        string saved = File.ReadAllText(editor.loadSave.GetPath() + "Damage.json");
-        Assert.Equal(0f, JsonUtility.FromJson<CarDamage>(saved).GetElementDamage("capo").damage);
-
-        Relaunch();
-        Assert.Equal(50, Coins);
-    }
-
-    [Fact]
     public void TheShopSellsRepairsForTheirCoinsOnlyWithEnoughCoinsAndKeepsThemForTheNextRun()
     {
         Launch();

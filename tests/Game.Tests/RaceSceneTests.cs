@@ -320,6 +320,28 @@ public class RaceSceneTests : GameTest
         Assert.True(car.breakMirror.Activated);
         Assert.True(crack.color.a > 0.2f);
         Assert.NotEqual(panel.Green, panel.Cristal.color);
+
+        // The finish saves the damage: the garage, opened from the circuit list, shows it and repairs the windscreen
+        // for its price (20), only with enough coins.
+        Hold(control.TurboControl, true);
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<CircuitSelection>() is CircuitSelection s && s.IsShown(), 60 * 90));
+        Press("EditPlayer");
+        EditPlayer editor = null;
+        Assert.True(EngineHost.RunUntil(() => (editor = Object.FindObjectOfType<EditPlayer>()) != null && editor.IsShown() && editor.lastLoadedCar != null, 600));
+        var bar = editor.CristalSliderEx.material;
+        Assert.True(bar.GetFloat("_Range") >= 0.5f);
+        Assert.True(editor.CristalRepairButton.interactable);
+        UserInventory.Singleton.InventoryData.VirtualMoney = 10;
+        Press("CristalRepair");
+        EngineHost.RunFrames(90);
+        Assert.Equal(10, Coins);
+        Assert.True(bar.GetFloat("_Range") >= 0.5f);
+        UserInventory.Singleton.InventoryData.VirtualMoney = 100;
+        Press("CristalRepair");
+        Assert.Equal(80, Coins);
+        Assert.True(EngineHost.RunUntil(() => bar.GetFloat("_Range") == 0f, 600));
+        EngineHost.RunFrames(10);
+        Assert.Equal(0f, JsonUtility.FromJson<CarDamage>(File.ReadAllText(editor.loadSave.GetPath() + "Damage.json")).GetElementDamage("cristal").damage);
     }
 
     [Fact]
