@@ -373,11 +373,12 @@ public class SceneCreator : MonoBehaviour
     }
 
     /// <summary>
-    /// Removes the last piece; the start piece stays.
+    /// Removes the last piece; the start piece stays, and so does a race's circuit once loaded
+    /// (what lands on its last piece, a thrown driver or a banana, takes nothing off).
     /// </summary>
     public void RemoveLastPiece()
     {
-        if (Scene.Count <= 1)
+        if (Scene.Count <= 1 || circuitLoaded)
         {
             return;
         }

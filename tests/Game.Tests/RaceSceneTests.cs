@@ -413,6 +413,8 @@ public class RaceSceneTests : GameTest
         GameDatabase.Singleton.CircuitsDictionary["Circuit02"].SetStarsInLevel(2);
         ToCircuitsOf("User Circuits");
         Assert.Equal("Mine", GameObject.Find("Mine").GetComponent<CircuitItem>().Title.text);
+        // The same race on every run: from the grid's back row the player may not catch the computer drivers.
+        Random.InitState(1);
         Pick("Mine");
         Race();
         creator = Object.FindObjectOfType<SceneCreator>();
@@ -460,7 +462,7 @@ public class RaceSceneTests : GameTest
     }
 
     // Each piece joined to the one before and none laid over another (their volumes apart); the player's car reaches
-    // the finish.
+    // the finish, and a driver thrown onto the last piece takes no piece off the race's circuit.
     static void AssertGenerated()
     {
         var scene = Object.FindObjectOfType<SceneCreator>().Scene;
@@ -474,7 +476,10 @@ public class RaceSceneTests : GameTest
                 Bounds a = scene[i].collider.bounds, b = scene[j].collider.bounds;
                 Assert.False(a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y && a.min.z <= b.max.z && b.min.z <= a.max.z, i + " " + j);
             }
+        int count = scene.Count;
+        Car(scene[count - 1].transform.TransformPoint(new Vector3(0f, 1f, 2.5f)), new Vector3(0f, -5f, 0f), LayerMask.NameToLayer("RAGDOLL"));
         var human = Object.FindObjectOfType<UserControl>().driver;
         Assert.True(EngineHost.RunUntil(() => human.follower.end, 60 * 90));
+        Assert.Equal(count, scene.Count);
     }
 }

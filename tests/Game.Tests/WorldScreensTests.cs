@@ -39,6 +39,8 @@ public class WorldScreensTests : GameTest
     public void StoryModeShowsTheLeagueOfTheWorldAndRacesItDayByDayToItsReward()
     {
         Launch();
+        // The same league and races on every run: the computer drivers' gadgets may wreck the player's car.
+        Random.InitState(3);
         Press("StoryMode");
         Shown<WorldSelection>();
         Pick("Forest");
