@@ -131,6 +131,13 @@ public class LanTests : GameTest
         var seenNow = peer.Car(mine.netId);
         Assert.NotEqual((seenAt[3], seenAt[4]), (seenNow[3], seenNow[4]));
 
+        // Its player changes lane (the Direction button): the other copy sees this car on the other rail.
+        var side = mine.driver.follower.currentSide;
+        Assert.True(LanPeer.RunFor(() => peer.Car(mine.netId)[5] == side.ToString(), 10), peer.Log());
+        Press("Direction");
+        Assert.NotEqual(side, mine.driver.follower.currentSide);
+        Assert.True(LanPeer.RunFor(() => peer.Car(mine.netId)[5] == mine.driver.follower.currentSide.ToString(), 10), peer.Log());
+
         // The race runs to its end, which takes both copies back to their lobby: the other copy finds the host again,
         // both lists show both players, the lobbies stay, and the host can start again.
         Assert.True(LanPeer.RunFor(() => (lobby = Object.FindObjectOfType<MultiplayerSC>()) != null && lobby.IsShown() && BothListed(lobby) && peer.Said("back in the lobby") != null, 150), peer.Log());
