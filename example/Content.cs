@@ -62,8 +62,9 @@ public static class Content
         shop.Items.Add(new ShopItem { Name = "elmetra15", Type = "COINS", Prize = 0.99f, Description = "Coins15Description", Number = 15, Unique = false });
         shop.Items.Add(new ShopItem { Name = "Repair", Type = "REPAIR", Prize = 10, Description = "RepairDescription", Number = 1 });
         shop.Items.Add(new ShopItem { Name = "onShowVideo", Type = "APPLICATION_SETTING", Prize = 0, Description = "", Number = 5 });
-        // The in-house advert's share of the adverts shown: all of them.
-        shop.Items.Add(new ShopItem { Name = "FenvilinAdPriority", Type = "APPLICATION_SETTING", Prize = 1 });
+        // The in-house advert's share of the adverts shown: a half (a draw under it shows the in-house advert, the
+        // others go to the ad networks).
+        shop.Items.Add(new ShopItem { Name = "FenvilinAdPriority", Type = "APPLICATION_SETTING", Prize = 0.5f });
         return shop;
     }
 }

@@ -197,8 +197,7 @@ public class GarageScreensTests : GameTest
     [Fact]
     public void TheVideoButtonsAreOffUntilAnAdIsReadyAndTheVideoGivesTheCataloguesCoins()
     {
-        // The in-house advert takes no share: the ad networks' videos are shown.
-        Launch(shop => shop.Items.Find(i => i.Name == "FenvilinAdPriority").Prize = 0);
+        Launch();
         Assert.False(GameObject.Find("RewardedVideo").GetComponent<Button>().interactable);
         OpenEditor();
         OpenCoinsWindow();
@@ -208,8 +207,13 @@ public class GarageScreensTests : GameTest
         EngineHost.MakeAdsReady(true);
         EngineHost.RunFrames(1);
         Assert.True(video.interactable);
+        // A draw over the in-house advert's share: the ad network's video is watched, and the coins panel shakes.
+        Random.InitState(1);
         Press("VideoForCoins");
         Assert.Equal(105, Coins);
+        Assert.Contains("Event: UNITY ADS | Rewarded |  Completed | 0", EngineHost.AnalyticsHits);
+        var panel = Object.FindObjectOfType<MoneyUpdate>();
+        Assert.True(EngineHost.RunUntil(() => panel.anim.GetCurrentAnimatorStateInfo(0).IsName("Vibrate"), 10));
     }
 
     [Fact]
@@ -220,7 +224,8 @@ public class GarageScreensTests : GameTest
         Open<NewShopScr>("Shop");
         OpenCoinsWindow();
 
-        // Its list of adverts cannot be downloaded: the advert ends at once as failed.
+        // A draw under its share: its list of adverts cannot be downloaded, so the advert ends at once as failed.
+        Random.InitState(2);
         Press("VideoForCoins");
         Assert.NotNull(Object.FindObjectOfType<PubliPlayer>());
         Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<PubliPlayer>() == null, 10));
@@ -233,6 +238,7 @@ public class GarageScreensTests : GameTest
         File.WriteAllText(list, "{\"AllContent\":[{\"GameTitle\":\"Other Game\",\"VideoURL\":\"http://ads.example/v.mp4\"}]}");
         UnityAdsTest.AdsInstance.FenvilinAds.GetComponent<PubliPlayer>().ServerFile = new System.Uri(list).AbsoluteUri;
         OpenCoinsWindow();
+        Random.InitState(2);
         Press("VideoForCoins");
         var advert = Object.FindObjectOfType<PubliPlayer>();
         Assert.True(EngineHost.RunUntil(() => advert.Status == PubliPlayer.STATUS.Failed, 10));

@@ -206,7 +206,7 @@ public class RaceSceneTests : GameTest
     }
 
     [Fact]
-    public void ThePauseScreenFreezesTheRaceAndResumesIt()
+    public void ThePauseScreenFreezesTheRaceResumesItAndLeavesItThroughAnAdvert()
     {
         Launch();
         StartQuickRace();
@@ -232,6 +232,14 @@ public class RaceSceneTests : GameTest
         Assert.Equal(1f, Time.timeScale);
         EngineHost.RunFrames(30);
         Assert.True((car.transform.position - at).magnitude > 3f);
+
+        // Leaving the race shows an advert: on a draw over the in-house advert's share, the ad network's.
+        EngineHost.MakeAdsReady(true);
+        Pause();
+        Random.InitState(1);
+        Press("BackToMenu");
+        Assert.Contains("Event: UNITY ADS | Normal | Completed | 0", EngineHost.AnalyticsHits);
+        Assert.True(EngineHost.RunUntil(GameHost.MainMenuShown, 900));
     }
 
     // The player's moment to fire a gadget: the car a missile goes for (the next one ahead, or the nearest when the
