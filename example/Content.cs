@@ -34,7 +34,8 @@ public static class Content
         random.levels.Add(new CircuitsData
         {
             Name = "RandomCircuit",
-            Reward = new RewardData { Type = RewardData.TYPE.COINS, ExtraValue = "20", PrefabPath = "Prefabs/Rewards/Coins" },
+            // The car's menu model is the reward's prefab.
+            Reward = new RewardData { Type = RewardData.TYPE.CAR, ExtraValue = "CocheTortuga", PrefabPath = "Prefabs/Menu/CocheTortuga" },
             GameMode = GameInfo.GAMEMODE.MODE_NORMAL,
         });
         return new List<WorldData> { world, user, random };
@@ -42,10 +43,11 @@ public static class Content
 
     public static List<CarData> Cars()
     {
-        return new List<CarData>
-        {
-            new CarData { Name = "CocheCaracol", MenuPrefabPath = "Prefabs/Menu/CocheCaracol", PrefabPath = "Prefabs/Cars/CocheCaracol", MapPath = "Textures/CocheCaracolMap" },
-        };
+        // Only the first is open at the start; the random circuit's reward gives the second.
+        var cars = new List<CarData>();
+        foreach (var name in new[] { "CocheCaracol", "CocheTortuga" })
+            cars.Add(new CarData { Name = name, MenuPrefabPath = "Prefabs/Menu/" + name, PrefabPath = "Prefabs/Cars/" + name, MapPath = "Textures/" + name + "Map" });
+        return cars;
     }
 
     public static List<PlayerData> Drivers()

@@ -39,7 +39,7 @@ public class GarageScreensTests : GameTest
     }
 
     // The editor is shown with its car and driver loaded and grown to size.
-    static EditPlayer OpenEditor()
+    internal static EditPlayer OpenEditor()
     {
         var editor = Open<EditPlayer>("EditPlayer");
         Assert.True(EngineHost.RunUntil(() => editor.lastLoadedPlayer != null && editor.lastLoadedPlayer.transform.localScale == Vector3.one, 600));

@@ -461,6 +461,37 @@ public class RaceSceneTests : GameTest
         Assert.Equal(1, GameSetup.Singleton.data.Settings.userData.Tournament.currentDay);
     }
 
+    // Won in a random circuit, the second car is the user's: the garage offers the cars, the one picked is raced, also
+    // after a new start.
+    [Fact]
+    public void TheRandomCircuitsRewardIsACarThatThePlayerPicksInTheGarageAndRaces()
+    {
+        Launch();
+        // The same circuit and race on every run: the player wins it.
+        Random.InitState(2);
+        ToCircuitsOf("Random Circuits");
+        Pick("RandomCircuit");
+        Race();
+        Hold(Object.FindObjectOfType<UserControl>().TurboControl, true);
+        Assert.True(EngineHost.RunUntil(() => Rewards.Singleton.IsInUse, 60 * 90));
+        Assert.Equal("Turtle car", Rewards.Singleton.RewardText.text);
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<CircuitSelection>() is CircuitSelection s && s.IsShown(), 60 * 30));
+
+        // Two cars: Next steps through them (the driver's button takes it to the drivers); the one shown is kept.
+        var editor = GarageScreensTests.OpenEditor();
+        Assert.True(editor.EditPlayerButton.interactable);
+        Assert.Equal("CocheCaracol(Clone)", editor.lastLoadedCar.name);
+        Press("Next");
+        Assert.True(EngineHost.RunUntil(() => editor.lastLoadedCar != null && editor.lastLoadedCar.name == "CocheTortuga(Clone)", 600));
+        Press("Back");
+        Shown<CircuitSelection>();
+
+        EngineHost.Shutdown();
+        Launch();
+        StartQuickRace();
+        Assert.Equal("CocheTortuga(Clone)", Object.FindObjectOfType<UserControl>().driver.name);
+    }
+
     // Each piece joined to the one before and none laid over another (their volumes apart); the player's car reaches
     // the finish, and a driver thrown onto the last piece takes no piece off the race's circuit.
     static void AssertGenerated()
