@@ -169,6 +169,8 @@ public static class GarageScreens
                 piece.AddComponent<LoadSaveMeshItem>().SaveOriginal = true;
                 piece.AddComponent<Deformable>();
             }
+            // The wheels, drawn with the body's skin; no race damages them.
+            Build.Obj("Ruedas", go.transform, typeof(MeshFilter), typeof(MeshRenderer)).GetComponent<MeshRenderer>().material = material;
             Build.Obj("Dummy Conductor", go.transform);
             go.AddComponent<LoadSaveCar>().CarName = name;
             return go;

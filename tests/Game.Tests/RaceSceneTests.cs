@@ -475,8 +475,8 @@ public class RaceSceneTests : GameTest
     public void TheRandomCircuitsRewardIsACarThatThePlayerPicksInTheGarageAndRaces()
     {
         Launch();
-        // The same circuit and race on every run: the player wins it.
-        Random.InitState(2);
+        // The same circuit and race on every run: the player wins it, with every part of the car wrecked.
+        Random.InitState(1);
         ToCircuitsOf("Random Circuits");
         Pick("RandomCircuit");
         Race();
@@ -489,6 +489,7 @@ public class RaceSceneTests : GameTest
         var editor = GarageScreensTests.OpenEditor();
         Assert.True(editor.EditPlayerButton.interactable);
         Assert.Equal("CocheCaracol(Clone)", editor.lastLoadedCar.name);
+        Assert.All(GarageScreens.Parts, part => Assert.False(editor.lastLoadedCar.transform.Find(part).gameObject.activeSelf));
         Press("Next");
         Assert.True(EngineHost.RunUntil(() => editor.lastLoadedCar != null && editor.lastLoadedCar.name == "CocheTortuga(Clone)", 600));
         Press("Back");
