@@ -28,6 +28,18 @@ public static class Content
             GameModeExtraParam2 = "20",
             GameModeExtraParam3 = "30",
         });
+        // Open from the start; stars for the snowmen knocked down, at three, two and one. Its track has three short
+        // straights, each with a snowman.
+        world.levels.Add(new CircuitsData
+        {
+            Name = "Circuit03",
+            CircuitPath = GameDatabase.StreammingAssetsID + "Circuit03.circuit",
+            Reward = new RewardData { Type = RewardData.TYPE.COINS, ExtraValue = "100", PrefabPath = "Prefabs/Rewards/Coins" },
+            GameMode = GameInfo.GAMEMODE.MODE_KILL_TO_SNOWMAN,
+            GameModeExtraParam1 = "3",
+            GameModeExtraParam2 = "2",
+            GameModeExtraParam3 = "1",
+        });
         var user = new WorldData { Name = "User Circuits", Description = "UserCircuitsDescription", IconPath = "UI/Worlds/User", IsLastWorld = true };
         // The lobby screens look up "Random Circuits" by name; its one level is generated when the race runs.
         var random = new WorldData { Name = "Random Circuits", Description = "RandomCircuitsDescription", IconPath = "UI/Worlds/Random" };

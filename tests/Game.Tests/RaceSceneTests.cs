@@ -186,24 +186,89 @@ public class RaceSceneTests : GameTest
         Assert.Equal(2, GameDatabase.Singleton.CircuitsDictionary["Circuit02"].GetStarsInLevel());
         Assert.Equal(coins + 50, Coins);
 
-        // Five stars in the forest: back at the circuit list the new world is announced; its OK goes to the world
-        // list, and asks whether the player likes the game, whose Yes opens the rating prompt.
+        // Five stars in the forest: back at the circuit list the new world is announced; its OK leaves the player on
+        // the list (the forest's last circuit is still to race), and asks whether the player likes the game, whose Yes
+        // opens the rating prompt. The world list shows the new world open.
         Shown<CircuitSelection>();
         var popup = Object.FindObjectOfType<UnblockNewWorld>();
         Assert.True(EngineHost.RunUntil(() => popup.IsInUse, 900));
         Assert.Equal("A new world is open!", popup.text.text);
         popup.OnStartSelectedButton.GetComponent<Button>().onClick.Invoke();
-        Shown<WorldSelection>();
-        Assert.False(Entry("User Circuits").Lock.activeSelf);
         Assert.True(EngineHost.RunUntil(() => DoYouLikeThisGame.Singleton.IsInUse, 120));
+        Assert.True(Object.FindObjectOfType<CircuitSelection>().IsShown());
         DoYouLikeThisGame.Singleton.OnStartSelectedButton.GetComponent<Button>().onClick.Invoke();
         Assert.True(EngineHost.RunUntil(() => PleaseRateUs.Singleton.IsInUse, 120));
+        Press("Back");
+        Shown<WorldSelection>();
+        Assert.False(Entry("User Circuits").Lock.activeSelf);
         // The new world is announced once.
         Pick("Forest");
         Shown<CircuitSelection>();
         EngineHost.RunFrames(30);
         Assert.False(Object.FindObjectOfType<UnblockNewWorld>().IsInUse);
     }
+
+    // The forest's third circuit, open from the start, is won by knocking down snowmen (one on the left rail of each of
+    // its three short straights): the HUD counts the player's hits against the top goal and lights a star at each
+    // goal, and the finish keeps the stars lit. A race kept off the snowmen's rail keeps none.
+    [Fact]
+    public void TheSnowmanCircuitCountsThePlayersHitsAndTheFinishKeepsTheStarsTheyLit()
+    {
+        Launch();
+        var circuit = GameDatabase.Singleton.CircuitsDictionary["Circuit03"];
+        // The first circuit won as races leave it.
+        GameDatabase.Singleton.CircuitsDictionary["Circuit01"].SetStarsInLevel(3);
+        ToCircuitsOf("Forest");
+        Assert.False(Entry("Circuit03").Lock.activeSelf);
+        Assert.Equal("Knock down the snowmen", Entry("Circuit03").Description.text);
+
+        Assert.Equal(new[] { "0/3 0" }, SnowmanRace(TrackFollower.TRACK_SIDE.TRACK_RIGHT));
+        Assert.Equal(0, circuit.GetStarsInLevel());
+
+        float coins = Coins;
+        Assert.Equal(new[] { "0/3 0", "1/3 1", "2/3 2", "3/3 3" }, SnowmanRace(TrackFollower.TRACK_SIDE.TRACK_LEFT));
+        Assert.Equal(3, circuit.GetStarsInLevel());
+        Assert.Equal(coins + 100, Coins);
+
+        // Five stars in the forest with its last circuit raced: the new world's OK goes to the world list.
+        var popup = Object.FindObjectOfType<UnblockNewWorld>();
+        Assert.True(EngineHost.RunUntil(() => popup.IsInUse, 900));
+        popup.OnStartSelectedButton.GetComponent<Button>().onClick.Invoke();
+        Shown<WorldSelection>();
+        Assert.False(Entry("User Circuits").Lock.activeSelf);
+    }
+
+    // Races the snowman circuit from its list, the player on the given rail with the turbo held, to the finish, where
+    // the stars lit on the player's row are its hits, and back to the list, which shows them; gives the HUD's count and
+    // stars lit on the player's row as they changed.
+    static List<string> SnowmanRace(TrackFollower.TRACK_SIDE side)
+    {
+        // The same race on every run.
+        Random.InitState(1);
+        Pick("Circuit03");
+        Assert.Equal(GameInfo.GAMEMODE.MODE_KILL_TO_SNOWMAN, GameSetup.Singleton.data.GameInfo.GameMode);
+        var hud = Race();
+        var control = Object.FindObjectOfType<UserControl>();
+        var car = control.driver;
+        Hold(control.TurboControl, true);
+        var seen = new List<string>();
+        int atFinish = -1;
+        hud.OnFinishCar += (m, f) => { if (f == car.follower) atFinish = Lit(hud.Stars[hud.GetMyPosition() - 1]); };
+        Assert.True(EngineHost.RunUntil(() =>
+        {
+            if (car.follower.currentSide != side) control.DirectionControl.onClick.Invoke();
+            int row = hud.GetMyPosition() - 1;
+            string now = hud.ExtraNumbers[row].text + " " + Lit(hud.Stars[row]);
+            if (hud.RaceStarted && (seen.Count == 0 || seen[seen.Count - 1] != now)) seen.Add(now);
+            return atFinish >= 0;
+        }, 60 * 90));
+        Assert.Equal(car.ImpactedSnowMans.Count, atFinish);
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<CircuitSelection>() is CircuitSelection s && s.IsShown() && Object.FindObjectOfType<LoadingScreen>().hasExited, 60 * 30));
+        Assert.Equal(atFinish, Entry("Circuit03").Stars.Count(star => star.activeSelf));
+        return seen;
+    }
+
+    static int Lit(StarsTransforms row) { return new[] { row.star1, row.star2, row.star3 }.Count(star => star.gameObject.activeSelf); }
 
     [Fact]
     public void ThePauseScreenFreezesTheRaceAndResumesIt()

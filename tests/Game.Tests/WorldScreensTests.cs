@@ -25,7 +25,7 @@ public class WorldScreensTests : GameTest
         RaceSceneTests.Hold(Object.FindObjectOfType<UserControl>().TurboControl, true);
         Assert.True(EngineHost.RunUntil(() => hud == null, 60 * 70));
         coins = Coins;
-        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<TournamentScreen>() is TournamentScreen s && s.IsShown(), 900));
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<TournamentScreen>() is TournamentScreen s && s.IsShown() && Object.FindObjectOfType<LoadingScreen>().hasExited, 900));
         return Object.FindObjectOfType<TournamentScreen>();
     }
 
@@ -40,7 +40,7 @@ public class WorldScreensTests : GameTest
     {
         Launch();
         // The same league and races on every run: the computer drivers' gadgets may wreck the player's car.
-        Random.InitState(3);
+        Random.InitState(4);
         Press("StoryMode");
         Shown<WorldSelection>();
         Pick("Forest");
@@ -48,8 +48,8 @@ public class WorldScreensTests : GameTest
 
         var league = GameSetup.Singleton.data.Settings.userData.Tournament;
         Assert.Equal("Forest", league.World);
-        Assert.Equal(2, league.TotalDays);
-        Assert.Equal("Day  1 of 2", screen.Day.text);
+        Assert.Equal(3, league.TotalDays);
+        Assert.Equal("Day  1 of 3", screen.Day.text);
         Assert.Equal(new[] { "1", "2", "3", "4" }, screen.Items.Select(row => row.Position.text));
         Assert.All(screen.Items, row => Assert.Equal("0", row.Points.text));
         // Four different drivers, the user's row marked with its driver.
@@ -61,7 +61,7 @@ public class WorldScreensTests : GameTest
         // The first day's circuit is raced; the user wins it, and the points go by arrival order: four for the first,
         // one fewer for each place after.
         screen = RaceTheDay(out _);
-        Assert.Equal("Day  2 of 2", screen.Day.text);
+        Assert.Equal("Day  2 of 3", screen.Day.text);
         Assert.Equal("Pato 4 user", Standings(screen)[0]);
         Assert.Equal(new[] { "3", "2", "1" }, screen.Items.Skip(1).Select(row => row.Points.text));
 
@@ -73,12 +73,15 @@ public class WorldScreensTests : GameTest
         Shown<WorldSelection>();
         Pick("Forest");
         screen = Shown<TournamentScreen>();
-        Assert.Equal("Day  2 of 2", screen.Day.text);
+        Assert.Equal("Day  2 of 3", screen.Day.text);
         Assert.Equal(standings, Standings(screen));
+
+        screen = RaceTheDay(out _);
+        Assert.Equal("Day  3 of 3", screen.Day.text);
 
         // The last day won ends the league with the user first: the reward window shows the league's reward, given.
         screen = RaceTheDay(out float coins);
-        Assert.Equal("Pato 8 user", Standings(screen)[0]);
+        Assert.Equal("Pato 12 user", Standings(screen)[0]);
         Assert.True(EngineHost.RunUntil(() => Rewards.Singleton.IsInUse, 120));
         Assert.Equal("100 Gadires", Rewards.Singleton.RewardText.text);
         Assert.Equal(coins + 100, Coins);
