@@ -56,6 +56,7 @@ public class CarController : MonoBehaviour
     private Rigidbody rigid;
     private bool engineOn = true;
     private float wheelBase = DefaultWheelBase;
+    private bool? kinematicWhenEnabled;//The body's isKinematic from before the car was switched off; null while on
 
     protected virtual void Awake()
     {
@@ -112,6 +113,21 @@ public class CarController : MonoBehaviour
         }
 
         speed = rigid.velocity.magnitude * KmhPerMs;
+    }
+
+    // Only FixedUpdate holds the car on its wheels, so a switched-off car is held where it stands
+    // and its body is given back as it was when it is switched on again.
+    private void OnDisable()
+    {
+        kinematicWhenEnabled = rigid.isKinematic;
+        rigid.isKinematic = true;
+    }
+
+    private void OnEnable()
+    {
+        if (kinematicWhenEnabled.HasValue)
+            rigid.isKinematic = kinematicWhenEnabled.Value;
+        kinematicWhenEnabled = null;
     }
 
     public void SwitchOffEngine()

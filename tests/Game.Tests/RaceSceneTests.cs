@@ -77,6 +77,8 @@ public class RaceSceneTests : GameTest
         var paint = GameSetup.Singleton.data.Settings.userData.PlayerData.paintData;
         paint.Chasis = Color.red;
         paint.Ruedas = new Color(0f, 0f, 1f);
+        // The same races on every run: the player must win the first and not be last in the second.
+        Random.InitState(1);
         var hud = StartQuickRace();
         Assert.Equal(("Forest", "Circuit01", GameInfo.GAMEMODE.MODE_NORMAL), (info.SelectedWorld, info.SelectedCircuit, info.GameMode));
         Assert.Equal(0, PlayerPrefs.GetInt("QUICK_RACEForest_Index", -1));
@@ -135,6 +137,7 @@ public class RaceSceneTests : GameTest
         human.follower.OnNewLap += f => lapsText.Add(hud.NumLaps.text);
         float coins = Coins;
         Assert.True(EngineHost.RunUntil(() => finished.Contains(human.follower), 60 * 60));
+        var heights = cars.Select(c => c.transform.position.y).ToArray();
         Assert.Equal(3, human.follower.Lap);
         Assert.False(hud.RaceStarted);
         Assert.Equal(finished.Count, hud.GetMyPosition());
@@ -154,9 +157,10 @@ public class RaceSceneTests : GameTest
         float best = hud.GetBestLapTime(human.follower);
         Assert.Equal(best, circuit.GetBestLap());
 
-        // The reward stops the cars; the race ends when it has been seen, every car placed, and the game goes back
-        // to the circuit list, where the stars have opened the second circuit.
+        // The reward stops the cars where they stand on the road; the race ends when it has been seen, every car placed,
+        // and the game goes back to the circuit list, where the stars have opened the second circuit.
         Assert.True(EngineHost.RunUntil(() => ended, 60 * 10));
+        Assert.All(cars.Select((c, i) => c.transform.position.y - heights[i]), fall => Assert.InRange(fall, -0.5f, 0.5f));
         Assert.Equal(4, hud.arrivedCars.Count);
         Assert.Same(human.follower, hud.arrivedCars[0]);
         Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<CircuitSelection>() is CircuitSelection s && s.IsShown() && Object.FindObjectOfType<LoadingScreen>().hasExited, 900));
