@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
@@ -148,19 +149,34 @@ public class SceneCreator : MonoBehaviour
     }
 
     /// <summary>
-    /// Each peer asks for the racers it owns once its player has passed the loading screen: its
-    /// human, and on the host also the computer ones. The host loads the circuit and tells the
-    /// clients which one to load.
+    /// Each peer asks for the racers it owns once its player has passed the loading screen (a client
+    /// also once the host has said that it gives cars): its human, and on the host also the computer
+    /// ones. The host loads the circuit and tells the clients which one to load.
     /// </summary>
     IEnumerator PrepareMultiplayerRace()
     {
         GameInfo info = GameSetup.Singleton.data.GameInfo;
         MyNetworkManager network = FindObjectOfType<MyNetworkManager>();
         network.CreateOnLobbyPlayer = false;
-        while (!SceneShown())
+        // StartGame made every client not ready: each other copy is ready again here, and once all are, the host
+        // tells them that it gives cars now; before, a client's request would be answered with a lobby player.
+        while (NetworkServer.active && NetworkServer.connections.Any(conn => conn != null && conn.hostId != -1 && !conn.isReady))
         {
             yield return null;
         }
+        if (NetworkServer.active)
+        {
+            FindObjectsOfType<NetworkInLobbyPlayer>().First(player => player.isLocalPlayer).CmdServerInCreator();
+        }
+        while (!SceneShown() || !(NetworkServer.active || NetworkInLobbyPlayer.inCreator))
+        {
+            if (!NetworkServer.active && !ClientScene.ready)
+            {
+                ClientScene.Ready(network.client.connection);
+            }
+            yield return null;
+        }
+        NetworkInLobbyPlayer.inCreator = false;
 
         for (int i = 0; i < info.players.Count; i++)
         {

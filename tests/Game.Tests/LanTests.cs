@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
@@ -18,6 +19,7 @@ public class LanTests : GameTest
         readonly Process process;
         readonly List<string> said = new List<string>();
         readonly string folder;
+        int heard;
 
         public Peer(string mode, string folder)
         {
@@ -34,13 +36,19 @@ public class LanTests : GameTest
             process.BeginOutputReadLine();
         }
 
-        // Tells the peer that this copy's player has passed the race's loading screen.
-        public void HostIsIn() { process.StandardInput.WriteLine("in"); process.StandardInput.Flush(); }
+        // Tells the peer something: a line on its standard input.
+        public void Tell(string line) { process.StandardInput.WriteLine(line); process.StandardInput.Flush(); }
+
+        // From now on Said hears only what the peer says next.
+        public void NextRace()
+        {
+            lock (said) heard = said.Count;
+        }
 
         // The last thing the peer said that begins so; null if it has said none.
         public string Said(string start)
         {
-            lock (said) return said.LastOrDefault(line => line.StartsWith(start));
+            lock (said) return said.Skip(heard).LastOrDefault(line => line.StartsWith(start));
         }
 
         // Where the peer last saw that car: "car <netId> <local|remote> <x> <z> <side> <turbo>".
@@ -97,10 +105,10 @@ public class LanTests : GameTest
         EngineHost.RunFrames(1);
         Assert.True(lobby.StartButton.interactable);
 
-        // The host starts; each copy passes its loading screen and races.
+        // The host starts; its player passes the loading screen first, then the other copy's player (told so).
         Press("StartGame");
         Assert.True(LanPeer.PassLoadingScreen(60), peer.Log());
-        peer.HostIsIn();
+        peer.Tell("press");
         var hud = Object.FindObjectOfType<PositionMgr>();
         Assert.True(LanPeer.RunFor(() => hud.RaceStarted && peer.Said("racing") != null, 60), peer.Log());
         var players = Object.FindObjectsOfType<NetworkPlayer>();
@@ -121,22 +129,23 @@ public class LanTests : GameTest
             return travelled > metres;
         }
         Assert.True(LanPeer.RunFor(() => Travelled(0f) & theirs.driver.useTurbo && peer.Said("held the turbo") != null, 30), peer.Log());
+        peer.Tell("seen the turbo");
         Assert.True(LanPeer.RunFor(() => Travelled(30f), 30), "travelled " + travelled);
 
         // And this car moves there: the other copy sees it go, and sees its turbo when this player holds it.
         var seenAt = peer.Car(mine.netId);
         Assert.Equal(("remote", "False"), (seenAt[2], seenAt[6]));
         LanPeer.Hold(Object.FindObjectOfType<UserControl>().TurboControl, true);
-        Assert.True(LanPeer.RunFor(() => peer.Car(mine.netId)[6] == "True", 10), peer.Log());
+        Assert.True(LanPeer.RunFor(() => peer.Car(mine.netId)?[6] == "True", 10), peer.Log());
         var seenNow = peer.Car(mine.netId);
         Assert.NotEqual((seenAt[3], seenAt[4]), (seenNow[3], seenNow[4]));
 
         // Its player changes lane (the Direction button): the other copy sees this car on the other rail.
         var side = mine.driver.follower.currentSide;
-        Assert.True(LanPeer.RunFor(() => peer.Car(mine.netId)[5] == side.ToString(), 10), peer.Log());
+        Assert.True(LanPeer.RunFor(() => peer.Car(mine.netId)?[5] == side.ToString(), 10), peer.Log());
         Press("Direction");
         Assert.NotEqual(side, mine.driver.follower.currentSide);
-        Assert.True(LanPeer.RunFor(() => peer.Car(mine.netId)[5] == mine.driver.follower.currentSide.ToString(), 10), peer.Log());
+        Assert.True(LanPeer.RunFor(() => peer.Car(mine.netId)?[5] == mine.driver.follower.currentSide.ToString(), 10), peer.Log());
 
         // The race runs to its end, which takes both copies back to their lobby: the other copy finds the host again,
         // both lists show both players, the lobbies stay, and the host can start again.
@@ -147,6 +156,20 @@ public class LanTests : GameTest
         Assert.Equal(lobby.ConnectedPlayers.Values.OrderBy(row => row.PlayerID.text), lobby.ScrollParent.GetComponentsInChildren<ScrollPlayerItem>().OrderBy(row => row.PlayerID.text));
         Assert.Equal("back in the lobby 1,127.0.0.1,Pato,CocheCaracol 2,127.0.0.1,Pato,CocheCaracol", peer.Said("back"));
         Assert.True(lobby.StartButton.interactable);
+
+        // Again, the other copy's player first: once a frame has sent the start, this copy runs none until that player
+        // has pressed the loading screen's key (as soon as it was asked), so its race scene has not loaded and it would
+        // still answer with a lobby player. The race starts with both cars and runs to its end, back to both lobbies.
+        peer.NextRace();
+        Press("StartGame");
+        EngineHost.RunFrames(1);
+        Assert.True(SpinWait.SpinUntil(() => peer.Said("pressed") != null, TimeSpan.FromSeconds(60)), peer.Log());
+        Assert.True(LanPeer.PassLoadingScreen(60), peer.Log());
+        hud = Object.FindObjectOfType<PositionMgr>();
+        Assert.True(LanPeer.RunFor(() => hud.RaceStarted && peer.Said("racing") != null, 60), peer.Log());
+        Assert.Equal(4, Object.FindObjectsOfType<NetworkPlayer>().Length);
+        Assert.Equal(2, Object.FindObjectsOfType<NetworkInLobbyPlayer>().Length);
+        Assert.True(LanPeer.RunFor(() => (lobby = Object.FindObjectOfType<MultiplayerSC>()) != null && lobby.IsShown() && BothListed(lobby) && peer.Said("back in the lobby") != null, 150), peer.Log());
     }
 
     [Fact]

@@ -1,9 +1,9 @@
 // A test helper: a second copy of the game for the LAN tests, run as its own process with its own data folder
 // (`LanPeer race|leave <data folder> <seconds>`). It plays as a player does: Multiplayer, the side toggle off (join),
-// Start; it waits until its lobby lists the host and itself, then either goes Back (leave) or waits for the host to
-// start, presses a key at the loading screen (after the host's player, told on standard input) and races to the end,
-// holding the turbo for a while, and waits in its lobby again. It says what it sees on lines that begin with "PEER ",
-// and stops by itself after the given seconds. The tests' host uses the same moves.
+// Start; it waits until its lobby lists the host and itself, then either goes Back (leave) or races twice: it waits for
+// the host to start, presses a key at the loading screen and races to the end, and waits in its lobby again. The test
+// tells it things on standard input, a line each. It says what it sees on lines that begin with "PEER ", and stops by
+// itself after the given seconds. The tests' host uses the same moves.
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -19,6 +19,7 @@ public static class LanPeer
 {
     static readonly Stopwatch clock = Stopwatch.StartNew();
     static double end = double.MaxValue;
+    static Task<string> told = Task.Run(Console.ReadLine);
 
     public static int Main(string[] args)
     {
@@ -41,31 +42,51 @@ public static class LanPeer
             return 0;
         }
 
-        // Its player presses the loading screen's key once the host's player has (the host says so on standard input):
-        // a copy that enters the race before the host would be given a lobby player again, not a car.
-        var hostIn = Task.Run(() => Console.ReadLine());
-        if (!PassLoadingScreen(end, () => hostIn.IsCompleted)) return Fail("loading screen");
+        // Two races. In the first the host's player is first: its player presses the loading screen's key when told (a
+        // line on standard input), and holds the turbo until told that the host has seen it. In the second its player
+        // presses as soon as it is asked, and says so.
+        string stuck = Race(Told, true) ?? Race(null, false);
+        if (stuck != null) return Fail(stuck);
+        RunFor(() => false, end);
+        return 0;
+    }
+
+    // One race, from the loading screen back to its lobby; the stage where it got stuck, or null.
+    static string Race(Func<bool> press, bool turbo)
+    {
+        if (!PassLoadingScreen(end, press)) return "loading screen";
+        Say("pressed");
         var hud = Object.FindObjectOfType<PositionMgr>();
-        if (!RunFor(() => hud.RaceStarted, end)) return Fail("race start");
+        if (!RunFor(() => hud.RaceStarted, end)) return "race start";
         Say("racing");
         var control = Object.FindObjectOfType<UserControl>();
         for (int frame = 0; Object.FindObjectOfType<MultiplayerClient>() == null; frame++)
         {
-            if (clock.Elapsed.TotalSeconds > end) return Fail("race");
-            if (frame == 120)
+            if (clock.Elapsed.TotalSeconds > end) return "race";
+            if (turbo && frame == 120)
             {
                 Hold(control.TurboControl, true);
                 Say("held the turbo");
             }
-            if (frame == 300) Hold(control.TurboControl, false);
+            if (turbo && frame > 120 && Told())
+            {
+                Hold(control.TurboControl, false);
+                turbo = false;
+            }
             if (frame % 20 == 0) Say(Cars());
             Step();
         }
 
         // The race's end brings it back to its lobby, which finds the host and lists both again.
-        if (Lobby("back in the lobby") == null) return Fail("lobby after the race");
-        RunFor(() => false, end);
-        return 0;
+        return Lobby("back in the lobby") == null ? "lobby after the race" : null;
+    }
+
+    // Whether the test has said its next line (each line is taken once).
+    static bool Told()
+    {
+        if (!told.IsCompleted) return false;
+        told = Task.Run(Console.ReadLine);
+        return true;
     }
 
     // Its lobby once it lists the host and itself with their driver and car; says so.

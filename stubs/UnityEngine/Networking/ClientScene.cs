@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine.Networking.ClientScene (UNet): the client side of this process. It registers the
 // prefabs the client can spawn, asks the server for players (the host's own requests reach the NetworkManager's
-// OnServerAddPlayer at once; a remote client sends them, ready first), keeps the local player slots, finds
-// spawned objects by netId, and handles what the server sends: objects spawned from their registered prefab (and
-// which of them are this client's players), objects destroyed, ClientRpcs, and the not-ready of a scene change.
+// OnServerAddPlayer at once; a remote client sends them, ready first), is made ready again after a scene change,
+// keeps the local player slots, finds spawned objects by netId, and handles what the server sends: objects spawned
+// from their registered prefab (and which of them are this client's players), objects destroyed, ClientRpcs, and the
+// not-ready of a scene change.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,7 +14,7 @@ namespace UnityEngine.Networking
     {
         static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
         static readonly Dictionary<NetworkInstanceId, NetworkIdentity> objects = new Dictionary<NetworkInstanceId, NetworkIdentity>();
-        static bool ready;
+        public static bool ready { get; private set; }
 
         public static List<PlayerController> localPlayers { get; } = new List<PlayerController>();
 
@@ -72,17 +73,24 @@ namespace UnityEngine.Networking
                 else manager.OnServerAddPlayer(serverConn, playerControllerId, new NetworkReader(extra));
                 return true;
             }
-            if (!ready)
-            {
-                ready = true;
-                manager.client.Send(Wire.Message(Wire.Ready, null));
-            }
+            if (!ready) Ready(readyConn);
             manager.client.Send(Wire.Message(Wire.AddPlayer, w =>
             {
                 w.Write(playerControllerId);
                 w.Write(extra == null ? -1 : extra.Length);
                 if (extra != null) w.Write(extra);
             }));
+            return true;
+        }
+
+        // The client tells the server it is ready: from then on it gets the spawned objects and the ClientRpcs.
+        public static bool Ready(NetworkConnection conn)
+        {
+            var manager = NetworkManager.current;
+            if (ready || manager == null || manager.client == null || conn != manager.client.connection) return false;
+            ready = true;
+            if (NetworkServer.active) manager.OnServerReady(NetworkServer.localConnection);
+            else manager.client.Send(Wire.Message(Wire.Ready, null));
             return true;
         }
 

@@ -11,7 +11,7 @@ namespace UnityEngine.Networking
         public int connectionId;
         public int hostId;
 
-        internal bool isReady;
+        public bool isReady;
         internal readonly List<PlayerController> playerControllers = new List<PlayerController>();
         internal readonly HashSet<NetworkInstanceId> visible = new HashSet<NetworkInstanceId>();
         internal Link link;
