@@ -1,7 +1,8 @@
 // Part of the UNet stand-in: one TCP link between a server and a client of this machine (loopback in every run),
 // carrying messages each prefixed by its length. Nothing blocks: a connect completes on a later pump, sends queue
-// and go out as the socket takes them, and Receive hands over the whole messages that have arrived. A link that
-// the other end closed, or that failed, is Closed.
+// and go out together on the next pump (or at the close), as the socket takes them, so what one frame sends arrives
+// together as UNet's channels flush once a frame; Receive hands over the whole messages that have arrived. A link
+// that the other end closed, or that failed, is Closed.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -62,7 +63,6 @@ namespace UnityEngine.Networking
             if (Closed) return;
             outgoing.AddRange(BitConverter.GetBytes(message.Length));
             outgoing.AddRange(message);
-            Flush();
         }
 
         internal void Flush()
@@ -115,6 +115,7 @@ namespace UnityEngine.Networking
 
         internal void Close()
         {
+            Flush();
             Closed = true;
             connecting = null;
             open.Remove(this);
