@@ -89,8 +89,7 @@ namespace UnityEngine.Networking
             var manager = NetworkManager.current;
             if (ready || manager == null || manager.client == null || conn != manager.client.connection) return false;
             ready = true;
-            if (NetworkServer.active) manager.OnServerReady(NetworkServer.localConnection);
-            else manager.client.Send(Wire.Message(Wire.Ready, null));
+            manager.client.Send(Wire.Message(Wire.Ready, null));
             return true;
         }
 
