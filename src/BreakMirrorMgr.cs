@@ -58,6 +58,7 @@ public partial class BreakMirrorMgr : MonoBehaviour {
     }
 
     float prevFire1 = 0;
+    bool prevShaking;
     public void UpdateShake()
     {
         if (!Activated)
@@ -85,7 +86,9 @@ public partial class BreakMirrorMgr : MonoBehaviour {
         // Compute the difference
         Vector3 deltaAcceleration = acceleration - lowPassValue;
 
-        if (deltaAcceleration.sqrMagnitude >= shakeDetectionThreshold)
+        // As with Fire1, a jolt counts once, on the frame it first goes over the threshold.
+        bool shaking = deltaAcceleration.sqrMagnitude >= shakeDetectionThreshold;
+        if (shaking && !prevShaking)
         {
             CurrentShakesCounter++;
             // Needs MaxShakes + 1 shakes, i.e. 6 with the default, before the mirror clears.
@@ -94,6 +97,7 @@ public partial class BreakMirrorMgr : MonoBehaviour {
                 OnShaked();
             }
         }
+        prevShaking = shaking;
     }
 
 

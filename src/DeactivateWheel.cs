@@ -35,7 +35,9 @@ public class DeactivateWheel : MonoBehaviour {
         controller.enabled = yes;
         if (yes) {
             if (body) {
-                // Removing the Rigidbody lets the controller drive the wheel model again.
+                // Removing the Rigidbody lets the controller drive the wheel model again, back on
+                // its own layer.
+                body.gameObject.layer = initialLayer;
                 Destroy(body);
             }
         } else {

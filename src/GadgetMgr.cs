@@ -95,11 +95,11 @@ public partial class GadgetMgr : MonoBehaviour
     /// <summary>
     /// Fires once per shovel deployment. The yet flag is reset only when Pala_Desplegada is
     /// entered, so a continuing contact does not keep launching the other car. Contacts on the WAY
-    /// layer are ignored.
+    /// layer, and with scenery that has no rigidbody to launch, are ignored.
     /// </summary>
     private void PalaCallbacks_OnCollisionStayEvt(ColliderCallbacks mono, Collision other)
     {
-        if (other.gameObject.layer!=LayerMask.NameToLayer("WAY"))
+        if (other.gameObject.layer!=LayerMask.NameToLayer("WAY") && other.rigidbody != null)
             if (!yet)
             {
                 yet = true;
@@ -232,8 +232,8 @@ public partial class GadgetMgr : MonoBehaviour
 
     /// <summary>
     /// The this != null check guards against the event arriving after this manager has been
-    /// destroyed. On a hit the camera follows the target's ragdoll until the target sits back up;
-    /// otherwise it closes after 3 seconds.
+    /// destroyed. On a hit the camera follows the target's ragdoll. Either way it closes after 3
+    /// seconds, or sooner if the target sits back up.
     /// </summary>
     private void Missile_OnDestroyMissil(Missile missile, bool OnTarget)
     {

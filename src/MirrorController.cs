@@ -31,9 +31,9 @@ public class MirrorController : MonoBehaviour {
 
             image.color = Color.Lerp(initialColor, targetColor, InterpolationValue * Time.deltaTime);
 
-            // Once alpha reaches exactly 1, the overlay goes clear and the script disables itself,
-            // so it stops following damage.
-            if (image.color.a == 1)
+            // Once alpha reaches 1 (the easing only comes within a float step of it), the overlay
+            // goes clear and the script disables itself, so it stops following damage.
+            if (Mathf.Approximately(image.color.a, 1))
             {
                 image.color = new Color(1, 1, 1, 0);
                 enabled = false;

@@ -13,9 +13,9 @@ private Vector3 lastPosition;
 void Start()
 {
     lastPosition = transform.position;
-    // MAX_X starts at the start local x and only grows, so on the right DistanceFromCenter never
-    // exceeds 1.
-    MAX_X = Parent.InverseTransformPoint(transform.position).x;
+    // MAX_X is the farthest from the centre seen so far, on either side, so DistanceFromCenter stays
+    // within -1..1.
+    MAX_X = Mathf.Abs(Parent.InverseTransformPoint(transform.position).x);
 }
 
 void Update()
@@ -27,13 +27,14 @@ void Update()
 
         Side = CalculateSide(Parent, this.transform.position, true, ref forCalculations);
 
-        if (forCalculations.x > MAX_X)
+        if (Mathf.Abs(forCalculations.x) > MAX_X)
         {
-            MAX_X = forCalculations.x;
+            MAX_X = Mathf.Abs(forCalculations.x);
         }
 
-        // For example, MAX_X 4 and x 2 give 0.5; positions on the left give negative values.
-        DistanceFromCenter = forCalculations.x / MAX_X;
+        // For example, MAX_X 4 and x 2 give 0.5; positions on the left give negative values, and
+        // one that has never left the centre gives 0.
+        DistanceFromCenter = MAX_X > 0 ? forCalculations.x / MAX_X : 0;
 
         // Uses this frame's displacement as a direction, so only the motion counts, not where the
         // object is.

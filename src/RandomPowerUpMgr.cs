@@ -217,8 +217,8 @@ public class RandomPowerUpMgr : MonoBehaviour
         {
             track = track.GetNextTrack().GetNextTrack();
 
-            // Reading index 1 requires two reload points; a list of exactly one throws here.
-            if (track.OnProblemReloadTO.Count == 0 ||
+            // One reload point per pickup: a piece with fewer than two is skipped.
+            if (track.OnProblemReloadTO.Count < 2 ||
                 track.OnProblemReloadTO[0] == null ||
                 track.OnProblemReloadTO[1] == null ||
                 ps[0] == null ||

@@ -70,13 +70,13 @@ public class SkyMgr : MonoBehaviour {
 
                 yield return null;
 
-                value += Time.deltaTime;
-                value = Mathf.Clamp01(value);
-                
-                // Exits only once the clamp has pinned value at exactly 1, when the last lerp
-                // lands on the target.
+                // Exits once the lerp at value 1, pinned there by the clamp, has landed on the
+                // target.
                 if (value == 1)
                     break;
+
+                value += Time.deltaTime;
+                value = Mathf.Clamp01(value);
             }
 
 

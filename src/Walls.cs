@@ -62,9 +62,9 @@ public class Walls : MonoBehaviour {
 
             int colIndex = Obstacles.IndexOf(mono);
 
-            if (colIndex >= 0)
+            if (colIndex >= 0 && ObstaclesBodies[colIndex] != null)
             {
-                // Only the body that was hit turns dynamic.
+                // Only the body that was hit turns dynamic; an obstacle without one stays put.
                 ObstaclesBodies[colIndex].isKinematic = false;
             }
 

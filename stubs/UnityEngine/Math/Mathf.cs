@@ -71,5 +71,11 @@ namespace UnityEngine
         {
             return f >= 0f ? 1f : -1f;
         }
+
+        // Equal to within a millionth of the larger value (near zero, within a few smallest floats).
+        public static bool Approximately(float a, float b)
+        {
+            return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), float.Epsilon * 8f);
+        }
     }
 }
