@@ -116,16 +116,20 @@ public class IncompatiblePlatformsClient : SystemWindow
 			}
 		}
 
+		// The button names that Init saved go back whether or not anything is to be selected.
+		if (system != null)
+		{
+			StandaloneInputModule SI = system.GetComponent<StandaloneInputModule>();
+			SI.submitButton = submitButton;
+			SI.cancelButton = cancelButton;
+		}
+
 		if (SelectedOnShow != null && !MyOwnSystem.gameObject.activeInHierarchy && system != null)
 		{
 			if (EventSystem.current != system)
 			{
 				EventSystem.current = system;
 			}
-
-			StandaloneInputModule SI = system.GetComponent<StandaloneInputModule>();
-            SI.submitButton = submitButton;
-            SI.cancelButton = cancelButton;
 
 			// The system is enabled briefly so OnSelect can highlight the button, then returned to
 			// its prior state.

@@ -119,16 +119,20 @@ public class IncompatiblePlatformsServer : SystemWindow
             }
         }
 
+        // The button names that Init saved go back whether or not anything is to be selected.
+        if (system != null)
+        {
+            StandaloneInputModule SI = system.GetComponent<StandaloneInputModule>();
+            SI.submitButton = submitButton;
+            SI.cancelButton = cancelButton;
+        }
+
         if (SelectedOnShow != null && !MyOwnSystem.gameObject.activeInHierarchy && system != null)
         {
             if (EventSystem.current != system)
             {
                 EventSystem.current = system;
             }
-
-            StandaloneInputModule SI = system.GetComponent<StandaloneInputModule>();
-            SI.submitButton = submitButton;
-            SI.cancelButton = cancelButton;
 
             bool enabled = system.enabled;
             system.enabled = true;

@@ -57,7 +57,7 @@ public class MultiplayerSC : UIScreen
     
     /// <summary>
     /// Connection keys whose driver/car info has not arrived yet. Update asks each of them again
-    /// every frame until SetInfo removes it.
+    /// every frame until SetInfo or RemovePlayer removes it.
     /// </summary>
     private List<string> NotReceivedInfo = new List<string>();
 
@@ -259,6 +259,7 @@ public class MultiplayerSC : UIScreen
             Destroy(this.ConnectedPlayers[playerID].gameObject);
             this.ConnectedPlayers.Remove(playerID);
         }
+        NotReceivedInfo.Remove(playerID);
 
         StartCoroutine(UpdateIdsCoroutine());
         SendRemoveIdToClients(playerID);
@@ -407,6 +408,7 @@ public class MultiplayerSC : UIScreen
     {
         if (net != null)
         {
+            this.net.EvtOnServerConnect -= new MyNetworkManager.ServerEvtConnection(Net_EvtOnServerConnect);
             this.net.OnCreatePlayer -= new MyNetworkManager.ServerEvtCreation(Net_OnCreatePlayer);
             this.net.EvtOnServerDisconnect -= new MyNetworkManager.ServerEvtConnection(Net_EvtOnServerDisconnect);
             this.net.EvtOnClientConnect -= new MyNetworkManager.ServerEvtConnection(Net_EvtOnClientConnect);

@@ -452,8 +452,8 @@ public class MyNetworkManager : NetworkManager
         gPrefabPlayer.transform.position = gPrefabCar.transform.position + Vector3.forward * 5;
 
         // Each spawned car and driver pair is stored with its message so SendSpawnInfo can later
-        // send the same data to clients; entries are never removed here, so the list keeps growing
-        // for the life of this manager.
+        // send the same data to clients; an entry goes only once its car is destroyed (its player
+        // left), so the list otherwise keeps growing for the life of this manager.
         spawnInfo.Add(sInfo);
 
 
@@ -490,7 +490,8 @@ public class MyNetworkManager : NetworkManager
     public void SendSpawnInfo()
     {
         // Sends, through each car's NetworkPlayer, the stored message as JSON together with the
-        // net ids of its car and driver.
+        // net ids of its car and driver; the cars destroyed meanwhile are dropped first.
+        spawnInfo.RemoveAll(info => info.IdentityCar == null);
         for (int i = 0; i < spawnInfo.Count; i++)
         {
             NetworkPlayer pl = spawnInfo[i].IdentityCar.gameObject.GetComponentInChildren<NetworkPlayer>();

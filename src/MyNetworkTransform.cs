@@ -123,10 +123,10 @@ public partial class MyNetworkTransform : NetworkBehaviour
         TransmitPosition();
     }
 
-    //Choise lerp version and how lerp it
+    //Choise lerp version and how lerp it (only where this side does not drive the object: the server drives a ControlledByServer one)
     void LerpPosition() 
     {
-        if ( !isLocalPlayer || (ControlledByServer && !NetworkServer.active) ) 
+        if ( ControlledByServer ? !NetworkServer.active : !isLocalPlayer ) 
         {
             if (Active) 
             {

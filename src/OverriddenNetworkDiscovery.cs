@@ -122,7 +122,7 @@ public class OverriddenNetworkDiscovery : NetworkDiscoveryMine
         {
             if (obj != null)
             {
-                obj.SetActive(false);
+                obj.SetActive(yes);
             }
         }
     }
@@ -189,7 +189,9 @@ public class OverriddenNetworkDiscovery : NetworkDiscoveryMine
         if (net != null)
         {
             net.EvtOnStartHost -= Net_EvtOnStartHost;
+            net.EvtOnClientConnect -= Net_EvtOnClientConnect;
             net.EvtOnClientDisconnect -= Net_EvtOnClientDisconnect;
+            net.EvtOnClientError -= Net_EvtOnClientError;
             net.EvtOnServerDisconnect -= Net_EvtOnServerDisconnect;
             net.EvtOnStartClient -= Net_EvtOnStartClient;
         }

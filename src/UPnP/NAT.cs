@@ -39,6 +39,8 @@ namespace UPnP {
         protected static IEnumerator DiscoverCoroutine(MonoBehaviour mono) {
             Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
             s.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
+            // SearchAddress is the broadcast address unless set otherwise, and a socket sends there only once allowed.
+            s.EnableBroadcast = true;
 
             string req = "M-SEARCH * HTTP/1.1\r\n" +
              "HOST: 239.255.255.250:1900\r\n" +
@@ -74,10 +76,10 @@ namespace UPnP {
                         length = 0;
                     }
 					if (length > 0) {
-						// Lowercasing makes the header search case-insensitive, and it lowercases
-						// the location URL as well.
-						string resp = Encoding.ASCII.GetString(buffer, 0, length).ToLower();
-						if (resp.Contains("upnp:rootdevice")) {
+						// The headers are searched lowercased, so the search is case-insensitive,
+						// while the location URL keeps its case.
+						string resp = Encoding.ASCII.GetString(buffer, 0, length);
+						if (resp.ToLower().Contains("upnp:rootdevice")) {
 							// 9 is the length of "location:"; the value runs to the next carriage
 							// return and is then trimmed.
 							resp = resp.Substring(resp.ToLower().IndexOf("location:") + 9);
@@ -91,6 +93,7 @@ namespace UPnP {
 							if (!string.IsNullOrEmpty(_serviceUrl)){
 								_descUrl = resp;
 
+								s.Close();
 								OnInitialized();
 								yield break;
                             }
@@ -106,6 +109,7 @@ namespace UPnP {
 
             // Raised only after the outer loop has accumulated 0.5 s of frame time without finding
             // a gateway.
+            s.Close();
             OnFailed();
 		}
 
@@ -294,13 +298,13 @@ namespace UPnP {
 			req.Headers.Add("SOAPACTION", "\"" + service + "#" + function + "\"");
 			req.ContentType = "text/xml; charset=\"utf-8\"";
 			req.ContentLength = bytes.Length;
-			var stream = req.GetRequestStream();
-			stream.Write(bytes, 0, bytes.Length);
+			using (var stream = req.GetRequestStream())
+				stream.Write(bytes, 0, bytes.Length);
 			var resp = new XmlDocument();
 			resp.XmlResolver = null;
-			var webresponse = req.GetResponse();
-			var str = webresponse.GetResponseStream();
-			resp.Load(str);
+			using (var webresponse = req.GetResponse())
+			using (var str = webresponse.GetResponseStream())
+				resp.Load(str);
 			return resp;
 		}
 
