@@ -252,17 +252,18 @@ public class FacebookAPI : MonoBehaviour
 
     #endregion
     /// <summary>
-    /// The video upload needs publish_actions. If the current token lacks it, publish permission is
-    /// requested first, and the upload continues in the callback whatever the login result was.
+    /// The video upload needs publish_actions. If the current token lacks it, or there is none,
+    /// publish permission is requested first, and the upload continues in the callback whatever the
+    /// login result was.
     /// </summary>
     public void UploadVideo(string filename)
     {
         VideoFileName = filename;
 
-        // Assumes a current access token exists. The call is not gated on the login check used by
-        // other requests.
-        IEnumerable<string> permiso = AccessToken.CurrentAccessToken.Permissions;
-        if (permiso.Contains("publish_actions"))
+        // Logged out there is no current access token: publish permission is asked for with a login,
+        // as when the token lacks it. The call is not gated on the login check used by other requests.
+        AccessToken token = AccessToken.CurrentAccessToken;
+        if (token != null && token.Permissions.Contains("publish_actions"))
         {
             StartCoroutine(WritePermisionForVideoCoroutine(null));
         }
@@ -517,7 +518,7 @@ public class FacebookAPI : MonoBehaviour
             }
             else
             {
-                result = OnGetFriendImg;
+                result = r => OnGetFriendImg(r, user);
             }
 
             ReadQuery("/" + user.id + "/picture?fields=url", result);
@@ -537,7 +538,10 @@ public class FacebookAPI : MonoBehaviour
             }
             else
             {
-                result = OnGetFriendImg;
+                // The picture goes to the friend of that id in the friend lists, if any.
+                User friend = data.friends.Concat(data.tageableFriends).Concat(data.invitableFriends)
+                    .FirstOrDefault(f => f.id == userId);
+                result = r => OnGetFriendImg(r, friend);
             }
 
 
@@ -560,7 +564,7 @@ public class FacebookAPI : MonoBehaviour
     {
         if (FB.IsInitialized && FB.IsLoggedIn)
         {
-            ReadQuery("me/taggable_friends/?limit=5000,fields=name,id,picture.fields(url)", OnFriendTaggeableQuery);
+            ReadQuery("me/taggable_friends/?limit=5000&fields=name,id,picture.fields(url)", OnFriendTaggeableQuery);
         }
     }
 
@@ -568,7 +572,7 @@ public class FacebookAPI : MonoBehaviour
     {
         if (FB.IsInitialized && FB.IsLoggedIn)
         {
-            ReadQuery("me/invitable_friends/?limit=5000,fields=name,id,picture.fields(url)", OnGetInvitableFriends);
+            ReadQuery("me/invitable_friends/?limit=5000&fields=name,id,picture.fields(url)", OnGetInvitableFriends);
         }
     }
 
@@ -645,7 +649,7 @@ public class FacebookAPI : MonoBehaviour
 
     /// <summary>
     /// The Graph object type is taken from the C# class name. When the object's og.type includes
-    /// nameSpace, the type is prefixed with "nameSpace:". For example, class Sword with nameSpace
+    /// a set nameSpace, the type is prefixed with "nameSpace:". For example, class Sword with nameSpace
     /// "mygame" posts to me/objects/mygame:Sword. objInGraphAPI must be a BaseObject, or og is null
     /// and the call throws.
     /// </summary>
@@ -658,8 +662,8 @@ public class FacebookAPI : MonoBehaviour
         string data = objInGraphAPI.GetType().Name;
         string dataStr = JsonUtility.ToJson(objInGraphAPI);
         objForm.Add("object", dataStr);
-        // With an empty nameSpace, Contains always returns true, so the prefixed path is taken.
-        if (og.og.type.Contains(nameSpace))
+        // An empty nameSpace (every type contains it) takes the plain path.
+        if (!string.IsNullOrEmpty(nameSpace) && og.og.type.Contains(nameSpace))
             WriteQuery("me/objects/" + nameSpace + ":" + data, OnCreateUserObject, objForm);
         else
             WriteQuery("me/objects/" + data, OnCreateUserObject, objForm);
@@ -675,7 +679,7 @@ public class FacebookAPI : MonoBehaviour
 
 
         objForm.Add("object", dataStr);
-        if (og.og.type.Contains(nameSpace))
+        if (!string.IsNullOrEmpty(nameSpace) && og.og.type.Contains(nameSpace))
         {
             WriteQuery("app/objects/" + nameSpace + ":" + data, OnCreateAppObject, objForm);
         }
@@ -693,7 +697,7 @@ public class FacebookAPI : MonoBehaviour
 
     public void ReadAppObjects(string objectName)
     {
-        ReadQuery("app/objects/", OnReadAppObjects);
+        ReadQuery("app/objects/" + objectName, OnReadAppObjects);
     }
 
     public void UpdateUserObject(object objInGraphAPI)
@@ -744,14 +748,14 @@ public class FacebookAPI : MonoBehaviour
     }
 
     /// <summary>
-    /// A custom type is recognized by containing nameSpace. For example, "mygame:sword" with
+    /// A custom type is recognized by containing a set nameSpace. For example, "mygame:sword" with
     /// nameSpace "mygame" becomes the form key "sword", and the action path becomes
     /// /me/mygame:action. userID is not used in the path.
     /// </summary>
     public void PublishAction(string userID, string action, string ObjectType, string URL)
     {
         Dictionary<string, string> objForm = new Dictionary<string, string>();
-        bool isCustom = ObjectType.Contains(nameSpace);
+        bool isCustom = !string.IsNullOrEmpty(nameSpace) && ObjectType.Contains(nameSpace);
         string data = isCustom ? ObjectType.Replace(nameSpace + ":", string.Empty) : ObjectType;
         objForm.Add(data, URL);
 
@@ -786,7 +790,7 @@ public class FacebookAPI : MonoBehaviour
         objForm.Add(dataProcess, dataStr);
         string pathPost = string.Empty;
 
-        if (og.og.type.Contains(nameSpace))
+        if (!string.IsNullOrEmpty(nameSpace) && og.og.type.Contains(nameSpace))
             pathPost = "/" + userID + "/" + nameSpace + ":" + action;
         else
             pathPost = "/" + userID + "/" + action;
@@ -1154,14 +1158,14 @@ public class FacebookAPI : MonoBehaviour
         }
     }
 
-    protected void OnGetFriendImg(IGraphResult result)
+    protected void OnGetFriendImg(IGraphResult result, User friend)
     {
         if (!ControlError(result))
         {
             text = result.RawResult;
-            // The friend picture is written into data.user.texture, overwriting the current user's
-            // picture. Listeners tell the two apart only by the FRIEND_IMG type.
-            data.user.texture = result.Texture;
+            // The picture goes to the friend it was asked for, not to the current user.
+            if (friend != null)
+                friend.texture = result.Texture;
             RaiseRefreshCallback(QUERY_TYPE.FRIEND_IMG);
         }
     }

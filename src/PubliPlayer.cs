@@ -93,8 +93,18 @@ public partial class PubliPlayer : MonoBehaviour {
             ShowVideo(true);
 
             PubliDataContainer container = JsonUtility.FromJson<PubliDataContainer>(loader.text);
+            loader.Dispose();
+            // The server's file sets the countdown's share of the video (TimeForRemove) too.
+            dataContainer = container;
 
             int count = container.AllContent.Count;
+            // A list without adverts has nothing to show: the advert ends as failed.
+            if (count == 0)
+            {
+                Status = STATUS.Failed;
+                DestroyPubli();
+                yield break;
+            }
             // Integer Random.Range excludes the upper bound, so index lies in 0..count-1.
             int index = UnityEngine.Random.Range(0, count);
             
@@ -113,6 +123,7 @@ public partial class PubliPlayer : MonoBehaviour {
         }
         else
         {
+            loader.Dispose();
             Status = STATUS.Failed;
             DestroyPubli();
         }

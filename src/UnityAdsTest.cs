@@ -66,6 +66,7 @@ public class UnityAdsTest : MonoBehaviour
             string JSONDATA = www.text;
             AdPriority = (ADPRIORITY)int.Parse(JSONDATA);
         }
+        www.Dispose();
     }
 
     void Start()

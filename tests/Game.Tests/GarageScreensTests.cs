@@ -232,17 +232,27 @@ public class GarageScreensTests : GameTest
         Assert.Contains("Event: FENVILIN ADS | Rewarded | Failed | 0", EngineHost.AnalyticsHits);
         Assert.Equal(100, Coins);
 
-        // With the list served from this machine its video cannot play: the end card shows and time stands
-        // still until the player closes it.
+        // A list served without adverts fails the same way.
         string list = Path.Combine(Folder, "Adverts.json");
-        File.WriteAllText(list, "{\"AllContent\":[{\"GameTitle\":\"Other Game\",\"VideoURL\":\"http://ads.example/v.mp4\"}]}");
+        File.WriteAllText(list, "{\"AllContent\":[]}");
         UnityAdsTest.AdsInstance.FenvilinAds.GetComponent<PubliPlayer>().ServerFile = new System.Uri(list).AbsoluteUri;
+        OpenCoinsWindow();
+        Random.InitState(2);
+        Press("VideoForCoins");
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<PubliPlayer>() == null, 10));
+        Assert.Equal(2, EngineHost.AnalyticsHits.Count(h => h == "Event: FENVILIN ADS | Rewarded | Failed | 0"));
+        Assert.Equal(1f, Time.timeScale);
+
+        // With the list served from this machine its video cannot play: the end card shows and time stands
+        // still until the player closes it. The list's own share of the video for the countdown is taken.
+        File.WriteAllText(list, "{\"TimeForRemove\":0.5,\"AllContent\":[{\"GameTitle\":\"Other Game\",\"VideoURL\":\"http://ads.example/v.mp4\"}]}");
         OpenCoinsWindow();
         Random.InitState(2);
         Press("VideoForCoins");
         var advert = Object.FindObjectOfType<PubliPlayer>();
         Assert.True(EngineHost.RunUntil(() => advert.Status == PubliPlayer.STATUS.Failed, 10));
         Assert.Equal("Other Game", advert.publiWindow.GameTitle.text);
+        Assert.Equal(0.5f, advert.dataContainer.TimeForRemove);
         Assert.True(advert.CloseButton.gameObject.activeSelf);
         Assert.Equal(0f, Time.timeScale);
         Press("CloseAdvert");
