@@ -14,7 +14,7 @@ public class DrawingTexture : MonoBehaviour {
 
     // Update is called once per frame
     void Update() {
-        RenderTexture.active = null;
+        RenderTexture.active = rt;
         GL.PushMatrix();
         // The top-left origin flips Y, so posY is measured from the bottom.
         GL.LoadPixelMatrix(0, 512, 512, 0);
@@ -23,5 +23,10 @@ public class DrawingTexture : MonoBehaviour {
         Graphics.DrawTexture(new Rect(posX - stampTexture.width / 2, rt.height - posY - stampTexture.height / 2, stampTexture.width, stampTexture.height), stampTexture);
         GL.PopMatrix();
         RenderTexture.active = null;
+    }
+
+    void OnDestroy() {
+        if (rt != null)
+            Destroy(rt);
     }
 }

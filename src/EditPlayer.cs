@@ -565,6 +565,9 @@ public class EditPlayer : UIScreen {
 				// Only the renderer Unity lists first supplies the base texture; it is copied so
 				// repainting never changes the loaded asset. Throws if the car has no renderer.
 				Renderer[] Renderers = toAttachNode.GetComponentsInChildren<Renderer>();
+				// The previous car's copy goes with it.
+				if (mainTexture != null)
+					Destroy(mainTexture);
 				mainTexture = Instantiate(Renderers[0].material.mainTexture) as Texture2D;
 			
 				
@@ -697,6 +700,7 @@ public class EditPlayer : UIScreen {
         Destroy(ParachoquesSliderExMat);
         Destroy(EscapeSliderExMat);
         Destroy(CristalSliderExMat);
+        Destroy(mainTexture);
 
 		if (picker != null)
 			picker.OnColorChange -= Picker_OnColorChange;
@@ -883,7 +887,8 @@ public class EditPlayer : UIScreen {
             if (counter == 8)
             {
                 bool r = (Random.Range(0, 5) < 1);
-                LastAnimatorPlayer.SetTrigger("BreakCristal");
+                if (r)
+                    LastAnimatorPlayer.SetTrigger("BreakCristal");
             }
             
             // The limit is drawn again on every call, from 15 to 19, so the jump comes at a

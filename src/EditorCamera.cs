@@ -36,7 +36,7 @@ public partial class EditorCamera : MonoBehaviour {
         if (CalculateOffset) {
             // Stored in the track's local space, so TransformDirection can reapply it as the
             // target turns.
-            offset = creator.CurrentTrack.transform.position + transform.position;
+            offset = transform.position - creator.CurrentTrack.transform.position;
             offset = creator.CurrentTrack.transform.InverseTransformDirection(offset);
         }
     }

@@ -33,8 +33,6 @@ public class FalseStereoscopicVision : MonoBehaviour
 
 	void Start ()
     {
-        // Kept so OnDisable can restore the camera's original depth.
-        lastDepth = UICamera.depth;
         setup = FindObjectOfType<GameSetup>();
         // Disabling here runs OnDisable and releases everything OnEnable created when the mode is
         // not eye_magic.
@@ -95,6 +93,8 @@ public class FalseStereoscopicVision : MonoBehaviour
     void OnEnable()
     {
         oldFlags = UICamera.clearFlags;
+        // Kept before it is lowered below, so OnDisable can restore the camera's original depth.
+        lastDepth = UICamera.depth;
         Resolution = Screen.currentResolution;
 
         UICamera.rect = new Rect(0, 0, 1, 1);

@@ -277,8 +277,9 @@ public class GameDatabase : MonoBehaviour {
 		if (File.Exists (filePath)) {
 			File.Delete (filePath);
 		}
-		// The circuit stays in CircuitsDictionary, so lookups by its name keep working after
-		// removal.
+		// Its name is free again, for a circuit saved under it later.
+		if (CircuitsDictionary.ContainsKey (circuit.Name) && CircuitsDictionary [circuit.Name] == circuit)
+			CircuitsDictionary.Remove (circuit.Name);
 		WorldsDictionary ["User Circuits"].levels.Remove(circuit);
 		SaveUserCircuits ();
 	}

@@ -69,9 +69,9 @@ public class LoadSaveCar : MonoBehaviour
             foreach (var item in items)
             {
                 var name = item.name.ToLower();
-                // Throws if the JSON has no entry for this part name, so every item must have a
-                // saved element.
-                var damage = SerializedDamage.GetElementDamage(item.name.ToLower()).damage;
+                // A part with no saved element (not a deformable) has no damage.
+                var element = SerializedDamage.GetElementDamage(item.name.ToLower());
+                var damage = element != null ? element.damage : 0;
 
                 // Only a damage of exactly 1 hides the part; partial damage leaves it visible, and
                 // this path loads no meshes from disk.
@@ -112,7 +112,8 @@ public class LoadSaveCar : MonoBehaviour
             foreach (var item in items)
             {
                 var name = item.name.ToLower();
-                var damage = SerializedDamage.GetElementDamage(item.name.ToLower()).damage;
+                var element = SerializedDamage.GetElementDamage(item.name.ToLower());
+                var damage = element != null ? element.damage : 0;
 
                 // Parts with nonzero damage get their saved mesh; undamaged parts have any stale
                 // mesh file removed so it cannot be loaded later.

@@ -24,15 +24,14 @@ public partial class PalettePicker : MonoBehaviour, IPointerClickHandler
     /// </summary>
     public void Awake()
     {
+        // The palette is this object's own Image, whatever the inspector holds; it shows the sprite.
+        image = this.GetComponent<Image>();
         if (sprite != null)
         {
             // The texture is rebuilt from the sprite so GetPixel can sample it on click.
             texture = sprite.ConvertToTexture2D();
             image.sprite = sprite;
         }
-        // This overwrites the image assigned above, so the sprite must already be on this object's
-        // own Image for both to match.
-        image = this.GetComponent<Image>();
 
         R.onValueChanged.AddListener(OnChange);
         G.onValueChanged.AddListener(OnChange);

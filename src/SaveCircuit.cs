@@ -49,6 +49,7 @@ public class SaveCircuit
             {
                 file = www.text;
             }
+            www.Dispose();
         }
 
         if (file != null)

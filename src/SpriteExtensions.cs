@@ -3,16 +3,17 @@ using UnityEngine;
 public static class SpriteExtensions
 {
     /// <summary>
-    /// A sprite as wide as its texture is returned as the texture itself, not a copy; otherwise its
+    /// A sprite as large as its texture is returned as the texture itself, not a copy; otherwise its
     /// rectangle is copied into a new texture.
     /// </summary>
     public static Texture2D ConvertToTexture2D(this Sprite sprite)
     {
+        Texture2D newText = null;
         try
         {
-            if (sprite.rect.width != sprite.texture.width)
+            if (sprite.rect.width != sprite.texture.width || sprite.rect.height != sprite.texture.height)
             {
-                Texture2D newText = new Texture2D((int)sprite.rect.width, (int)sprite.rect.height);
+                newText = new Texture2D((int)Mathf.Ceil(sprite.textureRect.width), (int)Mathf.Ceil(sprite.textureRect.height));
                 Color[] newColors = newText.GetPixels();
                 // The rectangle is rounded up to whole pixels, so the copied block must match the
                 // new texture's size for SetPixels to succeed.
@@ -29,6 +30,8 @@ public static class SpriteExtensions
         }
         catch
         {
+            if (newText != null)
+                Object.Destroy(newText);
             return sprite.texture;
         }
     }

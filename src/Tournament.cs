@@ -141,14 +141,17 @@ public class Tournament {
     }
 
     /// <summary>
-    /// Never returns 0, so equal points give no stable order and tied players may swap places
-    /// between calls.
+    /// More points first; equal points compare equal.
     /// </summary>
     public static int ClassificationSort(PlayerClassificationData data1, PlayerClassificationData data2)
     {
         if (data1.Points > data2.Points)
         {
             return -1;
+        }
+        else if (data1.Points == data2.Points)
+        {
+            return 0;
         }
         else
         {

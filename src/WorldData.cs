@@ -106,9 +106,11 @@ public class CircuitsData
 
         timespan = TimeSpan.FromSeconds(time);
 
-        formatedTime = string.Format("{0:D2}:{1:D2}",
+        // Minutes, seconds and hundredths, the three fields of the placeholder above.
+        formatedTime = string.Format("{0:D2}:{1:D2}:{2:D2}",
             timespan.Minutes,
-            timespan.Seconds);
+            timespan.Seconds,
+            timespan.Milliseconds / 10);
 
         return formatedTime;
     }

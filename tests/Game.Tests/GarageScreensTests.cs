@@ -55,9 +55,13 @@ public class GarageScreensTests : GameTest
     [Fact]
     public void TheEditorChangesTheDriverAndPaintsTheChassisAndBothAreKeptForTheNextRun()
     {
+        // The car's saved damage names only its wrecked bumper: that part is hidden, the others, unnamed, are whole.
+        Directory.CreateDirectory(Path.Combine(Folder, "CocheCaracol"));
+        File.WriteAllText(Path.Combine(Folder, "CocheCaracol", "Damage.json"), "{\"Elements\":[{\"name\":\"parachoques\",\"damage\":1.0}]}");
         Launch();
         var editor = OpenEditor();
         Assert.Equal("Pato(Clone)", editor.lastLoadedPlayer.name);
+        Assert.Equal(GarageScreens.Parts.Select(part => part != "Parachoques"), GarageScreens.Parts.Select(part => editor.lastLoadedCar.transform.Find(part).gameObject.activeSelf));
 
         // With one car only the driver can be changed.
         Assert.False(editor.EditCarButton.interactable);

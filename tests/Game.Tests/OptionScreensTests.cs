@@ -119,18 +119,22 @@ public class OptionScreensTests : GameTest
     {
         Launch();
         var vision = Object.FindObjectOfType<FalseStereoscopicVision>();
+        // Off at the start, the interface camera keeps the depth the scene gave it (0).
         Assert.False(vision.enabled);
+        Assert.Equal(0f, vision.UICamera.depth);
         var settings = Open<Settings>(Menu, "Settings");
         Press(settings, "GlassesMode");
         EngineHost.RunFrames(1);
         Assert.True(vision.enabled);
         Assert.False(vision.UICamera.enabled);
         Assert.True(vision.UICamera2.enabled);
+        Assert.True(vision.UICamera.depth < vision.UICamera2.depth);
 
         Press(settings, "GlassesMode");
         EngineHost.RunFrames(1);
         Assert.False(vision.enabled);
         Assert.True(vision.UICamera.enabled);
+        Assert.Equal(0f, vision.UICamera.depth);
         Assert.Equal(StereoscopicVision.STEREOSCOPIC_TYPE.none, GameSetup.Singleton.data.Settings.glassesMode);
     }
 

@@ -509,6 +509,13 @@ public class RaceSceneTests : GameTest
         EngineHost.Shutdown();
         Launch();
         Assert.Equal("Mine", Assert.Single(GameDatabase.Singleton.WorldsDictionary["User Circuits"].levels).Name);
+
+        // Its bin deletes it: the file, the entry and its name.
+        ToCircuitsOf("User Circuits");
+        GameObject.Find("Mine").transform.Find("Bin").GetComponent<Button>().onClick.Invoke();
+        Assert.Empty(Directory.GetFiles(Application.persistentDataPath, "*.circuit"));
+        Assert.Empty(GameDatabase.Singleton.WorldsDictionary["User Circuits"].levels);
+        Assert.False(GameDatabase.Singleton.CircuitsDictionary.ContainsKey("Mine"));
     }
 
     // The "Random Circuits" world's quick race and a league day there each race a circuit built at random from the
@@ -559,8 +566,11 @@ public class RaceSceneTests : GameTest
         Assert.True(editor.EditPlayerButton.interactable);
         Assert.Equal("CocheCaracol(Clone)", editor.lastLoadedCar.name);
         Assert.All(GarageScreens.Parts, part => Assert.False(editor.lastLoadedCar.transform.Find(part).gameObject.activeSelf));
+        var firstSkin = editor.mainTexture;
         Press("Next");
         Assert.True(EngineHost.RunUntil(() => editor.lastLoadedCar != null && editor.lastLoadedCar.name == "CocheTortuga(Clone)", 600));
+        // The first car's copy of its skin went with it.
+        Assert.True(firstSkin == null && editor.mainTexture != null);
         Press("Back");
         Shown<CircuitSelection>();
 

@@ -71,6 +71,11 @@ public class UtilityTests : GameTest
         padded = new Texture2D(112, 1);
         f.padWidth(padded);
         Assert.Equal(new string('B', 6) + new string('R', 100) + new string('B', 6), Columns(padded, 0));
+        // And the last row: 50 needs 7 below and 7 above.
+        f.setImage(Filled(1, 50, Color.red));
+        padded = new Texture2D(1, 64);
+        f.padHeight(padded);
+        Assert.Equal(new string('B', 7) + new string('R', 50) + new string('B', 7), string.Concat(Enumerable.Range(0, 64).Select(y => Columns(padded, y))));
     }
 
     [Fact]
