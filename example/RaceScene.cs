@@ -32,7 +32,8 @@ public static class RaceScene
     {
         var root = Build.Obj("Editor", null);
         root.AddComponent<BaseScene>().context = BaseScene.GAMECONTEXT.GC_GAME;
-        var events = Build.Obj("EventSystem", null, typeof(EventSystem), typeof(StandaloneInputModule));
+        // EventSystemInit gives the navigation module the saved control bindings.
+        var events = Build.Obj("EventSystem", null, typeof(EventSystem), typeof(StandaloneInputModule), typeof(EventSystemInit));
         Ambient(root.transform);
         var levels = Build.Add<IALEVELS>("IALevels", root.transform);
         levels.EASY_LEVEL_MULTIPLIERS = new IAPARAMETERS { NormalSpeed = 0.9f, TurboSpeed = 0.9f, angularDrag = 0f };

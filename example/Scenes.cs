@@ -94,7 +94,8 @@ public static class Scenes
         var root = Build.Obj("MainMenu", null);
         root.AddComponent<BaseScene>();
 
-        var events = Build.Obj("EventSystem", null, typeof(EventSystem), typeof(StandaloneInputModule));
+        // EventSystemInit gives the navigation module the saved control bindings.
+        var events = Build.Obj("EventSystem", null, typeof(EventSystem), typeof(StandaloneInputModule), typeof(EventSystemInit));
         var camera = Build.Obj("Main Camera", null, typeof(Camera), typeof(AudioListener));
         camera.tag = "MainCamera";
 

@@ -144,15 +144,14 @@ public class AudioCrossFade : MonoBehaviour
 		 float initialVolume= source.volume;
 		float currentTime = 0.0f;
 
-		// currentTime runs up to 1 no matter what inTime is, so each fade lasts about one second
-		// of fixed steps.
-		while (currentTime < 1.0f)
+		// The fade lasts inTime seconds of fixed steps and ends on the target volume.
+		while (currentTime < inTime)
 		{
-			source.volume = Mathf.Lerp(initialVolume, targetVolume, currentTime);
+			source.volume = Mathf.Lerp(initialVolume, targetVolume, currentTime / inTime);
 			yield return new WaitForFixedUpdate();
 			currentTime += Time.fixedDeltaTime;
 		}
-
+		source.volume = targetVolume;
 	}
 
 	public AudioClip GetCurrentAudio()

@@ -7,6 +7,7 @@ public class EventSystemInit : MonoBehaviour
     public EventSystem system;
     void Awake()
     {
+        Setup();
     }
     void OnEnable()
     {

@@ -112,7 +112,8 @@ public class LoadingScreen : MonoBehaviour {
                 source.Play();
                 anim.SetBool("waitToUser", false);
                 MainScene.Activate(true);
-                listener.enabled = false;
+                if (listener != null)
+                    listener.enabled = false;
                 MainScene = null;
             }
         }
@@ -361,7 +362,7 @@ public class LoadingScreen : MonoBehaviour {
 
             // If the new scene has no listener, the loading one stays on so the press sound can be
             // heard.
-            if(listeners.Length == 0)
+            if(listeners.Length == 0 && listener != null)
                 listener.enabled = true;
         }
 

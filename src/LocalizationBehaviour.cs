@@ -31,8 +31,8 @@ public class LocalizationBehaviour : MonoBehaviour
             LocalizationMgr.OnLanguageChange += LocalizationBehaviour_OnLanguageChange;
         }
 
-        // Fails if no manager exists in the scene.
-        LocalizationMgr.SetLanguage(GameSetup.Singleton.data.Settings.language);
+        if (LocalizationMgr != null)
+            LocalizationMgr.SetLanguage(GameSetup.Singleton.data.Settings.language);
     }
 
     protected virtual void OnDestroy()

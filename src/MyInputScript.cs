@@ -36,10 +36,8 @@ public class MyInputScript : MonoBehaviour {
         // Fills all eight slots first, so the indexed writes in SetDefaultInput cannot go out of
         // range.
         for (int i = 0; i < 8; ++i) InputMap.InputMapping.Add(string.Empty);
+        // The saved map, or the defaults when none is saved.
         MyInputScript.RescueInputFromPlayerPrefs();
-        // This runs after the load and overwrites whatever was loaded, and SetDefaultInput also
-        // deletes the saved key.
-        SetDefaultInput();
     }
     public static void ClearPlayerPrefs()
     {

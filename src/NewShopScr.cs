@@ -402,8 +402,7 @@ public class NewShopScr : UIScreen {
             yield return new WaitForEndOfFrame();
         } while (time < 1);
 
-        // This clears SelectionManaged, not SetIconCoroutine.
-        SelectionManaged = null;
+        SetIconCoroutine = null;
     }
     
     bool lastSelectedBuyItem = false;

@@ -104,7 +104,7 @@ public class Rewards : SystemWindow {
     public void Show(bool yes) {
         if (yes) {
             gameObject.SetActive(true);
-            // Automatic drivers are stopped and muted while the reward is visible.
+            // Automatic drivers are stopped and muted while the reward is visible, until Show(false).
             AutomaticDriver[] drivers = GameObject.FindObjectsOfType<AutomaticDriver>();
             foreach(AutomaticDriver driver in drivers)
             {
@@ -120,6 +120,11 @@ public class Rewards : SystemWindow {
             Invoke("PlayMusic", 0.5f);
 
         } else {
+            foreach(AutomaticDriver driver in GameObject.FindObjectsOfType<AutomaticDriver>())
+            {
+                driver.CanPlaySounds = true;
+                driver.enabled = true;
+            }
             ResetObject();
             ShowRewardSms(false);
             animator.SetBool("Enter", false);

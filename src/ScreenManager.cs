@@ -216,11 +216,14 @@ public class ScreenManager : SceneMailer {
             Vector3 oldPosition = asset.transform.localPosition;
             Vector3 oldScale = asset.transform.localScale;
             Quaternion oldRotation = asset.transform.localRotation;
-            // Setting parent keeps world position, so local position is reset to zero afterwards.
+            // Setting parent keeps world position, rotation and scale, so local position is reset to
+            // zero and the prefab's own scale and rotation are put back afterwards.
             asset.transform.parent = this.transform;
             
             
             asset.transform.localPosition = Vector3.zero;
+            asset.transform.localScale = oldScale;
+            asset.transform.localRotation = oldRotation;
             currentScreen = asset.GetComponent<UIScreen>();
             currentScreen.myPath = path;
 

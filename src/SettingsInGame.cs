@@ -199,7 +199,8 @@ public class SettingsInGame : UIScreen
     void OnLoaded()
     {
         UpdateLanguage();
-        Language.value = setup.data.Settings.language == SystemLanguage.Spanish ? 0 : setup.data.Settings.language == SystemLanguage.German ? 1 : setup.data.Settings.language == SystemLanguage.Italian ? 2 : setup.data.Settings.language == SystemLanguage.English ? 3 : 4;
+        if (Language != null)
+            Language.value = setup.data.Settings.language == SystemLanguage.Spanish ? 0 : setup.data.Settings.language == SystemLanguage.German ? 1 : setup.data.Settings.language == SystemLanguage.Italian ? 2 : setup.data.Settings.language == SystemLanguage.English ? 3 : 4;
         languageText.text = setup.data.Settings.language == SystemLanguage.Spanish ? "Español" : setup.data.Settings.language == SystemLanguage.German ? "Deutsch" : setup.data.Settings.language == SystemLanguage.Italian ? "Italiano" : setup.data.Settings.language == SystemLanguage.English ? "English" : "Française";
         Quality.value = (float)setup.data.Settings.GameQuality;
 

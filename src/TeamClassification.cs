@@ -9,17 +9,19 @@ public class TeamClassification : MonoBehaviour
     public Text TeamName;
     public Text Points;
     public Transform NextNode;
+    Color teamColor;
+
+    void Awake()
+    {
+        teamColor = TeamName.color;
+    }
 
     public void SetTeamData(PlayerClassificationData team)
     {
         // Null leaves the row showing whatever it held before.
         if (team == null) return;
-        // Only ever sets red; a reused row that showed the user keeps the red colour for other
-        // teams.
-        if (team.IsUser)
-        {
-            TeamName.color = Color.red;
-        }
+        // The user's team is red; other teams keep the row's own colour.
+        TeamName.color = team.IsUser ? Color.red : teamColor;
         TeamName.text = team.Name;
         Points.text = team.Points.ToString();
     }

@@ -28,7 +28,7 @@ public class TournamentScreen : UIScreen
 
     void SetCurrentDay()
     {
-        Day.text = mgr.GetLocalizatedKey("Day") + "  " + (MyTournament.currentDay + 1) + " " + mgr.GetLocalizatedKey("Of") + " " + MyTournament.TotalDays;
+        Day.text = mgr.GetLocalizatedKey("Day") + "  " + Mathf.Min(MyTournament.currentDay + 1, MyTournament.TotalDays) + " " + mgr.GetLocalizatedKey("Of") + " " + MyTournament.TotalDays;
     }
 
     protected override void OnDestroy()

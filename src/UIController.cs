@@ -163,23 +163,23 @@ public class UIController : MonoBehaviour {
 			}
 		}
 
-		// An iterator cannot restart, so the opposite direction's coroutine is rebuilt for its
-		// next use.
+		// An iterator cannot restart, so both directions' coroutines are stopped and this
+		// direction's is rebuilt for this use.
+		if(HideM!=null)
+		{
+			HideM.Stop();
+		}
+		if(ShowM!=null)
+		{
+			ShowM.Stop();
+		}
 		if(yes)
 		{
-			if(HideM!=null)
-			{
-				HideM.Stop();
-			}
-			HideM = new ManagedCoroutine (HideCoroutine ());
+			ShowM = new ManagedCoroutine (ShowCoroutine ());
 		}
 		else
 		{
-			if(ShowM!=null)
-			{
-				ShowM.Stop();
-			}
-			ShowM = new ManagedCoroutine (ShowCoroutine ());
+			HideM = new ManagedCoroutine (HideCoroutine ());
 		}
 
 		// The wait coroutine only starts when someone listens.

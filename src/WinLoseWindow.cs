@@ -43,8 +43,7 @@ public class WinLoseWindow : SystemWindow
         ExplainText.text = Explaintxt;
         if (WinLoseAudio != null)
             WinLoseAudio.clip = win ? Won : Lost;
-        // Calls the parameterless Show by name after waitingTime seconds; it needs WinLoseAudio
-        // assigned.
+        // Calls the parameterless Show by name after waitingTime seconds.
         Invoke("Show", waitingTime);
     }
 
@@ -53,7 +52,8 @@ public class WinLoseWindow : SystemWindow
     }
     void Show()
     {
-        WinLoseAudio.Play();
+        if (WinLoseAudio != null)
+            WinLoseAudio.Play();
         animator.SetBool("show", true);
     }
 

@@ -37,8 +37,15 @@ public class AudioTests : GameTest
         Assert.InRange(a.volume, 0.3f, 0.7f);
         EngineHost.RunFrames(60);
         Assert.Same(second, music.CurrentAudioSource.clip);
-        Assert.True(music.CurrentAudioSource.volume > 0.95f);
-        Assert.True(a.volume < 0.05f);
+        Assert.Equal((1f, 0f), (music.CurrentAudioSource.volume, a.volume));
+
+        // A three-second fade is half done after a second and a half.
+        music.FadeTime = 3f;
+        music.PlayMusic(music, first);
+        EngineHost.RunFrames(90);
+        Assert.InRange(music.CurrentAudioSource.volume, 0.4f, 0.6f);
+        EngineHost.RunFrames(100);
+        Assert.Equal((1f, 0f), (music.CurrentAudioSource.volume, music.FreeChannelAudioSource.volume));
     }
 
     static void Select(Component c) { ExecuteEvents.Execute(c.gameObject, new BaseEventData(null), ExecuteEvents.selectHandler); }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
@@ -100,7 +101,7 @@ public class OptionScreensTests : GameTest
     }
 
     [Fact]
-    public void AControlRemappedInSettingsDrivesTheMenus()
+    public void AControlRemappedInSettingsDrivesTheMenusAndIsKept()
     {
         Launch();
         var settings = Open<Settings>(Menu, "Settings");
@@ -111,6 +112,17 @@ public class OptionScreensTests : GameTest
         EngineHost.SetAxis("GamePadButton 5", 1f);
         EngineHost.RunFrames(2);
         Assert.Equal("GamePadButton 5", binding.text);
+        Assert.Equal("GamePadButton 5", Object.FindObjectOfType<ScreenManager>().inputModule.submitButton);
+        EngineHost.SetAxis("GamePadButton 5", 0f);
+
+        // The remap is kept when Settings opens again and on the next start.
+        Open<MainMenu>(settings, "Back");
+        Open<MainMenu>(Open<Settings>(Menu, "Settings"), "Back");
+        Press(Menu, "Exit"); // the quit dialog takes the map's submit button
+        Assert.True(EngineHost.RunUntil(() => QuitGame.Singleton.animator.GetCurrentAnimatorStateInfo(0).IsName("OnIddle"), 60));
+        Assert.Equal("GamePadButton 5", EventSystem.current.GetComponent<StandaloneInputModule>().submitButton);
+        EngineHost.Shutdown();
+        Launch();
         Assert.Equal("GamePadButton 5", Object.FindObjectOfType<ScreenManager>().inputModule.submitButton);
     }
 
