@@ -256,9 +256,9 @@ public class AutomaticDriver : CarController
             cristal.Launch();
             cristal.body.AddForce(transform.forward * 200f, ForceMode.Acceleration);
         }
-        else
+        else if (bhCallbacks != null)
         {
-            bhCallbacks.SetEventCallback(BehaviourCallbacks.EVENT.ON_EXIT, Animator.StringToHash("Romper_Cristal"), OnBreakCristalAnimationFinish);
+            bhCallbacks.SetEventCallback(BehaviourCallbacks.EVENT.ON_UPDATE, Animator.StringToHash("Romper_Cristal"), OnBreakCristalAnimationFinish);
         }
 
         TransferTriggersAnimations(animators, "BreakCristal");
@@ -375,10 +375,10 @@ public class AutomaticDriver : CarController
         foreach (Renderer r in renderers)
         {
             // Only textures whose name contains CREATED are destroyed with their material.
-            if (r != null && r.material != null && r.material.mainTexture != null && r.material.mainTexture.name.Contains("CREATED"))
+            if (r != null && r.sharedMaterial != null && r.sharedMaterial.mainTexture != null && r.sharedMaterial.mainTexture.name.Contains("CREATED"))
             {
-                Destroy(r.material.mainTexture);
-                Destroy(r.material);
+                Destroy(r.sharedMaterial.mainTexture);
+                Destroy(r.sharedMaterial);
             }
         }
 

@@ -225,6 +225,8 @@ public class IADriver : MonoBehaviour
 	private void OnDestroy()
 	{
 		Automatic.follower.OnChangeTrackEvent -= OnChangeTrack;
+		if(obstacles!=null)
+			RegisterCurrentObstacles(false);
 		RemoveSensors();
 	}
 
@@ -300,12 +302,12 @@ public class IADriver : MonoBehaviour
 		{
 			MovementDetector _det = movements[it];
 
-			// This is the local z of the detector, so detectors behind the car give negative
-			// values and can win as "closest".
+			// This is the local z of the detector; detectors behind the car (negative values) are
+			// skipped.
 			Vector3 pos = Automatic.transform.InverseTransformPoint(_det.transform.position);
 			float distance = pos.z;
 
-			if(distance < dist)
+			if(distance > 0 && distance < dist)
 			{ dist = distance; detector = _det; }
 
 		}
@@ -526,13 +528,14 @@ public class IADriver : MonoBehaviour
 
 		SceneTrack current = Automatic.follower.currentSceneTrack;
 		// A look-ahead past 1 lies beyond the current piece, and only then is the next piece
-		// fetched. The offset is then wrapped by subtracting 1, so 1.15 is queried as 0.15.
+		// fetched. The offset is then wrapped by subtracting 1, so 1.15 is queried as 0.15 on the
+		// next piece.
 		SceneTrack next = (current != null && distanceAhead > 1) ? Automatic.follower.currentSceneTrack.GetNextTrack() : null;
 
 		if(current!=null)
 		{
 			recommended_0 = current.GetRecommendedSpeed(Automatic.follower.currentSide, Automatic.maxspeedOnTurbo, myDist);
-			if(next!=null) recommended_1 = current.GetRecommendedSpeed(Automatic.follower.currentSide, Automatic.maxspeedOnTurbo, distanceAhead-1);
+			if(next!=null) recommended_1 = next.GetRecommendedSpeed(Automatic.follower.currentSide, Automatic.maxspeedOnTurbo, distanceAhead-1);
 			else		   recommended_1 = current.GetRecommendedSpeed(Automatic.follower.currentSide, Automatic.maxspeedOnTurbo, distanceAhead);
 		}
 		else
@@ -860,7 +863,7 @@ public class IADriver : MonoBehaviour
 		case GadgetMgr.GADCHETS.Bomba: UpdateBomba(); break;
 		case GadgetMgr.GADCHETS.Misil: UpdateMisil(); break;
 		case GadgetMgr.GADCHETS.Pala: UpdatePala(); break;
-		case GadgetMgr.GADCHETS.Puño: UpdateBomba(); break;
+		case GadgetMgr.GADCHETS.Puño: UpdatePuño(); break;
 		case GadgetMgr.GADCHETS.Platano: UpdatePlatano(); break;
 		}
 	}
@@ -944,7 +947,7 @@ public class IADriver : MonoBehaviour
 			prevIsACurve = PrevIsACurve(Automatic.follower.currentSceneTrack);
 			bool i=false;
 			isACurve = Automatic.follower.currentSceneTrack.isCurve(out i);
-			nextnextIsACurve = NextNextIsACurve(Automatic.follower.currentSceneTrack.GetNextTrack());
+			nextnextIsACurve = NextNextIsACurve(Automatic.follower.currentSceneTrack);
 			nextIsACurve = NextIsACurve(Automatic.follower.currentSceneTrack);
 			OuttingOfCurve = IsOuttingOfCurve();
 			EnteringInCurve = EnteringInACurve();

@@ -209,12 +209,11 @@ public class Perception : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sorts descending by advance, so AllDrivers[0] is the leader after Update. The cast
-	/// truncates: a gap of 0.7 becomes 0 and those cars count as tied.
+	/// Sorts descending by advance, so AllDrivers[0] is the leader after Update.
 	/// </summary>
 	public static int SortingMethod(AutomaticDriver driver1, AutomaticDriver driver2)
 	{
-		return (int)(driver2.follower.TotalAdvance - driver1.follower.TotalAdvance);
+		return driver2.follower.TotalAdvance.CompareTo(driver1.follower.TotalAdvance);
 	}
 
 	public bool MyPositionIsBetterThan(AutomaticDriver me, AutomaticDriver toCompare)
@@ -234,9 +233,7 @@ public class Perception : MonoBehaviour
 	AutomaticDriver GetFirstHuman()
 	{
 		AutomaticDriver firstHuman = null;
-		// Starting at 0 means a human with advance 0 or below is never chosen; with all humans at
-		// the start line firstHuman stays null.
-		float max = 0;
+		float max = float.MinValue;
 		for (int i = 0; i < HumanDrivers.Count; i++)
 		{
 			float TotalAdvance = HumanDrivers[i].follower.TotalAdvance;

@@ -311,6 +311,39 @@ public class RaceSceneTests : GameTest
         Assert.True(EngineHost.RunUntil(GameHost.MainMenuShown, 900));
     }
 
+    // The computer drivers read the circuit ahead of them: whether the piece after the next is a curve, and, once their
+    // look-ahead reaches into a right curve from its left rail (driven at 0.8 of the top speed with turbo), they brake
+    // by the gap to that speed.
+    [Fact]
+    public void ComputerDriversReadTheCurvesAhead()
+    {
+        Launch();
+        // The same race on every run.
+        Random.InitState(1);
+        var player = StartQuickRace().driver;
+        Hold(Object.FindObjectOfType<UserControl>().TurboControl, true);
+        var scene = Object.FindObjectOfType<SceneCreator>().Scene;
+        var drivers = Object.FindObjectsOfType<AutomaticDriver>().Where(c => c.IA.enabled).ToList();
+        bool Curve(int i) { var type = scene[i % scene.Count].Type; return type == SceneCreator.PIECES.CURVA_DER || type == SceneCreator.PIECES.CURVA_IZQ; }
+        var brakes = new List<(float brake, float gap)>();
+        Assert.True(EngineHost.RunUntil(() =>
+        {
+            foreach (var car in drivers)
+            {
+                var follower = car.follower;
+                int i = scene.IndexOf(follower.currentSceneTrack);
+                if (follower.AdvanceInCurrentPiece > 0.3f && follower.AdvanceInCurrentPiece < 0.7f)
+                    Assert.Equal(Curve(i + 2), car.IA.nextnextIsACurve);
+                float curveSpeed = 0.8f * car.maxspeedOnTurbo;
+                if (!Curve(i) && scene[(i + 1) % scene.Count].Type == SceneCreator.PIECES.CURVA_DER && follower.currentSide == TrackFollower.TRACK_SIDE.TRACK_LEFT
+                    && follower.AdvanceInCurrentPiece + car.speed / 240f > 1.02f && car.speed > curveSpeed + 2f)
+                    brakes.Add((car.brakeInput, (car.speed - curveSpeed) / car.maxspeed));
+            }
+            return player.follower.end;
+        }, 60 * 60));
+        Assert.True(brakes.Count > 20 && brakes.Count(b => Mathf.Abs(b.brake - b.gap) < 0.03f) > brakes.Count * 3 / 4);
+    }
+
     // The player's moment to fire a gadget: the car a missile goes for (the next one ahead, or the nearest when the
     // player leads) within 12; a car 3 to 10 ahead on the player's rail for the shovel; one 2.5 to 3.8 behind on it for
     // the fist and the bomb, up to 15 behind for the banana, which stays on the road. The player moves to that car's rail.

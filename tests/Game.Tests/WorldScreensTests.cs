@@ -40,7 +40,7 @@ public class WorldScreensTests : GameTest
     {
         Launch();
         // The same league and races on every run: the computer drivers' gadgets may wreck the player's car.
-        Random.InitState(4);
+        Random.InitState(9);
         Press("StoryMode");
         Shown<WorldSelection>();
         Pick("Forest");
