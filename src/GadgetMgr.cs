@@ -144,7 +144,7 @@ public partial class GadgetMgr : MonoBehaviour
         if (stateInfo.normalizedTime > launchPLatanoTime)
             if (!MakeEffect)
             {
-                var bomb = Instantiate(Gadgets[SelectedGadchet]) as GameObject;
+                var bomb = Instantiate(Gadgets[SelectedGadchet]);
                 Gadgets[SelectedGadchet].SetActive(false);
                 Banana banana = bomb.GetComponent<Banana>();
                 // Parenting to the held model and zeroing the local transform copies its world
@@ -170,7 +170,7 @@ public partial class GadgetMgr : MonoBehaviour
         if (stateInfo.normalizedTime > launchBombaTime)
             if (!MakeEffect)
             {
-                var bomb = Instantiate(Gadgets[SelectedGadchet]) as GameObject;
+                var bomb = Instantiate(Gadgets[SelectedGadchet]);
                 Gadgets[SelectedGadchet].SetActive(false);
                 LimpetBomb limpet = bomb.GetComponent<LimpetBomb>();
                 limpet.transform.parent = Gadgets[SelectedGadchet].transform;
@@ -198,7 +198,7 @@ public partial class GadgetMgr : MonoBehaviour
         if (stateInfo.normalizedTime > launchMissileTime)
             if (!MakeEffect)
             {
-                var bomb = Instantiate(Gadgets[SelectedGadchet]) as GameObject;
+                var bomb = Instantiate(Gadgets[SelectedGadchet]);
                 Missile Missile = bomb.GetComponent<Missile>();
 
                 Missile.OnDestroyMissil += Missile_OnDestroyMissil;
