@@ -71,7 +71,7 @@ public partial class GadgetMgr : MonoBehaviour
         CarBehaviours.SetEventCallback(BehaviourCallbacks.EVENT.ON_ENTER, Animator.StringToHash("Capo Bajado"),
             OnCapoBajado);
         CarBehaviours.SetEventCallback(BehaviourCallbacks.EVENT.ON_UPDATE, Animator.StringToHash("Levantar_Capo"),
-            Leventar_Capo);
+            Levantar_Capo);
 
         HandBehaviours.SetEventCallback(BehaviourCallbacks.EVENT.ON_ENTER, Animator.StringToHash("Reposo"),
             OnReposo);
@@ -90,19 +90,19 @@ public partial class GadgetMgr : MonoBehaviour
         PalaCallbacks.OnCollisionStayEvt += PalaCallbacks_OnCollisionStayEvt;
     }
 
-    private bool yet;
+    private bool carLaunched;
 
     /// <summary>
-    /// Fires once per shovel deployment. The yet flag is reset only when Pala_Desplegada is
+    /// Fires once per shovel deployment. The carLaunched flag is reset only when Pala_Desplegada is
     /// entered, so a continuing contact does not keep launching the other car. Contacts on the WAY
     /// layer, and with scenery that has no rigidbody to launch, are ignored.
     /// </summary>
     private void PalaCallbacks_OnCollisionStayEvt(ColliderCallbacks mono, Collision other)
     {
         if (other.gameObject.layer!=LayerMask.NameToLayer("WAY") && other.rigidbody != null)
-            if (!yet)
+            if (!carLaunched)
             {
-                yet = true;
+                carLaunched = true;
                 HandAnimator.SetTrigger("DetectedCar");
 
                 point = other.contacts[0].point;
@@ -126,7 +126,7 @@ public partial class GadgetMgr : MonoBehaviour
     public void OnPalaDesplegada(BehaviourCallbacks bh, Animator animator, AnimatorStateInfo stateInfo,
         int layerIndex)
     {
-        yet = false;
+        carLaunched = false;
         Invoke("CancelPala", 5);
     }
 
@@ -144,16 +144,16 @@ public partial class GadgetMgr : MonoBehaviour
         if (stateInfo.normalizedTime > launchPLatanoTime)
             if (!MakeEffect)
             {
-                var bomb = Instantiate(Gadgets[SelectedGadchet]);
+                var clone = Instantiate(Gadgets[SelectedGadchet]);
                 Gadgets[SelectedGadchet].SetActive(false);
-                Banana banana = bomb.GetComponent<Banana>();
+                Banana banana = clone.GetComponent<Banana>();
                 // Parenting to the held model and zeroing the local transform copies its world
                 // pose, then the clone is detached so it no longer follows the car.
-                bomb.transform.parent = Gadgets[SelectedGadchet].transform;
-                bomb.transform.localPosition = Vector3.zero;
-                bomb.transform.localRotation = Quaternion.identity;
-                bomb.transform.localScale = Vector3.one;
-                bomb.transform.parent = null;
+                clone.transform.parent = Gadgets[SelectedGadchet].transform;
+                clone.transform.localPosition = Vector3.zero;
+                clone.transform.localRotation = Quaternion.identity;
+                clone.transform.localScale = Vector3.one;
+                clone.transform.parent = null;
                 if (banana.rigidBody != null)
                 {
                     banana.rigidBody.useGravity = true;
@@ -198,35 +198,35 @@ public partial class GadgetMgr : MonoBehaviour
         if (stateInfo.normalizedTime > launchMissileTime)
             if (!MakeEffect)
             {
-                var bomb = Instantiate(Gadgets[SelectedGadchet]);
-                Missile Missile = bomb.GetComponent<Missile>();
+                var clone = Instantiate(Gadgets[SelectedGadchet]);
+                Missile missile = clone.GetComponent<Missile>();
 
-                Missile.OnDestroyMissil += Missile_OnDestroyMissil;
-                Missile.MapCamera = driver.MapCamera;
-                Missile.MissileCamera = driver.MissileCamera;
+                missile.OnDestroyMissil += Missile_OnDestroyMissil;
+                missile.MapCamera = driver.MapCamera;
+                missile.MissileCamera = driver.MissileCamera;
 
                 // The camera is set to follow the missile freely from zero offset before it is
                 // switched on.
                 driver.MissileCamera.OnlyLookAtTarget = false;
                 driver.MissileCamera.offset = Vector3.zero;
 
-                Missile.transform.parent = Gadgets[SelectedGadchet].transform;
-                Missile.transform.localPosition = Vector3.zero;
-                Missile.transform.localRotation = Quaternion.identity;
-                Missile.transform.localScale = Vector3.one;
-                Missile.transform.parent = null;
-                Missile.Init();
-                driver.ActivateMissileCamera(Missile.transform);
+                missile.transform.parent = Gadgets[SelectedGadchet].transform;
+                missile.transform.localPosition = Vector3.zero;
+                missile.transform.localRotation = Quaternion.identity;
+                missile.transform.localScale = Vector3.one;
+                missile.transform.parent = null;
+                missile.Init();
+                driver.ActivateMissileCamera(missile.transform);
                 Gadgets[SelectedGadchet].SetActive(false);
                 MakeEffect = true;
-                Missile.rigidBody.useGravity = true;
-                Missile.rigidBody.isKinematic = false;
+                missile.rigidBody.useGravity = true;
+                missile.rigidBody.isKinematic = false;
                 // Missile leaves at 15 units/s along its own forward with gravity on;
                 // ActivatedMissile turns gravity off and arms it 0.1 s later.
-                Missile.speed = 15;
-                Missile.rigidBody.velocity = Missile.transform.forward * Missile.speed;
-                Missile.rigidBody.WakeUp();
-                StartCoroutine(ActivatedMissile(Missile, 0.1f));
+                missile.speed = 15;
+                missile.rigidBody.velocity = missile.transform.forward * missile.speed;
+                missile.rigidBody.WakeUp();
+                StartCoroutine(ActivatedMissile(missile, 0.1f));
             }
     }
 
@@ -301,7 +301,7 @@ public partial class GadgetMgr : MonoBehaviour
         UsingGadget = false;
     }
 
-    private void Leventar_Capo(BehaviourCallbacks bh, Animator animator, AnimatorStateInfo stateInfo,
+    private void Levantar_Capo(BehaviourCallbacks bh, Animator animator, AnimatorStateInfo stateInfo,
         int layerIndex)
     {
         // The hand starts only once the bonnet is half raised.
