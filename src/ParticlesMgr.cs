@@ -31,11 +31,11 @@ public class ParticlesMgr : MonoBehaviour {
     /// </summary>
     private void Callbacks_OnCollisionEnterEvt(ColliderCallbacks mono, Collision other)
     {
-        bool doparticles=  other.gameObject.layer == LayerMask.NameToLayer("WAY") ||
+        bool ignoredLayer=  other.gameObject.layer == LayerMask.NameToLayer("WAY") ||
                             other.gameObject.layer == LayerMask.NameToLayer("MAP") ||
                             other.gameObject.layer == LayerMask.NameToLayer("RAGDOLL");
 
-        if (doparticles == false)
+        if (ignoredLayer == false)
         {
             if (ps != null &&
                                 !ps.isPlaying)

@@ -256,16 +256,16 @@ public class RandomPowerUpMgr : MonoBehaviour
 			// hiding the pickups.
 			main.loop=false;
 		}
-		bool yes = true;
+		bool anyAlive = true;
 		
-		while (yes) 
+		while (anyAlive) 
 		{
-			yes = false;
+			anyAlive = false;
             for (int p = 0; p < fullParticles.Count; p++)
             {
                 if (fullParticles[p].IsAlive())
                 {
-                    yes = true;
+                    anyAlive = true;
                     break;
                 }
             }
