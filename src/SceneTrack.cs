@@ -70,20 +70,20 @@ public class SceneTrack : MonoBehaviour {
     {
         // Stays null for any side other than left or right, and CalculateSpeed would then fail on
         // it.
-        AnimationCurve track = null;
+        AnimationCurve curve = null;
 
         switch (side)
         {
             case TrackFollower.TRACK_SIDE.TRACK_LEFT:
-                track = IASpeedOnLeftRail;
+                curve = IASpeedOnLeftRail;
                 break;
 
             case TrackFollower.TRACK_SIDE.TRACK_RIGHT:
-                track = IASpeedOnRightRail;
+                curve = IASpeedOnRightRail;
                 break;
         }
 
-        return track;
+        return curve;
     }
 
     /// <summary>
@@ -208,11 +208,11 @@ public class SceneTrack : MonoBehaviour {
     /// <summary>
     /// Helper function to convert the name of a waypoint into a float
     /// </summary>
-    /// <param name="track">The waypoint to analyze</param>
+    /// <param name="waypoint">The waypoint to analyze</param>
     /// <returns>A float with the distance of the waypoint, this is an approximation</returns>
-    public float GetAdvanceInSceneTrack(Transform track)
+    public float GetAdvanceInSceneTrack(Transform waypoint)
     {
-        string advance = track.name;
+        string advance = waypoint.name;
         // Waypoint names are a rail prefix followed by a number; anything else left in the name
         // makes float.Parse throw.
         advance = advance.Replace("C1_", string.Empty);
