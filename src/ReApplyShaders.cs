@@ -6,26 +6,26 @@ public class ReApplyShaders : MonoBehaviour
 	void Start () 
 	{
 
-		Renderer[] css = GetComponentsInChildren<Renderer>();
-		foreach(Renderer cs in css)
+		Renderer[] renderers = GetComponentsInChildren<Renderer>();
+		foreach(Renderer rend in renderers)
 		{
 			// Names are collected in a first pass so null material slots are skipped in the
 			// second.
-			Material[] items = cs.sharedMaterials;
-			string[] itemSName = new string[items.Length];
-			for(int i = 0; i < items.Length; i++)
+			Material[] materials = rend.sharedMaterials;
+			string[] shaderNames = new string[materials.Length];
+			for(int i = 0; i < materials.Length; i++)
 			{
-				if(items[i] == null)
-					itemSName[i] = null;
+				if(materials[i] == null)
+					shaderNames[i] = null;
 				else
-					itemSName[i] = items[i].shader.name;
+					shaderNames[i] = materials[i].shader.name;
 			}
-			for(int i = 0; i < items.Length; i++)
+			for(int i = 0; i < materials.Length; i++)
 			{
                 // Looks the shader up again by name and reassigns it; Shader.Find returns null if
                 // the shader is not available in the build.
-                if(itemSName[i] != null)
-				    items[i].shader = Shader.Find(itemSName[i]);
+                if(shaderNames[i] != null)
+				    materials[i].shader = Shader.Find(shaderNames[i]);
 			}
 		}
 	}
