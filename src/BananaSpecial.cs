@@ -102,8 +102,8 @@ public partial class Banana : Gadget
         {
             // Eases the landing animation and the model's pose toward the floor contact at a rate
             // of 5 per second.
-            var rate = Mathf.Lerp(animator.GetFloat("Impact"), 1, 5 * Time.deltaTime);
-            animator.SetFloat("Impact", rate);
+            var impact = Mathf.Lerp(animator.GetFloat("Impact"), 1, 5 * Time.deltaTime);
+            animator.SetFloat("Impact", impact);
             animator.transform.forward = Vector3.Lerp(animator.transform.forward, -floorNormal, 5 * Time.deltaTime);
             animator.transform.position = Vector3.Lerp(animator.transform.position, floorPoint, 5 * Time.deltaTime);
         }
