@@ -94,7 +94,7 @@ public class IADriver : MonoBehaviour
 				DetectedObstacle = sensor;
 		}
 	}
-	public void OnEndbstacleDetection(SideSensor sensor, Collider other)
+	public void OnEndObstacleDetection(SideSensor sensor, Collider other)
 	{
 		if (!this.enabled)
 			return;
@@ -122,13 +122,13 @@ public class IADriver : MonoBehaviour
 		{
 			sensor.OnEnter += OnFirstObstacleDetection;
 			sensor.OnStay  += OnObstacleDetection;
-			sensor.OnExit  += OnEndbstacleDetection;
+			sensor.OnExit  += OnEndObstacleDetection;
 		}
 		else
 		{
 			sensor.OnEnter -= OnFirstObstacleDetection;
 			sensor.OnStay  -= OnObstacleDetection;
-			sensor.OnExit  -= OnEndbstacleDetection;
+			sensor.OnExit  -= OnEndObstacleDetection;
 		}
 	}
 
@@ -232,7 +232,7 @@ public class IADriver : MonoBehaviour
 
 	
 
-	void InitializaIAModes()
+	void InitializeIAModes()
 	{
 		levels = GameObject.FindObjectOfType<IALEVELS>();
 
@@ -254,7 +254,7 @@ public class IADriver : MonoBehaviour
 	{
 		gadgetMgr = transform.parent.GetComponentInChildren<GadgetMgr>();
 
-		InitializaIAModes();
+		InitializeIAModes();
 
 		Automatic.follower.OnChangeTrackEvent += OnChangeTrack;
 
@@ -283,11 +283,11 @@ public class IADriver : MonoBehaviour
 
 		if(!IsReady()) return;
 
-		int mylayer = other.gameObject.layer;
+		int otherLayer = other.gameObject.layer;
 
-		if(mylayer==Automatic.perception.Layer_OBSTACLE) {OnDetectedObstacleOnTheWay(other); return;}
-		if(mylayer==Automatic.perception.Layer_RAGDOLL)  {OnDetectedRagdollOnTheWay(other); return;}
-		if(mylayer==Automatic.perception.Layer_DINAMIC)  return;
+		if(otherLayer==Automatic.perception.Layer_OBSTACLE) {OnDetectedObstacleOnTheWay(other); return;}
+		if(otherLayer==Automatic.perception.Layer_RAGDOLL)  {OnDetectedRagdollOnTheWay(other); return;}
+		if(otherLayer==Automatic.perception.Layer_DINAMIC)  return;
 
 		OnDetectedCarOnTheWay(other);
 	}
@@ -793,12 +793,12 @@ public class IADriver : MonoBehaviour
 		Vector2 aiPosition = new Vector2(iaDriver.transform.position.x,iaDriver.transform.position.y);
 		// Only x and y are compared. With the default 400 the threshold is a distance of 20 units.
 		bool out_of_human_sight = (humanPosition - aiPosition).sqrMagnitude > SqrDistanceToActivateGroup;
-		bool candidate_for_hard_or_easy = iaDriver.IamVisibleOnCamera;
+		bool seen_on_camera = iaDriver.IamVisibleOnCamera;
 
 		
 		// Easy mode applies when this racer is ahead of the leading human and is either off camera
 		// or farther away than the group distance.
-		if((!candidate_for_hard_or_easy || out_of_human_sight) && perception.MyPositionIsBetterThan(iaDriver, perception.firstHuman))
+		if((!seen_on_camera || out_of_human_sight) && perception.MyPositionIsBetterThan(iaDriver, perception.firstHuman))
 		{
 			CURRENT_IA_MODE = "EASY_LEVEL";
 			currentMode = IA_MODE.EASY;
@@ -806,7 +806,7 @@ public class IADriver : MonoBehaviour
 		}
 		
 		// Hard mode applies only while off camera and behind the last human.
-		if(!candidate_for_hard_or_easy && perception.MyPositionIsWorstThan(iaDriver, perception.lastHuman))
+		if(!seen_on_camera && perception.MyPositionIsWorstThan(iaDriver, perception.lastHuman))
 		{
 			CURRENT_IA_MODE = "HARD_LEVEL";
 			currentMode = IA_MODE.HARD;
@@ -945,8 +945,8 @@ public class IADriver : MonoBehaviour
 			// read them. Braking and Sliding must be refreshed before UpdateTurbo, which checks
 			// them.
 			prevIsACurve = PrevIsACurve(Automatic.follower.currentSceneTrack);
-			bool i=false;
-			isACurve = Automatic.follower.currentSceneTrack.isCurve(out i);
+			bool toRight=false;
+			isACurve = Automatic.follower.currentSceneTrack.isCurve(out toRight);
 			nextnextIsACurve = NextNextIsACurve(Automatic.follower.currentSceneTrack);
 			nextIsACurve = NextIsACurve(Automatic.follower.currentSceneTrack);
 			OuttingOfCurve = IsOuttingOfCurve();
