@@ -564,9 +564,8 @@ public class AutomaticDriver : CarController
             float factor = pid.GetFactorFromPIDController(TurnAngle);
             float signo = Mathf.Sign(factor);
             float m = TurnErrorCurve.Evaluate(Mathf.Abs(factor / 360f));
-            float valueToT = signo * m * steerAngle;
 
-            steerInput = valueToT;
+            steerInput = signo * m * steerAngle;
             lastTurn = TurnAngle;
             TransferTurnToAnimation();
 

@@ -318,7 +318,6 @@ public class IADriver : MonoBehaviour
 			TrackFollower.TRACK_SIDE side = Automatic.follower.currentSide;
 
 			bool OnLinkedRail = detector.Side == side;
-			bool Moving = detector.MovementSide == side;
 			float dist2Center = Mathf.Abs(detector.DistanceFromCenter);
 
 			// A lane change happens when a moving detector heads into our side near the centre, or
@@ -470,9 +469,8 @@ public class IADriver : MonoBehaviour
 		Vector3 B = Automatic.body.velocity;	B.y=0;	B.Normalize();
 
 		float mAngle = Vector3.Angle(A, B);
-		bool sliding = mAngle>10;
 
-		return sliding;
+		return mAngle>10;
 	}
 
 
@@ -588,12 +586,9 @@ public class IADriver : MonoBehaviour
 
 		if(track==null) return false;
 
-		SceneTrack piece = track;
-
-		SceneCreator.PIECES CurretPiece = piece.Type; 
 		TrackFollower.TRACK_SIDE side = Automatic.follower.currentSide;
 
-		switch(CurretPiece)
+		switch(track.Type)
 		{
 		case SceneCreator.PIECES.CURVA_DER: if(side==TrackFollower.TRACK_SIDE.TRACK_LEFT) return true;
 											break;
@@ -654,9 +649,7 @@ public class IADriver : MonoBehaviour
 	void UpdateChangeRail()
 	{
 		if(Automatic.follower.currentSceneTrack.GetNextTrack() == null ) return;
-		SceneTrack next = Automatic.follower.currentSceneTrack.GetNextTrack();
 
-		SceneCreator.PIECES NextPieceType = next.Type; 
 		TrackFollower follower = Automatic.follower;
 
 		bool mustChange = false;

@@ -37,7 +37,7 @@ public class Perception : MonoBehaviour
 		Layer_WAY = LayerMask.NameToLayer("WAY");
 		Layer_WHEEL = LayerMask.NameToLayer("WHEEL");
 
-		positionMgr = FindObjectOfType<PositionMgr>() as PositionMgr;
+		positionMgr = FindObjectOfType<PositionMgr>();
 	}
 
 
