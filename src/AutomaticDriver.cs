@@ -59,8 +59,8 @@ public class AutomaticDriver : CarController
     public CONTROL_TYPE controlType = CONTROL_TYPE.PATH_CAR;
     public delegate void Callback(AutomaticDriver driver);
     public event Callback OnPressTurbo;
-	public delegate void Callback2(AutomaticDriver driver, Vector3 pos, Quaternion quat, int ReloadIndex);
-	public event Callback2 OnReposition;
+	public delegate void RepositionCallback(AutomaticDriver driver, Vector3 pos, Quaternion quat, int ReloadIndex);
+	public event RepositionCallback OnReposition;
 	public event Callback OnSit;
 
 	[Header("* AD STATES")]
@@ -532,7 +532,7 @@ public class AutomaticDriver : CarController
             lastFire2 = Input.GetAxis("Fire2");
             if (Input.GetAxis("Fire3") != 0f)
             {
-                UseG();
+                UseGadget();
             }
             UpdateTurbo();
         }
@@ -882,7 +882,7 @@ public class AutomaticDriver : CarController
 		base.FixedUpdate();
     }
     #region Change di Turbo G Missil
-    public void UseT()
+    public void PressTurbo()
     {
         if (OnPressTurbo != null)
         {
@@ -923,7 +923,7 @@ public class AutomaticDriver : CarController
         if (MapCamera != null)
             MapCamera.gameObject.SetActive(true);
     }
-    public void UseG()
+    public void UseGadget()
     {
         if (gadgetMgr != null && gadgetMgr.CanUseGadget())
         {

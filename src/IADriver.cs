@@ -570,7 +570,7 @@ public class IADriver : MonoBehaviour
 			!DangerousVelocityInNextCurve()
 			)
 		{
-			Automatic.UseT();
+			Automatic.PressTurbo();
 			UsingTurbo = true;
 		}
 		else
@@ -799,7 +799,7 @@ public class IADriver : MonoBehaviour
 		}
 		
 		// Hard mode applies only while off camera and behind the last human.
-		if(!seen_on_camera && perception.MyPositionIsWorstThan(iaDriver, perception.lastHuman))
+		if(!seen_on_camera && perception.MyPositionIsWorseThan(iaDriver, perception.lastHuman))
 		{
 			CURRENT_IA_MODE = "HARD_LEVEL";
 			currentMode = IA_MODE.HARD;

@@ -458,7 +458,7 @@ public class NetworkPlayer : NetworkBehaviour
             if (id == netId)
             {
                 driver.gadgetMgr.avaibleGadget = gadget;
-                driver.UseG();
+                driver.UseGadget();
             }
         }
     }
@@ -494,7 +494,7 @@ public class NetworkPlayer : NetworkBehaviour
     {
         if (!isLocalPlayer)
         {
-            driver.UseT();
+            driver.PressTurbo();
         }
     }
 

@@ -223,7 +223,7 @@ public class Perception : MonoBehaviour
 		return false;
 	}
 
-	public bool MyPositionIsWorstThan(AutomaticDriver me, AutomaticDriver toCompare)
+	public bool MyPositionIsWorseThan(AutomaticDriver me, AutomaticDriver toCompare)
 	{
 		if (me.follower.TotalAdvance < toCompare.follower.TotalAdvance) return true;
 

@@ -14,7 +14,7 @@ public class PositionMgr : MonoBehaviour
 
     public delegate void Callback(PositionMgr position);
 
-    public delegate void Callback2(PositionMgr position, TrackFollower follower);
+    public delegate void FollowerCallback(PositionMgr position, TrackFollower follower);
 
     public GameObject Flag;
 
@@ -80,9 +80,9 @@ public class PositionMgr : MonoBehaviour
 
     public event Callback OnRaceFinish;
 
-    public event Callback2 OnFinishCar;
+    public event FollowerCallback OnFinishCar;
 
-    public event Callback2 OnNewRecord;
+    public event FollowerCallback OnNewRecord;
 
     public int GetMyPosition()
     {

@@ -111,7 +111,7 @@ public class UserControl : MonoBehaviour
         Debug.Log("Press Gadget Button");
         if (driver == null)
             return;
-        driver.UseG();
+        driver.UseGadget();
     }
 
     void PressTurbo()
@@ -119,7 +119,7 @@ public class UserControl : MonoBehaviour
         Debug.Log("Press Turbo Button");
         if (driver == null)
             return;
-        driver.UseT();
+        driver.PressTurbo();
     }
 
     void ChangeTrack()
@@ -166,7 +166,7 @@ public class UserControl : MonoBehaviour
                     // cancels it. Holding at zero intensity does neither.
                     if (driver != null && extension.Intensity > 0 && extension.isPressed)
                     {
-                        driver.UseT();
+                        driver.PressTurbo();
                     }
                     else if (driver != null && !extension.isPressed)
                     {
