@@ -131,7 +131,7 @@ public class AutomaticDriver : CarController
     public bool isOnTrack = false;
     public bool turboParticlesOn;
     public bool retargeting = false;//If the driver is retargeting, is true, is false otherwise
-    private float time;
+    private float offTrackTime;
     public float TimeToAdvance;
     public float LastAdvance;
     public List<ParticleSystem> TurboParticleSystems = new List<ParticleSystem>();
@@ -1115,12 +1115,12 @@ public class AutomaticDriver : CarController
         retargeting = true;
         ResetRagdoll();
 
-        float tipping = 0f;
+        float landingWait = 0f;
         // Waits while all four wheels are off the ground, giving up after 5 seconds so the engine
         // always restarts.
-        while (WheelsOut == 4 && tipping < 5f)
+        while (WheelsOut == 4 && landingWait < 5f)
         {
-            tipping += Time.deltaTime;
+            landingWait += Time.deltaTime;
 
             yield return null;
         }
@@ -1177,15 +1177,15 @@ public class AutomaticDriver : CarController
         // under 0.2 seconds does not trigger a reposition.
         if (isOnTrack == false)
         {
-            time += Time.deltaTime;
-            if (time > 0.2f)
+            offTrackTime += Time.deltaTime;
+            if (offTrackTime > 0.2f)
             {
                 return true;
             }
         }
         else
         {
-            time = 0f;
+            offTrackTime = 0f;
         }
 
         return false;

@@ -140,11 +140,11 @@ public partial class BreakMirrorMgr : MonoBehaviour {
 
         if (Activated)
         {
-            Color value1 = image.color;
-            Color value2 = new Color(1, 1, 1, cristal.Damage);
+            Color currentColor = image.color;
+            Color targetColor = new Color(1, 1, 1, cristal.Damage);
             // Eases the overlay alpha toward the damage level; with a factor of 10 it covers about
             // a sixth of the gap per frame at 60 fps.
-            image.color = Color.Lerp(value1, value2, InterpolationValue * Time.deltaTime);
+            image.color = Color.Lerp(currentColor, targetColor, InterpolationValue * Time.deltaTime);
         }
 
         lastDamage = value;

@@ -58,9 +58,9 @@ public class IAMODE
 {
     public IAPARAMETERS Parameters;
 
-    public void InitializeParameters(IAPARAMETERS parameteres)
+    public void InitializeParameters(IAPARAMETERS parameters)
     {
-        Parameters = parameteres;
+        Parameters = parameters;
     }
 
     /// <summary>
@@ -69,9 +69,9 @@ public class IAMODE
     public void ActivateMode(AutomaticDriver driver)
     {
         // Turbo speed is cut by 40 × (1 − level): level 1 gives no cut, level 0.5 cuts by 20.
-        var AverageValue = (40f*(1-GameDatabase.Singleton.GetLevel()));
+        var turboSpeedCut = (40f*(1-GameDatabase.Singleton.GetLevel()));
         driver.maxspeed = Parameters.NormalSpeed;
-        driver.maxspeedOnTurbo = Parameters.TurboSpeed - AverageValue;
+        driver.maxspeedOnTurbo = Parameters.TurboSpeed - turboSpeedCut;
         driver.body.mass = Parameters.mass;
         driver.gasInputMultiplier = Parameters.gas;
         var com = driver.COM.transform.localPosition;

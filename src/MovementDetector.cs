@@ -23,22 +23,22 @@ void Update()
 
     if (Parent != null)
     {
-        Vector3 forCalculations = Vector3.zero;
+        Vector3 localPosition = Vector3.zero;
 
-        Side = CalculateSide(Parent, this.transform.position, true, ref forCalculations);
+        Side = CalculateSide(Parent, this.transform.position, true, ref localPosition);
 
-        if (Mathf.Abs(forCalculations.x) > MAX_X)
+        if (Mathf.Abs(localPosition.x) > MAX_X)
         {
-            MAX_X = Mathf.Abs(forCalculations.x);
+            MAX_X = Mathf.Abs(localPosition.x);
         }
 
         // For example, MAX_X 4 and x 2 give 0.5; positions on the left give negative values, and
         // one that has never left the centre gives 0.
-        DistanceFromCenter = MAX_X > 0 ? forCalculations.x / MAX_X : 0;
+        DistanceFromCenter = MAX_X > 0 ? localPosition.x / MAX_X : 0;
 
         // Uses this frame's displacement as a direction, so only the motion counts, not where the
         // object is.
-        MovementSide = CalculateSide(Parent, this.transform.position - lastPosition, false, ref forCalculations);
+        MovementSide = CalculateSide(Parent, this.transform.position - lastPosition, false, ref localPosition);
 
     }
 
@@ -47,9 +47,9 @@ void Update()
 }
 
 
-public static TrackFollower.TRACK_SIDE CalculateSide(Transform parent, Vector3 forCalculations, bool isPosition, ref Vector3 LocalPosition)
+public static TrackFollower.TRACK_SIDE CalculateSide(Transform parent, Vector3 pointOrDirection, bool isPosition, ref Vector3 LocalPosition)
 {
-    LocalPosition = (isPosition) ? parent.transform.InverseTransformPoint(forCalculations) : parent.transform.InverseTransformDirection(forCalculations);
+    LocalPosition = (isPosition) ? parent.transform.InverseTransformPoint(pointOrDirection) : parent.transform.InverseTransformDirection(pointOrDirection);
 
     TrackFollower.TRACK_SIDE side;
 

@@ -198,9 +198,9 @@ public class PositionMgr : MonoBehaviour
     /// Shrinks the back image to zero, swaps the sprite while it is hidden, then grows it back to
     /// 1. At 5 per second each half takes about 0.2 s.
     /// </summary>
-    private IEnumerator Change(Image image1, Image image, Sprite targetSprite, int index)
+    private IEnumerator Change(Image back, Image image, Sprite targetSprite, int index)
     {
-        float from = image1.transform.localScale.x;
+        float from = back.transform.localScale.x;
         float progress = 0;
         // Clamp01 makes progress land exactly on 1, so comparing floats with != still ends the
         // loop.
@@ -208,17 +208,17 @@ public class PositionMgr : MonoBehaviour
         {
             progress += 5f * Time.deltaTime;
             progress = Mathf.Clamp01(progress);
-            image1.transform.localScale = Vector3.one * Mathf.Lerp(from, 0, progress);
+            back.transform.localScale = Vector3.one * Mathf.Lerp(from, 0, progress);
             yield return null;
         }
         image.overrideSprite = targetSprite;
-        from = image1.transform.localScale.x;
+        from = back.transform.localScale.x;
         progress = 0;
         while (progress != 1)
         {
             progress += 5f * Time.deltaTime;
             progress = Mathf.Clamp01(progress);
-            image1.transform.localScale = Vector3.one * Mathf.Lerp(from, 1, progress);
+            back.transform.localScale = Vector3.one * Mathf.Lerp(from, 1, progress);
             yield return null;
         }
         // Clears the slot so UpdateImages sees no running swap.
@@ -339,7 +339,7 @@ public class PositionMgr : MonoBehaviour
         return -1f;
     }
 
-    private void UpdateHumanUIFoller(TrackFollower follower)
+    private void UpdateHumanUIFollower(TrackFollower follower)
     {
         if (perception.CarsDictionary.ContainsKey(follower.transform))
         {
@@ -416,7 +416,7 @@ public class PositionMgr : MonoBehaviour
         {
             return false;
         }
-        bool canleTheRace = false;
+        bool humanInRace = false;
         // Every car of the race (Lapdata's keys), the arrived ones too: followers loses them.
         foreach (TrackFollower follower in Lapdata.Keys)
         {
@@ -427,13 +427,13 @@ public class PositionMgr : MonoBehaviour
                 AutomaticDriver otherDriver = perception.CarsDictionary[follower.transform];
                 if (otherDriver != null && otherDriver.IsHuman && otherDriver.activated)
                 {
-                    canleTheRace = true;
+                    humanInRace = true;
                     break;
                 }
             }
         }
         // With no activated human car in the race, the race is never treated as ended.
-        if (!canleTheRace)
+        if (!humanInRace)
         {
             return false;
         }
@@ -545,7 +545,7 @@ public class PositionMgr : MonoBehaviour
     {
         if (driver != null)
         {
-            this.UpdateHumanUIFoller(driver.follower);
+            this.UpdateHumanUIFollower(driver.follower);
             if (this.RaceStarted)
             {
                 foreach (TrackFollower current in Lapdata.Keys)
