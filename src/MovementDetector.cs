@@ -53,9 +53,8 @@ public static TrackFollower.TRACK_SIDE CalculateSide(Transform parent, Vector3 p
 
     TrackFollower.TRACK_SIDE side;
 
-    float newSide = LocalPosition.x;
     // An x of exactly 0 counts as left.
-    if (newSide > 0)
+    if (LocalPosition.x > 0)
     {
         side = TrackFollower.TRACK_SIDE.TRACK_RIGHT;
     }
