@@ -59,8 +59,8 @@ public class AutomaticDriver : CarController
     public CONTROL_TYPE controlType = CONTROL_TYPE.PATH_CAR;
     public delegate void Callback(AutomaticDriver driver);
     public event Callback OnPressTurbo;
-	public delegate void Callback2(AutomaticDriver driver, Vector3 pos, Quaternion quat, int ReloadIndex);
-	public event Callback2 OnReposition;
+	public delegate void RepositionCallback(AutomaticDriver driver, Vector3 pos, Quaternion quat, int ReloadIndex);
+	public event RepositionCallback OnReposition;
 	public event Callback OnSit;
 
 	[Header("* AD STATES")]
@@ -131,7 +131,7 @@ public class AutomaticDriver : CarController
     public bool isOnTrack = false;
     public bool turboParticlesOn;
     public bool retargeting = false;//If the driver is retargeting, is true, is false otherwise
-    private float time;
+    private float offTrackTime;
     public float TimeToAdvance;
     public float LastAdvance;
     public List<ParticleSystem> TurboParticleSystems = new List<ParticleSystem>();
@@ -532,7 +532,7 @@ public class AutomaticDriver : CarController
             lastFire2 = Input.GetAxis("Fire2");
             if (Input.GetAxis("Fire3") != 0f)
             {
-                UseG();
+                UseGadget();
             }
             UpdateTurbo();
         }
@@ -564,9 +564,8 @@ public class AutomaticDriver : CarController
             float factor = pid.GetFactorFromPIDController(TurnAngle);
             float signo = Mathf.Sign(factor);
             float m = TurnErrorCurve.Evaluate(Mathf.Abs(factor / 360f));
-            float valueToT = signo * m * steerAngle;
 
-            steerInput = valueToT;
+            steerInput = signo * m * steerAngle;
             lastTurn = TurnAngle;
             TransferTurnToAnimation();
 
@@ -883,7 +882,7 @@ public class AutomaticDriver : CarController
 		base.FixedUpdate();
     }
     #region Change di Turbo G Missil
-    public void UseT()
+    public void PressTurbo()
     {
         if (OnPressTurbo != null)
         {
@@ -924,7 +923,7 @@ public class AutomaticDriver : CarController
         if (MapCamera != null)
             MapCamera.gameObject.SetActive(true);
     }
-    public void UseG()
+    public void UseGadget()
     {
         if (gadgetMgr != null && gadgetMgr.CanUseGadget())
         {
@@ -1116,12 +1115,12 @@ public class AutomaticDriver : CarController
         retargeting = true;
         ResetRagdoll();
 
-        float tipping = 0f;
+        float landingWait = 0f;
         // Waits while all four wheels are off the ground, giving up after 5 seconds so the engine
         // always restarts.
-        while (WheelsOut == 4 && tipping < 5f)
+        while (WheelsOut == 4 && landingWait < 5f)
         {
-            tipping += Time.deltaTime;
+            landingWait += Time.deltaTime;
 
             yield return null;
         }
@@ -1178,15 +1177,15 @@ public class AutomaticDriver : CarController
         // under 0.2 seconds does not trigger a reposition.
         if (isOnTrack == false)
         {
-            time += Time.deltaTime;
-            if (time > 0.2f)
+            offTrackTime += Time.deltaTime;
+            if (offTrackTime > 0.2f)
             {
                 return true;
             }
         }
         else
         {
-            time = 0f;
+            offTrackTime = 0f;
         }
 
         return false;

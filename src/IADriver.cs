@@ -94,7 +94,7 @@ public class IADriver : MonoBehaviour
 				DetectedObstacle = sensor;
 		}
 	}
-	public void OnEndbstacleDetection(SideSensor sensor, Collider other)
+	public void OnEndObstacleDetection(SideSensor sensor, Collider other)
 	{
 		if (!this.enabled)
 			return;
@@ -122,13 +122,13 @@ public class IADriver : MonoBehaviour
 		{
 			sensor.OnEnter += OnFirstObstacleDetection;
 			sensor.OnStay  += OnObstacleDetection;
-			sensor.OnExit  += OnEndbstacleDetection;
+			sensor.OnExit  += OnEndObstacleDetection;
 		}
 		else
 		{
 			sensor.OnEnter -= OnFirstObstacleDetection;
 			sensor.OnStay  -= OnObstacleDetection;
-			sensor.OnExit  -= OnEndbstacleDetection;
+			sensor.OnExit  -= OnEndObstacleDetection;
 		}
 	}
 
@@ -232,7 +232,7 @@ public class IADriver : MonoBehaviour
 
 	
 
-	void InitializaIAModes()
+	void InitializeIAModes()
 	{
 		levels = GameObject.FindObjectOfType<IALEVELS>();
 
@@ -254,7 +254,7 @@ public class IADriver : MonoBehaviour
 	{
 		gadgetMgr = transform.parent.GetComponentInChildren<GadgetMgr>();
 
-		InitializaIAModes();
+		InitializeIAModes();
 
 		Automatic.follower.OnChangeTrackEvent += OnChangeTrack;
 
@@ -283,11 +283,11 @@ public class IADriver : MonoBehaviour
 
 		if(!IsReady()) return;
 
-		int mylayer = other.gameObject.layer;
+		int otherLayer = other.gameObject.layer;
 
-		if(mylayer==Automatic.perception.Layer_OBSTACLE) {OnDetectedObstacleOnTheWay(other); return;}
-		if(mylayer==Automatic.perception.Layer_RAGDOLL)  {OnDetectedRagdollOnTheWay(other); return;}
-		if(mylayer==Automatic.perception.Layer_DINAMIC)  return;
+		if(otherLayer==Automatic.perception.Layer_OBSTACLE) {OnDetectedObstacleOnTheWay(other); return;}
+		if(otherLayer==Automatic.perception.Layer_RAGDOLL)  {OnDetectedRagdollOnTheWay(other); return;}
+		if(otherLayer==Automatic.perception.Layer_DINAMIC)  return;
 
 		OnDetectedCarOnTheWay(other);
 	}
@@ -318,7 +318,6 @@ public class IADriver : MonoBehaviour
 			TrackFollower.TRACK_SIDE side = Automatic.follower.currentSide;
 
 			bool OnLinkedRail = detector.Side == side;
-			bool Moving = detector.MovementSide == side;
 			float dist2Center = Mathf.Abs(detector.DistanceFromCenter);
 
 			// A lane change happens when a moving detector heads into our side near the centre, or
@@ -470,9 +469,8 @@ public class IADriver : MonoBehaviour
 		Vector3 B = Automatic.body.velocity;	B.y=0;	B.Normalize();
 
 		float mAngle = Vector3.Angle(A, B);
-		bool sliding = mAngle>10;
 
-		return sliding;
+		return mAngle>10;
 	}
 
 
@@ -572,7 +570,7 @@ public class IADriver : MonoBehaviour
 			!DangerousVelocityInNextCurve()
 			)
 		{
-			Automatic.UseT();
+			Automatic.PressTurbo();
 			UsingTurbo = true;
 		}
 		else
@@ -588,12 +586,9 @@ public class IADriver : MonoBehaviour
 
 		if(track==null) return false;
 
-		SceneTrack piece = track;
-
-		SceneCreator.PIECES CurretPiece = piece.Type; 
 		TrackFollower.TRACK_SIDE side = Automatic.follower.currentSide;
 
-		switch(CurretPiece)
+		switch(track.Type)
 		{
 		case SceneCreator.PIECES.CURVA_DER: if(side==TrackFollower.TRACK_SIDE.TRACK_LEFT) return true;
 											break;
@@ -654,9 +649,7 @@ public class IADriver : MonoBehaviour
 	void UpdateChangeRail()
 	{
 		if(Automatic.follower.currentSceneTrack.GetNextTrack() == null ) return;
-		SceneTrack next = Automatic.follower.currentSceneTrack.GetNextTrack();
 
-		SceneCreator.PIECES NextPieceType = next.Type; 
 		TrackFollower follower = Automatic.follower;
 
 		bool mustChange = false;
@@ -793,12 +786,12 @@ public class IADriver : MonoBehaviour
 		Vector2 aiPosition = new Vector2(iaDriver.transform.position.x,iaDriver.transform.position.y);
 		// Only x and y are compared. With the default 400 the threshold is a distance of 20 units.
 		bool out_of_human_sight = (humanPosition - aiPosition).sqrMagnitude > SqrDistanceToActivateGroup;
-		bool candidate_for_hard_or_easy = iaDriver.IamVisibleOnCamera;
+		bool seen_on_camera = iaDriver.IamVisibleOnCamera;
 
 		
 		// Easy mode applies when this racer is ahead of the leading human and is either off camera
 		// or farther away than the group distance.
-		if((!candidate_for_hard_or_easy || out_of_human_sight) && perception.MyPositionIsBetterThan(iaDriver, perception.firstHuman))
+		if((!seen_on_camera || out_of_human_sight) && perception.MyPositionIsBetterThan(iaDriver, perception.firstHuman))
 		{
 			CURRENT_IA_MODE = "EASY_LEVEL";
 			currentMode = IA_MODE.EASY;
@@ -806,7 +799,7 @@ public class IADriver : MonoBehaviour
 		}
 		
 		// Hard mode applies only while off camera and behind the last human.
-		if(!candidate_for_hard_or_easy && perception.MyPositionIsWorstThan(iaDriver, perception.lastHuman))
+		if(!seen_on_camera && perception.MyPositionIsWorseThan(iaDriver, perception.lastHuman))
 		{
 			CURRENT_IA_MODE = "HARD_LEVEL";
 			currentMode = IA_MODE.HARD;
@@ -945,8 +938,8 @@ public class IADriver : MonoBehaviour
 			// read them. Braking and Sliding must be refreshed before UpdateTurbo, which checks
 			// them.
 			prevIsACurve = PrevIsACurve(Automatic.follower.currentSceneTrack);
-			bool i=false;
-			isACurve = Automatic.follower.currentSceneTrack.isCurve(out i);
+			bool toRight=false;
+			isACurve = Automatic.follower.currentSceneTrack.isCurve(out toRight);
 			nextnextIsACurve = NextNextIsACurve(Automatic.follower.currentSceneTrack);
 			nextIsACurve = NextIsACurve(Automatic.follower.currentSceneTrack);
 			OuttingOfCurve = IsOuttingOfCurve();

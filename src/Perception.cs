@@ -37,7 +37,7 @@ public class Perception : MonoBehaviour
 		Layer_WAY = LayerMask.NameToLayer("WAY");
 		Layer_WHEEL = LayerMask.NameToLayer("WHEEL");
 
-		positionMgr = FindObjectOfType<PositionMgr>() as PositionMgr;
+		positionMgr = FindObjectOfType<PositionMgr>();
 	}
 
 
@@ -223,7 +223,7 @@ public class Perception : MonoBehaviour
 		return false;
 	}
 
-	public bool MyPositionIsWorstThan(AutomaticDriver me, AutomaticDriver toCompare)
+	public bool MyPositionIsWorseThan(AutomaticDriver me, AutomaticDriver toCompare)
 	{
 		if (me.follower.TotalAdvance < toCompare.follower.TotalAdvance) return true;
 
