@@ -16,7 +16,6 @@ public static class StoppableCoroutineExtensions
         /// </summary>
         public static StoppableCoroutineMono MakeStoppableMono(this IEnumerator generator, MonoBehaviour mono)
         {
-            StoppableCoroutine cor = new StoppableCoroutine(generator);
-            return new StoppableCoroutineMono(mono, cor);
+            return new StoppableCoroutineMono(mono, new StoppableCoroutine(generator));
         }
 }

@@ -63,8 +63,7 @@ public class UnityAdsTest : MonoBehaviour
 
         if (string.IsNullOrEmpty(www.error))
         {
-            string JSONDATA = www.text;
-            AdPriority = (ADPRIORITY)int.Parse(JSONDATA);
+            AdPriority = (ADPRIORITY)int.Parse(www.text);
         }
         www.Dispose();
     }
@@ -343,7 +342,7 @@ public class UnityAdsTest : MonoBehaviour
             ShopItem x = shop.MyShopInventary.HasSomeOne(new ShopItem("onShowVideo", "APPLICATION_SETTING", 0, string.Empty, string.Empty, 0, false));
             if (x != null)
             {
-                inventory.InventoryData.VirtualMoney += (int)x.Number;
+                inventory.InventoryData.VirtualMoney += x.Number;
             }
             else
             {
