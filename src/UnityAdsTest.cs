@@ -132,14 +132,14 @@ public class UnityAdsTest : MonoBehaviour
 
     protected static void ADMOBShowAd()
     {
-        GameSetup gameobject = GameObject.FindObjectOfType<GameSetup>();
+        GameSetup gameSetup = GameObject.FindObjectOfType<GameSetup>();
 
         if (interstitialBasedVideo == null)
         {
             ADMOBRequestInterstitialVideo();
         }
 
-        if (gameobject!=null&&gameobject.data.Settings.advertismentActivate && interstitialBasedVideo != null && interstitialBasedVideo.IsLoaded())
+        if (gameSetup!=null&&gameSetup.data.Settings.advertismentActivate && interstitialBasedVideo != null && interstitialBasedVideo.IsLoaded())
         {
             Singletons.LogEvent("ADS ADMOB", "Show Ad Type", "Normal");
             interstitialBasedVideo.Show();
@@ -148,14 +148,14 @@ public class UnityAdsTest : MonoBehaviour
 
     protected static void ADMOBShowRewardedAd()
     {
-        GameSetup gameobject = GameObject.FindObjectOfType<GameSetup>();
+        GameSetup gameSetup = GameObject.FindObjectOfType<GameSetup>();
 
         if (rewardBasedVideo == null)
         {
             ADMOBPrepareRewarded();
         }
 
-        if (gameobject != null && rewardBasedVideo != null && rewardBasedVideo.IsLoaded())
+        if (gameSetup != null && rewardBasedVideo != null && rewardBasedVideo.IsLoaded())
         {
             Singletons.LogEvent("ADS ADMOB", "Show Ad Type", "Rewarded");
             rewardBasedVideo.Show();
@@ -339,10 +339,10 @@ public class UnityAdsTest : MonoBehaviour
         {
             UnityShop shop = GameObject.FindObjectOfType<UnityShop>();
 
-            ShopItem x = shop.MyShopInventary.HasSomeOne(new ShopItem("onShowVideo", "APPLICATION_SETTING", 0, string.Empty, string.Empty, 0, false));
-            if (x != null)
+            ShopItem videoReward = shop.MyShopInventary.HasSomeOne(new ShopItem("onShowVideo", "APPLICATION_SETTING", 0, string.Empty, string.Empty, 0, false));
+            if (videoReward != null)
             {
-                inventory.InventoryData.VirtualMoney += x.Number;
+                inventory.InventoryData.VirtualMoney += videoReward.Number;
             }
             else
             {
@@ -376,9 +376,9 @@ public class UnityAdsTest : MonoBehaviour
 
     protected static void UnityShowUnityAds()
     {
-        GameSetup gameobject = GameObject.FindObjectOfType<GameSetup>();
+        GameSetup gameSetup = GameObject.FindObjectOfType<GameSetup>();
 
-        if (gameobject!=null && gameobject.data.Settings.advertismentActivate && Advertisement.IsReady())
+        if (gameSetup!=null && gameSetup.data.Settings.advertismentActivate && Advertisement.IsReady())
         {
             Singletons.LogEvent("UNITY ADS", "Show Ad Type", "Normal");
             ShowOptions options = new ShowOptions();
@@ -390,8 +390,8 @@ public class UnityAdsTest : MonoBehaviour
 
     protected static void UnityShowUnityRewardedAds()
     {
-		GameSetup gameobject = GameObject.FindObjectOfType<GameSetup>();
-		if (gameobject != null && Advertisement.IsReady())
+		GameSetup gameSetup = GameObject.FindObjectOfType<GameSetup>();
+		if (gameSetup != null && Advertisement.IsReady())
         {
             Singletons.LogEvent("UNITY ADS", "Show Ad Type", "Rewarded");
             Advertisement.Show(
@@ -470,13 +470,13 @@ public class UnityAdsTest : MonoBehaviour
     public static bool UseFenvilinAds()
     {
         UnityShop shop = GameObject.FindObjectOfType<UnityShop>();
-        ShopItem x = shop.MyShopInventary.HasSomeOne(new ShopItem("FenvilinAdPriority", "APPLICATION_SETTING", 0, string.Empty, string.Empty, 0, false));
+        ShopItem fenvilinShare = shop.MyShopInventary.HasSomeOne(new ShopItem("FenvilinAdPriority", "APPLICATION_SETTING", 0, string.Empty, string.Empty, 0, false));
 
-        if(x != null && AdsInstance.FenvilinAds != null)
+        if(fenvilinShare != null && AdsInstance.FenvilinAds != null)
         {
-            float alea = UnityEngine.Random.Range(0f, 1f);
+            float roll = UnityEngine.Random.Range(0f, 1f);
 
-            return alea < x.Prize;
+            return roll < fenvilinShare.Prize;
         }
 
         return false;
@@ -518,8 +518,8 @@ public class UnityAdsTest : MonoBehaviour
                             ADMOBShowRewardedAd();
                             break;
                         default:
-                            int alea = UnityEngine.Random.Range(0, 2);
-                            if (alea == 0)
+                            int roll = UnityEngine.Random.Range(0, 2);
+                            if (roll == 0)
                             {
                                 ADMOBShowRewardedAd();
                             }
@@ -544,10 +544,10 @@ public class UnityAdsTest : MonoBehaviour
 
     public static void ShowAds()
     {
-        GameSetup gameobject = GameObject.FindObjectOfType<GameSetup>();
+        GameSetup gameSetup = GameObject.FindObjectOfType<GameSetup>();
         AdsInstance.LoadSettings();
 
-        if (UseFenvilinAds() && gameobject != null && gameobject.data.Settings.advertismentActivate)
+        if (UseFenvilinAds() && gameSetup != null && gameSetup.data.Settings.advertismentActivate)
         {
             GameObject fenvilinAds = GameObject.Instantiate(AdsInstance.FenvilinAds);
 
@@ -575,8 +575,8 @@ public class UnityAdsTest : MonoBehaviour
                         ADMOBShowAd();
                         break;
                     default:
-                        int alea = UnityEngine.Random.Range(0, 2);
-                        if (alea == 0)
+                        int roll = UnityEngine.Random.Range(0, 2);
+                        if (roll == 0)
                         {
                             ADMOBShowAd();
                         }
