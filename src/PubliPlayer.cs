@@ -38,7 +38,7 @@ public partial class PubliPlayer : MonoBehaviour {
     public PubliDataContainer dataContainer;
 
 	bool initialized;
-    float time;
+    float countdown;
     public float TimerToHideInterface;
     float timerToHideVideo;
     float timerToDestroy;
@@ -301,11 +301,11 @@ public partial class PubliPlayer : MonoBehaviour {
                 // fraction, so 30000 ms with 0.5 gives a 15 s countdown.
                 if(dataContainer.TimeForRemove == -1)
                 {
-                    time = Controller.control.GetDuration() / 1000f;
+                    countdown = Controller.control.GetDuration() / 1000f;
                 }
                 else
                 {
-                    time = (Controller.control.GetDuration() / 1000f) * dataContainer.TimeForRemove;
+                    countdown = (Controller.control.GetDuration() / 1000f) * dataContainer.TimeForRemove;
                 }
 
 				initialized = true;
@@ -313,18 +313,18 @@ public partial class PubliPlayer : MonoBehaviour {
         }
         else
         {
-            time -= Time.unscaledDeltaTime;
-            // Holding at 0 lets the close-button test time == 0 become true.
-            time = Mathf.Clamp(time,0,float.MaxValue);
+            countdown -= Time.unscaledDeltaTime;
+            // Holding at 0 lets the close-button test countdown == 0 become true.
+            countdown = Mathf.Clamp(countdown,0,float.MaxValue);
 
-            RemainingSeconds.text = ((int)time).ToString();
+            RemainingSeconds.text = ((int)countdown).ToString();
 
-            bool check = lastMouse != Input.mousePosition;
+            bool mouseMoved = lastMouse != Input.mousePosition;
             
             lastMouse = Input.mousePosition;
 
             // Any mouse or touch movement shows the controls again for 2 seconds.
-            if (check)
+            if (mouseMoved)
             {
                 TimerToHideInterface = 2;
             }
@@ -336,9 +336,9 @@ public partial class PubliPlayer : MonoBehaviour {
 
             // During playback the button appears only after the countdown ends while the controls
             // are visible. Afterwards it stays until destruction is scheduled.
-            CloseButton.gameObject.SetActive((FirstState && (TimerToHideInterface != 0) && time == 0) || (!FirstState && timerToDestroy == 0));
+            CloseButton.gameObject.SetActive((FirstState && (TimerToHideInterface != 0) && countdown == 0) || (!FirstState && timerToDestroy == 0));
             SoundButton.gameObject.SetActive((TimerToHideInterface != 0) && FirstState);
-            RemainingSeconds.transform.parent.gameObject.SetActive(FirstState && (TimerToHideInterface != 0) && time != 0);
+            RemainingSeconds.transform.parent.gameObject.SetActive(FirstState && (TimerToHideInterface != 0) && countdown != 0);
             
         }
     }
