@@ -43,10 +43,10 @@ public class ThreadManager : MonoBehaviour {
 		{
 			// Running threads occupy the first slots, so the item at index currentWorkingThreads
 			// is the oldest one still waiting.
-			UnityThread temp = threads[currentWorkingThreads];
-			temp.OnFinishThread = OnFinishThread;
+			UnityThread nextThread = threads[currentWorkingThreads];
+			nextThread.OnFinishThread = OnFinishThread;
 			currentWorkingThreads ++;
-			temp.Begin();
+			nextThread.Begin();
 		}
 		return true;
 	}
