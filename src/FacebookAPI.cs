@@ -285,13 +285,13 @@ public class FacebookAPI : MonoBehaviour
     /// </summary>
     IEnumerator WritePermisionForVideoCoroutine(IResult result)
     {
-        WWW data = new WWW(VideoFileName);
+        WWW video = new WWW(VideoFileName);
 
-        yield return data;
+        yield return video;
 
-        if (string.IsNullOrEmpty(data.error))
+        if (string.IsNullOrEmpty(video.error))
         {
-            byte[] fileData = data.bytes;
+            byte[] fileData = video.bytes;
             WWWForm fileForm = new WWWForm();
 
             fileForm.AddBinaryData("file", fileData, Path.GetFileName(VideoFileName), "multipart/form-data");
@@ -302,7 +302,7 @@ public class FacebookAPI : MonoBehaviour
         }
         else
         {
-            error = data.error;
+            error = video.error;
             if (OnError != null)
                 OnError(this, error);
         }
@@ -510,30 +510,30 @@ public class FacebookAPI : MonoBehaviour
     {
         if (FB.IsInitialized && FB.IsLoggedIn)
         {
-            FacebookDelegate<IGraphResult> result = null;
+            FacebookDelegate<IGraphResult> callback = null;
             if (user == data.user)
             {
-                result = OnGetUserImg;
+                callback = OnGetUserImg;
 
             }
             else
             {
-                result = r => OnGetFriendImg(r, user);
+                callback = r => OnGetFriendImg(r, user);
             }
 
-            ReadQuery("/" + user.id + "/picture?fields=url", result);
+            ReadQuery("/" + user.id + "/picture?fields=url", callback);
         }
     }
     public void GetProfileImg(string userId)
     {
         if (FB.IsInitialized && FB.IsLoggedIn)
         {
-            FacebookDelegate<IGraphResult> result = null;
+            FacebookDelegate<IGraphResult> callback = null;
             // Compares by id string here, unlike the User overload. This assumes data.user has
             // already been loaded.
             if (userId == data.user.id)
             {
-                result = OnGetUserImg;
+                callback = OnGetUserImg;
 
             }
             else
@@ -541,13 +541,13 @@ public class FacebookAPI : MonoBehaviour
                 // The picture goes to the friend of that id in the friend lists, if any.
                 User friend = data.friends.Concat(data.tageableFriends).Concat(data.invitableFriends)
                     .FirstOrDefault(f => f.id == userId);
-                result = r => OnGetFriendImg(r, friend);
+                callback = r => OnGetFriendImg(r, friend);
             }
 
 
             // redirect=false is added here only. The User overload requests the picture without
             // it.
-            ReadQuery("/" + userId + "/picture?fields=url&redirect=false", result);
+            ReadQuery("/" + userId + "/picture?fields=url&redirect=false", callback);
         }
     }
     #endregion
@@ -650,43 +650,43 @@ public class FacebookAPI : MonoBehaviour
     /// <summary>
     /// The Graph object type is taken from the C# class name. When the object's og.type includes
     /// a set nameSpace, the type is prefixed with "nameSpace:". For example, class Sword with nameSpace
-    /// "mygame" posts to me/objects/mygame:Sword. objInGraphAPI must be a BaseObject, or og is null
+    /// "mygame" posts to me/objects/mygame:Sword. objInGraphAPI must be a BaseObject, or graphObject is null
     /// and the call throws.
     /// </summary>
     public void CreateUserObject(object objInGraphAPI)
     {
         lastObject = objInGraphAPI;
-        BaseObject og = objInGraphAPI as BaseObject;
+        BaseObject graphObject = objInGraphAPI as BaseObject;
 
         Dictionary<string, string> objForm = new Dictionary<string, string>();
-        string data = objInGraphAPI.GetType().Name;
+        string typeName = objInGraphAPI.GetType().Name;
         string dataStr = JsonUtility.ToJson(objInGraphAPI);
         objForm.Add("object", dataStr);
         // An empty nameSpace (every type contains it) takes the plain path.
-        if (!string.IsNullOrEmpty(nameSpace) && og.og.type.Contains(nameSpace))
-            WriteQuery("me/objects/" + nameSpace + ":" + data, OnCreateUserObject, objForm);
+        if (!string.IsNullOrEmpty(nameSpace) && graphObject.og.type.Contains(nameSpace))
+            WriteQuery("me/objects/" + nameSpace + ":" + typeName, OnCreateUserObject, objForm);
         else
-            WriteQuery("me/objects/" + data, OnCreateUserObject, objForm);
+            WriteQuery("me/objects/" + typeName, OnCreateUserObject, objForm);
     }
 
     public void CreateAppObject(object objInGraphAPI)
     {
         lastObject = objInGraphAPI;
-        BaseObject og = objInGraphAPI as BaseObject;
+        BaseObject graphObject = objInGraphAPI as BaseObject;
         Dictionary<string, string> objForm = new Dictionary<string, string>();
-        string data = objInGraphAPI.GetType().Name;
+        string typeName = objInGraphAPI.GetType().Name;
         string dataStr = JsonUtility.ToJson(objInGraphAPI);
 
 
         objForm.Add("object", dataStr);
-        if (!string.IsNullOrEmpty(nameSpace) && og.og.type.Contains(nameSpace))
+        if (!string.IsNullOrEmpty(nameSpace) && graphObject.og.type.Contains(nameSpace))
         {
-            WriteQuery("app/objects/" + nameSpace + ":" + data, OnCreateAppObject, objForm);
+            WriteQuery("app/objects/" + nameSpace + ":" + typeName, OnCreateAppObject, objForm);
         }
         else
         {
             // Non-namespaced app objects are posted under the app id rather than "app".
-            WriteQuery(FB.AppId + "/objects/" + data, OnCreateAppObject, objForm);
+            WriteQuery(FB.AppId + "/objects/" + typeName, OnCreateAppObject, objForm);
         }
     }
 
@@ -703,11 +703,11 @@ public class FacebookAPI : MonoBehaviour
     public void UpdateUserObject(object objInGraphAPI)
     {
         lastObject = objInGraphAPI;
-        BaseObject og = lastObject as BaseObject;
+        BaseObject graphObject = lastObject as BaseObject;
         Dictionary<string, string> objForm = new Dictionary<string, string>();
         string dataStr = JsonUtility.ToJson(objInGraphAPI);
         objForm.Add("object", dataStr);
-        WriteQuery(og.og.ID, OnUpdateUserObject, objForm);
+        WriteQuery(graphObject.og.ID, OnUpdateUserObject, objForm);
     }
 
     /// <summary>
@@ -717,13 +717,13 @@ public class FacebookAPI : MonoBehaviour
     public void UpdateAppObject(string ID, object objInGraphAPI)
     {
         lastObject = objInGraphAPI;
-        BaseObject og = lastObject as BaseObject;
-        og.og.ID = ID;
+        BaseObject graphObject = lastObject as BaseObject;
+        graphObject.og.ID = ID;
         Dictionary<string, string> objForm = new Dictionary<string, string>();
         string dataStr = JsonUtility.ToJson(objInGraphAPI);
         objForm.Add("object", dataStr);
 
-        WriteQuery(og.og.ID, OnUpdateAppObject, objForm);
+        WriteQuery(graphObject.og.ID, OnUpdateAppObject, objForm);
     }
 
     public void RemoveUserObject(string objectId)
@@ -756,8 +756,8 @@ public class FacebookAPI : MonoBehaviour
     {
         Dictionary<string, string> objForm = new Dictionary<string, string>();
         bool isCustom = !string.IsNullOrEmpty(nameSpace) && ObjectType.Contains(nameSpace);
-        string data = isCustom ? ObjectType.Replace(nameSpace + ":", string.Empty) : ObjectType;
-        objForm.Add(data, URL);
+        string formKey = isCustom ? ObjectType.Replace(nameSpace + ":", string.Empty) : ObjectType;
+        objForm.Add(formKey, URL);
 
         string pathPost = string.Empty;
 
@@ -779,18 +779,18 @@ public class FacebookAPI : MonoBehaviour
     public void GenerateUserObjectWithAction(string userID, string action, object objInGraphAPI)
     {
         lastObject = objInGraphAPI;
-        BaseObject og = objInGraphAPI as BaseObject;
+        BaseObject graphObject = objInGraphAPI as BaseObject;
         Dictionary<string, string> objForm = new Dictionary<string, string>();
-        string data = objInGraphAPI.GetType().Name;
+        string typeName = objInGraphAPI.GetType().Name;
         // The class name never contains ':', so this replace only matters if nameSpace plus ':'
         // occurs in it. The form key is normally just the class name.
-        string dataProcess = data.Replace(nameSpace + ":", string.Empty);
+        string formKey = typeName.Replace(nameSpace + ":", string.Empty);
         string dataStr = JsonUtility.ToJson(objInGraphAPI);
 
-        objForm.Add(dataProcess, dataStr);
+        objForm.Add(formKey, dataStr);
         string pathPost = string.Empty;
 
-        if (!string.IsNullOrEmpty(nameSpace) && og.og.type.Contains(nameSpace))
+        if (!string.IsNullOrEmpty(nameSpace) && graphObject.og.type.Contains(nameSpace))
             pathPost = "/" + userID + "/" + nameSpace + ":" + action;
         else
             pathPost = "/" + userID + "/" + action;
@@ -936,8 +936,8 @@ public class FacebookAPI : MonoBehaviour
             // JsonUtility maps JSON keys to field names, and "object" is a C# keyword, so every
             // "object" substring is renamed to "obj" first. This renames values as well as keys,
             // so message text containing "object" comes back changed.
-            string text = result.RawResult.Replace("object", "obj");
-            RequestRespose resp = JsonUtility.FromJson<RequestRespose>(text);
+            string json = result.RawResult.Replace("object", "obj");
+            RequestRespose resp = JsonUtility.FromJson<RequestRespose>(json);
             data.userRequests = resp.data;
             RaiseRefreshCallback(QUERY_TYPE.READ_REQUESTS);
         }
@@ -1255,8 +1255,8 @@ public class FacebookAPI : MonoBehaviour
             // Same renaming trick as the request reader: "namespace" is a C# keyword, so the key
             // is rewritten to "nameSpace" before JsonUtility parses it. Any value text containing
             // "namespace" is rewritten too.
-            string parse = Result.RawResult.Replace("namespace", "nameSpace");
-            ScoreResponse resp = JsonUtility.FromJson<ScoreResponse>(parse);
+            string json = Result.RawResult.Replace("namespace", "nameSpace");
+            ScoreResponse resp = JsonUtility.FromJson<ScoreResponse>(json);
             data.AllScores = resp.data;
             RaiseRefreshCallback(QUERY_TYPE.APP_SCORE_READ);
         }
