@@ -52,16 +52,16 @@ public class FacebookAPI : MonoBehaviour
     }
 
     public delegate void FaceBookAPIDelegate();
-    public delegate void FaceBookAPIDelegate0Param(FacebookAPI api);
-    public delegate void FaceBookAPIDelegate1Param(QUERY_TYPE type, FacebookAPI api, FacebookGameData data);
+    public delegate void FacebookAPIStateDelegate(FacebookAPI api);
+    public delegate void FacebookAPIRefreshDelegate(QUERY_TYPE type, FacebookAPI api, FacebookGameData data);
     public delegate void FacebookAPIErrorDelegate(FacebookAPI api, string error);
 
-    public event FaceBookAPIDelegate0Param OnTryLog;
-    public event FaceBookAPIDelegate0Param OnLogged;
-    public event FaceBookAPIDelegate0Param OnLoggOut;
-    public event FaceBookAPIDelegate0Param OnSignIn;
-    public event FaceBookAPIDelegate0Param OnCancelIn;
-    public event FaceBookAPIDelegate1Param OnRefreshData;
+    public event FacebookAPIStateDelegate OnTryLog;
+    public event FacebookAPIStateDelegate OnLogged;
+    public event FacebookAPIStateDelegate OnLoggOut;
+    public event FacebookAPIStateDelegate OnSignIn;
+    public event FacebookAPIStateDelegate OnCancelIn;
+    public event FacebookAPIRefreshDelegate OnRefreshData;
     public event FacebookAPIErrorDelegate OnError;
 
 
