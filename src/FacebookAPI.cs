@@ -265,25 +265,25 @@ public class FacebookAPI : MonoBehaviour
         AccessToken token = AccessToken.CurrentAccessToken;
         if (token != null && token.Permissions.Contains("publish_actions"))
         {
-            StartCoroutine(WritePermisionForVideoCoroutine(null));
+            StartCoroutine(UploadVideoCoroutine(null));
         }
         else
         {
             List<string> perms = new List<string>();
             perms.Add("publish_actions");
-            FB.LogInWithPublishPermissions(perms, WritePermisionForVideo);
+            FB.LogInWithPublishPermissions(perms, OnVideoPublishPermission);
         }
     }
-    void WritePermisionForVideo(IResult result)
+    void OnVideoPublishPermission(IResult result)
     {
-        StartCoroutine(WritePermisionForVideoCoroutine(result));
+        StartCoroutine(UploadVideoCoroutine(result));
     }
 
     /// <summary>
     /// Loads the file through WWW, so VideoFileName must be a URL the WWW class accepts, such as a
     /// file URL for local files. It uses the file name stored by the last UploadVideo call.
     /// </summary>
-    IEnumerator WritePermisionForVideoCoroutine(IResult result)
+    IEnumerator UploadVideoCoroutine(IResult result)
     {
         WWW video = new WWW(VideoFileName);
 
