@@ -125,14 +125,14 @@ public class FacebookAPI : MonoBehaviour
         // confirms actual connectivity, with a 10 second timeout.
         if (Application.internetReachability != NetworkReachability.NotReachable)
         {
-            UnityWebRequest Ping = UnityWebRequest.Get("http://www.google.es");
-            Ping.timeout = 10;
+            UnityWebRequest probe = UnityWebRequest.Get("http://www.google.es");
+            probe.timeout = 10;
 
-            yield return Ping.Send();
-            if (string.IsNullOrEmpty(Ping.error))
+            yield return probe.Send();
+            if (string.IsNullOrEmpty(probe.error))
                 Connected = true;
 
-            Ping.Dispose();
+            probe.Dispose();
         }
 
         // Any connectivity failure logs the player out so the state seen by callers matches the
