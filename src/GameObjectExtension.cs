@@ -4,11 +4,6 @@ public static class GameObjectExtension
 {
     public static void ReloadShader(this GameObject obj)
     {
-        if(obj == null)
-        {
-            int i = 0;
-            i++;
-        }
         // A null object is not stopped here, so this call will throw.
         Renderer[] renderers = obj.GetComponentsInChildren<Renderer>();
 

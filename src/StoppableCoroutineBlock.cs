@@ -51,7 +51,6 @@ public class StoppableCoroutineBlock : List<StoppableCoroutineMono>
         }
         if(OnStart!=null)
 			OnStart(userObject);
-        this.mono = mono;
         // The OnFinish value is captured here, so reassigning it later does not affect a block
         // that is already running.
         IEnumerator generator = (type == BLOCKTYPE.SECUENCIAL) ? RunCoroutineSecuencial(OnFinish) : RunCoroutineParallel(OnFinish);
