@@ -109,11 +109,11 @@ public class EditPlayer : UIScreen {
 	{
         // Each bar gets its own copy of its material so setting _Range on one bar leaves the
         // others and the shared asset unchanged.
-        ChasisSliderExMat = Instantiate(ChasisSliderEx.material) as Material;
-        CapoSliderExMat = Instantiate(CapoSliderEx.material) as Material;
-        ParachoquesSliderExMat = Instantiate(ParachoquesSliderEx.material) as Material;
-        EscapeSliderExMat = Instantiate(EscapeSliderEx.material) as Material;
-        CristalSliderExMat = Instantiate(CristalSliderEx.material) as Material;
+        ChasisSliderExMat = Instantiate(ChasisSliderEx.material);
+        CapoSliderExMat = Instantiate(CapoSliderEx.material);
+        ParachoquesSliderExMat = Instantiate(ParachoquesSliderEx.material);
+        EscapeSliderExMat = Instantiate(EscapeSliderEx.material);
+        CristalSliderExMat = Instantiate(CristalSliderEx.material);
 
         ChasisSliderEx.material = ChasisSliderExMat;
         CapoSliderEx.material = CapoSliderExMat;

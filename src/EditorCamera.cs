@@ -61,7 +61,7 @@ public partial class EditorCamera : MonoBehaviour {
     void OnChangeTarget(Transform t, bool teleport = true) {
         if (teleport) {
             // Places the camera at the offset, 3 units behind and 5 above the target.
-            transform.position = t.transform.position + (Vector3)offset - 3f * t.transform.forward + 5 * t.transform.up;
+            transform.position = t.transform.position + offset - 3f * t.transform.forward + 5 * t.transform.up;
         }
 
         if (ChangeOrientation) {
@@ -87,7 +87,7 @@ public partial class EditorCamera : MonoBehaviour {
             OnChangeTarget(t, true);
         }
 
-        Vector3 tgtOff = t.transform.TransformDirection((Vector3)offset);
+        Vector3 tgtOff = t.transform.TransformDirection(offset);
         // Closes 3 or 2 times fixedDeltaTime of the gap per step. For a car at 0.02 that is 6%.
         transform.position = Vector3.Lerp(transform.position, t.transform.position + tgtOff, ((target != null) ? 3f * Time.fixedDeltaTime : 2f * Time.fixedDeltaTime));
         if (ChangeOrientation) {
@@ -131,7 +131,7 @@ public partial class EditorCamera : MonoBehaviour {
                 return;
             }
 
-            Vector3 tgtOff = target.transform.TransformDirection((Vector3)offset);
+            Vector3 tgtOff = target.transform.TransformDirection(offset);
             transform.position = Vector3.Lerp(transform.position, target.transform.position + tgtOff, ((target != null) ? 3f * Time.fixedDeltaTime : 2f * Time.fixedDeltaTime));
 
             Quaternion q = Quaternion.LookRotation(target.transform.position + Vector3.up * 1f - transform.position, target.up);

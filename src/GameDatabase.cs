@@ -42,7 +42,7 @@ public class GameDatabase : MonoBehaviour {
 		}
 		// Ratio of earned stars to the maximum of three per circuit, e.g. 9 stars over 5 circuits
 		// gives 9 / 15 = 0.6. With no circuits this is 0 / 0, which is NaN.
-		return(float)starsUnlocked / (float)totalStar;
+		return(float)starsUnlocked / totalStar;
 	}
 
 	public  static GameDatabase Singleton

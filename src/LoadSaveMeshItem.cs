@@ -21,7 +21,7 @@ public class LoadSaveMeshItem : MonoBehaviour {
         {
             // Instantiate makes a copy, so later vertex edits on the live mesh do not change the
             // stored original.
-            OriginalMesh = (Mesh)Instantiate(GetComponent<MeshFilter>().mesh);
+            OriginalMesh = Instantiate(GetComponent<MeshFilter>().mesh);
             this.SaveOriginal = false;
         }        
     }
@@ -39,7 +39,7 @@ public class LoadSaveMeshItem : MonoBehaviour {
         // loading.
         if (SaveOriginal)
         {
-            OriginalMesh = (Mesh)Instantiate(GetComponent<MeshFilter>().mesh);
+            OriginalMesh = Instantiate(GetComponent<MeshFilter>().mesh);
             this.SaveOriginal = false;
         }
 

@@ -64,7 +64,7 @@ public class Settings : UIScreen
         if (MasterGroup != null)
         {
             MasterGroup.audioMixer.SetFloat("MasterVolume", volume);
-            setup.data.Settings.MainVolume = (float)volume;
+            setup.data.Settings.MainVolume = volume;
 
         }
     }
@@ -75,7 +75,7 @@ public class Settings : UIScreen
         if (MasterGroup != null)
         {
             MasterGroup.audioMixer.SetFloat("FXVolume", volume);
-            setup.data.Settings.FXVolume = (float)volume;
+            setup.data.Settings.FXVolume = volume;
 
         }
     }
@@ -87,7 +87,7 @@ public class Settings : UIScreen
         if (MasterGroup != null)
         {
             MasterGroup.audioMixer.SetFloat("MusicVolume", volume);
-            setup.data.Settings.MusicVolume = (float)volume;
+            setup.data.Settings.MusicVolume = volume;
 
         }
     }
@@ -167,7 +167,7 @@ public class Settings : UIScreen
         // Italian 2, English 3; any other language falls to 4.
         Language.value = setup.data.Settings.language == SystemLanguage.Spanish ? 0 : setup.data.Settings.language == SystemLanguage.German ? 1 : setup.data.Settings.language == SystemLanguage.Italian ? 2 : setup.data.Settings.language == SystemLanguage.English ? 3 : 4;
         languageText.text = setup.data.Settings.language == SystemLanguage.Spanish ? "Español" : setup.data.Settings.language == SystemLanguage.German ? "Deutsch" : setup.data.Settings.language == SystemLanguage.Italian ? "Italiano" : setup.data.Settings.language == SystemLanguage.English ? "English" : "Française";
-        Quality.value = (float)setup.data.Settings.GameQuality;
+        Quality.value = setup.data.Settings.GameQuality;
         BatterySave.isOn = setup.data.Settings.BatterySave;
 
     }
@@ -244,7 +244,7 @@ public class Settings : UIScreen
     {
         if (Quality != null)
         {
-            ((Text)Quality.transform.GetComponentInChildren<Text>()).text = LocalizationMgr.GetLocalizatedKey("QUALITY");
+            Quality.transform.GetComponentInChildren<Text>().text = LocalizationMgr.GetLocalizatedKey("QUALITY");
         }
     }
     /// <summary>
@@ -268,7 +268,7 @@ public class Settings : UIScreen
     }
     public void SetStereoscopicDistance(float value)
     {
-        setup.data.Settings.StereoscopicDistance = (float)value;
+        setup.data.Settings.StereoscopicDistance = value;
         setup.Save();
     }
     public void SetGameQuality(float value)
