@@ -107,8 +107,6 @@ public class CircuitSelection : UIScreen
 
     private void PrepareScroll()
     {
-        Vector3 position = Vector3.zero;
-
         // Resets vertical scroll to where it was at Awake, keeping the current x and z.
         ScrollParent.transform.position =new Vector3(ScrollParent.position.x,this.InitialPosition.y,ScrollParent.position.z);
         this.Items.Clear();

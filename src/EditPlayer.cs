@@ -589,16 +589,14 @@ public class EditPlayer : UIScreen {
 
 			if (isCar)
 			{
-				Animator LastAnimator = go.GetComponentInChildren<Animator>();
-				LastAnimatorCar = LastAnimator;
+				LastAnimatorCar = go.GetComponentInChildren<Animator>();
 				// Car prefabs face away by default; -225 degrees turns them three-quarters toward
 				// the camera.
 				go.transform.localRotation = Quaternion.Euler (0, -180 - 45, 0);
             }
 			else
 			{
-				Animator LastAnimator = go.GetComponentInChildren<Animator>();
-				LastAnimatorPlayer = LastAnimator;
+				LastAnimatorPlayer = go.GetComponentInChildren<Animator>();
 				go.transform.localRotation = Quaternion.identity;
 			}
 			

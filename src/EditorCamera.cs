@@ -184,7 +184,6 @@ public partial class EditorCamera : MonoBehaviour {
             target = drivers[index];
         }
         if(target != null) {
-            AutomaticDriver d = target.GetComponent<AutomaticDriver>();
             // Control is reassigned even when the target did not change.
             control.AssignDriver(target.GetComponent<AutomaticDriver>(), false);
             ChangeOrientation = true;

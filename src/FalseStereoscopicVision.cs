@@ -200,8 +200,7 @@ public class FalseStereoscopicVision : MonoBehaviour
             Materials[matIndex].mainTexture = RenderTextures[0];
 
             GameObject p = GameObject.CreatePrimitive (PrimitiveType.Quad);
-			Collider c = p.GetComponent<Collider>();
-			Destroy (c);
+			Destroy (p.GetComponent<Collider>());
 			RenderPlanes.Add (p);
 			AdjustPlaneToCamera (UICamera2, RenderPlanes [matIndex]);
 

@@ -55,9 +55,7 @@ public class LoadSaveCar : MonoBehaviour
     public string GetPath()
     {
         // An empty CarName places files directly in a folder one level below persistentDataPath.
-        var path = Application.persistentDataPath + "/" + CarName + "/";
-
-        return path;
+        return Application.persistentDataPath + "/" + CarName + "/";
     }
 
     public void LoadFromString(string file)
@@ -68,7 +66,6 @@ public class LoadSaveCar : MonoBehaviour
 
             foreach (var item in items)
             {
-                var name = item.name.ToLower();
                 // A part with no saved element (not a deformable) has no damage.
                 var element = SerializedDamage.GetElementDamage(item.name.ToLower());
                 var damage = element != null ? element.damage : 0;

@@ -79,11 +79,8 @@ public class LoadSaveMeshItem : MonoBehaviour {
 
     public IEnumerator MorphingToOriginal(System.Object obj, Callback onFinish, Image slider)
     {
-        Mesh mesh = GetComponent<MeshFilter>().mesh;
-        Mesh originalMesh = OriginalMesh;
-
         // OriginalMesh must already be set by SaveOriginal, or this is null.
-        yield return StartCoroutine(Morphing(new List<Vector3>(originalMesh.vertices), slider));
+        yield return StartCoroutine(Morphing(new List<Vector3>(OriginalMesh.vertices), slider));
 
         if (onFinish != null)
         {

@@ -49,8 +49,7 @@ void Update () {
         else if (Input.GetMouseButton(0) && dragging)
         {
             // Force is half the horizontal mouse movement this frame, clamped to ±maxForce.
-            float newForce = (Input.mousePosition.x - lastMouse) * 0.5f;
-            force = newForce;
+            force = (Input.mousePosition.x - lastMouse) * 0.5f;
             force = Mathf.Clamp(force, -maxForce, maxForce);
         }
         else if (Input.GetMouseButtonUp(0) && dragging)

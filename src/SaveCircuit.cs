@@ -58,12 +58,9 @@ public class SaveCircuit
             // whitespace, and a lone "\r" entry is skipped below. A final newline yields an empty
             // last entry.
             string[] ids = file.Split('\n');
-            SceneTrack lastTrack = null;
             int count = 0;
-            int kk = 0;
             foreach (string id in ids)
             {
-                kk++;
                 // The first entry is always the ambient id. A non-numeric value makes int.Parse
                 // throw.
                 if (count == 0)

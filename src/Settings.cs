@@ -139,12 +139,10 @@ public class Settings : UIScreen
     }
 
     /// <summary>
-    /// Turns a highlight into a synthetic click on the highlighted button; the index lookup result
-    /// is not used.
+    /// Turns a highlight into a synthetic click on the highlighted button.
     /// </summary>
     void HighLighted_OnHighLightedEvt(OnHighLighted mgr, GameObject button)
     {
-        int index = highlightedList.IndexOf(mgr);
         PointerEventData pbd = new PointerEventData(EventSystem.current);
         ExecuteEvents.Execute<IPointerClickHandler>(button.gameObject, pbd, ExecuteEvents.pointerClickHandler);
     }

@@ -52,8 +52,7 @@ public class CircuitsData
     {
         if (PlayerPrefs.HasKey(Name + "_Stars"))
         {
-            int myStars = PlayerPrefs.GetInt(Name + "_Stars");
-            return myStars;
+            return PlayerPrefs.GetInt(Name + "_Stars");
         }
 
         return 0;
@@ -89,9 +88,7 @@ public class CircuitsData
 
     public string GetFormatedBestLapString()
     {
-        float bestLap = GetBestLap();
-
-        return GetFormatedTime(bestLap);        
+        return GetFormatedTime(GetBestLap());
     }
 
     public static string GetFormatedTime(float time)
@@ -101,18 +98,13 @@ public class CircuitsData
             return "00:00:00";
         }
 
-        TimeSpan timespan = new TimeSpan();
-        string formatedTime = string.Empty;
-
-        timespan = TimeSpan.FromSeconds(time);
+        TimeSpan timespan = TimeSpan.FromSeconds(time);
 
         // Minutes, seconds and hundredths, the three fields of the placeholder above.
-        formatedTime = string.Format("{0:D2}:{1:D2}:{2:D2}",
+        return string.Format("{0:D2}:{1:D2}:{2:D2}",
             timespan.Minutes,
             timespan.Seconds,
             timespan.Milliseconds / 10);
-
-        return formatedTime;
     }
 }
 
