@@ -636,7 +636,7 @@ public class EditPlayer : UIScreen {
 			}
 
 			// Show
-			go.transform.localScale = new Vector3(0f, 0f, 0f);
+			go.transform.localScale = Vector3.zero;
             if (isCar)
                 OnShowCar(go);
 			value = 0f;

@@ -134,7 +134,7 @@ public partial class EditorCamera : MonoBehaviour {
             Vector3 tgtOff = target.transform.TransformDirection(offset);
             transform.position = Vector3.Lerp(transform.position, target.transform.position + tgtOff, ((target != null) ? 3f * Time.fixedDeltaTime : 2f * Time.fixedDeltaTime));
 
-            Quaternion q = Quaternion.LookRotation(target.transform.position + Vector3.up * 1f - transform.position, target.up);
+            Quaternion q = Quaternion.LookRotation(target.transform.position + Vector3.up - transform.position, target.up);
             transform.rotation = Quaternion.Slerp(transform.rotation, q, 2f * Time.deltaTime * factor);
 
         } else {

@@ -99,7 +99,7 @@ public class LoadSaveMeshItem : MonoBehaviour {
 
         do
         {
-            time += 1 * Time.deltaTime;
+            time += Time.deltaTime;
             // Prevent overshooting
             time = Mathf.Clamp01(time);
             slider.material.SetFloat("_Range", Mathf.Lerp(initialValue, 0, time));
