@@ -114,52 +114,52 @@ public class CircuitSelection : UIScreen
         WorldData myWorld = this.WorldData[GameSetup.Singleton.data.GameInfo.SelectedWorld];
         foreach (CircuitsData circuit in myWorld.levels)
         {
-            GameObject temp = GameObject.Instantiate(ToInstantiate).gameObject;
+            GameObject entry = GameObject.Instantiate(ToInstantiate).gameObject;
 
-            Button button = temp.GetComponentInChildren<Button>();
+            Button button = entry.GetComponentInChildren<Button>();
 
             this.ButtonOrder.Add(button);
-            temp.name = circuit.Name;
+            entry.name = circuit.Name;
 
-            temp.transform.SetParent(ScrollParent.transform);
+            entry.transform.SetParent(ScrollParent.transform);
 
-            temp.transform.localPosition = Vector3.zero;
+            entry.transform.localPosition = Vector3.zero;
 
 
-            var si = temp.GetComponent<CircuitItem>();
-            this.Items.Add(button, si);
+            var item = entry.GetComponent<CircuitItem>();
+            this.Items.Add(button, item);
             // Built-in circuit names are localization keys; user circuit names are shown as typed.
             if (myWorld.Name != "User Circuits")
             {
-                si.Title.text = LocalizationMgr.Singleton.GetLocalizatedKey(temp.name).ToUpper();
+                item.Title.text = LocalizationMgr.Singleton.GetLocalizatedKey(entry.name).ToUpper();
             }
             else
             {
-                si.Title.text = temp.name;
+                item.Title.text = entry.name;
             }
 
             // The game mode line shows only for unlocked built-in circuits outside multiplayer;
             // otherwise it is hidden.
             if (!GameSetup.MultiplayerMode && circuit.myWorld.GetStarsInWorld() >= circuit.StarsToUnblock && myWorld.Name != "User Circuits")
             {
-                si.Description.text = LocalizationMgr.Singleton.GetLocalizatedKey(circuit.GameMode.ToString());
+                item.Description.text = LocalizationMgr.Singleton.GetLocalizatedKey(circuit.GameMode.ToString());
         
             }
             else
             {
-                si.Description.gameObject.SetActive(false);
+                item.Description.gameObject.SetActive(false);
             }
 
-            si.SetNeedStars(circuit.StarsToUnblock);
+            item.SetNeedStars(circuit.StarsToUnblock);
 
 
-            si.SetReward(circuit.Reward);
-            si.SetNumberStars(circuit.GetStarsInLevel());
-            si.SetBestTime(circuit.GetFormatedBestLapString());
+            item.SetReward(circuit.Reward);
+            item.SetNumberStars(circuit.GetStarsInLevel());
+            item.SetBestTime(circuit.GetFormatedBestLapString());
 
-            si.SetAsUnBlocked(circuit.myWorld.GetStarsInWorld() >= circuit.StarsToUnblock );
+            item.SetAsUnBlocked(circuit.myWorld.GetStarsInWorld() >= circuit.StarsToUnblock );
 
-            Button bin = si.bin;
+            Button bin = item.bin;
 
             // The delete button shows only in the user circuits world.
             bin.gameObject.SetActive(GameSetup.Singleton.data.GameInfo.SelectedWorld == "User Circuits");
@@ -168,11 +168,11 @@ public class CircuitSelection : UIScreen
             if ( !string.IsNullOrEmpty(circuit.IconPath) )
             {
               
-                    StartCoroutine(WorldSelection.LoadImage(circuit.IconPath, si.PhotoImage));
+                    StartCoroutine(WorldSelection.LoadImage(circuit.IconPath, item.PhotoImage));
             }
             else
             {
-                StartCoroutine(WorldSelection.LoadImage("Icons/BuilderIcon", si.PhotoImage));
+                StartCoroutine(WorldSelection.LoadImage("Icons/BuilderIcon", item.PhotoImage));
             }
 
             // Each lambda captures its own button, because the variable is declared inside the
@@ -196,7 +196,7 @@ public class CircuitSelection : UIScreen
             // The index is keyed by game mode plus world, so each combination remembers its own
             // last circuit.
             int index = PlayerPrefs.GetInt(GameSetup.GameMode.ToString() + GameSetup.Singleton.data.GameInfo.SelectedWorld + "_Index", 0);
-            ScrollRect sr = GameObject.FindObjectOfType<ScrollRect>();
+            ScrollRect scrollRect = GameObject.FindObjectOfType<ScrollRect>();
 
         
             // Scrolls to the circuit after the last one played, when there is one; for example, a
@@ -210,9 +210,9 @@ public class CircuitSelection : UIScreen
 
             if (index < ButtonOrder.Count)
             {
-                var buttonPosition = sr.GetSnapToPositionToBringChildIntoView(ButtonOrder[index].transform.parent.GetComponent<RectTransform>());
+                var buttonPosition = scrollRect.GetSnapToPositionToBringChildIntoView(ButtonOrder[index].transform.parent.GetComponent<RectTransform>());
                 // Only x is kept, so the list is assumed to scroll horizontally.
-                sr.content.localPosition = new Vector3(buttonPosition.x, 0, 0);
+                scrollRect.content.localPosition = new Vector3(buttonPosition.x, 0, 0);
             }
 
             first = false;
@@ -223,16 +223,16 @@ public class CircuitSelection : UIScreen
     }
     private void OnClickBinButton(Button button)
     {
-        CircuitItem circuit = Items[button];
+        CircuitItem item = Items[button];
         WorldData myWorld = GameDatabase.Singleton.WorldsDictionary["User Circuits"];
-        foreach (CircuitsData csc in myWorld.levels)
+        foreach (CircuitsData circuitData in myWorld.levels)
         {
             // The circuit is matched by a case-insensitive title comparison, so the first stored
             // circuit with a matching name is the one removed.
-            if (csc.Name.ToLower() == circuit.Title.text.ToLower())
+            if (circuitData.Name.ToLower() == item.Title.text.ToLower())
             {
                 ButtonOrder.Remove(button);
-                GameDatabase.Singleton.RemoveUserCircuit(csc);
+                GameDatabase.Singleton.RemoveUserCircuit(circuitData);
                 // The button's parent is the instantiated item, so the whole entry is destroyed.
                 Destroy(button.transform.parent.gameObject);
                 return;

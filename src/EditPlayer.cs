@@ -411,18 +411,18 @@ public class EditPlayer : UIScreen {
 
 	public void OnFixItem(string itemName)
 	{
-		int p = GetPrize(itemName);
+		int price = GetPrize(itemName);
 
 		// Not enough money means nothing is charged and the button stays as it is. An unknown name
 		// gives a price of -1, which always passes this check.
-		if (p > UserInventory.Singleton.InventoryData.VirtualMoney)
+		if (price > UserInventory.Singleton.InventoryData.VirtualMoney)
 			return;
 
 		OnClick (itemName);
 
 		// Money is taken and saved before the part is restored, so a failed morph still costs the
 		// price.
-		UserInventory.Singleton.InventoryData.VirtualMoney -= p;
+		UserInventory.Singleton.InventoryData.VirtualMoney -= price;
 		UserInventory.Singleton.Save ();
 
 		foreach (var item in loadSave.items)
@@ -431,8 +431,8 @@ public class EditPlayer : UIScreen {
             // must be lower case to match.
             if (item.name.ToLower() == itemName)
 			{
-				var d = loadSave.SerializedDamage.GetElementDamage(itemName);
-				d.damage = 0;
+				var element = loadSave.SerializedDamage.GetElementDamage(itemName);
+				element.damage = 0;
 
 				// Parts that are fully broken are hidden; they come back wearing the last painted
 				// skin, apart from particle renderers.
@@ -603,25 +603,25 @@ public class EditPlayer : UIScreen {
 			
 			// The animator controller is picked per driver and car pair, named "<driver>_<car>"
 			// under Prefabs/Animations.
-			string pm = Path.GetFileNameWithoutExtension(GameDatabase.Singleton.Players[CurrentModelId].PrefabPath);
-			string pg = Path.GetFileNameWithoutExtension(Cars[CurrentCarId].PrefabPath);
-			string s = "Prefabs/Animations/" + pm + "_" + pg;
+			string driverName = Path.GetFileNameWithoutExtension(GameDatabase.Singleton.Players[CurrentModelId].PrefabPath);
+			string carName = Path.GetFileNameWithoutExtension(Cars[CurrentCarId].PrefabPath);
+			string controllerPath = "Prefabs/Animations/" + driverName + "_" + carName;
 			
 			if (LastAnimatorPlayer != null)
 			{
-				ResourceRequest animationsRequest = Resources.LoadAsync<RuntimeAnimatorController>(s);
+				ResourceRequest animationsRequest = Resources.LoadAsync<RuntimeAnimatorController>(controllerPath);
 				
 				while(!animationsRequest.isDone)
 					yield return null;
 				
 				if (animationsRequest.asset != null)
 				{
-					RuntimeAnimatorController rac = animationsRequest.asset as RuntimeAnimatorController;
+					RuntimeAnimatorController controller = animationsRequest.asset as RuntimeAnimatorController;
 					
-					Animator a = LastAnimatorPlayer.GetComponentInChildren<Animator>();
+					Animator animator = LastAnimatorPlayer.GetComponentInChildren<Animator>();
 					
-					a.runtimeAnimatorController = rac;
-                    Debug.Log("Set in:" + a.gameObject.name + " filename");
+					animator.runtimeAnimatorController = controller;
+                    Debug.Log("Set in:" + animator.gameObject.name + " filename");
                     // Stops the previous one-second ChangeAnimationState loop so that only one
                     // loop runs after a reload.
                     CancelInvoke();
@@ -630,7 +630,7 @@ public class EditPlayer : UIScreen {
 				}
 				else
 				{
-					Debug.Log("Error loading:" + s);
+					Debug.Log("Error loading:" + controllerPath);
 				}
 				
 			}
@@ -750,13 +750,13 @@ public class EditPlayer : UIScreen {
 
 	public void PaintCar(Transform car, CarPaintData data)
 	{
-        Transform dad = null;
+        Transform driverParent = null;
 
         // The driver is detached while renderers are gathered so the car's paint never reaches the
         // driver's materials, then put back under the same parent.
         if (lastLoadedPlayer != null)
         {
-            dad = lastLoadedPlayer.transform.parent;
+            driverParent = lastLoadedPlayer.transform.parent;
             lastLoadedPlayer.transform.parent = null;
         }
 
@@ -764,7 +764,7 @@ public class EditPlayer : UIScreen {
 
         if (lastLoadedPlayer != null)
         {
-            lastLoadedPlayer.transform.parent = dad;
+            lastLoadedPlayer.transform.parent = driverParent;
         }
 
         Texture2D Source = mainTexture;
@@ -824,18 +824,18 @@ public class EditPlayer : UIScreen {
 
 	void ManageParticles(bool active)
 	{
-		foreach (ParticleSystem SomeParticle in particles)
+		foreach (ParticleSystem particle in particles)
         {
-            if (SomeParticle == null)
+            if (particle == null)
                 continue;
             
-        	if (!SomeParticle.isPlaying && active)
+        	if (!particle.isPlaying && active)
         	{
-        		SomeParticle.Play();
+        		particle.Play();
         	}
         	
-        	ParticleSystem.MainModule main = SomeParticle.main;
-            var jets = SomeParticle.GetComponent<ParticleSystemRenderer>();
+        	ParticleSystem.MainModule main = particle.main;
+            var jets = particle.GetComponent<ParticleSystemRenderer>();
             jets.material.mainTexture = ParticlesTexture;
             // Turning loop off lets a playing system run out on its own rather than stopping it at
             // once.
@@ -873,19 +873,19 @@ public class EditPlayer : UIScreen {
             // Values 0 and 1 of 0..11 turn turbo off, so turbo is on about 10 times in 12.
             LastAnimatorPlayer.SetBool ("UsingTurbo", ((Random.Range(0, 12) < 2) ? false : true));
             
-            bool j = LastAnimatorPlayer.GetBool("Jumping");
+            bool jumping = LastAnimatorPlayer.GetBool("Jumping");
 
             // Called about once per second, so a jump ends on the second call after counter was
             // reset.
-            if (j && counter == 2)
+            if (jumping && counter == 2)
             {
                 LastAnimatorPlayer.SetBool("Jumping", false);
             }
 
             if (counter == 8)
             {
-                bool r = (Random.Range(0, 5) < 1);
-                if (r)
+                bool breakCristal = (Random.Range(0, 5) < 1);
+                if (breakCristal)
                     LastAnimatorPlayer.SetTrigger("BreakCristal");
             }
             

@@ -27,9 +27,9 @@ public partial class EditorCamera : MonoBehaviour {
     void Awake() {
         control = FindObjectOfType<UserControl>();
         // Drivers are collected once, so ones spawned later are never cycled.
-        AutomaticDriver[] drs = FindObjectsOfType<AutomaticDriver>();
-        for(int j = 0; j < drs.Length; j++) {
-            drivers.Add(drs[j].transform);
+        AutomaticDriver[] automaticDrivers = FindObjectsOfType<AutomaticDriver>();
+        for(int j = 0; j < automaticDrivers.Length; j++) {
+            drivers.Add(automaticDrivers[j].transform);
         }
         cam = GetComponent<Camera>();
         creator = FindObjectOfType<SceneCreator>();
@@ -87,9 +87,9 @@ public partial class EditorCamera : MonoBehaviour {
             OnChangeTarget(t, true);
         }
 
-        Vector3 tgtOff = t.transform.TransformDirection(offset);
+        Vector3 targetOffset = t.transform.TransformDirection(offset);
         // Closes 3 or 2 times fixedDeltaTime of the gap per step. For a car at 0.02 that is 6%.
-        transform.position = Vector3.Lerp(transform.position, t.transform.position + tgtOff, ((target != null) ? 3f * Time.fixedDeltaTime : 2f * Time.fixedDeltaTime));
+        transform.position = Vector3.Lerp(transform.position, t.transform.position + targetOffset, ((target != null) ? 3f * Time.fixedDeltaTime : 2f * Time.fixedDeltaTime));
         if (ChangeOrientation) {
             if (target != null) {
                 cam.fieldOfView = Mathf.Lerp(cam.fieldOfView, fovWithTarget,
@@ -131,8 +131,8 @@ public partial class EditorCamera : MonoBehaviour {
                 return;
             }
 
-            Vector3 tgtOff = target.transform.TransformDirection(offset);
-            transform.position = Vector3.Lerp(transform.position, target.transform.position + tgtOff, ((target != null) ? 3f * Time.fixedDeltaTime : 2f * Time.fixedDeltaTime));
+            Vector3 targetOffset = target.transform.TransformDirection(offset);
+            transform.position = Vector3.Lerp(transform.position, target.transform.position + targetOffset, ((target != null) ? 3f * Time.fixedDeltaTime : 2f * Time.fixedDeltaTime));
 
             Quaternion q = Quaternion.LookRotation(target.transform.position + Vector3.up - transform.position, target.up);
             transform.rotation = Quaternion.Slerp(transform.rotation, q, 2f * Time.deltaTime * factor);

@@ -10,23 +10,23 @@ public class FalseStereiscopicVisionWatcher : MonoBehaviour {
     /// Compared each frame against the setting so that the stereoscopic component is toggled only
     /// when the glasses mode changes.
     /// </summary>
-    StereoscopicVision.STEREOSCOPIC_TYPE lastGlasesMode = StereoscopicVision.STEREOSCOPIC_TYPE.eye_magic;
+    StereoscopicVision.STEREOSCOPIC_TYPE lastGlassesMode = StereoscopicVision.STEREOSCOPIC_TYPE.eye_magic;
 	// Use this for initialization
 	void Start () {
         setup = FindObjectOfType<GameSetup>();
-        lastGlasesMode = setup.data.Settings.glassesMode;
+        lastGlassesMode = setup.data.Settings.glassesMode;
         falseStereoscopic.enabled = (setup.data.Settings.glassesMode == StereoscopicVision.STEREOSCOPIC_TYPE.eye_magic);
 	}
 	
 	// Update is called once per frame
 	void Update () {
-	    if(lastGlasesMode != setup.data.Settings.glassesMode)
+	    if(lastGlassesMode != setup.data.Settings.glassesMode)
         {
             // changed.
             falseStereoscopic.enabled = (setup.data.Settings.glassesMode == StereoscopicVision.STEREOSCOPIC_TYPE.eye_magic);
         }
 
-        lastGlasesMode = setup.data.Settings.glassesMode;
+        lastGlassesMode = setup.data.Settings.glassesMode;
             
     }
 }

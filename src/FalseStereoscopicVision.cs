@@ -80,10 +80,10 @@ public class FalseStereoscopicVision : MonoBehaviour
         Color oldColor = UICamera.backgroundColor;
         UICamera.clearFlags = CameraClearFlags.SolidColor;
         UICamera.backgroundColor = new Color(1, 1, 1, 0);
-        RenderTexture oldText = UICamera.targetTexture;
+        RenderTexture oldTarget = UICamera.targetTexture;
         UICamera.targetTexture = texture;
         UICamera.Render();
-        UICamera.targetTexture = oldText;
+        UICamera.targetTexture = oldTarget;
         UICamera.backgroundColor = oldColor;
         UICamera.clearFlags = oldFlagsLocal;
 
@@ -102,9 +102,9 @@ public class FalseStereoscopicVision : MonoBehaviour
         // below the copy.
         UICamera2 = Instantiate(UICamera);
         UICamera2.clearFlags = finalFlags;
-        FlareLayer fLayer = UICamera2.GetComponent<FlareLayer>();
-        if (fLayer != null)
-            Destroy(fLayer);
+        FlareLayer flareLayer = UICamera2.GetComponent<FlareLayer>();
+        if (flareLayer != null)
+            Destroy(flareLayer);
         UICamera2.gameObject.tag = "SCamera";
         UICamera2.transform.parent = UICamera.transform.parent;
         UICamera2.depth = UICamera.depth - 1;
@@ -186,7 +186,7 @@ public class FalseStereoscopicVision : MonoBehaviour
 		return new Material (shader) { name = name };
 	}
 
-	void SetupEyeMagic (RenderTexture text)
+	void SetupEyeMagic (RenderTexture texture)
 	{
 		// Builds two identical quads, one per eye, each showing the same left half of the
 		// interface texture.
@@ -218,7 +218,7 @@ public class FalseStereoscopicVision : MonoBehaviour
         RenderPlanes[0].transform.position = UICamera2.ViewportToWorldPoint(new Vector3(0.25f, 0.5f, Depth));
         RenderPlanes[1].transform.position = UICamera2.ViewportToWorldPoint(new Vector3(0.75f, 0.5f, Depth));
     }
-    void AdjustPlaneToCamera(Camera cam, GameObject Plane)
+    void AdjustPlaneToCamera(Camera cam, GameObject plane)
     {
         // The rotation is cleared while measuring so the view size is taken in camera space, then
         // restored.
@@ -230,11 +230,11 @@ public class FalseStereoscopicVision : MonoBehaviour
         Vector3 max = cam.ViewportToWorldPoint(new Vector3(1, 1, cam.nearClipPlane));
         Vector3 size = max - min;
         size.z = 1;
-        Plane.transform.parent = cam.transform;
+        plane.transform.parent = cam.transform;
 
-        Plane.transform.localScale = size;
+        plane.transform.localScale = size;
         // Placed just past the near plane so the quad is not clipped.
-        Plane.transform.localPosition = new Vector3(0, 0, cam.nearClipPlane + 0.001f);
+        plane.transform.localPosition = new Vector3(0, 0, cam.nearClipPlane + 0.001f);
 
         cam.transform.rotation = Quaternion.Euler(oldRot);
     }

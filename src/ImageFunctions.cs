@@ -43,7 +43,7 @@ public class ImageFunctions {
     }
 
     //This method pads the width of the image to a multiple of 16.
-    public void padWidth(Texture2D img1)
+    public void padWidth(Texture2D padded)
     {
         int l1, bpr;
         // Example: width 100 gives 100 % 16 = 4, so desiredRatio is 12 and 6 black columns go on
@@ -53,30 +53,30 @@ public class ImageFunctions {
         {
             for (bpr = 0; bpr < img.height; ++bpr)
             {
-                // The caller supplies img1 already sized for the padding, such as 112 wide for a
+                // The caller supplies the padded texture already sized, such as 112 wide for a
                 // 100-wide image. SetPixel changes only the CPU copy until Apply is called.
-                img1.SetPixel((int)(desiredRatio / 2.0f) + l1, bpr,
+                padded.SetPixel((int)(desiredRatio / 2.0f) + l1, bpr,
                                          img.GetPixel(l1, bpr));
             }
         }
 
-        for (l1 = 0; l1 < img1.height; ++l1)
+        for (l1 = 0; l1 < padded.height; ++l1)
         {
             for (bpr = 0; bpr < (int)(desiredRatio / 2.0f); ++bpr)
             {
-                img1.SetPixel(bpr, l1, Color.black);
+                padded.SetPixel(bpr, l1, Color.black);
             }
 
-            for (bpr = (int)(desiredRatio / 2.0f) + img.width; bpr < img1.width; ++bpr)
+            for (bpr = (int)(desiredRatio / 2.0f) + img.width; bpr < padded.width; ++bpr)
             {
-                img1.SetPixel(bpr, l1, Color.black);
+                padded.SetPixel(bpr, l1, Color.black);
             }
         }
-        img = img1;
+        img = padded;
     }
 
     //This method pads the height of the image to a multiple of 16
-    public void padHeight(Texture2D img1)
+    public void padHeight(Texture2D padded)
     {
         int l1, bpr;
         // Example: height 50 gives 50 % 16 = 2, so desiredRatio is 14 and the image starts 7 rows
@@ -86,22 +86,22 @@ public class ImageFunctions {
         {
             for (bpr = 0; bpr < img.height; ++bpr)
             {
-                img1.SetPixel(l1, (int)(desiredRatio / 2.0f) + bpr, img.GetPixel(l1, bpr));
+                padded.SetPixel(l1, (int)(desiredRatio / 2.0f) + bpr, img.GetPixel(l1, bpr));
             }
         }
 
-        for (l1 = 0; l1 < img1.width; ++l1)
+        for (l1 = 0; l1 < padded.width; ++l1)
         {
             for (bpr = 0; bpr < (int)(desiredRatio / 2.0f); ++bpr)
             {
-                img1.SetPixel(l1, bpr, Color.black);
+                padded.SetPixel(l1, bpr, Color.black);
             }
 
-            for (bpr = (int)(desiredRatio / 2.0f) + img.height; bpr < img1.height; ++bpr)
+            for (bpr = (int)(desiredRatio / 2.0f) + img.height; bpr < padded.height; ++bpr)
             {
-                img1.SetPixel(l1, bpr, Color.black);
+                padded.SetPixel(l1, bpr, Color.black);
             }
         }
-        img = img1;
+        img = padded;
     }
 }

@@ -29,8 +29,8 @@ public class LoadSaveMeshItem : MonoBehaviour {
     public void SaveToDisc(string path)
     {
         Mesh mesh = GetComponent<MeshFilter>().mesh;
-        byte[] _bytes = MeshSerializer.WriteMesh(mesh, true);
-        File.WriteAllBytes(path, _bytes);
+        byte[] bytes = MeshSerializer.WriteMesh(mesh, true);
+        File.WriteAllBytes(path, bytes);
     }
 
     public void LoadFromDisk(string path)
@@ -45,8 +45,8 @@ public class LoadSaveMeshItem : MonoBehaviour {
 
         if (File.Exists(path))
         {
-            byte[] meshByte = File.ReadAllBytes(path);
-            GetComponent<MeshFilter>().mesh = MeshSerializer.ReadMesh(meshByte);
+            byte[] meshBytes = File.ReadAllBytes(path);
+            GetComponent<MeshFilter>().mesh = MeshSerializer.ReadMesh(meshBytes);
         }
     }
 

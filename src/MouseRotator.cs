@@ -29,14 +29,14 @@ void Update () {
 
         if (Camera.main != null && Input.GetMouseButtonDown(0))
         {
-            Ray testRay = Camera.main.ScreenPointToRay(Input.mousePosition);
+            Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
-            bool ret = Physics.Raycast(testRay, out hit);
+            bool isHit = Physics.Raycast(ray, out hit);
 
-            Debug.Log("HIT:" + ret + " " + ((ret) ? hit.collider.name : "Nothing"));
+            Debug.Log("HIT:" + isHit + " " + ((isHit) ? hit.collider.name : "Nothing"));
 
             // Only a click that lands on this capsule starts a drag.
-            if (ret && hit.collider == this.coll)
+            if (isHit && hit.collider == this.coll)
             {
                 dragging = true;
 

@@ -44,14 +44,14 @@ public partial class PalettePicker : MonoBehaviour, IPointerClickHandler
             return;
 
         // Slider values are used directly as 0 to 1 channels, so the sliders must use that range.
-        Color temp = new Color(R.value, G.value, B.value);
+        Color newColor = new Color(R.value, G.value, B.value);
 
         // Only one fade runs at a time; a new slider change restarts it from the current swatch
         // colour.
         StopAllCoroutines();
-        StartCoroutine(ToColor(temp));
+        StartCoroutine(ToColor(newColor));
 
-        this.color = temp;
+        this.color = newColor;
         if (OnChangeColor != null)
         {
             OnChangeColor(this);
@@ -138,13 +138,13 @@ public partial class PalettePicker : MonoBehaviour, IPointerClickHandler
             // the bottom.
             float y = 1.0f - ((clickPosition.y - pickerRect.y) / pickerRect.height);
 
-            Color tempColor = texture.GetPixel((int)(x * texture.width), (int)(y * texture.height));
+            Color pixelColor = texture.GetPixel((int)(x * texture.width), (int)(y * texture.height));
 
             // Only fully opaque pixels count, so clicks on transparent parts of the palette are
             // ignored.
-            if (tempColor.a == 1)
+            if (pixelColor.a == 1)
             {
-                SetColor(tempColor);
+                SetColor(pixelColor);
 
             }
         }
@@ -153,10 +153,10 @@ public partial class PalettePicker : MonoBehaviour, IPointerClickHandler
     /// <summary>
     /// Passing ignore true updates the colour without notifying OnChangeColor.
     /// </summary>
-    public void SetColor(Color tempColor,bool ignore=false)
+    public void SetColor(Color newColor,bool ignore=false)
     {
-        this.color = tempColor;
-        StartCoroutine(ToColor(tempColor));
+        this.color = newColor;
+        StartCoroutine(ToColor(newColor));
 
         if (OnChangeColor != null &&
             ignore==false)

@@ -22,28 +22,28 @@ public class SaveCircuit
     }
     public static IEnumerator LoadFile(SceneCreator creator, string filename, Callback callback, bool Persistent = false)
     {
-        string fileTemp = string.Empty;
+        string location = string.Empty;
         string file = null;
         if (Persistent == true)
         {
             // Waits two frames before the synchronous read.
             yield return null;
             yield return null;
-            fileTemp = filename;
-            file = File.ReadAllText(fileTemp);
+            location = filename;
+            file = File.ReadAllText(location);
         }
         else
         {
             if (Application.isEditor)
             {
-                fileTemp = "file://" + filename;
+                location = "file://" + filename;
             }
             else
             {
-                fileTemp = filename;
+                location = filename;
             }
 
-            WWW www = new WWW(fileTemp);
+            WWW www = new WWW(location);
             yield return www;
             if (string.IsNullOrEmpty(www.error))
             {
@@ -162,19 +162,19 @@ public class SaveCircuit
         for (int i = 0; i < numberPieces - 1 && exit == false; i++)
         {
             //Reset and shuffle available
-            List<TrackItem> avaible = new List<TrackItem>(creator.EditorTracks);
+            List<TrackItem> available = new List<TrackItem>(creator.EditorTracks);
             // META is kept out of the random candidates so it only appears as the closing piece.
-            avaible.Remove(Meta);
-            avaible.Shuffle();
+            available.Remove(Meta);
+            available.Shuffle();
 
             bool inserted = false;
             //TryToInsert
 
             int CountErrors = 0;
-            while (inserted == false && avaible.Count > 0 && exit == false)
+            while (inserted == false && available.Count > 0 && exit == false)
             {
                 // A piece counts as inserted only if creator.Scene grew past this snapshot.
-                int numberPieces2 = creator.Scene.Count;
+                int piecesBefore = creator.Scene.Count;
                 if (GameSetup.MultiplayerMode == true)
                 {
                     while (NetworkPlayer.LocalPlayer == null)
@@ -183,8 +183,8 @@ public class SaveCircuit
                     }
                 }
                 //Try create next piece
-                creator.CreatePiece(avaible[0].PieceType.ToString(), true, numberPieces2);
-                avaible.RemoveAt(0);
+                creator.CreatePiece(available[0].PieceType.ToString(), true, piecesBefore);
+                available.RemoveAt(0);
 
                 //Wait next frame to instantiate and be catch by the colliders
                 yield return new WaitForEndOfFrame();
@@ -193,9 +193,9 @@ public class SaveCircuit
                 yield return new WaitForEndOfFrame();
                 yield return null;
 
-                inserted = numberPieces2 != creator.Scene.Count;
+                inserted = piecesBefore != creator.Scene.Count;
                 bool isTheFirstError = inserted == false && CountErrors == 0;
-                bool isAnotherErrorAndThePosibilitiesAreNotClear = inserted == false && CountErrors > 0 && avaible.Count == 0;
+                bool isAnotherErrorAndThePosibilitiesAreNotClear = inserted == false && CountErrors > 0 && available.Count == 0;
                 // On failure, the last CountErrors + 1 pieces are removed. The first failure
                 // removes 1, and a third removes 3. Candidates are then limited to the two slopes
                 // and two curves.
@@ -205,12 +205,12 @@ public class SaveCircuit
                     {
                         creator.RemoveLastPiece();
                     }
-                    avaible.Clear();
-                    avaible.Add(creator.EditorTracksDictionary[SceneCreator.PIECES.RECTA_ELEVACION]);
-                    avaible.Add(creator.EditorTracksDictionary[SceneCreator.PIECES.RECTA_BAJADA]);
-                    avaible.Add(creator.EditorTracksDictionary[SceneCreator.PIECES.CURVA_DER]);
-                    avaible.Add(creator.EditorTracksDictionary[SceneCreator.PIECES.CURVA_IZQ]);
-                    avaible.Shuffle();
+                    available.Clear();
+                    available.Add(creator.EditorTracksDictionary[SceneCreator.PIECES.RECTA_ELEVACION]);
+                    available.Add(creator.EditorTracksDictionary[SceneCreator.PIECES.RECTA_BAJADA]);
+                    available.Add(creator.EditorTracksDictionary[SceneCreator.PIECES.CURVA_DER]);
+                    available.Add(creator.EditorTracksDictionary[SceneCreator.PIECES.CURVA_IZQ]);
+                    available.Shuffle();
                     yield return new WaitForEndOfFrame();
                     Debug.Log("Error.Trying to build a bridge");
                     CountErrors++;

@@ -103,21 +103,21 @@ public class Settings : UIScreen
 
         if (MasterVolume != null)
         {
-            float vl = setup.data.Settings.MainVolume;
-            MasterGroup.audioMixer.SetFloat("MasterVolume", vl);
-            MasterVolume.value = vl;
+            float volume = setup.data.Settings.MainVolume;
+            MasterGroup.audioMixer.SetFloat("MasterVolume", volume);
+            MasterVolume.value = volume;
         }
         if (FXVolume != null)
         {
-            float vl = setup.data.Settings.FXVolume;
-            MasterGroup.audioMixer.SetFloat("FXVolume", vl);
-            FXVolume.value = vl;
+            float volume = setup.data.Settings.FXVolume;
+            MasterGroup.audioMixer.SetFloat("FXVolume", volume);
+            FXVolume.value = volume;
         }
         if (MusicVolume != null)
         {
-            float vl = setup.data.Settings.MusicVolume;
-            MasterGroup.audioMixer.SetFloat("MusicVolume", vl);
-            MusicVolume.value = vl;
+            float volume = setup.data.Settings.MusicVolume;
+            MasterGroup.audioMixer.SetFloat("MusicVolume", volume);
+            MusicVolume.value = volume;
         }
 
         // The list is rebuilt from the children, replacing any entries assigned in the inspector,
@@ -143,8 +143,8 @@ public class Settings : UIScreen
     /// </summary>
     void HighLighted_OnHighLightedEvt(OnHighLighted mgr, GameObject button)
     {
-        PointerEventData pbd = new PointerEventData(EventSystem.current);
-        ExecuteEvents.Execute<IPointerClickHandler>(button.gameObject, pbd, ExecuteEvents.pointerClickHandler);
+        PointerEventData pointerData = new PointerEventData(EventSystem.current);
+        ExecuteEvents.Execute<IPointerClickHandler>(button.gameObject, pointerData, ExecuteEvents.pointerClickHandler);
     }
 
     protected override void Start()
@@ -210,22 +210,22 @@ public class Settings : UIScreen
     /// </summary>
     public void SetLanguage(int value)
     {
-        string op = Language.options[value].text;
+        string languageName = Language.options[value].text;
 
-        if (op == "Español")
-            op = "Spanish";
+        if (languageName == "Español")
+            languageName = "Spanish";
         else
-            if (op == "Deutsch")
-            op = "German";
+            if (languageName == "Deutsch")
+            languageName = "German";
         else
-                if (op == "Italiano")
-            op = "Italian";
+                if (languageName == "Italiano")
+            languageName = "Italian";
         else
-                    if (op == "Française")
-            op = "French";
+                    if (languageName == "Française")
+            languageName = "French";
 
 
-        SystemLanguage lang = (SystemLanguage)SystemLanguage.Parse(typeof(SystemLanguage), op);
+        SystemLanguage lang = (SystemLanguage)SystemLanguage.Parse(typeof(SystemLanguage), languageName);
         LocalizationMgr.SetLanguage(lang);
         setup.data.Settings.language = lang;
 

@@ -8,30 +8,30 @@ public static class SpriteExtensions
     /// </summary>
     public static Texture2D ConvertToTexture2D(this Sprite sprite)
     {
-        Texture2D newText = null;
+        Texture2D newTexture = null;
         try
         {
             if (sprite.rect.width != sprite.texture.width || sprite.rect.height != sprite.texture.height)
             {
-                newText = new Texture2D((int)Mathf.Ceil(sprite.textureRect.width), (int)Mathf.Ceil(sprite.textureRect.height));
-                Color[] newColors = newText.GetPixels();
+                newTexture = new Texture2D((int)Mathf.Ceil(sprite.textureRect.width), (int)Mathf.Ceil(sprite.textureRect.height));
+                Color[] newColors = newTexture.GetPixels();
                 // The rectangle is rounded up to whole pixels, so the copied block must match the
                 // new texture's size for SetPixels to succeed.
                 Color[] oldColors = sprite.texture.GetPixels((int)Mathf.Ceil(sprite.textureRect.x),
                                                              (int)Mathf.Ceil(sprite.textureRect.y),
                                                              (int)Mathf.Ceil(sprite.textureRect.width),
                                                              (int)Mathf.Ceil(sprite.textureRect.height));
-                newText.SetPixels(oldColors);
-                newText.Apply();
-                return newText;
+                newTexture.SetPixels(oldColors);
+                newTexture.Apply();
+                return newTexture;
             }
             else
                 return sprite.texture;
         }
         catch
         {
-            if (newText != null)
-                Object.Destroy(newText);
+            if (newTexture != null)
+                Object.Destroy(newTexture);
             return sprite.texture;
         }
     }

@@ -12,12 +12,12 @@ public class PlayerClassificationData
     public bool IsUser;
     public int Points;
 
-    public PlayerClassificationData(string name, int ID, bool User)
+    public PlayerClassificationData(string name, int ID, bool isUser)
     {
-        Debug.Log("EL player " + name + " con ID:" + ID + " es user:" + User);
+        Debug.Log("EL player " + name + " con ID:" + ID + " es user:" + isUser);
         Name = name;
         this.ID = ID;
-        IsUser = User;
+        IsUser = isUser;
         Points = 0;
     }
 }

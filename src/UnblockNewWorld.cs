@@ -23,13 +23,13 @@ public class UnblockNewWorld : SystemWindow {
 	protected override void OnHidden ()
 	{
 		base.OnHidden ();
-		ScreenManager SM = FindObjectOfType<ScreenManager>();
+		ScreenManager screenManager = FindObjectOfType<ScreenManager>();
 		// An unset "Rated" reads -1, so the rating prompt appears until it is 1.
 		if(PlayerPrefs.GetInt("Rated",-1)!=1)
 			DoYouLikeThisGame.Singleton.Show(true);
 		if(gotoWorld)
 		{
-			SM.LoadScreen("WorldSelection");
+			screenManager.LoadScreen("WorldSelection");
 		}
 	}
 

@@ -59,29 +59,29 @@ public class WorldSelection : UIScreen
 
         foreach (WorldData world in GameDatabase.Singleton.WorldData)
         {
-            GameObject temp = GameObject.Instantiate(ToInstantiate).gameObject;
-            temp.name = world.Name;
-            temp.transform.SetParent(ScrollParent.transform);
-            temp.transform.localPosition = Vector3.zero;
+            GameObject entry = GameObject.Instantiate(ToInstantiate).gameObject;
+            entry.name = world.Name;
+            entry.transform.SetParent(ScrollParent.transform);
+            entry.transform.localPosition = Vector3.zero;
 
-            Button button = temp.GetComponentInChildren<Button>();
-            CircuitItem si = temp.GetComponent<CircuitItem>();
+            Button button = entry.GetComponentInChildren<Button>();
+            CircuitItem item = entry.GetComponent<CircuitItem>();
             this.Items.Add(button, world);
 
-            si.Title.text = LocalizationMgr.Singleton.GetLocalizatedKey(world.Name);
-            si.Description.text = LocalizationMgr.Singleton.GetLocalizatedKey(world.Description);
-            si.bin.gameObject.SetActive(false);
+            item.Title.text = LocalizationMgr.Singleton.GetLocalizatedKey(world.Name);
+            item.Description.text = LocalizationMgr.Singleton.GetLocalizatedKey(world.Description);
+            item.bin.gameObject.SetActive(false);
 
             bool locked = IsLocked(world);
             if (locked)
             {
-                si.SetNeedStars(world.PrevWorld.StarsToUnblockNextLevel);
+                item.SetNeedStars(world.PrevWorld.StarsToUnblockNextLevel);
             }
-            si.SetAsUnBlocked(!locked);
+            item.SetAsUnBlocked(!locked);
 
             if (!string.IsNullOrEmpty(world.IconPath))
             {
-                StartCoroutine(LoadImage(world.IconPath, si.PhotoImage));
+                StartCoroutine(LoadImage(world.IconPath, item.PhotoImage));
             }
 
             button.onClick.AddListener(() => { this.OnClickButton(button); });
