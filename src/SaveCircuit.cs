@@ -133,7 +133,6 @@ public class SaveCircuit
     public static IEnumerator CreateRandomCircuit(int numberPieces, SceneCreator creator, Callback callback)
     {
         creator.Building.SetBool("Show", true);
-        List<TrackItem> trackItems = new List<TrackItem>(creator.EditorTracks);
         //Remove last circuit IF any
         creator.RemoveAllCircuit();
         bool exit = false;

@@ -14,7 +14,6 @@ public static class SpriteExtensions
             if (sprite.rect.width != sprite.texture.width || sprite.rect.height != sprite.texture.height)
             {
                 newTexture = new Texture2D((int)Mathf.Ceil(sprite.textureRect.width), (int)Mathf.Ceil(sprite.textureRect.height));
-                Color[] newColors = newTexture.GetPixels();
                 // The rectangle is rounded up to whole pixels, so the copied block must match the
                 // new texture's size for SetPixels to succeed.
                 Color[] oldColors = sprite.texture.GetPixels((int)Mathf.Ceil(sprite.textureRect.x),
