@@ -10,7 +10,7 @@ public static class Content
         world.levels.Add(new CircuitsData
         {
             Name = "Circuit01",
-            CircuitPath = GameDatabase.StreammingAssetsID + "Circuit01.circuit",
+            CircuitPath = GameDatabase.StreamingAssetsID + "Circuit01.circuit",
             IconPath = "UI/Circuits/Circuit01",
             Reward = new RewardData { Type = RewardData.TYPE.COINS, ExtraValue = "50", PrefabPath = "Prefabs/Rewards/Coins" },
             GameMode = GameInfo.GAMEMODE.MODE_NORMAL,
@@ -19,7 +19,7 @@ public static class Content
         world.levels.Add(new CircuitsData
         {
             Name = "Circuit02",
-            CircuitPath = GameDatabase.StreammingAssetsID + "Circuit01.circuit",
+            CircuitPath = GameDatabase.StreamingAssetsID + "Circuit01.circuit",
             StarsToUnblock = 3,
             Reward = new RewardData { Type = RewardData.TYPE.COINS, ExtraValue = "100", PrefabPath = "Prefabs/Rewards/Coins" },
             GameMode = GameInfo.GAMEMODE.MODE_TIME_TRIAL,
@@ -33,7 +33,7 @@ public static class Content
         world.levels.Add(new CircuitsData
         {
             Name = "Circuit03",
-            CircuitPath = GameDatabase.StreammingAssetsID + "Circuit03.circuit",
+            CircuitPath = GameDatabase.StreamingAssetsID + "Circuit03.circuit",
             Reward = new RewardData { Type = RewardData.TYPE.COINS, ExtraValue = "100", PrefabPath = "Prefabs/Rewards/Coins" },
             GameMode = GameInfo.GAMEMODE.MODE_KILL_TO_SNOWMAN,
             GameModeExtraParam1 = "3",

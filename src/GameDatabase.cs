@@ -7,7 +7,7 @@ using System.IO;
 public class GameDatabase : MonoBehaviour {
 
 	protected static GameDatabase _Singleton;
-	public static string StreammingAssetsID="streammingAssets://";
+	public static string StreamingAssetsID="streammingAssets://";
 	public List<WorldData> WorldData = new List<WorldData>();
 	public List<PlayerData> Players = new List<PlayerData>();
 	public List<CarData> Cars = new List<CarData>();
@@ -139,8 +139,8 @@ public class GameDatabase : MonoBehaviour {
 	public static string GetFileName(string file)
 	{        
 		string auxfileName = file;
-		if (auxfileName.Contains (StreammingAssetsID)) {
-			auxfileName = auxfileName.Replace (StreammingAssetsID, Application.streamingAssetsPath + "/");
+		if (auxfileName.Contains (StreamingAssetsID)) {
+			auxfileName = auxfileName.Replace (StreamingAssetsID, Application.streamingAssetsPath + "/");
 		} 
 		return auxfileName;
 	}

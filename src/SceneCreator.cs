@@ -356,7 +356,7 @@ public class SceneCreator : MonoBehaviour
             return;
         }
         string path = GameDatabase.Singleton.CircuitsDictionary[name].CircuitPath;
-        bool persistent = !path.Contains(GameDatabase.StreammingAssetsID);
+        bool persistent = !path.Contains(GameDatabase.StreamingAssetsID);
         StartCoroutine(SaveCircuit.LoadFile(this, GameDatabase.GetFileName(path), OnCircuitLoaded, persistent));
     }
 
