@@ -307,8 +307,8 @@ public class EditPlayer : UIScreen {
 			ManagedLoadPlayer = null;
 		}
 		
-		string CarPath = GameDatabase.Singleton.Players[index].MenuPrefabPath;		
-		ManagedLoadPlayer = new ManagedCoroutine (LoadCarAsync (CarPath, false, parent));
+		string PlayerPath = GameDatabase.Singleton.Players[index].MenuPrefabPath;		
+		ManagedLoadPlayer = new ManagedCoroutine (LoadCarAsync (PlayerPath, false, parent));
 		StartCoroutine (ManagedLoadPlayer.Start ());
 	}
 	

@@ -199,9 +199,9 @@ public class FalseStereoscopicVision : MonoBehaviour
             Materials[matIndex].SetTextureOffset("_MainTex", new Vector2(0, 0));
             Materials[matIndex].mainTexture = RenderTextures[0];
 
-            GameObject p = GameObject.CreatePrimitive (PrimitiveType.Quad);
-			Destroy (p.GetComponent<Collider>());
-			RenderPlanes.Add (p);
+            GameObject quad = GameObject.CreatePrimitive (PrimitiveType.Quad);
+			Destroy (quad.GetComponent<Collider>());
+			RenderPlanes.Add (quad);
 			AdjustPlaneToCamera (UICamera2, RenderPlanes [matIndex]);
 
 			RenderPlanes[matIndex].GetComponent<Renderer>().material = Materials [matIndex];

@@ -10,14 +10,14 @@ public class PaintCar : MonoBehaviour {
     public CarPaintData Lastdata;
     public void Awake() {
 
-        Texture2D toSave = PaintUtils.GenerateCarPaintedTexture(text, text.width, text.height, mat, data);
+        Texture2D paintedTexture = PaintUtils.GenerateCarPaintedTexture(text, text.width, text.height, mat, data);
 
         Renderer[] Renderers = GetComponentsInChildren<Renderer>();
 
         foreach (Renderer r in Renderers) {
             // Reading Renderer.material gives each renderer its own material instance, so shared
             // materials are left unchanged.
-            r.material.mainTexture = toSave;
+            r.material.mainTexture = paintedTexture;
         }
     }
 
