@@ -21,7 +21,7 @@ public class LoadSaveMeshItem : MonoBehaviour {
         {
             // Instantiate makes a copy, so later vertex edits on the live mesh do not change the
             // stored original.
-            OriginalMesh = (Mesh)Instantiate(GetComponent<MeshFilter>().mesh);
+            OriginalMesh = Instantiate(GetComponent<MeshFilter>().mesh);
             this.SaveOriginal = false;
         }        
     }
@@ -29,8 +29,8 @@ public class LoadSaveMeshItem : MonoBehaviour {
     public void SaveToDisc(string path)
     {
         Mesh mesh = GetComponent<MeshFilter>().mesh;
-        byte[] _bytes = MeshSerializer.WriteMesh(mesh, true);
-        File.WriteAllBytes(path, _bytes);
+        byte[] bytes = MeshSerializer.WriteMesh(mesh, true);
+        File.WriteAllBytes(path, bytes);
     }
 
     public void LoadFromDisk(string path)
@@ -39,14 +39,14 @@ public class LoadSaveMeshItem : MonoBehaviour {
         // loading.
         if (SaveOriginal)
         {
-            OriginalMesh = (Mesh)Instantiate(GetComponent<MeshFilter>().mesh);
+            OriginalMesh = Instantiate(GetComponent<MeshFilter>().mesh);
             this.SaveOriginal = false;
         }
 
         if (File.Exists(path))
         {
-            byte[] meshByte = File.ReadAllBytes(path);
-            GetComponent<MeshFilter>().mesh = MeshSerializer.ReadMesh(meshByte);
+            byte[] meshBytes = File.ReadAllBytes(path);
+            GetComponent<MeshFilter>().mesh = MeshSerializer.ReadMesh(meshBytes);
         }
     }
 
@@ -79,11 +79,8 @@ public class LoadSaveMeshItem : MonoBehaviour {
 
     public IEnumerator MorphingToOriginal(System.Object obj, Callback onFinish, Image slider)
     {
-        Mesh mesh = GetComponent<MeshFilter>().mesh;
-        Mesh originalMesh = OriginalMesh;
-
         // OriginalMesh must already be set by SaveOriginal, or this is null.
-        yield return StartCoroutine(Morphing(new List<Vector3>(originalMesh.vertices), slider));
+        yield return StartCoroutine(Morphing(new List<Vector3>(OriginalMesh.vertices), slider));
 
         if (onFinish != null)
         {
@@ -102,7 +99,7 @@ public class LoadSaveMeshItem : MonoBehaviour {
 
         do
         {
-            time += 1 * Time.deltaTime;
+            time += Time.deltaTime;
             // Prevent overshooting
             time = Mathf.Clamp01(time);
             slider.material.SetFloat("_Range", Mathf.Lerp(initialValue, 0, time));

@@ -29,14 +29,14 @@ void Update () {
 
         if (Camera.main != null && Input.GetMouseButtonDown(0))
         {
-            Ray testRay = Camera.main.ScreenPointToRay(Input.mousePosition);
+            Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
-            bool ret = Physics.Raycast(testRay, out hit);
+            bool isHit = Physics.Raycast(ray, out hit);
 
-            Debug.Log("HIT:" + ret + " " + ((ret) ? hit.collider.name : "Nothing"));
+            Debug.Log("HIT:" + isHit + " " + ((isHit) ? hit.collider.name : "Nothing"));
 
             // Only a click that lands on this capsule starts a drag.
-            if (ret && hit.collider == this.coll)
+            if (isHit && hit.collider == this.coll)
             {
                 dragging = true;
 
@@ -49,8 +49,7 @@ void Update () {
         else if (Input.GetMouseButton(0) && dragging)
         {
             // Force is half the horizontal mouse movement this frame, clamped to ±maxForce.
-            float newForce = (Input.mousePosition.x - lastMouse) * 0.5f;
-            force = newForce;
+            force = (Input.mousePosition.x - lastMouse) * 0.5f;
             force = Mathf.Clamp(force, -maxForce, maxForce);
         }
         else if (Input.GetMouseButtonUp(0) && dragging)

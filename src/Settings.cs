@@ -64,7 +64,7 @@ public class Settings : UIScreen
         if (MasterGroup != null)
         {
             MasterGroup.audioMixer.SetFloat("MasterVolume", volume);
-            setup.data.Settings.MainVolume = (float)volume;
+            setup.data.Settings.MainVolume = volume;
 
         }
     }
@@ -75,7 +75,7 @@ public class Settings : UIScreen
         if (MasterGroup != null)
         {
             MasterGroup.audioMixer.SetFloat("FXVolume", volume);
-            setup.data.Settings.FXVolume = (float)volume;
+            setup.data.Settings.FXVolume = volume;
 
         }
     }
@@ -87,7 +87,7 @@ public class Settings : UIScreen
         if (MasterGroup != null)
         {
             MasterGroup.audioMixer.SetFloat("MusicVolume", volume);
-            setup.data.Settings.MusicVolume = (float)volume;
+            setup.data.Settings.MusicVolume = volume;
 
         }
     }
@@ -103,21 +103,21 @@ public class Settings : UIScreen
 
         if (MasterVolume != null)
         {
-            float vl = setup.data.Settings.MainVolume;
-            MasterGroup.audioMixer.SetFloat("MasterVolume", vl);
-            MasterVolume.value = vl;
+            float volume = setup.data.Settings.MainVolume;
+            MasterGroup.audioMixer.SetFloat("MasterVolume", volume);
+            MasterVolume.value = volume;
         }
         if (FXVolume != null)
         {
-            float vl = setup.data.Settings.FXVolume;
-            MasterGroup.audioMixer.SetFloat("FXVolume", vl);
-            FXVolume.value = vl;
+            float volume = setup.data.Settings.FXVolume;
+            MasterGroup.audioMixer.SetFloat("FXVolume", volume);
+            FXVolume.value = volume;
         }
         if (MusicVolume != null)
         {
-            float vl = setup.data.Settings.MusicVolume;
-            MasterGroup.audioMixer.SetFloat("MusicVolume", vl);
-            MusicVolume.value = vl;
+            float volume = setup.data.Settings.MusicVolume;
+            MasterGroup.audioMixer.SetFloat("MusicVolume", volume);
+            MusicVolume.value = volume;
         }
 
         // The list is rebuilt from the children, replacing any entries assigned in the inspector,
@@ -139,14 +139,12 @@ public class Settings : UIScreen
     }
 
     /// <summary>
-    /// Turns a highlight into a synthetic click on the highlighted button; the index lookup result
-    /// is not used.
+    /// Turns a highlight into a synthetic click on the highlighted button.
     /// </summary>
     void HighLighted_OnHighLightedEvt(OnHighLighted mgr, GameObject button)
     {
-        int index = highlightedList.IndexOf(mgr);
-        PointerEventData pbd = new PointerEventData(EventSystem.current);
-        ExecuteEvents.Execute<IPointerClickHandler>(button.gameObject, pbd, ExecuteEvents.pointerClickHandler);
+        PointerEventData pointerData = new PointerEventData(EventSystem.current);
+        ExecuteEvents.Execute<IPointerClickHandler>(button.gameObject, pointerData, ExecuteEvents.pointerClickHandler);
     }
 
     protected override void Start()
@@ -167,7 +165,7 @@ public class Settings : UIScreen
         // Italian 2, English 3; any other language falls to 4.
         Language.value = setup.data.Settings.language == SystemLanguage.Spanish ? 0 : setup.data.Settings.language == SystemLanguage.German ? 1 : setup.data.Settings.language == SystemLanguage.Italian ? 2 : setup.data.Settings.language == SystemLanguage.English ? 3 : 4;
         languageText.text = setup.data.Settings.language == SystemLanguage.Spanish ? "Español" : setup.data.Settings.language == SystemLanguage.German ? "Deutsch" : setup.data.Settings.language == SystemLanguage.Italian ? "Italiano" : setup.data.Settings.language == SystemLanguage.English ? "English" : "Française";
-        Quality.value = (float)setup.data.Settings.GameQuality;
+        Quality.value = setup.data.Settings.GameQuality;
         BatterySave.isOn = setup.data.Settings.BatterySave;
 
     }
@@ -212,22 +210,22 @@ public class Settings : UIScreen
     /// </summary>
     public void SetLanguage(int value)
     {
-        string op = Language.options[value].text;
+        string languageName = Language.options[value].text;
 
-        if (op == "Español")
-            op = "Spanish";
+        if (languageName == "Español")
+            languageName = "Spanish";
         else
-            if (op == "Deutsch")
-            op = "German";
+            if (languageName == "Deutsch")
+            languageName = "German";
         else
-                if (op == "Italiano")
-            op = "Italian";
+                if (languageName == "Italiano")
+            languageName = "Italian";
         else
-                    if (op == "Française")
-            op = "French";
+                    if (languageName == "Française")
+            languageName = "French";
 
 
-        SystemLanguage lang = (SystemLanguage)SystemLanguage.Parse(typeof(SystemLanguage), op);
+        SystemLanguage lang = (SystemLanguage)SystemLanguage.Parse(typeof(SystemLanguage), languageName);
         LocalizationMgr.SetLanguage(lang);
         setup.data.Settings.language = lang;
 
@@ -244,7 +242,7 @@ public class Settings : UIScreen
     {
         if (Quality != null)
         {
-            ((Text)Quality.transform.GetComponentInChildren<Text>()).text = LocalizationMgr.GetLocalizatedKey("QUALITY");
+            Quality.transform.GetComponentInChildren<Text>().text = LocalizationMgr.GetLocalizatedKey("QUALITY");
         }
     }
     /// <summary>
@@ -268,7 +266,7 @@ public class Settings : UIScreen
     }
     public void SetStereoscopicDistance(float value)
     {
-        setup.data.Settings.StereoscopicDistance = (float)value;
+        setup.data.Settings.StereoscopicDistance = value;
         setup.Save();
     }
     public void SetGameQuality(float value)
