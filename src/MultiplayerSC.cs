@@ -356,7 +356,7 @@ public class MultiplayerSC : UIScreen
         AddPlayer(key, connection.address);
     }
 
-    private bool ExistIpInNetworkConnections(string key)
+    private bool ExistKeyInNetworkConnections(string key)
     {
         bool exist = false;
         for (int i = 0; i < NetworkServer.connections.Count; i++)
@@ -375,13 +375,13 @@ public class MultiplayerSC : UIScreen
     /// Finds the first listed key with no live server connection, skipping any key that contains
     /// "localServer".
     /// </summary>
-    private string GetFistNotConnectedIp()
+    private string GetFirstNotConnectedKey()
     {
         string res = null;
         foreach(string s in ConnectedPlayers.Keys)
         {
             if(s.Contains("localServer")) { continue; }
-            if(!ExistIpInNetworkConnections(s))
+            if(!ExistKeyInNetworkConnections(s))
             {
                 res = s;
                 break;
@@ -396,10 +396,10 @@ public class MultiplayerSC : UIScreen
     /// </summary>
     private void Net_EvtOnServerDisconnect(NetworkConnection connection, MyNetworkManager mgr)
     {
-        string ipfail = GetFistNotConnectedIp();
-        if (!string.IsNullOrEmpty(ipfail))
+        string lostKey = GetFirstNotConnectedKey();
+        if (!string.IsNullOrEmpty(lostKey))
         {
-            RemovePlayer(ipfail);
+            RemovePlayer(lostKey);
         }
     }
 
@@ -461,8 +461,8 @@ public class MultiplayerSC : UIScreen
     {
         if (ServerPlayer == null)
         {
-            NetworkInLobbyPlayer[] palyers = FindObjectsOfType<NetworkInLobbyPlayer>();
-            foreach (NetworkInLobbyPlayer n in palyers)
+            NetworkInLobbyPlayer[] players = FindObjectsOfType<NetworkInLobbyPlayer>();
+            foreach (NetworkInLobbyPlayer n in players)
             {
                 if(n.isLocalPlayer)
                 {

@@ -246,9 +246,9 @@ public partial class MyNetworkTransform : NetworkBehaviour
     //It essential to compress the Vector3 in the Uint, when you receive a lot of packets from one client for less latency! See functions below
     public static UInt16 ConvertFloatInUshort(float value) 
     {
-        UInt16 hod = (ushort)(Mathf.Abs(value)*1000);
+        UInt16 magnitude = (ushort)(Mathf.Abs(value)*1000);
         int sign = ( Mathf.Sign(value) < 0 ? 1 : 0);
-        return (UInt16)(hod|((UInt16)(sign << 15)));
+        return (UInt16)(magnitude|((UInt16)(sign << 15)));
     }
 
     public static UInt32 ConvertVector3InUint(Vector3 vect) 
@@ -263,15 +263,15 @@ public partial class MyNetworkTransform : NetworkBehaviour
         
         UInt16 SignX = (UInt16)(value >> 31);
         int NormSignX = (SignX == 0 ? 1 : -1);
-        UInt16 hodX = (UInt16)( (value >> 16) & (~(1 << 15)) );
-        float X = NormSignX * hodX / 1000.0f;
+        UInt16 magnitudeX = (UInt16)( (value >> 16) & (~(1 << 15)) );
+        float X = NormSignX * magnitudeX / 1000.0f;
 
         UInt16 tempZ = (UInt16)(value & 0xffff);
         UInt16 SignZ = (UInt16)(tempZ >> 15);
         int NormSignZ = (SignZ == 0 ? 1 : -1);
-        UInt16 temphodZ = (UInt16)(value & ~(1 << 15));
-        float hodZ = NormSignZ * temphodZ / 1000.0f;
-        return new Vector3(X, yParameter, hodZ);
+        UInt16 magnitudeZ = (UInt16)(value & ~(1 << 15));
+        float Z = NormSignZ * magnitudeZ / 1000.0f;
+        return new Vector3(X, yParameter, Z);
     }
 
 }

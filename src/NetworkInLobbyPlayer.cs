@@ -77,9 +77,9 @@ public class NetworkInLobbyPlayer : NetworkBehaviour
 
         NetworkInLobbyPlayer myPlayer = null;
 
-        NetworkInLobbyPlayer[] FindAllPlayers = FindObjectsOfType<NetworkInLobbyPlayer>();
+        NetworkInLobbyPlayer[] allPlayers = FindObjectsOfType<NetworkInLobbyPlayer>();
 
-        foreach (NetworkInLobbyPlayer pl in FindAllPlayers)
+        foreach (NetworkInLobbyPlayer pl in allPlayers)
         {
             if (pl.isLocalPlayer)
             {
@@ -88,15 +88,15 @@ public class NetworkInLobbyPlayer : NetworkBehaviour
             }
         }
 
-        string IDH = myPlayer.identifier;
+        string myId = myPlayer.identifier;
 
-        if (Server != null && IDH.Contains("local"))
+        if (Server != null && myId.Contains("local"))
         {
             foreach (string x in Server.ConnectedPlayers.Keys)
             {
                 if (x.Contains("local"))
                 {
-                    IDH = x;
+                    myId = x;
                     break;
                 }
             }
@@ -117,9 +117,9 @@ public class NetworkInLobbyPlayer : NetworkBehaviour
 
 
 
-        ScrollPlayerItem myPlayerScroll = conPlayers[IDH];
+        ScrollPlayerItem myPlayerScroll = conPlayers[myId];
 
-        int myIDPP = int.Parse(myPlayerScroll.PlayerID.text) - 1;
+        int myIndex = int.Parse(myPlayerScroll.PlayerID.text) - 1;
 
         for (int i = 0; i < GameSetup.Singleton.data.GameInfo.players.Count; i++)
         {
@@ -129,7 +129,7 @@ public class NetworkInLobbyPlayer : NetworkBehaviour
             }
         }
 
-        GameSetup.Singleton.data.GameInfo.players[myIDPP].PlayerClass = Player.PLAYER_CLASS.HUMAN;
+        GameSetup.Singleton.data.GameInfo.players[myIndex].PlayerClass = Player.PLAYER_CLASS.HUMAN;
 
         Debug.Log("Info Players:");
 
@@ -221,14 +221,14 @@ public class NetworkInLobbyPlayer : NetworkBehaviour
 
             for (int i = 0; i < data.list.Count; i++)
             {
-                FullPlayerData Data = data.list[i];
+                FullPlayerData playerData = data.list[i];
 
-                if (Data.ip.Contains("Server"))
+                if (playerData.ip.Contains("Server"))
                 {
-                    Data.ip = Client.net.client.serverIp;
+                    playerData.ip = Client.net.client.serverIp;
                 }
 
-                Client.AddPlayer(Data.id, Data.playerID, Data.ip, Data.data);
+                Client.AddPlayer(playerData.id, playerData.playerID, playerData.ip, playerData.data);
             }
         }
 
