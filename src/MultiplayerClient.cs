@@ -43,7 +43,7 @@ public class MultiplayerClient : UIScreen
     {
         if (!this.ConnectedPlayers.ContainsKey(ID))
         {
-            GameObject go = Instantiate(ToInstantiate) as GameObject;
+            GameObject go = Instantiate(ToInstantiate);
             ScrollPlayerItem scrollItem = go.GetComponent<ScrollPlayerItem>();
             scrollItem.Ip.text = ip;
             scrollItem.PlayerID.text = playerId;

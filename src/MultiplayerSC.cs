@@ -238,7 +238,7 @@ public class MultiplayerSC : UIScreen
 
         if (!this.ConnectedPlayers.ContainsKey(playerID))
         {
-            GameObject go = Instantiate(ToInstantiate) as GameObject;
+            GameObject go = Instantiate(ToInstantiate);
             ScrollPlayerItem scrollItem = go.GetComponent<ScrollPlayerItem>();
             scrollItem.Ip.text = ip;
             go.transform.parent = this.ScrollParent;

@@ -368,7 +368,7 @@ public class MyNetworkManager : NetworkManager
         // The lobby always uses the first prefab in the list, so index 0 must be the lobby avatar.
         userLobbyForClient = playerCharacterPrefabs[0];
 
-        GameObject player = (GameObject)Instantiate(userLobbyForClient, Vector3.zero, Quaternion.identity);
+        GameObject player = Instantiate(userLobbyForClient, Vector3.zero, Quaternion.identity);
         player.transform.parent = this.transform;
         NetworkServer.Spawn(player);
         // Causa el evento OnStartLocalPlayer en el cliente
@@ -435,8 +435,8 @@ public class MyNetworkManager : NetworkManager
         }
 
         // INSTANCIAMOS PREFAB
-        GameObject gPrefabCar = (GameObject)Instantiate(prefabCar);
-        GameObject gPrefabPlayer = (GameObject)Instantiate(prefabModel);
+        GameObject gPrefabCar = Instantiate(prefabCar);
+        GameObject gPrefabPlayer = Instantiate(prefabModel);
 
         NetworkIdentity IdentityCar = gPrefabCar.GetComponentInChildren<NetworkIdentity>();
         NetworkIdentity IdentityModel = gPrefabPlayer.GetComponentInChildren<NetworkIdentity>();

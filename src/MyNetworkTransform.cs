@@ -248,14 +248,14 @@ public partial class MyNetworkTransform : NetworkBehaviour
     {
         UInt16 magnitude = (ushort)(Mathf.Abs(value)*1000);
         int sign = ( Mathf.Sign(value) < 0 ? 1 : 0);
-        return (UInt16)(magnitude|((UInt16)(sign << 15)));
+        return (UInt16)(magnitude|(sign << 15));
     }
 
     public static UInt32 ConvertVector3InUint(Vector3 vect) 
     {
         UInt16 X = ConvertFloatInUshort(vect.x);
         UInt16 Z = ConvertFloatInUshort(vect.z);
-        return  (UInt32)((UInt32)(X) << 16 | (UInt32)Z);
+        return  (UInt32)X << 16 | (UInt32)Z;
     }
     
     public static Vector3 DecodeVector2FromUint(UInt32 value, float yParameter)
