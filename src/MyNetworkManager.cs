@@ -360,13 +360,12 @@ public class MyNetworkManager : NetworkManager
         if (extraMessageReader != null)
         {
             // The message is read only to consume it from the stream; its contents are not used.
-            var realMessage = extraMessageReader.ReadMessage<LobbySMS>();
+            extraMessageReader.ReadMessage<LobbySMS>();
         }
 
         // En el lobby siempre se crea NPC no carro
-        GameObject userLobbyForClient = null;
         // The lobby always uses the first prefab in the list, so index 0 must be the lobby avatar.
-        userLobbyForClient = playerCharacterPrefabs[0];
+        GameObject userLobbyForClient = playerCharacterPrefabs[0];
 
         GameObject player = Instantiate(userLobbyForClient, Vector3.zero, Quaternion.identity);
         player.transform.parent = this.transform;
@@ -514,8 +513,7 @@ public class MyNetworkManager : NetworkManager
     {
         // The next controller id equals the number of local players already added, so the first
         // one gets 0.
-        short index = (short)ClientScene.localPlayers.Count;
-        return index;
+        return (short)ClientScene.localPlayers.Count;
     }
 
     void Update()

@@ -149,8 +149,7 @@ public class NetworkInLobbyPlayer : NetworkBehaviour
             Client.StartGame();
         }
 
-        var targetScenePath = "Editor";
-        FindObjectOfType<LoadingScreen>().Load(targetScenePath, true);
+        FindObjectOfType<LoadingScreen>().Load("Editor", true);
     }
 
     [Command]

@@ -676,20 +676,17 @@ public class NetworkPlayer : NetworkBehaviour
                 local.Player.PlayerClass = isLocalPlayer ? Player.PLAYER_CLASS.IA_ONLINE : Player.PLAYER_CLASS.ONLINE;
             }
 
-            GameObject Car2 = Car.gameObject;
-            GameObject Model2 = Model.gameObject;
+            Car.SetActive(true);
+            Model.SetActive(true);
 
-            Car2.SetActive(true);
-            Model2.SetActive(true);
+            SceneCreator.CreateSinglePlayer(ref Car, ref Model, sc.transform, local.Player, local.index, sc); //Create a player in the circuit
 
-            SceneCreator.CreateSinglePlayer(ref Car2, ref Model2, sc.transform, local.Player, local.index, sc); //Create a player in the circuit
-
-            AutomaticDriver d = Car2.GetComponent<AutomaticDriver>();
+            AutomaticDriver d = Car.GetComponent<AutomaticDriver>();
             d.body.isKinematic = false;
             d.body.useGravity = true;
             d.body.gameObject.layer = LayerMask.NameToLayer("CAR");
 
-            RagdollMgr r = Model2.GetComponent<RagdollMgr>();
+            RagdollMgr r = Model.GetComponent<RagdollMgr>();
             r.Body.gameObject.layer = LayerMask.NameToLayer("RAGDOLL");
 
             Transform trans = sc.StartPoints[local.index];

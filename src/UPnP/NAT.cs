@@ -200,8 +200,7 @@ namespace UPnP {
 				XmlNamespaceManager nsMgr = new XmlNamespaceManager(doc.NameTable);
 				nsMgr.AddNamespace("tns", "urn:schemas-upnp-org:device-1-0");
 				XmlNode node = doc.SelectSingleNode("//NewExternalIPAddress/text()", nsMgr);
-				string extIpAddr = node.Value;
-				Address = extIpAddr;
+				Address = node.Value;
 				return true;
 			}
 			return false;
@@ -240,8 +239,7 @@ namespace UPnP {
 			if (doc != null) {
 				XmlNamespaceManager nsMgr = new XmlNamespaceManager(doc.NameTable);
 				nsMgr.AddNamespace("tns", "urn:schemas-upnp-org:device-1-0");
-				XmlNode node = null;
-				node = doc.SelectSingleNode("//NewRemoteHost/text()", nsMgr);
+				XmlNode node = doc.SelectSingleNode("//NewRemoteHost/text()", nsMgr);
 				response.NewRemoteHost = (node != null) ? node.Value : String.Empty;
 				node = doc.SelectSingleNode("//NewExternalPort/text()", nsMgr);
 				response.NewExternalPort = (node != null) ? node.Value : String.Empty;
@@ -254,7 +252,7 @@ namespace UPnP {
 				node = doc.SelectSingleNode("//NewEnabled/text()", nsMgr);
 				response.NewEnabled = (node != null) ? node.Value : String.Empty;
 				node = doc.SelectSingleNode("//NewPortMappingDescription/text()", nsMgr);
-				response.NewPortMappingDescription = (node != null) ? node.Value : String.Empty; ;
+				response.NewPortMappingDescription = (node != null) ? node.Value : String.Empty;
 				node = doc.SelectSingleNode("//NewLeaseDuration/text()", nsMgr);
 				response.NewLeaseDuration = (node != null) ? node.Value : String.Empty;
 			}
@@ -273,15 +271,14 @@ namespace UPnP {
 			if (doc != null) {
 				XmlNamespaceManager nsMgr = new XmlNamespaceManager(doc.NameTable);
 				nsMgr.AddNamespace("tns", "urn:schemas-upnp-org:device-1-0");
-				XmlNode node = null;
-				node = doc.SelectSingleNode("//NewInternalPort/text()", nsMgr);
+				XmlNode node = doc.SelectSingleNode("//NewInternalPort/text()", nsMgr);
 				response.NewInternalPort = (node != null) ? node.Value : String.Empty;
 				node = doc.SelectSingleNode("//NewInternalClient/text()", nsMgr);
 				response.NewInternalClient = (node != null) ? node.Value : String.Empty;
 				node = doc.SelectSingleNode("//NewEnabled/text()", nsMgr);
 				response.NewEnabled = (node != null) ? node.Value : String.Empty;
 				node = doc.SelectSingleNode("//NewPortMappingDescription/text()", nsMgr);
-				response.NewPortMappingDescription = (node != null) ? node.Value : String.Empty; ;
+				response.NewPortMappingDescription = (node != null) ? node.Value : String.Empty;
 				node = doc.SelectSingleNode("//NewLeaseDuration/text()", nsMgr);
 				response.NewLeaseDuration = (node != null) ? node.Value : String.Empty;
 			}
@@ -337,8 +334,7 @@ namespace UPnP {
 			try
 			{
 				string r = BuildMessageBody(action, entry, "urn:schemas-upnp-org:service:WANIPConnection:1");
-				XmlDocument doc = SOAPRequestMine(_serviceUrl, r, action, "urn:schemas-upnp-org:service:WANIPConnection:1");
-				return doc;
+				return SOAPRequestMine(_serviceUrl, r, action, "urn:schemas-upnp-org:service:WANIPConnection:1");
 			} catch { return null; }
 		}
 	}
