@@ -133,15 +133,15 @@ public class IncompatiblePlatformsClient : SystemWindow
 
 			// The system is enabled briefly so OnSelect can highlight the button, then returned to
 			// its prior state.
-			bool enabled = system.enabled;
+			bool wasEnabled = system.enabled;
 			system.enabled = true;
 
-			Button template = SelectedOnShow.GetComponent<Button>();
-			if (template != null)
+			Button selectedButton = SelectedOnShow.GetComponent<Button>();
+			if (selectedButton != null)
 			{
-				template.OnSelect(null);
+				selectedButton.OnSelect(null);
 			}
-			system.enabled = enabled;
+			system.enabled = wasEnabled;
 		}
 	}
 

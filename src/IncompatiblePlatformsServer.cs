@@ -134,15 +134,15 @@ public class IncompatiblePlatformsServer : SystemWindow
                 EventSystem.current = system;
             }
 
-            bool enabled = system.enabled;
+            bool wasEnabled = system.enabled;
             system.enabled = true;
 
-            Button template = SelectedOnShow.GetComponent<Button>();
-            if (template != null)
+            Button selectedButton = SelectedOnShow.GetComponent<Button>();
+            if (selectedButton != null)
             {
-                template.OnSelect(null);
+                selectedButton.OnSelect(null);
             }
-            system.enabled = enabled;
+            system.enabled = wasEnabled;
         }
     }
 
