@@ -113,11 +113,11 @@ namespace UPnP {
             OnFailed();
 		}
 
-		private static IEnumerator GetServiceUrl(string resp) {
+		private static IEnumerator GetServiceUrl(string descUrl) {
 			XmlDocument desc = new XmlDocument();
             // With no resolver, external entities and DTDs in the description are not fetched.
             desc.XmlResolver = null;
-            WWW www = new WWW(resp);
+            WWW www = new WWW(descUrl);
             
             yield return www;
 
@@ -126,11 +126,11 @@ namespace UPnP {
                 desc.LoadXml(www.text);
                 XmlNamespaceManager nsMgr = new XmlNamespaceManager(desc.NameTable);
                 nsMgr.AddNamespace("tns", "urn:schemas-upnp-org:device-1-0");
-                XmlNode typen = desc.SelectSingleNode("//tns:device/tns:deviceType/text()", nsMgr);
+                XmlNode deviceTypeNode = desc.SelectSingleNode("//tns:device/tns:deviceType/text()", nsMgr);
 
                 // Non-gateway devices clear response, so discovery goes on listening for other
                 // replies.
-                if (!typen.Value.Contains("InternetGatewayDevice"))
+                if (!deviceTypeNode.Value.Contains("InternetGatewayDevice"))
                 {
                     response = null;
                     yield break;
@@ -143,18 +143,18 @@ namespace UPnP {
                     yield break;
                 }
                 XmlNode eventnode = desc.SelectSingleNode("//tns:service[tns:serviceType=\"urn:schemas-upnp-org:service:WANIPConnection:1\"]/tns:eventSubURL/text()", nsMgr);
-                _eventUrl = CombineUrls(resp, eventnode.Value);
-                response = CombineUrls(resp, node.Value);
+                _eventUrl = CombineUrls(descUrl, eventnode.Value);
+                response = CombineUrls(descUrl, node.Value);
             }
 		}
 
 		/// <summary>
-		/// Keeps scheme, host and port and appends p, so p is expected to begin with a slash.
+		/// Keeps scheme, host and port and appends path, so path is expected to begin with a slash.
 		/// </summary>
-		private static string CombineUrls(string resp, string p) {
-			int n = resp.IndexOf("://");
-			n = resp.IndexOf('/', n + 3);
-			return resp.Substring(0, n) + p;
+		private static string CombineUrls(string baseUrl, string path) {
+			int n = baseUrl.IndexOf("://");
+			n = baseUrl.IndexOf('/', n + 3);
+			return baseUrl.Substring(0, n) + path;
 		}
 
 		/// <summary>
@@ -333,8 +333,8 @@ namespace UPnP {
 				throw new Exception("No UPnP service available or Discover() has not been called");
 			try
 			{
-				string r = BuildMessageBody(action, entry, "urn:schemas-upnp-org:service:WANIPConnection:1");
-				return SOAPRequestMine(_serviceUrl, r, action, "urn:schemas-upnp-org:service:WANIPConnection:1");
+				string body = BuildMessageBody(action, entry, "urn:schemas-upnp-org:service:WANIPConnection:1");
+				return SOAPRequestMine(_serviceUrl, body, action, "urn:schemas-upnp-org:service:WANIPConnection:1");
 			} catch { return null; }
 		}
 	}
