@@ -659,13 +659,13 @@ public class NetworkPlayer : NetworkBehaviour
         } while (sc == null);
         if (sc != null)
         {
-            MyNetworkManager.SMS local = JsonUtility.FromJson<MyNetworkManager.SMS>(sms);
+            MyNetworkManager.SMS spawn = JsonUtility.FromJson<MyNetworkManager.SMS>(sms);
             GameObject Car = ClientScene.FindLocalObject(CarId);
             GameObject Model = ClientScene.FindLocalObject(ModelId);
             //Set the class of this player
-            if (local.Player.PlayerClass != Player.PLAYER_CLASS.IA)
+            if (spawn.Player.PlayerClass != Player.PLAYER_CLASS.IA)
             {
-                local.Player.PlayerClass = isLocalPlayer ? Player.PLAYER_CLASS.LOCAL : Player.PLAYER_CLASS.ONLINE;
+                spawn.Player.PlayerClass = isLocalPlayer ? Player.PLAYER_CLASS.LOCAL : Player.PLAYER_CLASS.ONLINE;
                 if (isLocalPlayer)
                 {
                     LocalPlayer = this;
@@ -673,13 +673,13 @@ public class NetworkPlayer : NetworkBehaviour
             }
             else
             {
-                local.Player.PlayerClass = isLocalPlayer ? Player.PLAYER_CLASS.IA_ONLINE : Player.PLAYER_CLASS.ONLINE;
+                spawn.Player.PlayerClass = isLocalPlayer ? Player.PLAYER_CLASS.IA_ONLINE : Player.PLAYER_CLASS.ONLINE;
             }
 
             Car.SetActive(true);
             Model.SetActive(true);
 
-            SceneCreator.CreateSinglePlayer(ref Car, ref Model, sc.transform, local.Player, local.index, sc); //Create a player in the circuit
+            SceneCreator.CreateSinglePlayer(ref Car, ref Model, sc.transform, spawn.Player, spawn.index, sc); //Create a player in the circuit
 
             AutomaticDriver d = Car.GetComponent<AutomaticDriver>();
             d.body.isKinematic = false;
@@ -689,7 +689,7 @@ public class NetworkPlayer : NetworkBehaviour
             RagdollMgr r = Model.GetComponent<RagdollMgr>();
             r.Body.gameObject.layer = LayerMask.NameToLayer("RAGDOLL");
 
-            Transform trans = sc.StartPoints[local.index];
+            Transform trans = sc.StartPoints[spawn.index];
             MoveTo(trans.position, trans.rotation, 0); //Locates the player in a start point
         }
     }
