@@ -113,11 +113,11 @@ namespace UPnP {
             OnFailed();
 		}
 
-		private static IEnumerator GetServiceUrl(string resp) {
+		private static IEnumerator GetServiceUrl(string descUrl) {
 			XmlDocument desc = new XmlDocument();
             // With no resolver, external entities and DTDs in the description are not fetched.
             desc.XmlResolver = null;
-            WWW www = new WWW(resp);
+            WWW www = new WWW(descUrl);
             
             yield return www;
 
@@ -126,11 +126,11 @@ namespace UPnP {
                 desc.LoadXml(www.text);
                 XmlNamespaceManager nsMgr = new XmlNamespaceManager(desc.NameTable);
                 nsMgr.AddNamespace("tns", "urn:schemas-upnp-org:device-1-0");
-                XmlNode typen = desc.SelectSingleNode("//tns:device/tns:deviceType/text()", nsMgr);
+                XmlNode deviceTypeNode = desc.SelectSingleNode("//tns:device/tns:deviceType/text()", nsMgr);
 
                 // Non-gateway devices clear response, so discovery goes on listening for other
                 // replies.
-                if (!typen.Value.Contains("InternetGatewayDevice"))
+                if (!deviceTypeNode.Value.Contains("InternetGatewayDevice"))
                 {
                     response = null;
                     yield break;
@@ -143,18 +143,18 @@ namespace UPnP {
                     yield break;
                 }
                 XmlNode eventnode = desc.SelectSingleNode("//tns:service[tns:serviceType=\"urn:schemas-upnp-org:service:WANIPConnection:1\"]/tns:eventSubURL/text()", nsMgr);
-                _eventUrl = CombineUrls(resp, eventnode.Value);
-                response = CombineUrls(resp, node.Value);
+                _eventUrl = CombineUrls(descUrl, eventnode.Value);
+                response = CombineUrls(descUrl, node.Value);
             }
 		}
 
 		/// <summary>
-		/// Keeps scheme, host and port and appends p, so p is expected to begin with a slash.
+		/// Keeps scheme, host and port and appends path, so path is expected to begin with a slash.
 		/// </summary>
-		private static string CombineUrls(string resp, string p) {
-			int n = resp.IndexOf("://");
-			n = resp.IndexOf('/', n + 3);
-			return resp.Substring(0, n) + p;
+		private static string CombineUrls(string baseUrl, string path) {
+			int n = baseUrl.IndexOf("://");
+			n = baseUrl.IndexOf('/', n + 3);
+			return baseUrl.Substring(0, n) + path;
 		}
 
 		/// <summary>
@@ -200,8 +200,7 @@ namespace UPnP {
 				XmlNamespaceManager nsMgr = new XmlNamespaceManager(doc.NameTable);
 				nsMgr.AddNamespace("tns", "urn:schemas-upnp-org:device-1-0");
 				XmlNode node = doc.SelectSingleNode("//NewExternalIPAddress/text()", nsMgr);
-				string extIpAddr = node.Value;
-				Address = extIpAddr;
+				Address = node.Value;
 				return true;
 			}
 			return false;
@@ -240,8 +239,7 @@ namespace UPnP {
 			if (doc != null) {
 				XmlNamespaceManager nsMgr = new XmlNamespaceManager(doc.NameTable);
 				nsMgr.AddNamespace("tns", "urn:schemas-upnp-org:device-1-0");
-				XmlNode node = null;
-				node = doc.SelectSingleNode("//NewRemoteHost/text()", nsMgr);
+				XmlNode node = doc.SelectSingleNode("//NewRemoteHost/text()", nsMgr);
 				response.NewRemoteHost = (node != null) ? node.Value : String.Empty;
 				node = doc.SelectSingleNode("//NewExternalPort/text()", nsMgr);
 				response.NewExternalPort = (node != null) ? node.Value : String.Empty;
@@ -254,7 +252,7 @@ namespace UPnP {
 				node = doc.SelectSingleNode("//NewEnabled/text()", nsMgr);
 				response.NewEnabled = (node != null) ? node.Value : String.Empty;
 				node = doc.SelectSingleNode("//NewPortMappingDescription/text()", nsMgr);
-				response.NewPortMappingDescription = (node != null) ? node.Value : String.Empty; ;
+				response.NewPortMappingDescription = (node != null) ? node.Value : String.Empty;
 				node = doc.SelectSingleNode("//NewLeaseDuration/text()", nsMgr);
 				response.NewLeaseDuration = (node != null) ? node.Value : String.Empty;
 			}
@@ -273,15 +271,14 @@ namespace UPnP {
 			if (doc != null) {
 				XmlNamespaceManager nsMgr = new XmlNamespaceManager(doc.NameTable);
 				nsMgr.AddNamespace("tns", "urn:schemas-upnp-org:device-1-0");
-				XmlNode node = null;
-				node = doc.SelectSingleNode("//NewInternalPort/text()", nsMgr);
+				XmlNode node = doc.SelectSingleNode("//NewInternalPort/text()", nsMgr);
 				response.NewInternalPort = (node != null) ? node.Value : String.Empty;
 				node = doc.SelectSingleNode("//NewInternalClient/text()", nsMgr);
 				response.NewInternalClient = (node != null) ? node.Value : String.Empty;
 				node = doc.SelectSingleNode("//NewEnabled/text()", nsMgr);
 				response.NewEnabled = (node != null) ? node.Value : String.Empty;
 				node = doc.SelectSingleNode("//NewPortMappingDescription/text()", nsMgr);
-				response.NewPortMappingDescription = (node != null) ? node.Value : String.Empty; ;
+				response.NewPortMappingDescription = (node != null) ? node.Value : String.Empty;
 				node = doc.SelectSingleNode("//NewLeaseDuration/text()", nsMgr);
 				response.NewLeaseDuration = (node != null) ? node.Value : String.Empty;
 			}
@@ -336,9 +333,8 @@ namespace UPnP {
 				throw new Exception("No UPnP service available or Discover() has not been called");
 			try
 			{
-				string r = BuildMessageBody(action, entry, "urn:schemas-upnp-org:service:WANIPConnection:1");
-				XmlDocument doc = SOAPRequestMine(_serviceUrl, r, action, "urn:schemas-upnp-org:service:WANIPConnection:1");
-				return doc;
+				string body = BuildMessageBody(action, entry, "urn:schemas-upnp-org:service:WANIPConnection:1");
+				return SOAPRequestMine(_serviceUrl, body, action, "urn:schemas-upnp-org:service:WANIPConnection:1");
 			} catch { return null; }
 		}
 	}

@@ -360,15 +360,14 @@ public class MyNetworkManager : NetworkManager
         if (extraMessageReader != null)
         {
             // The message is read only to consume it from the stream; its contents are not used.
-            var realMessage = extraMessageReader.ReadMessage<LobbySMS>();
+            extraMessageReader.ReadMessage<LobbySMS>();
         }
 
         // En el lobby siempre se crea NPC no carro
-        GameObject userLobbyForClient = null;
         // The lobby always uses the first prefab in the list, so index 0 must be the lobby avatar.
-        userLobbyForClient = playerCharacterPrefabs[0];
+        GameObject userLobbyForClient = playerCharacterPrefabs[0];
 
-        GameObject player = (GameObject)Instantiate(userLobbyForClient, Vector3.zero, Quaternion.identity);
+        GameObject player = Instantiate(userLobbyForClient, Vector3.zero, Quaternion.identity);
         player.transform.parent = this.transform;
         NetworkServer.Spawn(player);
         // Causa el evento OnStartLocalPlayer en el cliente
@@ -435,8 +434,8 @@ public class MyNetworkManager : NetworkManager
         }
 
         // INSTANCIAMOS PREFAB
-        GameObject gPrefabCar = (GameObject)Instantiate(prefabCar);
-        GameObject gPrefabPlayer = (GameObject)Instantiate(prefabModel);
+        GameObject gPrefabCar = Instantiate(prefabCar);
+        GameObject gPrefabPlayer = Instantiate(prefabModel);
 
         NetworkIdentity IdentityCar = gPrefabCar.GetComponentInChildren<NetworkIdentity>();
         NetworkIdentity IdentityModel = gPrefabPlayer.GetComponentInChildren<NetworkIdentity>();
@@ -514,8 +513,7 @@ public class MyNetworkManager : NetworkManager
     {
         // The next controller id equals the number of local players already added, so the first
         // one gets 0.
-        short index = (short)ClientScene.localPlayers.Count;
-        return index;
+        return (short)ClientScene.localPlayers.Count;
     }
 
     void Update()
