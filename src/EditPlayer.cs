@@ -871,7 +871,7 @@ public class EditPlayer : UIScreen {
             currentTurn = Random.Range(-1,2);
             
             // Values 0 and 1 of 0..11 turn turbo off, so turbo is on about 10 times in 12.
-            LastAnimatorPlayer.SetBool ("UsingTurbo", ((Random.Range(0, 12) < 2) ? false : true));
+            LastAnimatorPlayer.SetBool ("UsingTurbo", Random.Range(0, 12) >= 2);
             
             bool jumping = LastAnimatorPlayer.GetBool("Jumping");
 

@@ -72,7 +72,7 @@ public class LoadSaveCar : MonoBehaviour
 
                 // Only a damage of exactly 1 hides the part; partial damage leaves it visible, and
                 // this path loads no meshes from disk.
-                if (damage != 0 && damage == 1)
+                if (damage == 1)
                 {
                     item.gameObject.SetActive(false);
                 }

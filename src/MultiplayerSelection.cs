@@ -16,7 +16,7 @@ public class MultiplayerSelection : UIScreen
         base.Start();
         if(PlayerPrefs.HasKey("MultiplayerSelection Side"))
         {
-            this.Side.isOn = PlayerPrefs.GetInt("MultiplayerSelection Side") == 0 ? false : true;
+            this.Side.isOn = PlayerPrefs.GetInt("MultiplayerSelection Side") != 0;
         }
         this.localization = GameObject.FindObjectOfType<LocalizationMgr>();
     }
