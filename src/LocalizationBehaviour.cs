@@ -12,7 +12,7 @@ public class LocalizationBehaviour : MonoBehaviour
     /// </summary>
     protected virtual void Awake()
     {
-        LocalizationMgr = FindObjectOfType<LocalizationMgr>() as LocalizationMgr;
+        LocalizationMgr = FindObjectOfType<LocalizationMgr>();
 
         if (LocalizationMgr != null)
         {
@@ -23,7 +23,7 @@ public class LocalizationBehaviour : MonoBehaviour
 
     protected virtual void Start()
     {
-        LocalizationMgr = FindObjectOfType<LocalizationMgr>() as LocalizationMgr;
+        LocalizationMgr = FindObjectOfType<LocalizationMgr>();
 
         if (LocalizationMgr != null && !registered)
         {

@@ -218,7 +218,7 @@ public class NewShopScr : UIScreen {
             ItemPrize.text = string.Empty;
             // Unique items show the store's localized price in the second text and clear the coin
             // price.
-            SetItemPrize(purchaser.GetProduct(element.item.Name).metadata.localizedPriceString.ToString(), ItemPrize2);
+            SetItemPrize(purchaser.GetProduct(element.item.Name).metadata.localizedPriceString, ItemPrize2);
         } else {
             if (gadir != null) {
                 gadir.gameObject.SetActive(true);

@@ -49,7 +49,7 @@ public class SettingsInGame : UIScreen
         if (MasterGroup != null)
         {
             MasterGroup.audioMixer.SetFloat("MasterVolume", volume);
-            setup.data.Settings.MainVolume = (float)volume;
+            setup.data.Settings.MainVolume = volume;
 
         }
     }
@@ -60,7 +60,7 @@ public class SettingsInGame : UIScreen
         if (MasterGroup != null)
         {
             MasterGroup.audioMixer.SetFloat("FXVolume", volume);
-            setup.data.Settings.FXVolume = (float)volume;
+            setup.data.Settings.FXVolume = volume;
 
         }
     }
@@ -72,7 +72,7 @@ public class SettingsInGame : UIScreen
         if (MasterGroup != null)
         {
             MasterGroup.audioMixer.SetFloat("MusicVolume", volume);
-            setup.data.Settings.MusicVolume = (float)volume;
+            setup.data.Settings.MusicVolume = volume;
 
         }
     }
@@ -202,7 +202,7 @@ public class SettingsInGame : UIScreen
         if (Language != null)
             Language.value = setup.data.Settings.language == SystemLanguage.Spanish ? 0 : setup.data.Settings.language == SystemLanguage.German ? 1 : setup.data.Settings.language == SystemLanguage.Italian ? 2 : setup.data.Settings.language == SystemLanguage.English ? 3 : 4;
         languageText.text = setup.data.Settings.language == SystemLanguage.Spanish ? "Español" : setup.data.Settings.language == SystemLanguage.German ? "Deutsch" : setup.data.Settings.language == SystemLanguage.Italian ? "Italiano" : setup.data.Settings.language == SystemLanguage.English ? "English" : "Française";
-        Quality.value = (float)setup.data.Settings.GameQuality;
+        Quality.value = setup.data.Settings.GameQuality;
 
     }
 
@@ -366,7 +366,7 @@ public class SettingsInGame : UIScreen
     }
     public void SetStereoscopicDistance(float value)
     {
-        setup.data.Settings.StereoscopicDistance = (float)value;
+        setup.data.Settings.StereoscopicDistance = value;
         setup.Save();
     }
     /// <summary>
