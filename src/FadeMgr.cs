@@ -57,8 +57,6 @@ public class FadeMgr : MonoBehaviour
 
         if (this == null)
         {
-            int i = 0;
-            i++;
             return;
         }
         // A new fade cancels the running one, whose finish callback then never fires; the new fade

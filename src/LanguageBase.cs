@@ -55,8 +55,7 @@ public class LanguageBase {
     /// </summary>
     public static LanguageBase LoadLanguage(string path, ref StringDictionary update)
     {
-        TextAsset asset = null;
-        asset = Resources.Load<TextAsset>("Localization/" + path);
+        TextAsset asset = Resources.Load<TextAsset>("Localization/" + path);
 
         LanguageBase lang = asset == null ? new LanguageBase() : JsonUtility.FromJson<LanguageBase>(asset.text);
 

@@ -261,8 +261,7 @@ public class LoadingScreen : MonoBehaviour {
 
         
         canvas.SetActive(true);
-        string textLoading = localization.GetLocalizatedKey("Loading");
-        loadingText.text = textLoading;
+        loadingText.text = localization.GetLocalizatedKey("Loading");
         GameSetup config = FindObjectOfType<GameSetup>();
 
         // Camera stays off in eye_magic glasses mode.

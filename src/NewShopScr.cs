@@ -210,7 +210,6 @@ public class NewShopScr : UIScreen {
         }
         SetItemName(localization.GetLocalizatedKey(element.item.Name));
         SetItemDescription(localization.GetLocalizatedKey(element.item.Description));
-        int quantityNow = quantity;
         if (element.item.Unique) {
             if (gadir != null) {
                 gadir.gameObject.SetActive(false);
@@ -224,7 +223,7 @@ public class NewShopScr : UIScreen {
                 gadir.gameObject.SetActive(true);
             }
             ItemPrize2.text = string.Empty;
-            SetItemPrize((quantityNow * element.item.Prize).ToString()+"X", ItemPrize);
+            SetItemPrize((quantity * element.item.Prize).ToString()+"X", ItemPrize);
         }
         SetIcon(button.GetComponent<Image>().sprite);
         if (itemshop!=null) {
@@ -411,7 +410,7 @@ public class NewShopScr : UIScreen {
         EventSystem tmp = EventSystem.current;
 
         // True only while a shop element holds UI focus.
-        bool SelectedBuyItem = tmp != null && tmp.currentSelectedGameObject != null && tmp.currentSelectedGameObject.GetComponent<ShopElement>()!=null ? true : false;
+        bool SelectedBuyItem = tmp != null && tmp.currentSelectedGameObject != null && tmp.currentSelectedGameObject.GetComponent<ShopElement>()!=null;
 
         if (lastSelectedBuyItem!=SelectedBuyItem) {
             if (!SelectedBuyItem) {

@@ -12,7 +12,6 @@ public static class ScreenExtensions
     {
         Type T = Type.GetType("UnityEditor.GameView,UnityEditor");
         MethodInfo GetSizeOfMainGameView = T.GetMethod("GetSizeOfMainGameView", BindingFlags.NonPublic | BindingFlags.Static);
-        System.Object Res = GetSizeOfMainGameView.Invoke(null, null);
-        return (Vector2)Res;
+        return (Vector2)GetSizeOfMainGameView.Invoke(null, null);
     }
 }

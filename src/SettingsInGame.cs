@@ -349,7 +349,6 @@ public class SettingsInGame : UIScreen
         SceneMail.SendSMS(new EnumSMS(transform, ENUMSMS_TYPE.RESUME_GAME));
         PauseAudio(false);
         Time.timeScale = lastTimeScale;
-        Time.timeScale = lastTimeScale;
         ScreenMgr.HideAll();
         Graphics.activeTier = (GraphicsTier)setup.data.Settings.ShadersQuality;
         QualitySettings.SetQualityLevel(setup.data.Settings.GameQuality, true);
@@ -379,15 +378,11 @@ public class SettingsInGame : UIScreen
     }
     public void SetGameResolution(float value)
     {
-        StereoscopicVision stv = GameObject.FindObjectOfType<StereoscopicVision>();
-
         setup.data.Settings.Resolution = value;
         setup.Save();
     }
     public void SetShaderQuality(float value)
     {
-        StereoscopicVision stv = GameObject.FindObjectOfType<StereoscopicVision>();
-
         setup.data.Settings.ShadersQuality = (int)value;
         setup.Save();
     }

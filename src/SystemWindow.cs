@@ -125,7 +125,6 @@ public class SystemWindow : MonoBehaviour
             CurrentWindowNumberInUse++;
         IsInUse = true;
         MessageBox.SendEnumSMS(transform, ENUMSMS_TYPE.SYSTEM_SMS_IN);
-        EventSystem eventSystem = EventSystem.current;
         if (OnShowEvent != null)
             OnShowEvent(this);
         OnEnter();
