@@ -30,10 +30,10 @@ public class EventSystemInit : MonoBehaviour
         {
             // "Empty" or an out-of-range slot breaks this, and with fewer than four saved entries
             // the indexing throws.
-            standalone.horizontalAxis = input.InputMapping[0] != "Empty" ? input.InputMapping[0] : standalone.horizontalAxis;
-            standalone.verticalAxis = input.InputMapping[1] != "Empty" ? input.InputMapping[1] : standalone.verticalAxis;
-            standalone.submitButton = input.InputMapping[2] != "Empty" ? input.InputMapping[2] : standalone.submitButton;
-            standalone.cancelButton = input.InputMapping[3] != "Empty" ? input.InputMapping[3] : standalone.cancelButton;
+            standalone.horizontalAxis = input.InputMapping[(int)MyInputScript.ACTION.X_AXIS] != "Empty" ? input.InputMapping[(int)MyInputScript.ACTION.X_AXIS] : standalone.horizontalAxis;
+            standalone.verticalAxis = input.InputMapping[(int)MyInputScript.ACTION.Y_AXIS] != "Empty" ? input.InputMapping[(int)MyInputScript.ACTION.Y_AXIS] : standalone.verticalAxis;
+            standalone.submitButton = input.InputMapping[(int)MyInputsEnum.SUBMIT_BUTTON] != "Empty" ? input.InputMapping[(int)MyInputsEnum.SUBMIT_BUTTON] : standalone.submitButton;
+            standalone.cancelButton = input.InputMapping[(int)MyInputsEnum.CANCEL_BUTTON] != "Empty" ? input.InputMapping[(int)MyInputsEnum.CANCEL_BUTTON] : standalone.cancelButton;
         } 
     }
 }

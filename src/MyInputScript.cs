@@ -277,10 +277,10 @@ public class MyInputScript : MonoBehaviour {
         StandaloneInputModule standalone = system.GetComponent<StandaloneInputModule>();
         // "Empty" is never written by the scan, but the guard keeps the module's own axis names in
         // case it appears.
-        standalone.horizontalAxis = InputMap.InputMapping[0] != "Empty" ? InputMap.InputMapping[0] : standalone.horizontalAxis;
-        standalone.verticalAxis = InputMap.InputMapping[1] != "Empty" ? InputMap.InputMapping[1] : standalone.verticalAxis;
-        standalone.submitButton = InputMap.InputMapping[2] != "Empty" ? InputMap.InputMapping[2] : standalone.submitButton;
-        standalone.cancelButton = InputMap.InputMapping[3] != "Empty" ? InputMap.InputMapping[3] : standalone.cancelButton;
+        standalone.horizontalAxis = InputMap.InputMapping[(int)ACTION.X_AXIS] != "Empty" ? InputMap.InputMapping[(int)ACTION.X_AXIS] : standalone.horizontalAxis;
+        standalone.verticalAxis = InputMap.InputMapping[(int)ACTION.Y_AXIS] != "Empty" ? InputMap.InputMapping[(int)ACTION.Y_AXIS] : standalone.verticalAxis;
+        standalone.submitButton = InputMap.InputMapping[(int)MyInputsEnum.SUBMIT_BUTTON] != "Empty" ? InputMap.InputMapping[(int)MyInputsEnum.SUBMIT_BUTTON] : standalone.submitButton;
+        standalone.cancelButton = InputMap.InputMapping[(int)MyInputsEnum.CANCEL_BUTTON] != "Empty" ? InputMap.InputMapping[(int)MyInputsEnum.CANCEL_BUTTON] : standalone.cancelButton;
     }
 
     void Update () {

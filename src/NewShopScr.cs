@@ -426,7 +426,7 @@ public class NewShopScr : UIScreen {
         // Mouse activity blocks the axis check below, so the jump to the buy button happens only
         // for non-mouse input.
         bool Pressing = (Input.GetMouseButton(0) || Input.GetMouseButtonDown(0) || Input.GetMouseButtonUp(0) || Input.GetMouseButton(1) || Input.GetMouseButtonDown(1) || Input.GetMouseButtonUp(1));
-        if (BuyButton != null && !Pressing && Input.GetAxis(MyInputScript.InputMap.InputMapping[2])!=0 && SelectedBuyItem) {
+        if (BuyButton != null && !Pressing && Input.GetAxis(MyInputScript.InputMap.InputMapping[(int)MyInputsEnum.SUBMIT_BUTTON])!=0 && SelectedBuyItem) {
             ShopItem itemshop = UserInventory.Singleton.InventoryData.shop.HasSomeOne(SelectedShopElement.item);
 
             // Focus moves to the buy button only when it would be interactable, the same rule

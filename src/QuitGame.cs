@@ -89,8 +89,8 @@ public class QuitGame : SystemWindow
             submitButton = current.submitButton;
             cancelButton = current.cancelButton;
 
-            current.submitButton = MyInputScript.InputMap.InputMapping[2];
-            current.cancelButton = MyInputScript.InputMap.InputMapping[3];
+            current.submitButton = MyInputScript.InputMap.InputMapping[(int)MyInputsEnum.SUBMIT_BUTTON];
+            current.cancelButton = MyInputScript.InputMap.InputMapping[(int)MyInputsEnum.CANCEL_BUTTON];
 
             // Remembered so the same button can be reselected once the dialog is gone.
             SelectedOnShow = system.currentSelectedGameObject;
