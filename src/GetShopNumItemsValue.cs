@@ -16,11 +16,11 @@ public class GetShopNumItemsValue : MonoBehaviour {
         UnityShop shop = FindObjectOfType<UnityShop>();
         if (shop != null)
         {
-            var obj = shop.MyShopInventary.HasSomeOne(item);
-            if(obj != null)
+            var stored = shop.MyShopInventary.FindItem(item);
+            if(stored != null)
             {
-                text.text = obj.Number.ToString() + Additional;
-                value = obj.Number;
+                text.text = stored.Number.ToString() + Additional;
+                value = stored.Number;
             }
         }
 	}

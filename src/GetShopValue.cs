@@ -13,10 +13,10 @@ public class GetShopValue : MonoBehaviour {
         UnityShop shop = FindObjectOfType<UnityShop>();
         if(shop != null)
         {
-            var obj = shop.MyShopInventary.HasSomeOne(item);
-            if(obj != null)
+            var stored = shop.MyShopInventary.FindItem(item);
+            if(stored != null)
             {
-                text.text = obj.Prize.ToString()+" x";
+                text.text = stored.Prize.ToString()+" x";
             }
         }
 	}

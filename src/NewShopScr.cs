@@ -79,7 +79,7 @@ public class NewShopScr : UIScreen {
             SetItemPrize((quantity * SelectedShopElement.item.Prize).ToString() + "X", ItemPrize);
         }
     }
-    void Button_OnPressedEvt(OnHighLighted mgr, GameObject button) {
+    void Button_OnPressedEvt(OnHighLighted highlighted, GameObject button) {
     }
 
     public void OnPressBuy () {
@@ -112,25 +112,25 @@ public class NewShopScr : UIScreen {
             inventory.shop = new Shop();
         }
 
-        ShopItem item1 = new ShopItem(SelectedShopElement.item.Name, SelectedShopElement.item.Type, SelectedShopElement.item.Prize, SelectedShopElement.item.Description, SelectedShopElement.item.Source , SelectedShopElement.item.Number * quantityNow, SelectedShopElement.item.Unique);
+        ShopItem boughtItem = new ShopItem(SelectedShopElement.item.Name, SelectedShopElement.item.Type, SelectedShopElement.item.Prize, SelectedShopElement.item.Description, SelectedShopElement.item.Source , SelectedShopElement.item.Number * quantityNow, SelectedShopElement.item.Unique);
         // This lookup runs before AddItem, so it tells whether the unique item was already owned
         // before this purchase.
-        ShopItem item = UserInventory.Singleton.InventoryData.shop.HasSomeOne(SelectedShopElement.item);
+        ShopItem ownedItem = UserInventory.Singleton.InventoryData.shop.FindItem(SelectedShopElement.item);
 
         // A unique item that is already owned is not added again, so a repeat purchase leaves the
         // inventory as it was.
-        if (item1.Unique && item != null)
+        if (boughtItem.Unique && ownedItem != null)
         {
-            item1.Number = 1;
+            boughtItem.Number = 1;
         } else {
-            item1 = inventory.shop.AddItem(item1);
+            boughtItem = inventory.shop.AddItem(boughtItem);
         }
 
         // Saved before the counter is refreshed, so the shown count matches what is stored.
         UserInventory.Singleton.Save();
-        item = UserInventory.Singleton.InventoryData.shop.HasSomeOne(SelectedShopElement.item);
-        if (item != null) {
-            SetItemAvaible(item.Number.ToString());
+        ownedItem = UserInventory.Singleton.InventoryData.shop.FindItem(SelectedShopElement.item);
+        if (ownedItem != null) {
+            SetItemAvaible(ownedItem.Number.ToString());
         } else {
             SetItemAvaible("0");
         }
@@ -160,15 +160,15 @@ public class NewShopScr : UIScreen {
 
             // The granted count is the item's Number times quantity, e.g. a pack of 10 bought 3
             // times adds 30.
-            ShopItem item1 = new ShopItem(SelectedShopElement.item.Name, SelectedShopElement.item.Type, SelectedShopElement.item.Prize, SelectedShopElement.item.Description, SelectedShopElement.item.Source, SelectedShopElement.item.Number * quantityNow, SelectedShopElement.item.Unique);
+            ShopItem boughtItem = new ShopItem(SelectedShopElement.item.Name, SelectedShopElement.item.Type, SelectedShopElement.item.Prize, SelectedShopElement.item.Description, SelectedShopElement.item.Source, SelectedShopElement.item.Number * quantityNow, SelectedShopElement.item.Unique);
 
-            item1 = inventory.shop.AddItem(item1);
+            boughtItem = inventory.shop.AddItem(boughtItem);
 
             UserInventory.Singleton.Save();
 
-            ShopItem item = UserInventory.Singleton.InventoryData.shop.HasSomeOne(SelectedShopElement.item);
-            if (item != null) {
-                SetItemAvaible(item.Number.ToString());
+            ShopItem ownedItem = UserInventory.Singleton.InventoryData.shop.FindItem(SelectedShopElement.item);
+            if (ownedItem != null) {
+                SetItemAvaible(ownedItem.Number.ToString());
             } else {
                 SetItemAvaible("0");
             }
@@ -181,23 +181,23 @@ public class NewShopScr : UIScreen {
 
     }
 
-    void Button_OnHighLightedEvt(OnHighLighted mgr, GameObject button) {
-        ShopElement ButtonClicked = ButtonsShopInfo[mgr];
+    void Button_OnHighLightedEvt(OnHighLighted highlighted, GameObject button) {
+        ShopElement highlightedElement = ButtonsShopInfo[highlighted];
         // Highlighting the element that is already selected does nothing, so its quantity is kept.
-        if (SelectedShopElement!=ButtonClicked) {
+        if (SelectedShopElement!=highlightedElement) {
             // Quantity resets to 1 whenever the selection changes.
             quantity = 1;
-            SelectedShopElement = ButtonClicked;
+            SelectedShopElement = highlightedElement;
             SetSelectionInPos(button.transform.position);
-            UpdateData(mgr.button, ButtonClicked);
+            UpdateData(highlighted.button, highlightedElement);
             SetItemQuantity("1");
         }
     }
 
     void UpdateData(Button button , ShopElement element) {
-        ShopItem itemshop = UserInventory.Singleton.InventoryData.shop.HasSomeOne(element.item);
+        ShopItem ownedItem = UserInventory.Singleton.InventoryData.shop.FindItem(element.item);
         // Non-unique items are always buyable, and unique ones only while they are not owned.
-        bool buyable = (!element.item.Unique || (element.item.Unique && itemshop == null));
+        bool buyable = (!element.item.Unique || (element.item.Unique && ownedItem == null));
 
         // If the buy button has focus while it becomes disabled, focus moves back to the item so
         // controller navigation is not stuck.
@@ -226,8 +226,8 @@ public class NewShopScr : UIScreen {
             SetItemPrize((quantity * element.item.Prize).ToString()+"X", ItemPrize);
         }
         SetIcon(button.GetComponent<Image>().sprite);
-        if (itemshop!=null) {
-            SetItemAvaible(itemshop.Number.ToString());
+        if (ownedItem!=null) {
+            SetItemAvaible(ownedItem.Number.ToString());
         } else {
             SetItemAvaible("0");
         }
@@ -407,17 +407,17 @@ public class NewShopScr : UIScreen {
     bool lastSelectedBuyItem = false;
     protected override void Update () {
         base.Update();
-        EventSystem tmp = EventSystem.current;
+        EventSystem eventSystem = EventSystem.current;
 
         // True only while a shop element holds UI focus.
-        bool SelectedBuyItem = tmp != null && tmp.currentSelectedGameObject != null && tmp.currentSelectedGameObject.GetComponent<ShopElement>()!=null;
+        bool SelectedBuyItem = eventSystem != null && eventSystem.currentSelectedGameObject != null && eventSystem.currentSelectedGameObject.GetComponent<ShopElement>()!=null;
 
         if (lastSelectedBuyItem!=SelectedBuyItem) {
             if (!SelectedBuyItem) {
                 // Losing focus moves the selection marker far off screen instead of disabling it.
                 SetSelectionInPos(Vector3.right * 100000);
             } else {
-                SetSelectionInPos(tmp.currentSelectedGameObject.transform.position);
+                SetSelectionInPos(eventSystem.currentSelectedGameObject.transform.position);
             }
 
         }
@@ -427,12 +427,12 @@ public class NewShopScr : UIScreen {
         // for non-mouse input.
         bool Pressing = (Input.GetMouseButton(0) || Input.GetMouseButtonDown(0) || Input.GetMouseButtonUp(0) || Input.GetMouseButton(1) || Input.GetMouseButtonDown(1) || Input.GetMouseButtonUp(1));
         if (BuyButton != null && !Pressing && Input.GetAxis(MyInputScript.InputMap.InputMapping[(int)MyInputsEnum.SUBMIT_BUTTON])!=0 && SelectedBuyItem) {
-            ShopItem itemshop = UserInventory.Singleton.InventoryData.shop.HasSomeOne(SelectedShopElement.item);
+            ShopItem ownedItem = UserInventory.Singleton.InventoryData.shop.FindItem(SelectedShopElement.item);
 
             // Focus moves to the buy button only when it would be interactable, the same rule
             // UpdateData uses.
-            if (!SelectedShopElement.item.Unique || (SelectedShopElement.item.Unique && itemshop == null)) {
-                tmp.SetSelectedGameObject(BuyButton.gameObject);
+            if (!SelectedShopElement.item.Unique || (SelectedShopElement.item.Unique && ownedItem == null)) {
+                eventSystem.SetSelectedGameObject(BuyButton.gameObject);
                 BuyButton.Select();
                 SetSelectionInPos(Vector3.right * 100000);
             }
@@ -442,8 +442,8 @@ public class NewShopScr : UIScreen {
     }
 
     void ResetGame() {
-        Singletons sungleton = FindObjectOfType<Singletons>();
-        DestroyImmediate(sungleton.gameObject);
+        Singletons singletons = FindObjectOfType<Singletons>();
+        DestroyImmediate(singletons.gameObject);
         Application.LoadLevel(0);
     }
 

@@ -11,7 +11,7 @@ public class Shop
     /// <summary>
     /// The stored item with the same name as the given one, or null.
     /// </summary>
-    public ShopItem HasSomeOne(ShopItem item)
+    public ShopItem FindItem(ShopItem item)
     {
         return Items.Find(stored => stored.Name == item.Name);
     }
@@ -21,7 +21,7 @@ public class Shop
     /// </summary>
     public ShopItem AddItem(ShopItem item)
     {
-        ShopItem stored = HasSomeOne(item);
+        ShopItem stored = FindItem(item);
         if (stored != null)
         {
             stored.Number += item.Number;

@@ -9,12 +9,12 @@ public class ShopElement : MonoBehaviour
     {
         onHightLighted = GetComponent<OnHighLighted>();
 
-        UnityShop uiStore = GameObject.FindObjectOfType<UnityShop>();
+        UnityShop shop = GameObject.FindObjectOfType<UnityShop>();
         
-        var hasOne = uiStore.MyShopInventary.HasSomeOne(item);
-        if(hasOne!=null)
+        var stored = shop.MyShopInventary.FindItem(item);
+        if(stored!=null)
         {
-            item = hasOne;
+            item = stored;
         }
 
     }

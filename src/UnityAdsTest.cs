@@ -340,7 +340,7 @@ public class UnityAdsTest : MonoBehaviour
         {
             UnityShop shop = GameObject.FindObjectOfType<UnityShop>();
 
-            ShopItem x = shop.MyShopInventary.HasSomeOne(new ShopItem("onShowVideo", "APPLICATION_SETTING", 0, string.Empty, string.Empty, 0, false));
+            ShopItem x = shop.MyShopInventary.FindItem(new ShopItem("onShowVideo", "APPLICATION_SETTING", 0, string.Empty, string.Empty, 0, false));
             if (x != null)
             {
                 inventory.InventoryData.VirtualMoney += (int)x.Number;
@@ -471,7 +471,7 @@ public class UnityAdsTest : MonoBehaviour
     public static bool UseFenvilinAds()
     {
         UnityShop shop = GameObject.FindObjectOfType<UnityShop>();
-        ShopItem x = shop.MyShopInventary.HasSomeOne(new ShopItem("FenvilinAdPriority", "APPLICATION_SETTING", 0, string.Empty, string.Empty, 0, false));
+        ShopItem x = shop.MyShopInventary.FindItem(new ShopItem("FenvilinAdPriority", "APPLICATION_SETTING", 0, string.Empty, string.Empty, 0, false));
 
         if(x != null && AdsInstance.FenvilinAds != null)
         {

@@ -29,7 +29,7 @@ public class GarageScreensTests : GameTest
 
     static readonly ShopItem Repair = new ShopItem { Name = "Repair" };
 
-    static ShopItem Owned(ShopItem item) { return UserInventory.Singleton.InventoryData.shop.HasSomeOne(item); }
+    static ShopItem Owned(ShopItem item) { return UserInventory.Singleton.InventoryData.shop.FindItem(item); }
 
     static T Open<T>(string menuButton) where T : UIScreen
     {
