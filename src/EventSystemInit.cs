@@ -23,7 +23,7 @@ public class EventSystemInit : MonoBehaviour
         {
             system = GetComponent<EventSystem>();
         }
-        MyInputScript.RescueInputFromPlayerPrefs();
+        MyInputScript.LoadInputFromPlayerPrefs();
         InputInfo input = MyInputScript.InputMap;
         StandaloneInputModule standalone = system.GetComponent<StandaloneInputModule>();
         if (standalone != null)

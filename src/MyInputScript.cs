@@ -28,16 +28,16 @@ public class MyInputScript : MonoBehaviour {
     Transform targetTransform;
 
     EventSystem system;
-    LocalizationMgr mgr;
+    LocalizationMgr localization;
     void Start() {
-        mgr = FindObjectOfType<LocalizationMgr>();
+        localization = FindObjectOfType<LocalizationMgr>();
         system = EventSystem.current;
         InputMap.InputMapping.Clear();
         // Fills all eight slots first, so the indexed writes in SetDefaultInput cannot go out of
         // range.
         for (int i = 0; i < 8; ++i) InputMap.InputMapping.Add(string.Empty);
         // The saved map, or the defaults when none is saved.
-        MyInputScript.RescueInputFromPlayerPrefs();
+        MyInputScript.LoadInputFromPlayerPrefs();
     }
     public static void ClearPlayerPrefs()
     {
@@ -48,7 +48,7 @@ public class MyInputScript : MonoBehaviour {
         string json = JsonUtility.ToJson(InputMap);
         PlayerPrefs.SetString("InputMapping", json);
     }
-    public static void RescueInputFromPlayerPrefs()
+    public static void LoadInputFromPlayerPrefs()
     {
         if (PlayerPrefs.HasKey("InputMapping"))
         {
@@ -93,32 +93,32 @@ public class MyInputScript : MonoBehaviour {
         // in either direction.
         for (int i = 0; i < 27; ++i)
         {
-            string returnInput = "GamePadAxis " + i.ToString();
-            float velocity = Mathf.Abs(Input.GetAxis(returnInput));
+            string axisName = "GamePadAxis " + i.ToString();
+            float magnitude = Mathf.Abs(Input.GetAxis(axisName));
             // The threshold is high so that a resting stick does not get bound.
-            if (velocity > 0.5f)
+            if (magnitude > 0.5f)
             {
-                return returnInput;
+                return axisName;
             }
         }
         return "Empty";
     }
     string ScanButton()
     {
-        float a = Time.timeScale;
+        float savedTimeScale = Time.timeScale;
         // The scan covers buttons 0 to 18 with a lower threshold than the axes, because these
         // inputs are defined as digital buttons.
         for (int i = 0; i < 19; ++i)
         {
-            string returnInput = "GamePadButton " + i.ToString();
-            float velocity = Mathf.Abs(Input.GetAxis(returnInput));
-            if (velocity > 0.1f)
+            string buttonName = "GamePadButton " + i.ToString();
+            float magnitude = Mathf.Abs(Input.GetAxis(buttonName));
+            if (magnitude > 0.1f)
             {
-                Time.timeScale = a;
-                return returnInput;
+                Time.timeScale = savedTimeScale;
+                return buttonName;
             }
         }
-        Time.timeScale = a;
+        Time.timeScale = savedTimeScale;
         return "Empty"; 
     }
     void Stop()
@@ -235,7 +235,7 @@ public class MyInputScript : MonoBehaviour {
                 // This must run before the assignment: whichever action already had this input
                 // takes the current action's old input, so the two swap. For example, binding
                 // Fire2 to SHOOT while PASS holds Fire2 gives PASS Fire1.
-                CheckCoincidence((int)currentAction, input);
+                SwapDuplicateInput((int)currentAction, input);
                 InputMap.InputMapping[(int)currentAction] = input;
                 UpdateInput();
                 if (targetTransform != null)
@@ -247,27 +247,27 @@ public class MyInputScript : MonoBehaviour {
             }
             else
             {
-                text.text = mgr.GetLocalizatedKey("BInsertKey");
+                text.text = localization.GetLocalizatedKey("BInsertKey");
             }
             // Scans one frame at a time until an input is found; the prompt text is reset on every
             // empty frame.
             yield return null;
         }
     }
-    void CheckCoincidence(int currentAction, string value)
+    void SwapDuplicateInput(int action, string value)
     {
-        int where = -1;
+        int duplicate = -1;
         for (int i = 0; i < InputMap.InputMapping.Count; ++i)
         {
-            if (i != currentAction && InputMap.InputMapping[i] == value)
+            if (i != action && InputMap.InputMapping[i] == value)
             {
-                where = i;
+                duplicate = i;
                 break;
             }
         }
-        if (where != -1)
+        if (duplicate != -1)
         {
-            InputMap.InputMapping[where] = InputMap.InputMapping[currentAction];
+            InputMap.InputMapping[duplicate] = InputMap.InputMapping[action];
         }
     }
     void UpdateInput()
