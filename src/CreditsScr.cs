@@ -10,7 +10,7 @@ public class CreditsScr : UIScreen {
     bool exit;
     public Transform Reference;
     public bool startScroll = false;
-    bool Start;
+    bool hasShown;
     Vector3 startPosition;
     Vector3 position;
 
@@ -21,7 +21,7 @@ public class CreditsScr : UIScreen {
     public override void OnShownEnter()
     {
         base.OnShownEnter();
-        Start = true;
+        hasShown = true;
         startPosition = Reference.transform.position;
         startPosition.z = 0;
     }
@@ -36,7 +36,7 @@ public class CreditsScr : UIScreen {
 
     protected void LateUpdate()
     {
-        if (!startScroll && !exit && Start)
+        if (!startScroll && !exit && hasShown)
         {
             // Re-pinned each LateUpdate so the list stays at the reference point until StartScroll
             // is called.

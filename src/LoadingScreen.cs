@@ -70,8 +70,8 @@ public class LoadingScreen : MonoBehaviour {
         UnityBehaviour.SetEventCallback(BehaviourCallbacks.EVENT.ON_UPDATE, Animator.StringToHash("OnEnter"), OnEnter);
         UnityBehaviour.SetEventCallback(BehaviourCallbacks.EVENT.ON_UPDATE, Animator.StringToHash("OnExit"), OnExit);
 
-        UnityBehaviour.SetEventCallback(BehaviourCallbacks.EVENT.ON_ENTER, Animator.StringToHash("WaitingToUser"), OnWTUEnter);
-        UnityBehaviour.SetEventCallback(BehaviourCallbacks.EVENT.ON_UPDATE, Animator.StringToHash("WaitingToUser"), OnWTUUpdate);
+        UnityBehaviour.SetEventCallback(BehaviourCallbacks.EVENT.ON_ENTER, Animator.StringToHash("WaitingToUser"), OnWaitingToUserEnter);
+        UnityBehaviour.SetEventCallback(BehaviourCallbacks.EVENT.ON_UPDATE, Animator.StringToHash("WaitingToUser"), OnWaitingToUserUpdate);
 
         img = loadingBar.GetComponent<Image>();
 
@@ -83,7 +83,7 @@ public class LoadingScreen : MonoBehaviour {
         cam.enabled = false;
     }
 
-    public void OnWTUEnter(BehaviourCallbacks bh, Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    public void OnWaitingToUserEnter(BehaviourCallbacks bh, Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         PressAnyKey.text = localization.GetLocalizatedKey("waitingToUserInteraction");
         // The clip being null marks that the blinking sound is not yet playing, so re-entering
@@ -95,7 +95,7 @@ public class LoadingScreen : MonoBehaviour {
         }
     }
 
-    public void OnWTUUpdate(BehaviourCallbacks bh, Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    public void OnWaitingToUserUpdate(BehaviourCallbacks bh, Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         if(Input.anyKeyDown || Input.GetMouseButtonDown(0))
         {
@@ -188,26 +188,26 @@ public class LoadingScreen : MonoBehaviour {
 			return;
 		// Match and Training show map-specific "Doyouknow" tips, cycling 1..maxTips; other scenes
 		// cycle 1..HelpTips.
-		bool ask = scene == "Match" || scene == "Training";
-		int n = 0;
-		if (ask) {
+		bool mapTip = scene == "Match" || scene == "Training";
+		int tipNumber = 0;
+		if (mapTip) {
 			initialKnowTip++;
 
 			if (initialKnowTip > maxTips)
 				initialKnowTip = 1;
-			n = initialKnowTip;
+			tipNumber = initialKnowTip;
 		} else {
 			initialHelpTip++;
 			if (initialHelpTip > HelpTips)
 				initialHelpTip = 1;
-			n = initialHelpTip;
+			tipNumber = initialHelpTip;
 		}
 
-		string addkey = "Tip";
+		string keyPrefix = "Tip";
 
 		if (scene == "Match" || scene == "Training") {
 			// Key is the map file name plus index, e.g. map "Desert.json" and n 2 give "Desert2".
-			addkey = System.IO.Path.GetFileNameWithoutExtension (GameSetup.Map);
+			keyPrefix = System.IO.Path.GetFileNameWithoutExtension (GameSetup.Map);
 			TipsTitle.text = localization.GetLocalizatedKey ("Doyouknow").ToUpper ();
 		} else {
 			
@@ -215,13 +215,13 @@ public class LoadingScreen : MonoBehaviour {
 		}
 
 
-		string key = addkey + n.ToString ();
+		string key = keyPrefix + tipNumber.ToString ();
 		TipsContent.text = localization.GetLocalizatedKey (key);
 		// Falls back to the generic tip with the same index when the map key is absent.
 		if (TipsContent.text == "Not exist in Localization") {
 			TipsTitle.text = localization.GetLocalizatedKey ("Tip");
-			addkey = "Tip";
-			key = addkey + n.ToString ();
+			keyPrefix = "Tip";
+			key = keyPrefix + tipNumber.ToString ();
 			TipsContent.text = localization.GetLocalizatedKey (key);
 		}
 	}
@@ -280,11 +280,11 @@ public class LoadingScreen : MonoBehaviour {
        
         // The current scene root is destroyed and unused assets freed before loading, so peak
         // memory stays lower.
-        BaseScene other = GameObject.FindObjectOfType<BaseScene>();
+        BaseScene oldScene = GameObject.FindObjectOfType<BaseScene>();
         
-        if (other != null)
+        if (oldScene != null)
         {
-            Destroy(other.gameObject);
+            Destroy(oldScene.gameObject);
         }
         yield return new WaitForEndOfFrame();
         yield return Resources.UnloadUnusedAssets();
@@ -303,21 +303,21 @@ public class LoadingScreen : MonoBehaviour {
         }
         bool waitToUser = anim.GetBool("waitToUser");
 
-        int count = 0;
-        string add= string.Empty;
+        int dotCount = 0;
+        string dots= string.Empty;
 
         float timer = 0.25f;
 
-        bool yetMuted = false;
+        bool listenersChecked = false;
         while (!async.isDone)
         {
             // Dots advance every 0.25 / 3 ≈ 0.083 s; the leftover time carries over, and after
             // four steps the dots reset.
             timer -= 3.0f * Time.deltaTime;
-            loadingText.text = loadingtext + add;
+            loadingText.text = loadingtext + dots;
             // Progress stops near 0.9 during loading; it is set to 1 after the loop.
             img.fillAmount = async.progress;
-            if (!yetMuted)
+            if (!listenersChecked)
             {
                 // Checked once, right after loading starts: the loading listener turns off if the
                 // new scene has one.
@@ -326,21 +326,21 @@ public class LoadingScreen : MonoBehaviour {
                 {
                     listener.enabled = false;
                 }
-                yetMuted = true;
+                listenersChecked = true;
             }
 
             yield return new WaitForEndOfFrame();
             if(timer < 0.0f)
             {
                 timer = 0.25f + timer;
-                add += ".";
+                dots += ".";
 
-                count++;
+                dotCount++;
 
-                if(count == 4)
+                if(dotCount == 4)
                 {
-                    count = 0;
-                    add = string.Empty;
+                    dotCount = 0;
+                    dots = string.Empty;
                 }
             }
         }

@@ -23,10 +23,10 @@ public class MainMenu : UIScreen {
     protected override void Start()
     {
         setup = GameObject.FindObjectOfType<GameSetup>();
-        MyNetworkManager net = GameObject.FindObjectOfType<MyNetworkManager>();
-        if(net != null)
+        MyNetworkManager networkManager = GameObject.FindObjectOfType<MyNetworkManager>();
+        if(networkManager != null)
         {
-            Destroy(net.gameObject);
+            Destroy(networkManager.gameObject);
         }
 
         // Resets a scaled time to normal speed, but leaves a timeScale of zero (paused) as it is.
@@ -46,10 +46,10 @@ public class MainMenu : UIScreen {
         // The fade starts fully black and OnLoadingFinish fades from 0 to 1 once loading ends.
         this.FadeMgr.SetMaterialColor(Color.black);
 
-        MusicPlayList ap = GameObject.FindObjectOfType<MusicPlayList>();
-        if (ap != null)
+        MusicPlayList playList = GameObject.FindObjectOfType<MusicPlayList>();
+        if (playList != null)
         {
-            if (!ap.IsPlaying()) { ap.PlayNextSong(); }
+            if (!playList.IsPlaying()) { playList.PlayNextSong(); }
         }
     }
 
@@ -66,10 +66,10 @@ public class MainMenu : UIScreen {
     }
     protected override void OnDestroy()
     {
-        LoadingScreen ls = GameObject.FindObjectOfType<LoadingScreen>();
-        if (ls != null)
+        LoadingScreen loadingScreen = GameObject.FindObjectOfType<LoadingScreen>();
+        if (loadingScreen != null)
         {
-            ls.OnFinish -= new LoadingScreen.OnFinishLoading(OnLoadingFinish);
+            loadingScreen.OnFinish -= new LoadingScreen.OnFinishLoading(OnLoadingFinish);
         }
         base.OnDestroy();
     }
@@ -81,10 +81,10 @@ public class MainMenu : UIScreen {
         screen.OnFinish -= new LoadingScreen.OnFinishLoading(OnLoadingFinish);
         if (this.FadeMgr != null)
         {
-            this.FadeMgr.DoFade(new FadeMgr.FadeData(0.0f, 1.0f, new FadeMgr.FadeData.OnFadeDelegate(OnFInishFade)));
+            this.FadeMgr.DoFade(new FadeMgr.FadeData(0.0f, 1.0f, new FadeMgr.FadeData.OnFadeDelegate(OnFinishFade)));
         }
     }
-    public void OnFInishFade(FadeMgr fmgr, FadeMgr.FadeData fadeData)
+    public void OnFinishFade(FadeMgr fmgr, FadeMgr.FadeData fadeData)
     {
 
     }

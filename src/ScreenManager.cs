@@ -89,12 +89,12 @@ public class ScreenManager : SceneMailer {
             {
                 if(currentScreenPath == "Multiplayer_Server" || currentScreenPath == "Multiplayer_Client")
                 {
-                    MyNetworkManager mnm = FindObjectOfType<MyNetworkManager>();
-                    if(mnm != null)
+                    MyNetworkManager networkManager = FindObjectOfType<MyNetworkManager>();
+                    if(networkManager != null)
                     {
                         // Any leftover network manager is destroyed before entering a multiplayer
                         // screen.
-                        Destroy(mnm.gameObject);
+                        Destroy(networkManager.gameObject);
                     }
                 }
                 LoadScreen(currentScreenPath);
@@ -103,10 +103,10 @@ public class ScreenManager : SceneMailer {
         }
     }
 
-	public void LoadScreen(string menu)
+	public void LoadScreen(string screenName)
     {
         // Unknown names are ignored silently.
-        if (Screens.ContainsKey(menu))
+        if (Screens.ContainsKey(screenName))
         {
             if(BlockAnotherInputs)
             {
@@ -117,7 +117,7 @@ public class ScreenManager : SceneMailer {
                 EnableAnotherCasters(false);
             }
             
-            string path = Screens[menu];
+            string path = Screens[screenName];
             StartCoroutine(LoadCoroutine(path));
         }
     }
@@ -209,22 +209,22 @@ public class ScreenManager : SceneMailer {
 
             // Assumes the path resolves to a prefab; a wrong path gives a null asset and the next
             // line throws.
-            GameObject asset = Instantiate(request.asset) as GameObject;
+            GameObject screenObject = Instantiate(request.asset) as GameObject;
 
-            asset.GetComponentInChildren<UIScreen>().ScreenMgr = this;
+            screenObject.GetComponentInChildren<UIScreen>().ScreenMgr = this;
 
-            Vector3 oldPosition = asset.transform.localPosition;
-            Vector3 oldScale = asset.transform.localScale;
-            Quaternion oldRotation = asset.transform.localRotation;
+            Vector3 oldPosition = screenObject.transform.localPosition;
+            Vector3 oldScale = screenObject.transform.localScale;
+            Quaternion oldRotation = screenObject.transform.localRotation;
             // Setting parent keeps world position, rotation and scale, so local position is reset to
             // zero and the prefab's own scale and rotation are put back afterwards.
-            asset.transform.parent = this.transform;
+            screenObject.transform.parent = this.transform;
             
             
-            asset.transform.localPosition = Vector3.zero;
-            asset.transform.localScale = oldScale;
-            asset.transform.localRotation = oldRotation;
-            currentScreen = asset.GetComponent<UIScreen>();
+            screenObject.transform.localPosition = Vector3.zero;
+            screenObject.transform.localScale = oldScale;
+            screenObject.transform.localRotation = oldRotation;
+            currentScreen = screenObject.GetComponent<UIScreen>();
             currentScreen.myPath = path;
 
             Canvas canvas = currentScreen.GetComponent<Canvas>();

@@ -16,15 +16,15 @@ public class UIController : MonoBehaviour {
 
 	public bool currentState;
 
-	ManagedCoroutine ShowM;
-	ManagedCoroutine HideM;
+	ManagedCoroutine showRoutine;
+	ManagedCoroutine hideRoutine;
 
 	public bool Showing = false;
 	public void Awake()
 	{
 		// Created up front so Show can always Stop the old wrapper before replacing it.
-		ShowM = new ManagedCoroutine (ShowCoroutine ());
-		HideM = new ManagedCoroutine (HideCoroutine ());
+		showRoutine = new ManagedCoroutine (ShowCoroutine ());
+		hideRoutine = new ManagedCoroutine (HideCoroutine ());
 
 		foreach(Animator UIAnimator in UIAnimators)
 		{
@@ -165,31 +165,31 @@ public class UIController : MonoBehaviour {
 
 		// An iterator cannot restart, so both directions' coroutines are stopped and this
 		// direction's is rebuilt for this use.
-		if(HideM!=null)
+		if(hideRoutine!=null)
 		{
-			HideM.Stop();
+			hideRoutine.Stop();
 		}
-		if(ShowM!=null)
+		if(showRoutine!=null)
 		{
-			ShowM.Stop();
+			showRoutine.Stop();
 		}
 		if(yes)
 		{
-			ShowM = new ManagedCoroutine (ShowCoroutine ());
+			showRoutine = new ManagedCoroutine (ShowCoroutine ());
 		}
 		else
 		{
-			HideM = new ManagedCoroutine (HideCoroutine ());
+			hideRoutine = new ManagedCoroutine (HideCoroutine ());
 		}
 
 		// The wait coroutine only starts when someone listens.
 		if(yes && OnShown!=null)
 		{
-			StartCoroutine (ShowM.Start());
+			StartCoroutine (showRoutine.Start());
 		}
 		else if(!yes && OnHidden!=null)
 		{
-			StartCoroutine (HideM.Start());
+			StartCoroutine (hideRoutine.Start());
 		}
 	}
 

@@ -59,8 +59,8 @@ public class UIScreen : LocalizationBehaviour {
     protected override void Start()
     {
         base.Start();
-        BaseScene bs = FindObjectOfType<BaseScene>();
-        SceneMail = bs.Mail;
+        BaseScene baseScene = FindObjectOfType<BaseScene>();
+        SceneMail = baseScene.Mail;
         SceneMail.Register(transform, ReceiverCallBack);
     }
 
