@@ -18,18 +18,18 @@ public class AutoDropDownScroll : MonoBehaviour {
 		if(sr == null)
 			return;
 
-		EventSystem current = EventSystem.current; 
+		EventSystem eventSystem = EventSystem.current; 
 
-		if(current == null || current.currentSelectedGameObject == null)
+		if(eventSystem == null || eventSystem.currentSelectedGameObject == null)
 			return;
 
 		
 		float contentHeight = sr.content.rect.height;
 		float viewportHeight = sr.viewport.rect.height;
-		float currentPosition = current.currentSelectedGameObject.transform.localPosition.y;
+		float currentPosition = eventSystem.currentSelectedGameObject.transform.localPosition.y;
 
-		float buttonTop = currentPosition + current.currentSelectedGameObject.GetComponent<RectTransform>().rect.height / 2;
-		float buttonBottom = currentPosition - current.currentSelectedGameObject.GetComponent<RectTransform>().rect.height / 2;
+		float buttonTop = currentPosition + eventSystem.currentSelectedGameObject.GetComponent<RectTransform>().rect.height / 2;
+		float buttonBottom = currentPosition - eventSystem.currentSelectedGameObject.GetComponent<RectTransform>().rect.height / 2;
 
 		// Puts the visible window in the same coordinates as the item's local y, which run
 		// negative downward from the content top.
@@ -38,24 +38,24 @@ public class AutoDropDownScroll : MonoBehaviour {
 
 		// A factor just under 1 adds nearly one extra item height of margin; e.g. a 40 high item
 		// in 400 high content gives 0.9, so 36 units.
-		float _C = 1.0f - (current.currentSelectedGameObject.GetComponent<RectTransform>().rect.height / content.rect.height);
+		float marginFactor = 1.0f - (eventSystem.currentSelectedGameObject.GetComponent<RectTransform>().rect.height / content.rect.height);
 
 		float targetScroll;
 		if(buttonTop > viewportBottom)
 		{
 			// scrolling down ... 
-			targetScroll = buttonTop - viewportHeight + current.currentSelectedGameObject.GetComponent<RectTransform>().rect.height * _C;
+			targetScroll = buttonTop - viewportHeight + eventSystem.currentSelectedGameObject.GetComponent<RectTransform>().rect.height * marginFactor;
 		}
 		else if(buttonBottom < scrollY)
 		{
-			targetScroll = buttonBottom - current.currentSelectedGameObject.GetComponent<RectTransform>().rect.height * _C;
+			targetScroll = buttonBottom - eventSystem.currentSelectedGameObject.GetComponent<RectTransform>().rect.height * marginFactor;
 		}
 		else
 			return;
 				
 		// Inverts the scrollY formula to turn the target back into a 0..1 normalized position,
 		// clamped so it never scrolls past the ends.
-		float SCROLL = (targetScroll + contentHeight) / (contentHeight - viewportHeight);
-		sr.normalizedPosition = new Vector2(0, Mathf.Clamp01(SCROLL));
+		float normalizedY = (targetScroll + contentHeight) / (contentHeight - viewportHeight);
+		sr.normalizedPosition = new Vector2(0, Mathf.Clamp01(normalizedY));
     }
 }

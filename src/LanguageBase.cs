@@ -53,7 +53,7 @@ public class LanguageBase {
     /// <summary>
     /// A missing resource gives an empty language, which leaves the dictionary empty.
     /// </summary>
-    public static LanguageBase LoadLanguage(string path, ref StringDictionary update)
+    public static LanguageBase LoadLanguage(string path, ref StringDictionary dictionary)
     {
         TextAsset asset = Resources.Load<TextAsset>("Localization/" + path);
 
@@ -61,11 +61,11 @@ public class LanguageBase {
 
         // The dictionary is cleared and filled again, so keys from an earlier language do not
         // remain.
-        update.Clear();
+        dictionary.Clear();
 
         foreach (string key in lang.Keys.Keys)
         {
-            update.Add(key, lang.Keys[key]);
+            dictionary.Add(key, lang.Keys[key]);
         }
 
         return lang;

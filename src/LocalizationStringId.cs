@@ -29,9 +29,9 @@ public class LocalizationStringId : MonoBehaviour {
         {
             TextGenerator generator = new TextGenerator();
             TextGenerationSettings settings = text.GetGenerationSettings(text.rectTransform.rect.size);
-            RectTransform t = text.GetComponent<RectTransform>();
-            float width = generator.GetPreferredHeight(text.text, settings);
-            t.sizeDelta = new Vector2(t.sizeDelta.x, width);
+            RectTransform rectTransform = text.GetComponent<RectTransform>();
+            float height = generator.GetPreferredHeight(text.text, settings);
+            rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, height);
         }
     }
 

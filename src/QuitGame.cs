@@ -58,13 +58,13 @@ public class QuitGame : SystemWindow
         // dialog's own system.
         if (system == null && UIScreen.GetCurrentWindowNumber() != 0)
         {
-            ScreenManager sm = FindObjectOfType<ScreenManager>();
+            ScreenManager screenManager = FindObjectOfType<ScreenManager>();
             if (system == null &&
-                sm != null &&
-                sm.system != null &&
-                sm.system.enabled)
+                screenManager != null &&
+                screenManager.system != null &&
+                screenManager.system.enabled)
             {
-                system = sm.system;
+                system = screenManager.system;
             }
         }
         if (system == null)
@@ -83,14 +83,14 @@ public class QuitGame : SystemWindow
   
         if(system!=null)
         {
-            var current = system.GetComponent<StandaloneInputModule>();
+            var inputModule = system.GetComponent<StandaloneInputModule>();
             // The original buttons are saved so Reactivate can restore them after the dialog
             // closes.
-            submitButton = current.submitButton;
-            cancelButton = current.cancelButton;
+            submitButton = inputModule.submitButton;
+            cancelButton = inputModule.cancelButton;
 
-            current.submitButton = MyInputScript.InputMap.InputMapping[(int)MyInputsEnum.SUBMIT_BUTTON];
-            current.cancelButton = MyInputScript.InputMap.InputMapping[(int)MyInputsEnum.CANCEL_BUTTON];
+            inputModule.submitButton = MyInputScript.InputMap.InputMapping[(int)MyInputsEnum.SUBMIT_BUTTON];
+            inputModule.cancelButton = MyInputScript.InputMap.InputMapping[(int)MyInputsEnum.CANCEL_BUTTON];
 
             // Remembered so the same button can be reselected once the dialog is gone.
             SelectedOnShow = system.currentSelectedGameObject;
@@ -125,14 +125,14 @@ public class QuitGame : SystemWindow
         // With a window open and nothing saved, the screen's start option is selected instead.
         if (UIScreen.GetCurrentWindowNumber()!=0 && SelectedOnShow == null)
         {
-            ScreenManager sm = FindObjectOfType<ScreenManager>();
-            if (sm != null && sm.currentScreen != null)
+            ScreenManager screenManager = FindObjectOfType<ScreenManager>();
+            if (screenManager != null && screenManager.currentScreen != null)
             {
-                SelectedOnShow = sm.currentScreen.StartOption;
+                SelectedOnShow = screenManager.currentScreen.StartOption;
             }
 
             if (system == null)
-                system = sm.system;
+                system = screenManager.system;
         }
 
         //Press on a button if needed but only
@@ -143,19 +143,19 @@ public class QuitGame : SystemWindow
             if(EventSystem.current!=system)
                 EventSystem.current = system;
 
-            var current = system.GetComponent<StandaloneInputModule>();
-            current.submitButton = submitButton;
-            current.cancelButton = cancelButton;
+            var inputModule = system.GetComponent<StandaloneInputModule>();
+            inputModule.submitButton = submitButton;
+            inputModule.cancelButton = cancelButton;
 
-            bool isEnable = system.enabled;
+            bool wasEnabled = system.enabled;
             // Enabled briefly so OnSelect can run, then put back to its earlier state.
             system.enabled = true;
 
-            var btn = SelectedOnShow.GetComponent<Button>();
-            if(btn!=null)
-                btn.OnSelect(null);
+            var selectedButton = SelectedOnShow.GetComponent<Button>();
+            if(selectedButton!=null)
+                selectedButton.OnSelect(null);
 
-            system.enabled = isEnable;
+            system.enabled = wasEnabled;
         }
     }
 

@@ -5,5 +5,5 @@ public static class ReferenceResolution {
     /// <summary>
     /// Twice the normal reference size, 2560 by 1440.
     /// </summary>
-    public static Vector2 doble = normal * 2;
+    public static Vector2 doubled = normal * 2;
 } 

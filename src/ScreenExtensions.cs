@@ -10,8 +10,8 @@ public static class ScreenExtensions
     /// </summary>
     public static Vector2 GetMainGameViewSize()
     {
-        Type T = Type.GetType("UnityEditor.GameView,UnityEditor");
-        MethodInfo GetSizeOfMainGameView = T.GetMethod("GetSizeOfMainGameView", BindingFlags.NonPublic | BindingFlags.Static);
-        return (Vector2)GetSizeOfMainGameView.Invoke(null, null);
+        Type gameViewType = Type.GetType("UnityEditor.GameView,UnityEditor");
+        MethodInfo getSizeMethod = gameViewType.GetMethod("GetSizeOfMainGameView", BindingFlags.NonPublic | BindingFlags.Static);
+        return (Vector2)getSizeMethod.Invoke(null, null);
     }
 }

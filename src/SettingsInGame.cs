@@ -89,28 +89,28 @@ public class SettingsInGame : UIScreen
         OnHidden += SettingsInGame_OnHidden;
         if (MasterVolume != null)
         {
-            float vl = setup.data.Settings.MainVolume;
-            MasterGroup.audioMixer.SetFloat("MasterVolume", vl);
-            MasterVolume.value = vl;
+            float volume = setup.data.Settings.MainVolume;
+            MasterGroup.audioMixer.SetFloat("MasterVolume", volume);
+            MasterVolume.value = volume;
         }
         if (FXVolume != null)
         {
-            float vl = setup.data.Settings.FXVolume;
-            MasterGroup.audioMixer.SetFloat("FXVolume", vl);
-            FXVolume.value = vl;
+            float volume = setup.data.Settings.FXVolume;
+            MasterGroup.audioMixer.SetFloat("FXVolume", volume);
+            FXVolume.value = volume;
         }
         if (MusicVolume != null)
         {
-            float vl = setup.data.Settings.MusicVolume;
-            MasterGroup.audioMixer.SetFloat("MusicVolume", vl);
-            MusicVolume.value = vl;
+            float volume = setup.data.Settings.MusicVolume;
+            MasterGroup.audioMixer.SetFloat("MusicVolume", volume);
+            MusicVolume.value = volume;
         }
 
         // Disables every other active UI raycaster so that clicks reach only this menu; raycasters
         // under "Singletons" stay active. The disabled ones are remembered so that OnHidden can
         // turn them back on.
-        var raycas = FindObjectsOfType<GraphicRaycaster>();
-        foreach (GraphicRaycaster ray in raycas)
+        var raycasters = FindObjectsOfType<GraphicRaycaster>();
+        foreach (GraphicRaycaster ray in raycasters)
         {
             if (ray.transform.parent != null && ray.transform.parent.name == "Singletons")
                 continue;
@@ -219,8 +219,8 @@ public class SettingsInGame : UIScreen
         // Unlike Settings, this menu may have no language dropdown.
         if (Language == null)
             return;
-        Text[] txt = Language.GetComponentsInChildren<Text>();
-        foreach (Text t in txt)
+        Text[] texts = Language.GetComponentsInChildren<Text>();
+        foreach (Text t in texts)
         {
             if (t.name == "Language")
                 t.text = LocalizationMgr.GetLocalizatedKey("LANGUAJE");
@@ -239,22 +239,22 @@ public class SettingsInGame : UIScreen
     }
     public void SetLanguage(int value)
     {
-        string op = Language.options[value].text;
+        string languageName = Language.options[value].text;
 
-        if (op == "Español")
-            op = "Spanish";
+        if (languageName == "Español")
+            languageName = "Spanish";
         else
-            if (op == "Deutsch")
-            op = "German";
+            if (languageName == "Deutsch")
+            languageName = "German";
         else
-                if (op == "Italiano")
-            op = "Italian";
+                if (languageName == "Italiano")
+            languageName = "Italian";
         else
-                    if (op == "Française")
-            op = "French";
+                    if (languageName == "Française")
+            languageName = "French";
 
 
-        SystemLanguage lang = (SystemLanguage)SystemLanguage.Parse(typeof(SystemLanguage), op);
+        SystemLanguage lang = (SystemLanguage)SystemLanguage.Parse(typeof(SystemLanguage), languageName);
         LocalizationMgr.SetLanguage(lang);
         setup.data.Settings.language = lang;
 

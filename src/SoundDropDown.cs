@@ -13,7 +13,7 @@ public class SoundDropDown : MonoBehaviour, ISelectHandler{
 
     public  AudioClip               onSelect;
     public  AudioClip               sound;
-    private Dropdown                button;
+    private Dropdown                dropdown;
     private AudioSource             source;
     public  AudioMixerGroup         group;
     public  bool                    ignoreNext;
@@ -22,7 +22,7 @@ public class SoundDropDown : MonoBehaviour, ISelectHandler{
     // Use this for initialization
     void Start ()
 	{
-		button	    = GetComponent<Dropdown>();
+		dropdown	    = GetComponent<Dropdown>();
 		// The inspector clips are always replaced here by resource clips.
 		sound       = Resources.Load<AudioClip>("Sounds/Pato/UI/Pop");;
         onSelect    = Resources.Load<AudioClip>("Sounds/Pato/UI/Drok1");;
@@ -43,7 +43,7 @@ public class SoundDropDown : MonoBehaviour, ISelectHandler{
 
         source.outputAudioMixerGroup = group;
 
-        button.onValueChanged.AddListener((int value) =>
+        dropdown.onValueChanged.AddListener((int value) =>
         {
             PlaySound(value);
         });
@@ -65,7 +65,7 @@ public class SoundDropDown : MonoBehaviour, ISelectHandler{
 
 	public void OnSelect(BaseEventData eventData)
 	{
-		if (button != null && source != null && !source.isPlaying && !ignoreNext)
+		if (dropdown != null && source != null && !source.isPlaying && !ignoreNext)
 		{
 			source.PlayOneShot(sound);
 		}

@@ -11,7 +11,7 @@ public class SoundSlider : MonoBehaviour, ISelectHandler {
     
     public  AudioClip           onSelect;
     public  AudioClip           sound;
-    private Slider              button;
+    private Slider              slider;
     private AudioSource         source;
     public  AudioMixerGroup     group;
     public  bool                ignoreNext;
@@ -19,7 +19,7 @@ public class SoundSlider : MonoBehaviour, ISelectHandler {
 	// Use this for initialization
 	void Start ()
 	{
-		button	= GetComponent<Slider>();
+		slider	= GetComponent<Slider>();
 		sound   = Resources.Load<AudioClip>("Sounds/Pato/UI/Pop");;
         onSelect = Resources.Load<AudioClip>("Sounds/Pato/UI/Drok1");;
 
@@ -40,7 +40,7 @@ public class SoundSlider : MonoBehaviour, ISelectHandler {
 
         source.outputAudioMixerGroup = group;
 
-	    button.onValueChanged.AddListener((float value) =>
+	    slider.onValueChanged.AddListener((float value) =>
 	    {
 	        PlaySound(value);
 	    });
@@ -57,7 +57,7 @@ public class SoundSlider : MonoBehaviour, ISelectHandler {
 
     public void OnSelect(BaseEventData eventData)
 	{
-		if (button != null && source != null && !source.isPlaying && !ignoreNext)
+		if (slider != null && source != null && !source.isPlaying && !ignoreNext)
 		{
 			source.PlayOneShot(sound);
 		}	

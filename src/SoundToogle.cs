@@ -12,7 +12,7 @@ public class SoundToogle : MonoBehaviour, ISelectHandler {
 
     public  AudioClip           onSelect;
     public  AudioClip           sound;
-    private Toggle              button;
+    private Toggle              toggle;
     private AudioSource         source;
     public  AudioMixerGroup     group;
     public  bool                ignoreNext;
@@ -20,7 +20,7 @@ public class SoundToogle : MonoBehaviour, ISelectHandler {
     // Use this for initialization
     void Start ()
 	{
-		button	    = GetComponent<Toggle>();
+		toggle	    = GetComponent<Toggle>();
 		sound       = Resources.Load<AudioClip>("Sounds/Pato/UI/Pop");;
         onSelect    = Resources.Load<AudioClip>("Sounds/Pato/UI/Drok1");;	
 
@@ -41,9 +41,9 @@ public class SoundToogle : MonoBehaviour, ISelectHandler {
 
         source.outputAudioMixerGroup = group;
 
-        button.onValueChanged.AddListener((bool yes) =>
+        toggle.onValueChanged.AddListener((bool isOn) =>
         {
-            PlaySound(yes);
+            PlaySound(isOn);
         });
     }
 
@@ -58,7 +58,7 @@ public class SoundToogle : MonoBehaviour, ISelectHandler {
 
     public void OnSelect(BaseEventData eventData)
 	{
-		if (button != null && source != null && !source.isPlaying && !ignoreNext)
+		if (toggle != null && source != null && !source.isPlaying && !ignoreNext)
 		{
             source.PlayOneShot(sound);
 		}

@@ -166,12 +166,12 @@ public class TournamentScreen : UIScreen
             item.Position.text = (i + 1).ToString();
             item.PlayerName.text = GameDatabase.Singleton.Players[player.PlayerModel].Name;
             item.CarName.text = GameDatabase.Singleton.Cars[player.CarModel].Name;
-            Sprite[] Multiple = Resources.LoadAll<Sprite>("UI/Nueva/Race");
+            Sprite[] sprites = Resources.LoadAll<Sprite>("UI/Nueva/Race");
 
-            foreach (Sprite t in Multiple)
-                if (t.name == GameDatabase.Singleton.Players[player.PlayerModel].sprite)
+            foreach (Sprite sprite in sprites)
+                if (sprite.name == GameDatabase.Singleton.Players[player.PlayerModel].sprite)
                 {
-                    item.Image.overrideSprite = t;
+                    item.Image.overrideSprite = sprite;
                     break;
                 }
             item.Points.text = classificationPlayer.Points.ToString();

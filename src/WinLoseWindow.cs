@@ -21,7 +21,7 @@ public class WinLoseWindow : SystemWindow
         animator = GetComponent<Animator>();
     }
 
-    public void Show(bool win, string Explaintxt, float waitingTime = 1.0f)
+    public void Show(bool win, string explainText, float waitingTime = 1.0f)
     {
         // Animator state callbacks are bound on every Show, so they follow the current animator.
         bh = animator.GetBehaviour<BehaviourCallbacks>();
@@ -40,7 +40,7 @@ public class WinLoseWindow : SystemWindow
         {
             loseGO[i].SetActive(!win);
         }
-        ExplainText.text = Explaintxt;
+        ExplainText.text = explainText;
         if (WinLoseAudio != null)
             WinLoseAudio.clip = win ? Won : Lost;
         // Calls the parameterless Show by name after waitingTime seconds.
