@@ -253,8 +253,7 @@ public class NewShopScr : UIScreen {
             SelectionManaged.Stop();
             SelectionManaged = null;
         }
-        IEnumerator enumerator = SetSelectionIn(position);
-        SelectionManaged = new ManagedCoroutine(enumerator);
+        SelectionManaged = new ManagedCoroutine(SetSelectionIn(position));
         StartCoroutine(SelectionManaged.Start());
     }
 
@@ -263,8 +262,7 @@ public class NewShopScr : UIScreen {
             SetItemAvaibleCoroutine.Stop();
             SetItemAvaibleCoroutine = null;
         }
-        IEnumerator enumerator = ChangeText(ItemAvaible, name);
-        SetItemAvaibleCoroutine = new ManagedCoroutine(enumerator);
+        SetItemAvaibleCoroutine = new ManagedCoroutine(ChangeText(ItemAvaible, name));
         StartCoroutine(SetItemAvaibleCoroutine.Start());
     }
     void SetItemPrize(string name, Text textitem) {
@@ -272,8 +270,7 @@ public class NewShopScr : UIScreen {
             SetItemPrizeCoroutine.Stop();
             SetItemPrizeCoroutine = null;
         }
-        IEnumerator enumerator = ChangeText(textitem, name);
-        SetItemPrizeCoroutine = new ManagedCoroutine(enumerator);
+        SetItemPrizeCoroutine = new ManagedCoroutine(ChangeText(textitem, name));
         StartCoroutine(SetItemPrizeCoroutine.Start());
     }
     void SetItemQuantity(string name) {
@@ -281,8 +278,7 @@ public class NewShopScr : UIScreen {
             SetItemQuantityCoroutine.Stop();
             SetItemQuantityCoroutine = null;
         }
-        IEnumerator enumerator = ChangeText(Quantity, name);
-        SetItemQuantityCoroutine = new ManagedCoroutine(enumerator);
+        SetItemQuantityCoroutine = new ManagedCoroutine(ChangeText(Quantity, name));
         StartCoroutine(SetItemQuantityCoroutine.Start());
     }
     void SetItemDescription(string name) {
@@ -290,8 +286,7 @@ public class NewShopScr : UIScreen {
             SetItemDescriptionCoroutine.Stop();
             SetItemDescriptionCoroutine = null;
         }
-        IEnumerator enumerator = ChangeText(ItemDescription, name);
-        SetItemDescriptionCoroutine = new ManagedCoroutine(enumerator);
+        SetItemDescriptionCoroutine = new ManagedCoroutine(ChangeText(ItemDescription, name));
         StartCoroutine(SetItemDescriptionCoroutine.Start());
     }
     void SetItemName(string name) {
@@ -299,8 +294,7 @@ public class NewShopScr : UIScreen {
             SetItemNameCoroutine.Stop();
             SetItemNameCoroutine = null;
         }
-        IEnumerator enumerator = ChangeText(ItemName, name);
-        SetItemNameCoroutine = new ManagedCoroutine(enumerator);
+        SetItemNameCoroutine = new ManagedCoroutine(ChangeText(ItemName, name));
         StartCoroutine(SetItemNameCoroutine.Start());
     }
 
@@ -371,8 +365,7 @@ public class NewShopScr : UIScreen {
             SetIconCoroutine.Stop();
             SetIconCoroutine = null;
         }
-        IEnumerator enumerator = SetIconEnum(sprite);
-        SetIconCoroutine = new ManagedCoroutine(enumerator);
+        SetIconCoroutine = new ManagedCoroutine(SetIconEnum(sprite));
         StartCoroutine(SetIconCoroutine.Start());
     }
     IEnumerator SetIconEnum(Sprite sprite) {

@@ -213,7 +213,6 @@ public class ScreenManager : SceneMailer {
 
             screenObject.GetComponentInChildren<UIScreen>().ScreenMgr = this;
 
-            Vector3 oldPosition = screenObject.transform.localPosition;
             Vector3 oldScale = screenObject.transform.localScale;
             Quaternion oldRotation = screenObject.transform.localRotation;
             // Setting parent keeps world position, rotation and scale, so local position is reset to
