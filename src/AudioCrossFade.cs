@@ -108,20 +108,20 @@ public class AudioCrossFade : MonoBehaviour
 
 	private IEnumerator CallMeWhenFinishAudio(MonoBehaviour mono)
 	{
-		float myTime = 0;
-		bool start = false;
+		float lastTime = 0;
+		bool started = false;
         // Control for invalid cast exception, when finish a song
-        while ( (CurrentAudioSource.time >= myTime) && (CurrentAudioSource.time < CurrentAudioSource.clip.length) && (mono != null))
+        while ( (CurrentAudioSource.time >= lastTime) && (CurrentAudioSource.time < CurrentAudioSource.clip.length) && (mono != null))
 		{
 		    // A jump back to 0 after progress means a looping clip restarted, which counts as
 		    // finished.
-		    if (start && CurrentAudioSource.time == 0 && myTime > 0)
+		    if (started && CurrentAudioSource.time == 0 && lastTime > 0)
 		    {
 		        break;
 		    }
 
-		    start = true;
-		    myTime = CurrentAudioSource.time;
+		    started = true;
+		    lastTime = CurrentAudioSource.time;
 			yield return null;
 		}
 

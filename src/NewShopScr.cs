@@ -237,8 +237,8 @@ public class NewShopScr : UIScreen {
     public void OnPressBack () {
         // "NextScreen" is read once and then deleted, so going back uses it only a single time.
         if (PlayerPrefs.HasKey("NextScreen")) {
-            string name = PlayerPrefs.GetString("NextScreen");
-            FindObjectOfType<LoadingScreen>().Load(name, true);
+            string nextScreen = PlayerPrefs.GetString("NextScreen");
+            FindObjectOfType<LoadingScreen>().Load(nextScreen, true);
             PlayerPrefs.DeleteKey("NextScreen");
         } else {
             ScreenMgr.LoadScreen("MainMenu");
@@ -257,44 +257,44 @@ public class NewShopScr : UIScreen {
         StartCoroutine(SelectionManaged.Start());
     }
 
-    void SetItemAvaible (string name) {
+    void SetItemAvaible (string newText) {
         if (SetItemAvaibleCoroutine != null) {
             SetItemAvaibleCoroutine.Stop();
             SetItemAvaibleCoroutine = null;
         }
-        SetItemAvaibleCoroutine = new ManagedCoroutine(ChangeText(ItemAvaible, name));
+        SetItemAvaibleCoroutine = new ManagedCoroutine(ChangeText(ItemAvaible, newText));
         StartCoroutine(SetItemAvaibleCoroutine.Start());
     }
-    void SetItemPrize(string name, Text textitem) {
+    void SetItemPrize(string newText, Text target) {
         if (SetItemPrizeCoroutine != null) {
             SetItemPrizeCoroutine.Stop();
             SetItemPrizeCoroutine = null;
         }
-        SetItemPrizeCoroutine = new ManagedCoroutine(ChangeText(textitem, name));
+        SetItemPrizeCoroutine = new ManagedCoroutine(ChangeText(target, newText));
         StartCoroutine(SetItemPrizeCoroutine.Start());
     }
-    void SetItemQuantity(string name) {
+    void SetItemQuantity(string newText) {
         if (SetItemQuantityCoroutine != null) {
             SetItemQuantityCoroutine.Stop();
             SetItemQuantityCoroutine = null;
         }
-        SetItemQuantityCoroutine = new ManagedCoroutine(ChangeText(Quantity, name));
+        SetItemQuantityCoroutine = new ManagedCoroutine(ChangeText(Quantity, newText));
         StartCoroutine(SetItemQuantityCoroutine.Start());
     }
-    void SetItemDescription(string name) {
+    void SetItemDescription(string newText) {
         if (SetItemDescriptionCoroutine != null) {
             SetItemDescriptionCoroutine.Stop();
             SetItemDescriptionCoroutine = null;
         }
-        SetItemDescriptionCoroutine = new ManagedCoroutine(ChangeText(ItemDescription, name));
+        SetItemDescriptionCoroutine = new ManagedCoroutine(ChangeText(ItemDescription, newText));
         StartCoroutine(SetItemDescriptionCoroutine.Start());
     }
-    void SetItemName(string name) {
+    void SetItemName(string newText) {
         if (SetItemNameCoroutine != null) {
             SetItemNameCoroutine.Stop();
             SetItemNameCoroutine = null;
         }
-        SetItemNameCoroutine = new ManagedCoroutine(ChangeText(ItemName, name));
+        SetItemNameCoroutine = new ManagedCoroutine(ChangeText(ItemName, newText));
         StartCoroutine(SetItemNameCoroutine.Start());
     }
 

@@ -20,8 +20,8 @@ public class SettingsInGame : UIScreen
     public Dropdown Language = null;
     public Slider Quality = null;
     public Text languageText = null;
-    protected string OnSubmit;
-    protected string OnCancel;
+    protected string savedSubmitButton;
+    protected string savedCancelButton;
     GameSetup setup
     {
         get;
@@ -131,8 +131,8 @@ public class SettingsInGame : UIScreen
     /// </summary>
     private void SettingsInGame_OnHidden(UIScreen screen)
     {
-        ScreenMgr.inputModule.submitButton = OnSubmit;
-        ScreenMgr.inputModule.cancelButton = OnCancel;
+        ScreenMgr.inputModule.submitButton = savedSubmitButton;
+        ScreenMgr.inputModule.cancelButton = savedCancelButton;
         this.OnHidden -= SettingsInGame_OnHidden;
 
         foreach (GraphicRaycaster ray in RayCasters)
@@ -158,8 +158,8 @@ public class SettingsInGame : UIScreen
     protected override void Start()
     {
         base.Start();
-        OnSubmit = ScreenMgr.inputModule.submitButton;
-        OnCancel = ScreenMgr.inputModule.cancelButton;
+        savedSubmitButton = ScreenMgr.inputModule.submitButton;
+        savedCancelButton = ScreenMgr.inputModule.cancelButton;
         SceneMail = FindObjectOfType<BaseScene>().GetComponent<MessageBox>();
         SceneMail.SendSMS(new EnumSMS(transform, ENUMSMS_TYPE.PAUSE_GAME));
         // The previous time scale is kept so that BackToGame can restore it instead of forcing 1.
