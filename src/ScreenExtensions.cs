@@ -10,9 +10,8 @@ public static class ScreenExtensions
     /// </summary>
     public static Vector2 GetMainGameViewSize()
     {
-        Type T = Type.GetType("UnityEditor.GameView,UnityEditor");
-        MethodInfo GetSizeOfMainGameView = T.GetMethod("GetSizeOfMainGameView", BindingFlags.NonPublic | BindingFlags.Static);
-        System.Object Res = GetSizeOfMainGameView.Invoke(null, null);
-        return (Vector2)Res;
+        Type gameViewType = Type.GetType("UnityEditor.GameView,UnityEditor");
+        MethodInfo getSizeMethod = gameViewType.GetMethod("GetSizeOfMainGameView", BindingFlags.NonPublic | BindingFlags.Static);
+        return (Vector2)getSizeMethod.Invoke(null, null);
     }
 }

@@ -20,8 +20,8 @@ public class SettingsInGame : UIScreen
     public Dropdown Language = null;
     public Slider Quality = null;
     public Text languageText = null;
-    protected string OnSubmit;
-    protected string OnCancel;
+    protected string savedSubmitButton;
+    protected string savedCancelButton;
     GameSetup setup
     {
         get;
@@ -49,7 +49,7 @@ public class SettingsInGame : UIScreen
         if (MasterGroup != null)
         {
             MasterGroup.audioMixer.SetFloat("MasterVolume", volume);
-            setup.data.Settings.MainVolume = (float)volume;
+            setup.data.Settings.MainVolume = volume;
 
         }
     }
@@ -60,7 +60,7 @@ public class SettingsInGame : UIScreen
         if (MasterGroup != null)
         {
             MasterGroup.audioMixer.SetFloat("FXVolume", volume);
-            setup.data.Settings.FXVolume = (float)volume;
+            setup.data.Settings.FXVolume = volume;
 
         }
     }
@@ -72,7 +72,7 @@ public class SettingsInGame : UIScreen
         if (MasterGroup != null)
         {
             MasterGroup.audioMixer.SetFloat("MusicVolume", volume);
-            setup.data.Settings.MusicVolume = (float)volume;
+            setup.data.Settings.MusicVolume = volume;
 
         }
     }
@@ -89,28 +89,28 @@ public class SettingsInGame : UIScreen
         OnHidden += SettingsInGame_OnHidden;
         if (MasterVolume != null)
         {
-            float vl = setup.data.Settings.MainVolume;
-            MasterGroup.audioMixer.SetFloat("MasterVolume", vl);
-            MasterVolume.value = vl;
+            float volume = setup.data.Settings.MainVolume;
+            MasterGroup.audioMixer.SetFloat("MasterVolume", volume);
+            MasterVolume.value = volume;
         }
         if (FXVolume != null)
         {
-            float vl = setup.data.Settings.FXVolume;
-            MasterGroup.audioMixer.SetFloat("FXVolume", vl);
-            FXVolume.value = vl;
+            float volume = setup.data.Settings.FXVolume;
+            MasterGroup.audioMixer.SetFloat("FXVolume", volume);
+            FXVolume.value = volume;
         }
         if (MusicVolume != null)
         {
-            float vl = setup.data.Settings.MusicVolume;
-            MasterGroup.audioMixer.SetFloat("MusicVolume", vl);
-            MusicVolume.value = vl;
+            float volume = setup.data.Settings.MusicVolume;
+            MasterGroup.audioMixer.SetFloat("MusicVolume", volume);
+            MusicVolume.value = volume;
         }
 
         // Disables every other active UI raycaster so that clicks reach only this menu; raycasters
         // under "Singletons" stay active. The disabled ones are remembered so that OnHidden can
         // turn them back on.
-        var raycas = FindObjectsOfType<GraphicRaycaster>();
-        foreach (GraphicRaycaster ray in raycas)
+        var raycasters = FindObjectsOfType<GraphicRaycaster>();
+        foreach (GraphicRaycaster ray in raycasters)
         {
             if (ray.transform.parent != null && ray.transform.parent.name == "Singletons")
                 continue;
@@ -131,8 +131,8 @@ public class SettingsInGame : UIScreen
     /// </summary>
     private void SettingsInGame_OnHidden(UIScreen screen)
     {
-        ScreenMgr.inputModule.submitButton = OnSubmit;
-        ScreenMgr.inputModule.cancelButton = OnCancel;
+        ScreenMgr.inputModule.submitButton = savedSubmitButton;
+        ScreenMgr.inputModule.cancelButton = savedCancelButton;
         this.OnHidden -= SettingsInGame_OnHidden;
 
         foreach (GraphicRaycaster ray in RayCasters)
@@ -158,8 +158,8 @@ public class SettingsInGame : UIScreen
     protected override void Start()
     {
         base.Start();
-        OnSubmit = ScreenMgr.inputModule.submitButton;
-        OnCancel = ScreenMgr.inputModule.cancelButton;
+        savedSubmitButton = ScreenMgr.inputModule.submitButton;
+        savedCancelButton = ScreenMgr.inputModule.cancelButton;
         SceneMail = FindObjectOfType<BaseScene>().GetComponent<MessageBox>();
         SceneMail.SendSMS(new EnumSMS(transform, ENUMSMS_TYPE.PAUSE_GAME));
         // The previous time scale is kept so that BackToGame can restore it instead of forcing 1.
@@ -202,7 +202,7 @@ public class SettingsInGame : UIScreen
         if (Language != null)
             Language.value = setup.data.Settings.language == SystemLanguage.Spanish ? 0 : setup.data.Settings.language == SystemLanguage.German ? 1 : setup.data.Settings.language == SystemLanguage.Italian ? 2 : setup.data.Settings.language == SystemLanguage.English ? 3 : 4;
         languageText.text = setup.data.Settings.language == SystemLanguage.Spanish ? "Español" : setup.data.Settings.language == SystemLanguage.German ? "Deutsch" : setup.data.Settings.language == SystemLanguage.Italian ? "Italiano" : setup.data.Settings.language == SystemLanguage.English ? "English" : "Française";
-        Quality.value = (float)setup.data.Settings.GameQuality;
+        Quality.value = setup.data.Settings.GameQuality;
 
     }
 
@@ -219,8 +219,8 @@ public class SettingsInGame : UIScreen
         // Unlike Settings, this menu may have no language dropdown.
         if (Language == null)
             return;
-        Text[] txt = Language.GetComponentsInChildren<Text>();
-        foreach (Text t in txt)
+        Text[] texts = Language.GetComponentsInChildren<Text>();
+        foreach (Text t in texts)
         {
             if (t.name == "Language")
                 t.text = LocalizationMgr.GetLocalizatedKey("LANGUAJE");
@@ -239,22 +239,22 @@ public class SettingsInGame : UIScreen
     }
     public void SetLanguage(int value)
     {
-        string op = Language.options[value].text;
+        string languageName = Language.options[value].text;
 
-        if (op == "Español")
-            op = "Spanish";
+        if (languageName == "Español")
+            languageName = "Spanish";
         else
-            if (op == "Deutsch")
-            op = "German";
+            if (languageName == "Deutsch")
+            languageName = "German";
         else
-                if (op == "Italiano")
-            op = "Italian";
+                if (languageName == "Italiano")
+            languageName = "Italian";
         else
-                    if (op == "Française")
-            op = "French";
+                    if (languageName == "Française")
+            languageName = "French";
 
 
-        SystemLanguage lang = (SystemLanguage)SystemLanguage.Parse(typeof(SystemLanguage), op);
+        SystemLanguage lang = (SystemLanguage)SystemLanguage.Parse(typeof(SystemLanguage), languageName);
         LocalizationMgr.SetLanguage(lang);
         setup.data.Settings.language = lang;
 
@@ -349,7 +349,6 @@ public class SettingsInGame : UIScreen
         SceneMail.SendSMS(new EnumSMS(transform, ENUMSMS_TYPE.RESUME_GAME));
         PauseAudio(false);
         Time.timeScale = lastTimeScale;
-        Time.timeScale = lastTimeScale;
         ScreenMgr.HideAll();
         Graphics.activeTier = (GraphicsTier)setup.data.Settings.ShadersQuality;
         QualitySettings.SetQualityLevel(setup.data.Settings.GameQuality, true);
@@ -366,7 +365,7 @@ public class SettingsInGame : UIScreen
     }
     public void SetStereoscopicDistance(float value)
     {
-        setup.data.Settings.StereoscopicDistance = (float)value;
+        setup.data.Settings.StereoscopicDistance = value;
         setup.Save();
     }
     /// <summary>
@@ -379,15 +378,11 @@ public class SettingsInGame : UIScreen
     }
     public void SetGameResolution(float value)
     {
-        StereoscopicVision stv = GameObject.FindObjectOfType<StereoscopicVision>();
-
         setup.data.Settings.Resolution = value;
         setup.Save();
     }
     public void SetShaderQuality(float value)
     {
-        StereoscopicVision stv = GameObject.FindObjectOfType<StereoscopicVision>();
-
         setup.data.Settings.ShadersQuality = (int)value;
         setup.Save();
     }

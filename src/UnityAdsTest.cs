@@ -339,7 +339,7 @@ public class UnityAdsTest : MonoBehaviour
         {
             UnityShop shop = GameObject.FindObjectOfType<UnityShop>();
 
-            ShopItem videoReward = shop.MyShopInventary.HasSomeOne(new ShopItem("onShowVideo", "APPLICATION_SETTING", 0, string.Empty, string.Empty, 0, false));
+            ShopItem videoReward = shop.MyShopInventary.FindItem(new ShopItem("onShowVideo", "APPLICATION_SETTING", 0, string.Empty, string.Empty, 0, false));
             if (videoReward != null)
             {
                 inventory.InventoryData.VirtualMoney += videoReward.Number;
@@ -470,7 +470,7 @@ public class UnityAdsTest : MonoBehaviour
     public static bool UseFenvilinAds()
     {
         UnityShop shop = GameObject.FindObjectOfType<UnityShop>();
-        ShopItem fenvilinShare = shop.MyShopInventary.HasSomeOne(new ShopItem("FenvilinAdPriority", "APPLICATION_SETTING", 0, string.Empty, string.Empty, 0, false));
+        ShopItem fenvilinShare = shop.MyShopInventary.FindItem(new ShopItem("FenvilinAdPriority", "APPLICATION_SETTING", 0, string.Empty, string.Empty, 0, false));
 
         if(fenvilinShare != null && AdsInstance.FenvilinAds != null)
         {
