@@ -60,7 +60,7 @@ public partial class PalettePicker : MonoBehaviour, IPointerClickHandler
 
     IEnumerator WaitToStopAxis()
     {
-        while (Mathf.Abs(Input.GetAxis(MyInputScript.InputMap.InputMapping[0])) > 0)
+        while (Mathf.Abs(Input.GetAxis(MyInputScript.InputMap.InputMapping[(int)MyInputScript.ACTION.X_AXIS])) > 0)
         {
             yield return new WaitForEndOfFrame();
         }
