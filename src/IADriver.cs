@@ -602,9 +602,9 @@ public class IADriver : MonoBehaviour
 	}
 
 
-	bool isObjectInSameRail(Transform Object)
+	bool isObjectInSameRail(Transform other)
 	{
-		Vector3 pos = Automatic.transform.InverseTransformPoint(Object.transform.position);
+		Vector3 pos = Automatic.transform.InverseTransformPoint(other.transform.position);
 		
 		// Positive local x is the right side. An object exactly at x = 0 counts as on neither
 		// rail.
