@@ -59,19 +59,19 @@ public class UserControl : MonoBehaviour
     /// </summary>
     void PrepareAudio(AutomaticDriver driver)
     {
-        foreach (AutomaticDriver driver2 in drivers)
+        foreach (AutomaticDriver current in drivers)
         {
-            bool isSelected = driver == driver2;
-            driver2.listener.enabled = isSelected;
-            if (driver2.IA != null)
+            bool isSelected = driver == current;
+            current.listener.enabled = isSelected;
+            if (current.IA != null)
             {
-                if (driver2.IsHuman == true)
+                if (current.IsHuman == true)
                 {
-                    driver2.IA.enabled = isSelected == false;
+                    current.IA.enabled = isSelected == false;
                 }
                 else
                 {
-                    driver2.IA.enabled = true;
+                    current.IA.enabled = true;
                 }
             }
         }
