@@ -618,10 +618,10 @@ public class EditPlayer : UIScreen {
 				{
 					RuntimeAnimatorController controller = animationsRequest.asset as RuntimeAnimatorController;
 					
-					Animator animator = LastAnimatorPlayer.GetComponentInChildren<Animator>();
+					Animator playerAnimator = LastAnimatorPlayer.GetComponentInChildren<Animator>();
 					
-					animator.runtimeAnimatorController = controller;
-                    Debug.Log("Set in:" + animator.gameObject.name + " filename");
+					playerAnimator.runtimeAnimatorController = controller;
+                    Debug.Log("Set in:" + playerAnimator.gameObject.name + " filename");
                     // Stops the previous one-second ChangeAnimationState loop so that only one
                     // loop runs after a reload.
                     CancelInvoke();
