@@ -138,11 +138,11 @@ public class GameDatabase : MonoBehaviour {
 
 	public static string GetFileName(string file)
 	{        
-		string auxfileName = file;
-		if (auxfileName.Contains (StreamingAssetsID)) {
-			auxfileName = auxfileName.Replace (StreamingAssetsID, Application.streamingAssetsPath + "/");
+		string fileName = file;
+		if (fileName.Contains (StreamingAssetsID)) {
+			fileName = fileName.Replace (StreamingAssetsID, Application.streamingAssetsPath + "/");
 		} 
-		return auxfileName;
+		return fileName;
 	}
 
 	public static string GetSelectedCircuitPath()
