@@ -276,7 +276,7 @@ public class LoadingScreen : MonoBehaviour {
     public IEnumerator LoadScene()
     {
 
-        string loadingtext = localization.GetLocalizatedKey("Loading");
+        string loadingWord = localization.GetLocalizatedKey("Loading");
        
         // The current scene root is destroyed and unused assets freed before loading, so peak
         // memory stays lower.
@@ -314,7 +314,7 @@ public class LoadingScreen : MonoBehaviour {
             // Dots advance every 0.25 / 3 ≈ 0.083 s; the leftover time carries over, and after
             // four steps the dots reset.
             timer -= 3.0f * Time.deltaTime;
-            loadingText.text = loadingtext + dots;
+            loadingText.text = loadingWord + dots;
             // Progress stops near 0.9 during loading; it is set to 1 after the loop.
             img.fillAmount = async.progress;
             if (!listenersChecked)
