@@ -38,8 +38,7 @@ public class ImageFunctions {
 
     public Size getBMPSize()
     {
-        Size size = new Size(img.width, img.height);
-        return size;
+        return new Size(img.width, img.height);
     }
 
     //This method pads the width of the image to a multiple of 16.
