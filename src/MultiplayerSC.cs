@@ -210,7 +210,7 @@ public class MultiplayerSC : UIScreen
     private ListOfFullPlayerData GetListOfPlayers()
     {
         
-        ListOfFullPlayerData temp = new ListOfFullPlayerData();
+        ListOfFullPlayerData playerList = new ListOfFullPlayerData();
         foreach(string key in ConnectedPlayers.Keys)
         {
             string ip = this.ConnectedPlayers[key].Ip.text;
@@ -221,11 +221,11 @@ public class MultiplayerSC : UIScreen
             fullInfo.ip = ip;
             fullInfo.data = ConnectedPlayers[key].info;
             
-            temp.list.Add(fullInfo);
+            playerList.list.Add(fullInfo);
             
         }
 
-        return temp;
+        return playerList;
     }
 
     /// <summary>
@@ -361,8 +361,8 @@ public class MultiplayerSC : UIScreen
         bool exist = false;
         for (int i = 0; i < NetworkServer.connections.Count; i++)
         {
-            NetworkConnection net = NetworkServer.connections[i];
-            if (net != null && GetIdFromNetworkConnection(net) == key)
+            NetworkConnection connection = NetworkServer.connections[i];
+            if (connection != null && GetIdFromNetworkConnection(connection) == key)
             {
                 exist = true;
                 break;

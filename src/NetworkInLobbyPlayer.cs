@@ -92,11 +92,11 @@ public class NetworkInLobbyPlayer : NetworkBehaviour
 
         if (Server != null && myId.Contains("local"))
         {
-            foreach (string x in Server.ConnectedPlayers.Keys)
+            foreach (string key in Server.ConnectedPlayers.Keys)
             {
-                if (x.Contains("local"))
+                if (key.Contains("local"))
                 {
-                    myId = x;
+                    myId = key;
                     break;
                 }
             }
