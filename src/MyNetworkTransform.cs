@@ -266,8 +266,8 @@ public partial class MyNetworkTransform : NetworkBehaviour
         UInt16 magnitudeX = (UInt16)( (value >> 16) & (~(1 << 15)) );
         float X = NormSignX * magnitudeX / 1000.0f;
 
-        UInt16 tempZ = (UInt16)(value & 0xffff);
-        UInt16 SignZ = (UInt16)(tempZ >> 15);
+        UInt16 packedZ = (UInt16)(value & 0xffff);
+        UInt16 SignZ = (UInt16)(packedZ >> 15);
         int NormSignZ = (SignZ == 0 ? 1 : -1);
         UInt16 magnitudeZ = (UInt16)(value & ~(1 << 15));
         float Z = NormSignZ * magnitudeZ / 1000.0f;
