@@ -113,12 +113,12 @@ namespace UnityEngine.Networking
             return messages;
         }
 
+        // A send that fails while closing closes again: only the first close flushes.
         internal void Close()
         {
-            Flush();
+            if (open.Remove(this)) Flush();
             Closed = true;
             connecting = null;
-            open.Remove(this);
             try { socket.Close(); } catch (SocketException) { }
         }
 
